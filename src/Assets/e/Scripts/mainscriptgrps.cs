@@ -1,0 +1,917 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using UnityEngine.EventSystems;
+using System.Text;
+using System.IO;
+using XenStudio.UI;
+using System.Globalization;
+
+public class mainscriptgrps : MonoBehaviour
+{
+    public GameObject content;
+    public GameObject colcontent;
+    public GameObject colnamemodel;
+    public GameObject linemodel;
+    public GameObject ifmodel;
+    public GameObject togglemodel;
+    private bool logged = false;
+    public InputField subuserscode;
+    public xyz xyz;
+    public GameObject loading;
+    public struct data
+    {
+		public string title;
+        public int cx;
+	}
+    data[] datas = new data[]{
+       new data{ title = language.gettranslation("Nom"),cx = 200 },
+       new data{ title = language.gettranslation("Nom(s) des scènes"),cx = 200 },
+       new data{ title = language.gettranslation("Editeur de scènes"),cx = 200 },
+       new data{ title = language.gettranslation("Editeur de systèmes"),cx = 200 },
+    };
+    public GameObject licensemodel;
+
+    public GameObject[,] GOS;
+    string[] ids;
+    private int pleasefill = 0;
+    public static string pleaseopensubusername;
+    public static string pleaseopensubuserid;
+    public static string pleaseopensceneid;
+    public static string pleaseopensubusedchallenge;
+
+    public GameObject buttonsemodel;
+    public GameObject buttonsemodel2;
+    bool inlogin = false;
+    public Text Immporting;
+    static int addinprogress = 0;
+    void reset()
+    {
+        GOS = null;
+        ids = null;
+        for (int t = content.transform.childCount - 1; t >= 0; t--)
+        {
+            Destroy(content.transform.GetChild(t).gameObject);
+        }
+    }
+    void createcols()
+    {
+        int i;
+        float xa = 0;
+        for (i = 0; i < datas.Length; i++)
+        {
+            GameObject columntitle = Instantiate(colnamemodel, colcontent.transform);
+            InputField inf = columntitle.GetComponent<InputField>();
+            columntitle.SetActive(true);
+            RectTransform rt = columntitle.GetComponent<RectTransform>();
+            rt.pivot = new Vector2(0f, 0f);
+            rt.anchoredPosition = new Vector2(xa, -15);
+            rt.sizeDelta = new Vector2(datas[i].cx, rt.sizeDelta.y);
+            inf.text = talsaromain.tolanguagespecific2(datas[i].title);
+            xa += datas[i].cx;
+        }
+    }
+    // Start is called before the first frame update
+    void Start()
+    {
+        string b = login.talsarousername + "§" + login.lastpassword;
+        string modifiedstring = "";
+        this.xyz.CryptString(b, ref modifiedstring, 12345);
+        subuserscode.text = modifiedstring;
+        createcols();
+    }
+    void updatecoltitlepos()
+    {
+        if (content.transform.childCount == 0) return;
+        if (content.transform.GetChild(0).childCount >= 4)
+            for (int t = 0; t < 4; t++)
+            {
+                float xa = content.transform.GetChild(0).GetChild(t).position.x;
+                colcontent.transform.GetChild(t).position = new Vector3(xa, colcontent.transform.GetChild(t).position.y);
+            }
+    }
+    void TGonValueChanged(bool val)
+    {
+        GameObject s1 = EventSystem.current.currentSelectedGameObject;
+        if (s1)
+        {
+            dataref dr = s1.GetComponent<dataref>();
+            if (dr)
+            {
+                buts b = (GOS != null && GOS[dr.line, 4] != null) ? GOS[dr.line, 4].GetComponent<buts>() : null;
+                if (b)
+                {
+                    b.val.SetActive(true);
+                }
+            }
+        }
+    }
+    void IFonValueChanged(string s)
+    {
+        GameObject s1 = EventSystem.current.currentSelectedGameObject;
+        if (s1)
+        {
+            dataref dr = s1.GetComponent<dataref>();
+            if (dr)
+            {
+                buts b = (GOS != null && GOS[dr.line, 4] != null) ? GOS[dr.line, 4].GetComponent<buts>() : null;
+                if (b)
+                {
+                    b.val.SetActive(true);
+                }
+            }
+        }
+    }
+    void DDChanged(int v)
+    {
+        GameObject s1 = EventSystem.current.currentSelectedGameObject;
+        if (s1)
+        {
+            dataref dr = s1.transform.parent.parent.parent.parent.gameObject.GetComponent<dataref>();
+            if (dr)
+            {
+                buts b = (GOS != null && GOS[dr.line, 4] != null) ? GOS[dr.line, 4].GetComponent<buts>() : null;
+                if (b)
+                {
+                    b.val.SetActive(true);
+                }
+            }
+        }
+    }
+    public void refresh()
+    {
+        reset();
+        getgrplist(login.talsarouserid);
+    }
+    void onvalclick()
+    {
+        GameObject s1 = EventSystem.current.currentSelectedGameObject;
+        if (s1)
+        {
+            dataref dr = s1.transform.parent.GetComponent<dataref>();
+            if (dr)
+            {
+                string p1 = GOS[dr.line, 0].GetComponent<InputField>().text;
+                string p2 = GOS[dr.line, 1].GetComponent<InputField>().text;
+                bool p3 = GOS[dr.line, 2].GetComponent<Toggle>().isOn;
+                bool p4 = GOS[dr.line, 3].GetComponent<Toggle>().isOn;
+                if (p1.Length < 1)
+                {
+                    EasyMessageBox.Show(language.gettranslation("La zone Nom ne peut pas être vide"), null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+                    return;
+                }
+                for (int j = 0; j < GOS.GetLength(0) - 1; j++)
+                    if (j != dr.line)
+                    {
+                        if (GOS[j, 0] != null && GOS[j, 0].GetComponent<InputField>() != null)
+                            if (GOS[j, 0].GetComponent<InputField>().text == p1)
+                            {
+                                EasyMessageBox.Show(language.gettranslation("Ce nom existe déjà"), null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+                                return;
+                            }
+                    }
+                if (dr.line == GOS.GetLength(0) - 1)//ajout
+                {
+                    addgrp(p1, p2, p3, p4);
+                }
+                else
+                {
+                    updategrp(ids[dr.line], p1, p2, p3, p4);
+                }
+            }
+        }
+    }
+    void ondelclick()
+    {
+        GameObject s1 = EventSystem.current.currentSelectedGameObject;
+        if (s1)
+        {
+            dataref dr = s1.transform.parent.GetComponent<dataref>();
+            if (dr)
+            {
+                string conn = GOS[dr.line, 0].GetComponent<InputField>().text;
+                EasyMessageBox.Show(language.gettranslation("Effacer définitivement le groupe") + " " + GOS[dr.line, 0].GetComponent<InputField>().text + " ?", null, null, null, false, null, language.gettranslation("Oui"), () =>
+                {
+                    deletegrp(ids[dr.line]);
+                }, null, language.gettranslation("Non"), null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+            }
+        }
+    }
+    string fromsqldate(string s)
+    {
+        if (s.Length < 10) return null;
+        string res = "";
+        res += s.Substring(8, 2);
+        res += "/";
+        res += s.Substring(5, 2);
+        res += "/";
+        res += s.Substring(0, 4);
+        return res;
+    }
+    string fromsqldatetime(string s)
+    {
+        if (s.Length < 10) return null;
+        string res = "";
+        res += s.Substring(8, 2);
+        res += "/";
+        res += s.Substring(5, 2);
+        res += "/";
+        res += s.Substring(0, 4);
+        res += s.Substring(10);
+        return res;
+    }
+    string tosqldate(string s)
+    {
+        if (s.Length < 10) return null;
+        if (s.Substring(2, 1) != "/") return null;
+        if (s.Substring(5, 1) != "/") return null;
+        string res = "";
+        res += s.Substring(6, 4);
+        res += "-";
+        res += s.Substring(3, 2);
+        res += "-";
+        res += s.Substring(0, 2);
+        return res;
+    }
+    // Update is called once per frame
+    void Update()
+    {
+        if (inlogin) return;
+        if (!logged)
+        {
+            logged = true;
+            refresh();
+            return;
+        }
+        if (pleasefill > 0)
+        {
+            pleasefill--;
+            if (pleasefill == 0)
+            {
+                string[] lst0 = answer1004.Substring(5).Split('§');
+                for (int i = 0; i < lst0.Length; i++)
+                {
+                    if (GOS[i, 0] != null && GOS[i, 0].transform.parent.GetComponent<HorizontalLayoutGroup>() != null)
+                    {
+                        GOS[i, 0].transform.parent.GetComponent<HorizontalLayoutGroup>().enabled = false;
+                    }
+                    string[] lst1 = lst0[i].Split('^');
+
+                    for (int j = 0; j < 4; j++)
+                    {
+                        if (lst1.Length == 5)
+                        {
+                            string s1 = lst1[j + 1];
+                            if (j == 0 || j == 1)
+                            {
+                                GOS[i, j].GetComponent<InputField>().text = s1;
+                            }
+                            if (j == 2 || j == 3)
+                            {
+                                GOS[i, j].GetComponent<Toggle>().isOn = (s1 == "0" ? false : true);
+                            }
+                        }
+                    }
+
+                }
+                loading.SetActive(false);
+                updatecoltitlepos();
+            }
+        }
+        if (phase1005 == 3)
+        {
+            phase1005 = 0;
+            string result = "";
+            try
+            {
+                result = answer1005.Substring(0, 4);
+            }
+            catch (Exception ex)
+            {
+
+            }
+            if (result == "*OKI")
+            {
+                if (addinprogress <= 0)
+                {
+                    EasyMessageBox.Show(language.gettranslation("Opération réalisée avec succès"), null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+                    refresh();
+                }
+            }
+            else
+            {
+                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + answer1005, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+                refresh();
+                if (addids != null && addids.Count > 0)
+                {
+                    addinprogress = 0;
+                    addids = new List<string>();
+                    addpasswords = new List<string>();
+                    Immporting.gameObject.SetActive(false);
+                }
+            }
+            if (addids != null && addids.Count > 0)
+            {
+                addids.RemoveAt(0);
+                addpasswords.RemoveAt(0);
+                if (addids.Count == 0)
+                {
+                    Immporting.gameObject.SetActive(false);
+                    refresh();
+                }
+                addinprogress = 0;
+            }
+        }
+        if (phase1006 == 3)
+        {
+            phase1006 = 0;
+            string result = "";
+            try
+            {
+                result = answer1006.Substring(0, 4);
+            }
+            catch (Exception ex)
+            {
+
+            }
+            if (result == "*OKI")
+            {
+                EasyMessageBox.Show(language.gettranslation("Opération réalisée avec succès"), null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+                refresh();
+            }
+            else
+            {
+                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + answer1006, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+                refresh();
+            }
+        }
+        if (phase1007 == 3)
+        {
+            phase1007 = 0;
+            string result = "";
+            try
+            {
+                result = answer1007.Substring(0, 4);
+            }
+            catch (Exception ex)
+            {
+
+            }
+            if (result == "*OKI")
+            {
+                EasyMessageBox.Show(language.gettranslation("Opération réalisée avec succès"), null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+                refresh();
+            }
+            else
+            {
+                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + answer1007, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+                refresh();
+            }
+        }
+        if (phase1004 == 3)
+        {
+            reset();
+            phase1004 = 0;
+            string result = "";
+            try
+            {
+                result = answer1004.Substring(0, 4);
+            }
+            catch(Exception ex)
+            {
+               
+            }
+            pleasefill = 10;            
+            if (result == "*OKI")
+            {
+                string[] lst0 = answer1004.Substring(5).Split('§');
+                RectTransform rt = content.GetComponent<RectTransform>();
+                rt.sizeDelta = new Vector2(rt.sizeDelta.x, 32 * lst0.Length);
+                GOS = new GameObject[lst0.Length + 1, 7];
+                ids = new string[lst0.Length];
+                for (int i = 0; i <= lst0.Length; i++)
+                {
+                    GameObject line = Instantiate(linemodel, content.transform);
+                    line.SetActive(true);
+                    string[] lst1 = (i == lst0.Length) ? "^^^^".Split('^') : lst0[i].Split('^');
+                    if (lst1.Length == 5)
+                    {
+                        if (i < ids.Length) ids[i] = lst1[0];
+                        for (int j = 0; j < 4; j++)
+                        {
+                            if (j == 2 || j == 3)
+                            {
+                                GameObject w1 = Instantiate(togglemodel, line.transform);
+                                dataref da = w1.GetComponent<dataref>();
+                                da.line = i;
+                                da.col = j;
+                                GOS[i, j] = w1;
+                                Toggle t = w1.GetComponent<Toggle>();
+                                w1.SetActive(true);
+                                t.onValueChanged.AddListener(TGonValueChanged);
+                                LayoutElement le = w1.GetComponent<LayoutElement>();
+                                le.minWidth = datas[j].cx;
+                                le.preferredWidth = datas[j].cx;
+                            }
+                            else if (j == 0 || j == 1)
+                            {
+                                GameObject w1 = Instantiate(ifmodel, line.transform);
+                                dataref da = w1.GetComponent<dataref>();
+                                da.line = i;
+                                da.col = j;
+                                GOS[i, j] = w1;
+                                InputField b = w1.GetComponent<InputField>();
+                                w1.SetActive(true);
+                                b.onValueChanged.AddListener(IFonValueChanged);
+                                LayoutElement le = w1.GetComponent<LayoutElement>();
+                                le.minWidth = datas[j].cx;
+                                le.preferredWidth = datas[j].cx;
+                            }
+                        }
+                        bool buttonface = true;
+                        if (lst1[1].Length == 0 && i < lst0.Length)
+                        {
+                            buttonface = false;
+                        }
+                        GameObject w2;
+                        if (buttonface == false)
+                            w2 = Instantiate(buttonsemodel2, line.transform);
+                        else
+                            w2 = Instantiate(buttonsemodel, line.transform);
+                        dataref dar2 = w2.GetComponent<dataref>();
+                        buts b9 = w2.GetComponent<buts>();
+                        if (b9)
+                        {
+                            if (i == lst0.Length)
+                            {
+                                if (b9 != null && b9.del != null) b9.del.SetActive(false);
+                                if (b9 != null && b9.val != null) b9.val.SetActive(false);
+                            }
+                            if (buttonface)
+                            {
+                                b9.val.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(onvalclick));
+                                b9.del.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(ondelclick));
+                                b9.val.GetComponentInChildren<Text>().text = language.gettranslation("Valider");
+                                b9.del.GetComponentInChildren<Text>().text = language.gettranslation("Supprimer");
+                            }
+                        }
+                        dar2.line = i;
+                        dar2.col = 4;
+                        GOS[i, 4] = w2;
+                        w2.SetActive(true);
+                        LayoutElement le2 = w2.GetComponent<LayoutElement>();
+                        le2.minWidth = 160;
+                        le2.preferredWidth = 160;
+                    }
+                }
+            }
+        }
+    }
+    private ushort _crc16(string buff, uint len)
+    {
+        ushort crc = 0xFFFF;
+        ushort i, j;
+        for (i = 0; i < len; i++)
+        {
+            crc ^= buff[i];
+            for (j = 0; j < 8; j++)
+            {
+                ushort lsbit = (ushort)(((crc & 1) == 0) ? 0 : 1);
+                crc /= 2;
+                if (lsbit != 0) crc ^= 0xA001;
+            }
+        }
+        return crc;
+    }
+    public static string IntToString(int value, char[] baseChars)
+    {
+        string result = string.Empty;
+        int targetBase = baseChars.Length;
+
+        do
+        {
+            result = baseChars[value % targetBase] + result;
+            value = value / targetBase;
+        }
+        while (value > 0);
+
+        return result;
+    }
+    void CryptString(string ToCrypt, ref string Crypted)
+    {
+        uint iToCrypt = 0;
+        uint iBit = 0;
+        uint TabBit;
+        string StrO = "";
+        string Rnd = "";
+        string stripper;
+        //Init;
+        UnityEngine.Random.InitState(Environment.TickCount);
+        Rnd += "A";
+        Rnd += "A";
+        uint qToCrypt = (uint)ToCrypt.Length;
+        //Masquage;
+        string SChars = "";
+        for (uint i = 0; i < qToCrypt; i++)
+        {
+            SChars += ((char)((int)ToCrypt[(int)i] ^ ((int)Rnd[(int)i & 1] & 63))).ToString();
+        }
+        ToCrypt = SChars;
+        ToCrypt += Rnd;
+        //CrC;
+        stripper = _crc16(ToCrypt, (uint)ToCrypt.Length).ToString("x4");
+        ToCrypt += stripper;
+        //Cryptage;
+        while (iToCrypt < ToCrypt.Length)
+        {
+            TabBit = 0;
+            int masque;
+            masque = 1;
+            masque = masque << (int)iBit;
+            if (iToCrypt < ToCrypt.Length)
+            {
+                if ((ToCrypt[(int)iToCrypt] & masque) != 0)
+                    TabBit |= 1;
+            }
+
+            if (++iBit == 8) { iToCrypt++; iBit = 0; }
+            masque = 1;
+            masque = masque << (int)iBit;
+            if (iToCrypt < ToCrypt.Length)
+            {
+                if ((ToCrypt[(int)iToCrypt] & masque) != 0)
+                    TabBit |= 2;
+            }
+            if (++iBit == 8) { iToCrypt++; iBit = 0; }
+            masque = 1;
+            masque = masque << (int)iBit;
+            if (iToCrypt < ToCrypt.Length)
+            {
+                if ((ToCrypt[(int)iToCrypt] & masque) != 0)
+                    TabBit |= 4;
+            }
+            if (++iBit == 8) { iToCrypt++; iBit = 0; }
+            masque = 1;
+            masque = masque << (int)iBit;
+            if (iToCrypt < ToCrypt.Length)
+            {
+                if ((ToCrypt[(int)iToCrypt] & masque) != 0)
+                    TabBit |= 8;
+            }
+            if (++iBit == 8) { iToCrypt++; iBit = 0; }
+            masque = 1;
+            masque = masque << (int)iBit;
+            if (iToCrypt < ToCrypt.Length)
+            {
+                if ((ToCrypt[(int)iToCrypt] & masque) != 0)
+                    TabBit |= 16;
+            }
+            if (++iBit == 8) { iToCrypt++; iBit = 0; }
+            StrO += IntToString((int)TabBit, new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', 'A', 'B', 'C', 'D', 'E', 'F', 'G', 'H', 'I', 'J', 'K', 'L', 'M', 'N', 'O', 'P', 'Q', 'R', 'S', 'T', 'U', 'V', 'W', 'X', 'Y', 'Z' });
+        }
+        StrO.ToUpper();
+        Crypted = StrO;
+    }
+
+    bool DecryptString2(string Crypted, ref string DeCrypted)
+    {
+        bool r = false;
+        DeCrypted = "";
+        for (; ; )
+        {
+            string tmp = "";
+            int pos = Crypted.IndexOf('$');
+            if (pos < 0) break;
+            string Crypted1 = Crypted.Substring(0, pos);
+            Crypted = Crypted.Substring(pos + 1);
+            r = DecryptString(Crypted1, ref tmp);
+            if (r == false) return false;
+            DeCrypted += tmp;
+        }
+        if (Crypted.Length > 0)
+        {
+            string tmp = "";
+            r = DecryptString(Crypted, ref tmp);
+            if (r == true) DeCrypted += tmp;
+
+        }
+        return r;
+    }
+
+    bool DecryptString(string Crypted, ref string DeCrypted)
+    {
+        string DeCrypted2 = "";
+        string StrO = new string('\0', Crypted.Length);
+        uint iCrypted = 0;
+        uint iBit = 0;
+        uint iStrO = 0;
+        while (Crypted.Length > iCrypted)
+        {
+            byte Tabbit = (byte)Crypted[(int)iCrypted];
+            if (Tabbit <= 57)
+                Tabbit -= 48;
+            else
+                Tabbit -= 55;
+            if ((Tabbit & 1) != 0)
+            {
+                string temp = "";
+                if (iStrO > 0) temp += StrO.Substring(0, (int)iStrO);
+                if (StrO.Length <= iStrO) return false;
+                byte v2 = ((byte)StrO[(int)iStrO]);
+                v2 |= (byte)(1 << (int)iBit);
+                temp += ((char)v2).ToString();
+                if (StrO.Length > iStrO + 1)
+                    temp += StrO.Substring((int)iStrO + 1);
+                StrO = temp;
+            }
+            if (++iBit == 8) { iStrO++; iBit = 0; }
+            if ((Tabbit & 2) != 0)
+            {
+                string temp = "";
+                if (iStrO > 0) temp += StrO.Substring(0, (int)iStrO);
+                if (StrO.Length <= iStrO) return false;
+                byte v2 = ((byte)StrO[(int)iStrO]);
+                v2 |= (byte)(1 << (int)iBit);
+                temp += ((char)v2).ToString();
+                temp += StrO.Substring((int)iStrO + 1);
+                StrO = temp;
+            }
+            if (++iBit == 8) { iStrO++; iBit = 0; }
+            if ((Tabbit & 4) != 0)
+            {
+                string temp = "";
+                if (iStrO > 0) temp += StrO.Substring(0, (int)iStrO);
+                if (StrO.Length <= iStrO) return false;
+                byte v2 = ((byte)StrO[(int)iStrO]);
+                v2 |= (byte)(1 << (int)iBit);
+                temp += ((char)v2).ToString();
+                temp += StrO.Substring((int)iStrO + 1);
+                StrO = temp;
+            }
+            if (++iBit == 8) { iStrO++; iBit = 0; }
+            if ((Tabbit & 8) != 0)
+            {
+                string temp = "";
+                if (iStrO > 0) temp += StrO.Substring(0, (int)iStrO);
+                if (StrO.Length <= iStrO) return false;
+                byte v2 = ((byte)StrO[(int)iStrO]);
+                v2 |= (byte)(1 << (int)iBit);
+                temp += ((char)v2).ToString();
+                temp += StrO.Substring((int)iStrO + 1);
+                StrO = temp;
+            }
+            if (++iBit == 8) { iStrO++; iBit = 0; }
+            if ((Tabbit & 16) != 0)
+            {
+                string temp = "";
+                if (iStrO > 0) temp += StrO.Substring(0, (int)iStrO);
+                if (StrO.Length <= iStrO) return false;
+                byte v2 = ((byte)StrO[(int)iStrO]);
+                v2 |= (byte)(1 << (int)iBit);
+                temp += ((char)v2).ToString();
+                temp += StrO.Substring((int)iStrO + 1);
+                StrO = temp;
+            }
+            if (++iBit == 8) { iStrO++; iBit = 0; }
+            iCrypted++;
+        }
+        ++iStrO;
+        if (iStrO < 5) return false;
+        ushort stripper = Convert.ToUInt16(StrO.Substring((int)iStrO - 5, 4), 16);
+        StrO = StrO.Substring(0, (int)iStrO - 5);
+        ushort test = _crc16(StrO, (uint)(iStrO - 5));
+        if (test != stripper) return false;
+        DeCrypted2 += StrO[(int)iStrO - 7];
+        DeCrypted2 += StrO[(int)iStrO - 6];
+        StrO = StrO.Substring(0, (int)iStrO - 7);
+        uint qToCrypt = (uint)StrO.Length;
+        string SChars = "";
+        for (uint i = 0; i < qToCrypt; i++)
+        {
+            byte Sttmp = (byte)StrO[(int)i];
+            Sttmp ^= (byte)((int)DeCrypted2[(int)i & 1] & 63);
+            SChars += ((char)Sttmp).ToString();
+        }
+        DeCrypted = SChars;
+        return true;
+    }
+    public int getgrplist(string userid)
+    {
+        loading.SetActive(true);
+        phase1004 = 0;
+        string mem = "6*" + userid;
+        string crypted = "";
+        CryptString(mem, ref crypted);
+        answer1004 = "";
+        StartCoroutine(GetRequest1004(xyz.endpoint + "?r=" + crypted));
+        return 0;
+    }
+    static string RemoveDiacritics(string text)
+    {
+        var normalizedString = text.Normalize(NormalizationForm.FormD);
+        var stringBuilder = new StringBuilder();
+
+        foreach (var c in normalizedString)
+        {
+            var unicodeCategory = CharUnicodeInfo.GetUnicodeCategory(c);
+            if (unicodeCategory != UnicodeCategory.NonSpacingMark)
+            {
+                stringBuilder.Append(c);
+            }
+        }
+
+        return stringBuilder.ToString().Normalize(NormalizationForm.FormC);
+    }
+    public int addgrp(string name, string scenelist, bool usesceneeditor, bool usedeviceeditor)
+    {
+        name = RemoveDiacritics(name);
+        phase1005 = 0;
+        string mem = "7*" + login.talsarouserid + "*" + name + "*" + scenelist+ "*"+ (usesceneeditor ? "1" : "0")+"*"+ (usedeviceeditor ? "1" : "0");
+        string crypted = "";
+        CryptString(mem, ref crypted);
+        answer1005 = "";
+        StartCoroutine(GetRequest1005(xyz.endpoint + "?r=" + crypted));
+        return 0;
+    }
+    public int updategrp(string id, string name, string scenelist, bool usesceneeditor, bool usedeviceeditor)
+    {
+        name = RemoveDiacritics(name);
+        phase1006 = 0;
+        string mem = "8*" +id+
+            "*" + name + "*" + scenelist+ "*" + (usesceneeditor ? "1" : "0")+"*"+ (usedeviceeditor ? "1" : "0");
+        string crypted = "";
+        CryptString(mem, ref crypted);
+        answer1006 = "";
+        StartCoroutine(GetRequest1006(xyz.endpoint + "?r=" + crypted));
+        return 0;
+    }
+    public int deletegrp(string id)
+    {
+        loading.SetActive(true);
+        phase1007 = 0;
+        string mem = "9*" + id;
+        string crypted = "";
+        CryptString(mem, ref crypted);
+        answer1007 = "";
+        StartCoroutine(GetRequest1007(xyz.endpoint + "?r=" + crypted));
+        return 0;
+    }
+    string answer1004;
+    int phase1004;
+    string answer1005;
+    int phase1005;
+    string answer1006;
+    int phase1006;
+    string answer1007;
+    int phase1007;
+    IEnumerator GetRequest1004(string uri)
+    {
+        using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
+        {
+            // Request and wait for the desired page.
+            yield return webRequest.SendWebRequest();
+
+            answer1004 = "err";
+            int l2 = webRequest.downloadHandler.text.Length;
+            string mem = webRequest.downloadHandler.text;
+            if (l2 > 2)
+                if (mem[0] == '!' && mem[l2 - 1] == '?')
+                    DecryptString2(mem.Substring(1, mem.Length - 2), ref answer1004);
+            phase1004 = 3;
+        }
+    }
+    IEnumerator GetRequest1005(string uri)
+    {
+        using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
+        {
+            // Request and wait for the desired page.
+            yield return webRequest.SendWebRequest();
+
+            answer1005 = "err";
+            int l2 = webRequest.downloadHandler.text.Length;
+            string mem = webRequest.downloadHandler.text;
+            if (l2 > 2)
+                if (mem[0] == '!' && mem[l2 - 1] == '?')
+                    DecryptString2(mem.Substring(1, mem.Length - 2), ref answer1005);
+            phase1005 = 3;
+        }
+    }
+    IEnumerator GetRequest1006(string uri)
+    {
+        using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
+        {
+            // Request and wait for the desired page.
+            yield return webRequest.SendWebRequest();
+
+            answer1006 = "err";
+            int l2 = webRequest.downloadHandler.text.Length;
+            string mem = webRequest.downloadHandler.text;
+            if (l2 > 2)
+                if (mem[0] == '!' && mem[l2 - 1] == '?')
+                    DecryptString2(mem.Substring(1, mem.Length - 2), ref answer1006);
+            phase1006 = 3;
+        }
+    }
+    IEnumerator GetRequest1007(string uri)
+    {
+        using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
+        {
+            // Request and wait for the desired page.
+            yield return webRequest.SendWebRequest();
+
+            answer1007 = "err";
+            int l2 = webRequest.downloadHandler.text.Length;
+            string mem = webRequest.downloadHandler.text;
+            if (l2 > 2)
+                if (mem[0] == '!' && mem[l2 - 1] == '?')
+                    DecryptString2(mem.Substring(1, mem.Length - 2), ref answer1007);
+            phase1007 = 3;
+        }
+    }
+    public void quit()
+    {
+        SceneManager.LoadScene(5);
+    }
+    public static string randomstring()
+    {
+        string chars = "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";
+        string result = "";
+        using (var rng = new System.Security.Cryptography.RNGCryptoServiceProvider())
+        {
+            byte[] buf = new byte[8];
+            rng.GetBytes(buf);
+            for (int i = 0; i < 8; i++)
+                result += chars[buf[i] % chars.Length];
+        }
+        return result;
+    }
+    public static void doimport(string path)
+    {
+        addinprogress = 0;
+        addids = new List<string>();
+        addpasswords = new List<string>();
+        try
+        {
+            string[] lignes = File.ReadAllLines(path);
+            for (int i = 0; i < lignes.Length; i++)
+            {
+                string[] ligne;
+                if (lignes[i].IndexOf(';') >= 0)
+                {
+                    ligne = lignes[i].Split(';');
+                }
+                else if (lignes[i].IndexOf(',') >= 0)
+                {
+                    ligne = lignes[i].Split(',');
+                }
+                else
+                {
+                    ligne = new string[1];
+                    ligne[0] = lignes[i];
+                }
+                if (ligne[0].Length >= 2 && ligne[0][0] == '"' && ligne[0][ligne[0].Length - 1] == '"') ligne[0] = ligne[0].Substring(1, ligne[0].Length - 2);
+                if (ligne.Length < 2)
+                {
+                    Array.Resize<string>(ref ligne, 2);
+                    ligne[1] = "";
+                }
+                if (ligne[1].Length >= 2 && ligne[1][0] == '"' && ligne[1][ligne[1].Length - 1] == '"') ligne[1] = ligne[1].Substring(1, ligne[1].Length - 2);
+                string scode, spassword;
+                scode = ligne[0];
+                spassword = ligne[1];
+                if (scode.Length > 0)
+                {
+                    if (spassword.Length == 0)
+                    {
+                        spassword = randomstring();
+                    }
+                    addids.Add(scode);
+                    addpasswords.Add(spassword);
+                }
+            }
+        }
+        catch (Exception e)
+        {
+            addids = new List<string>();
+            addpasswords = new List<string>();
+            EasyMessageBox.Show(e.Message, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+        }
+    }
+    public void onimport()
+    {
+
+        SimpleFileBrowser.FileBrowser.reset();
+        SimpleFileBrowser.FileBrowserHelpers.Mode = SimpleFileBrowser.FileBrowser.PickMode.Files;
+        SimpleFileBrowser.FileBrowser.Mode = SimpleFileBrowser.FileBrowser.PickMode.Files;
+       
+        string[] exts = new string[] { ".txt", ".csv" };
+        SimpleFileBrowser.FileBrowser.SetFilters(false, exts);
+        SimpleFileBrowser.FileBrowser.ShowLoadDialog(doimport, null, false, null, language.gettranslation("Chargement d'un fichier texte"), language.gettranslation("Sélectionner"));
+    }
+    static List<string> addids;
+    static List<string> addpasswords;
+}

@@ -1,0 +1,71 @@
+using UnityEngine;
+
+public class aandlaunch : MonoBehaviour {
+	public float timeforlaunching=0.2f,timeforreturning=2.0f;
+	public bool launch,launching,armisreturning;
+	public int timelaunching,timereturning;
+	public GameObject projectile;
+	public float projectileSpeed;
+	
+	// Use this for initialization
+	void Start () {
+		
+	}
+	void FixedUpdate() {
+		if (armisreturning || launching) {
+			if (launch == true) { launch = false;}
+		}
+		if (!armisreturning && launch == true) {
+			
+			if (!launching) {timelaunching = System.Environment.TickCount;launching = true;}
+			launch = false;
+		}
+		
+		if (armisreturning) {
+			float angle = 180.0f/timeforreturning;			
+			float deltatime = (float)(System.Environment.TickCount - timereturning)/1000.0f;
+			if (deltatime >timeforreturning) { deltatime = timeforreturning;}
+			
+			Quaternion r=((GameObject)this.gameObject.transform.parent.gameObject).transform.localRotation;		
+			Quaternion rr = new Quaternion();
+			rr.eulerAngles = new Vector3(r.x,r.y,90.0f-deltatime*angle);
+			((GameObject)this.gameObject.transform.parent.gameObject).transform.localRotation = rr;
+			if (deltatime >= timeforreturning) {
+				armisreturning = false;
+				projectile.SetActive(true);
+			}
+		}
+		
+		if (launching) {
+			
+			float angle = 180.0f/timeforlaunching;			
+			float deltatime = (float)(System.Environment.TickCount - timelaunching)/1000.0f;
+			if (deltatime >timeforlaunching) { deltatime = timeforlaunching;}
+			
+			Quaternion r=((GameObject)this.gameObject.transform.parent.gameObject).transform.localRotation;		
+			Quaternion rr = new Quaternion();
+			float qqq = -90.0f + deltatime*angle;
+			rr.eulerAngles = new Vector3(r.x,r.y,qqq);
+			if (qqq >=60.0f) {
+				if (projectile.activeSelf) {
+					GameObject go =GameObject.Instantiate (projectile, projectile.transform.position, projectile.transform.rotation) as GameObject;
+					go.GetComponent<Rigidbody> ().isKinematic = false;
+					go.GetComponent<Rigidbody> ().AddForce (this.gameObject.transform.parent.transform.right * projectileSpeed);
+					projectile.SetActive(false);				
+				}
+			}
+			((GameObject)this.gameObject.transform.parent.gameObject).transform.localRotation = rr;
+			if (deltatime >= timeforlaunching) {
+				launching = false;
+				armisreturning = true;
+				timereturning = System.Environment.TickCount;
+			}
+			
+		}
+	}
+
+	// Update is called once per frame
+	void Update () {
+		
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class subprop: MonoBehaviour
+{
+	public int id;
+	public int propnum;
+
+	void Start()
+	{
+	}
+
+	void Update()
+	{
+	}
+}

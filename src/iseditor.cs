@@ -1,0 +1,2903 @@
+using AltSDK2;
+using AltSDK2.Runtime.Drawing;
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+public class iseditor : MonoBehaviour
+{
+	public static int curcat=1;
+	public static float palettescale=((float) (0.5)), progscale=((float) (0.5));
+	public static int changed=((int) (0));
+
+	public interpretor INTER;
+	public Button blockandscript;
+	public Button blocks, script;
+	public GameObject[] toshowinblockmode, toshowinscriptmode;
+
+	private static Button sblockandscript, sblocks, sscript;
+	private static GameObject sblockbutton, sblockandscriptbutton;
+
+	public static int donteraseprog=((int) (0));
+	public static int overpalette=((int) (0));
+	public static int curselectedpaletteitem=((int) (-1));
+	public static int curselectedprogitem=((int) (-1));
+	public static List<iscratch._iPi> piPis=new List<iscratch._iPi>();
+	public static List<iscratch._iPi> iPis=new List<iscratch._iPi>();
+	public static List<iscratch._iPi> iPisP=new List<iscratch._iPi>();
+	public static List<iscratch._iUi> iUis=new List<iscratch._iUi>();
+	public static int disablescriptwarning=((int) (0));
+	public static bool scriptwarningdisplayed=((bool) (false));
+
+	public static int dragingitem=((int) (-1));
+	public static int curselectedui=((int) (-1));
+	public static int curselectedpalettecat=((int) (-1));
+	public static int movingitem=((int) (-1));
+	public static int forcepaletteupdate=((int) (0));
+	public static bool purescript=((bool) (false));
+	public GameObject blockbutton, blockandscriptbutton;
+
+	public static int canscrollpalettey=((int) (0));
+	public static int offsetscrollpalettey=((int) (0));
+	public static int maxpalettey=((int) (0));
+	public static int scrollingpalette=((int) (0));
+	public static int scrolly=((int) (0));
+	public static int canscrollprogx=((int) (0));
+	public static int canscrollprogy=((int) (0));
+	public static int offsetscrollprogx=((int) (0));
+	public static int maxprogx=((int) (0));
+	public static int offsetscrollprogy=((int) (0));
+	public static int maxprogy=((int) (0));
+	public static int scrollingprogx=((int) (0));
+	public static int scrollingprogy=((int) (0));
+	public static int scrollprogx=((int) (0));
+	public static int scrollprogy=((int) (0));
+	public static int dragxstart=((int) (0));
+	public static int dragystart=((int) (0));
+	public static int dragx=((int) (0));
+	public static int dragy=((int) (0));
+	public static int dragmousex=((int) (0));
+	public static int dragmousey=((int) (0));
+	public static int movexstart=((int) (0));
+	public static int moveystart=((int) (0));
+	public static int movex=((int) (0));
+	public static int movey=((int) (0));
+	public static int movemousex=((int) (0));
+	public static int movemousey=((int) (0));
+	public static int possiblelandingbeforeitem=((int) (-1));
+	public static int possiblelandingitemarea=((int) (0));
+	public static int possiblelandingx=((int) (0));
+	public static int possiblelandingy=((int) (0));
+	public static int possiblelandingbeforeitemprog=((int) (-1));
+	public static int possiblelandingxprog=((int) (0));
+	public static int possiblelandingyprog=((int) (0));
+	public static int possiblelandingvalueitem=((int) (-1));
+	public static int possiblelandingvaluepositem=((int) (-1));
+	public static int possiblelandingitem=((int) (-1));
+	public static int possiblelandingitemprog=((int) (-1));
+	public static int possiblelandingvalueprogitem=((int) (-1));
+
+	private int lbuttondown=((int) (0));
+	private int editing=((int) (0));
+	private int lastoverpalette=((int) (0));
+	public static int editable=((int) (0));
+	public static int editablex=((int) (0));
+	public static int editabley=((int) (0));
+	public static int editablecx=((int) (0));
+	public static int editablecy=((int) (0));
+	public static int editableitem=((int) (0));
+	public static int editableitemvaluepos=((int) (0));
+	public static string editsavevalue;
+
+	public GameObject uservalinput, userdropdown;
+
+	public static int pleaseupdateedit=((int) (0));
+	public static int pleaseupdateeditcount=((int) (0));
+	public static int pleaseupdatedropdown=((int) (0));
+	public static int pleaseupdatedropdowncount=((int) (0));
+
+	public GameObject keys, helpaddblock, helpzoom, helpmoveblock;
+
+	public static int progmode=((int) (1));
+	private int G;
+
+	public TMP_InputField pythonprog;
+	private string lastprog;
+	public GameObject running, notrunning, progrunning, prognotrunning;
+	public static bool disable=((bool) (false));
+
+	public GameObject addavariable, addavariableokbutton;
+	public InputField variablename;
+
+	public GameObject editavariable, editavariableokbutton;
+	public InputField editvariablename;
+	public Text oldvariablename;
+
+	public static int postloadprocessrequired=((int) (0));
+
+	private int caretpos=((int) (0)), ap=((int) (0)), fp=((int) (0));
+	private int pleaseset=((int) (0));
+	private string pleaseaddstring;
+	private int over=((int) (0));
+	private int clicked=((int) (0));
+	public TMP_InputField console;
+	private static TMP_InputField sconsole;
+	private int onpeditor=((int) (0));
+
+	private void updatedeeplevel(int item)
+	{
+		int after=INTER.myiS._iSis[(int) (item)].after;
+		if(after!=-1)
+		{
+			iscratch._iSi _iSi=INTER.myiS._iSis[(int) (after)];
+			_iSi.enclosedlevel=INTER.myiS._iSis[(int) (item)].enclosedlevel;
+			INTER.myiS._iSis[(int) (after)]=_iSi;
+			updatedeeplevel(after);
+		}
+		int after2=INTER.myiS._iSis[(int) (item)].after2;
+		if(after2!=-1)
+		{
+			iscratch._iSi _iSi=INTER.myiS._iSis[(int) (after2)];
+			_iSi.enclosedlevel=INTER.myiS._iSis[(int) (item)].enclosedlevel+1;
+			INTER.myiS._iSis[(int) (after2)]=_iSi;
+			updatedeeplevel(after2);
+		}
+		int after3=INTER.myiS._iSis[(int) (item)].after3;
+		if(after3!=-1)
+		{
+			iscratch._iSi _iSi=INTER.myiS._iSis[(int) (after3)];
+			_iSi.enclosedlevel=INTER.myiS._iSis[(int) (item)].enclosedlevel+1;
+			INTER.myiS._iSis[(int) (after3)]=_iSi;
+			updatedeeplevel(after3);
+		}
+		int n=INTER.myiS._iSis[(int) (item)].valuesblock.Count;
+		for(int I=((int) (0));I<n;I++)
+		{
+			int v=INTER.myiS._iSis[(int) (item)].valuesblock[(int) (I)];
+			if(v!=-1)
+			{
+				iscratch._iSi _iSi=INTER.myiS._iSis[(int) (v)];
+				_iSi.enclosedlevel=INTER.myiS._iSis[(int) (item)].enclosedlevel;
+				_iSi.valueoflevel=INTER.myiS._iSis[(int) (item)].valueoflevel+1;
+				INTER.myiS._iSis[(int) (v)]=_iSi;
+				updatedeeplevel(v);
+			}
+		}
+	}
+
+	private void updatealldeeplevels()
+	{
+		int n=INTER.myiS._iSis.Count;
+		List<int> rootitems=new List<int>();
+
+		for(int I=((int) (0));I<n;I++)
+		{
+			int searchparent;
+			for(searchparent=((int) (0));searchparent<n;searchparent++)
+			{
+				if(INTER.myiS._iSis[(int) (searchparent)].after==I || INTER.myiS._iSis[(int) (searchparent)].after2==I || INTER.myiS._iSis[(int) (searchparent)].after3==I)
+				{
+					break;
+				}
+				else
+				{
+					int k=INTER.myiS._iSis[(int) (searchparent)].valuesblock.Count;
+					int n2;
+					for(n2=((int) (0));n2<k;n2++)
+					{
+						if(INTER.myiS._iSis[(int) (searchparent)].valuesblock[(int) (n2)]==I)
+						{
+							break;
+						}
+					}
+					if(n2!=k)
+					{
+						break;
+					}
+				}
+			}
+			if(searchparent==n)
+			{
+				rootitems.Add(I);
+			}
+		}
+		n=rootitems.Count;
+		for(int i=((int) (0));i<n;i++)
+		{
+			iscratch._iSi _iSi=INTER.myiS._iSis[(int) (rootitems[(int) (i)])];
+			_iSi.enclosedlevel= -1;
+			_iSi.valueoflevel= -1;
+			INTER.myiS._iSis[(int) (rootitems[(int) (i)])]=_iSi;
+			updatedeeplevel(rootitems[(int) (i)]);
+		}
+	}
+
+	private void recursivedelete(int item)
+	{
+		tobedeleted.Add(item);
+
+		int n=INTER.myiS._iSis[(int) (item)].valuesblock.Count;
+		for(int I=((int) (0));I<n;I++)
+		{
+			int v=INTER.myiS._iSis[(int) (item)].valuesblock[(int) (I)];
+			if(v!=-1)
+			{
+				recursivedelete(v);
+			}
+		}
+		int after=INTER.myiS._iSis[(int) (item)].after;
+		if(after!=-1)
+		{
+			recursivedelete(after);
+		}
+		after=INTER.myiS._iSis[(int) (item)].after2;
+		if(after!=-1)
+		{
+			recursivedelete(after);
+		}
+		after=INTER.myiS._iSis[(int) (item)].after3;
+		if(after!=-1)
+		{
+			recursivedelete(after);
+		}
+	}
+
+	public void onblock()
+	{
+		setmode(2);
+		int n=toshowinblockmode.Length;
+		for(int i=((int) (0));i<n;i++)
+		{
+			toshowinblockmode[(int) (i)].SetActive(true);
+		}
+		n=toshowinscriptmode.Length;
+		for(int i=((int) (0));i<n;i++)
+		{
+			toshowinscriptmode[(int) (i)].SetActive(false);
+		}
+	}
+	public void onblockandscript()
+	{
+		setmode(0);
+		int n=toshowinblockmode.Length;
+		for(int i=((int) (0));i<n;i++)
+		{
+			toshowinblockmode[(int) (i)].SetActive(true);
+		}
+		n=toshowinscriptmode.Length;
+		for(int i=((int) (0));i<n;i++)
+		{
+			toshowinscriptmode[(int) (i)].SetActive(true);
+		}
+	}
+	public void onscript()
+	{
+		setmode(1);
+		int n=toshowinblockmode.Length;
+		for(int i=((int) (0));i<n;i++)
+		{
+			toshowinblockmode[(int) (i)].SetActive(false);
+		}
+		n=toshowinscriptmode.Length;
+		for(int i=((int) (0));i<n;i++)
+		{
+			toshowinscriptmode[(int) (i)].SetActive(true);
+		}
+	}
+
+	public static void switchtopurescriptmode()
+	{
+		setmode(1);
+		purescript=true;
+		scriptwarningdisplayed=true;
+
+		if(sblockbutton)
+		{
+			sblockbutton.SetActive(false);
+		}
+		if(sblockandscriptbutton)
+		{
+			sblockandscriptbutton.SetActive(false);
+		}
+	}
+
+	public void onmodifyscript()
+	{
+		completion.progchanged+=2;
+		if(progmode==((int) (1)))
+		{
+			scriptwarningdisplayed=true;
+			if(blockbutton)
+			{
+				blockbutton.SetActive(false);
+			}
+			if(blockandscriptbutton)
+			{
+				blockandscriptbutton.SetActive(false);
+			}
+			purescript=true;
+		}
+		if(disablescriptwarning==((int) (0)) && !scriptwarningdisplayed)
+		{
+			scriptwarningdisplayed=true;
+		}
+		else
+		{
+			if(pythonprog.text.Length==((int) (0)))
+			{
+				purescript=false;
+				scriptwarningdisplayed=false;
+				if(blockbutton)
+				{
+					blockbutton.SetActive(true);
+				}
+				if(blockandscriptbutton)
+				{
+					blockandscriptbutton.SetActive(true);
+				}
+			}
+			disablescriptwarning=((int) (0));
+		}
+	}
+
+	public void onok()
+	{
+		onscript();
+		if(blockbutton)
+		{
+			blockbutton.SetActive(false);
+		}
+		if(blockandscriptbutton)
+		{
+			blockandscriptbutton.SetActive(false);
+		}
+		purescript=true;
+		pythonprog.ActivateInputField();
+	}
+
+	public void oncancel()
+	{
+		pythonprog.text=lastprog;
+		scriptwarningdisplayed=false;
+		pythonprog.ActivateInputField();
+	}
+
+	static private void setmode(int m)
+	{
+		if(m==((int) (1)))
+		{
+			display.dontdraw=true;
+		}
+		else
+		{
+			display.dontdraw=false;
+		}
+		progmode=m;
+		if(sblockandscript)
+		{
+			ColorBlock cb;
+			cb=sblockandscript.GetComponent<Button>().colors;
+			cb.selectedColor=cb.normalColor=(m==((int) (0)))? Color.cyan : Color.white;
+			sblockandscript.GetComponent<Button>().colors=cb;
+			cb=sscript.GetComponent<Button>().colors;
+			cb.selectedColor=cb.normalColor=(m==((int) (1)))? Color.cyan : Color.white;
+			sscript.GetComponent<Button>().colors=cb;
+			cb=sblocks.GetComponent<Button>().colors;
+			cb.selectedColor=cb.normalColor=(m==((int) (2)))? Color.cyan : Color.white;
+			sblocks.GetComponent<Button>().colors=cb;
+		}
+	}
+
+	public void init()
+	{
+		palettescale=((float) (0.5));
+		progscale=((float) (0.5));
+		scrollingprogx=((int) (0));
+		scrollingprogy=((int) (0));
+		scrollingpalette=((int) (0));
+		lbuttondown=((int) (0));
+		curcat=((int) (1));
+
+		sblockandscript=blockandscript;
+		sblocks=blocks;
+		sscript=script;
+		sblockbutton=blockbutton;
+		sblockandscriptbutton=blockandscriptbutton;
+		sconsole=console;
+		scriptwarningdisplayed=((bool) (false));
+		purescript=((bool) (false));
+		setmode(0);
+		if(helpmoveblock)
+		{
+			helpmoveblock.SetActive(false);
+		}
+	}
+
+	private void Start()
+	{
+		init();
+	}
+
+	private List<string> parse(string str, char sep)
+	{
+		List<string> l=new List<string>();
+		string w="";
+		for(int i=((int) (0)),n=str.Length;i<=n;i++)
+		{
+			if(i==n || str[(int) (i)]==sep)
+			{
+				if(w.Length>((int) (0)))
+				{
+					l.Add(w);
+				}
+				w="";
+			}
+			else
+			{
+				w+=str[(int) (i)].ToString();
+			}
+		}
+		return l;
+	}
+	// yet another hack forced by lack of proper string
+	private string replacesharp2(string s)
+	{
+		while(true)
+		{
+			int n=s.IndexOf("$SHARP$");
+			if(n<((int) (0)))
+			{
+				break;
+			}
+			s=s.Substring(((int) (0)),n)+"#"+s.Substring(n+7);
+		}
+		return s;
+	}
+
+	private void createedit(bool forceinputtext)
+	{
+		if(editing!=((int) (0)) && onpeditor!=((int) (0)))
+		{
+			return;
+		}
+		string value="";
+		if(editable==((int) (1)))
+		{
+			editable=((int) (0));
+			return;
+		}
+
+		if(editable==((int) (2)))
+		{
+			int n=iPisP.Count;
+			int i;
+			for(i=((int) (0));i<n;i++)
+			{
+				if((int) (iPisP[(int) (i)].index)==editableitem)
+				{
+					break;
+				}
+			}
+			if(i==n)
+			{
+				return;
+			}
+			for(i=((int) (0));i<n;i++)
+			{
+				if((int) (iPisP[(int) (i)].index)==editableitem)
+				{
+					break;
+				}
+			}
+			if(i==n)
+			{
+				return;
+			}
+			if(forceinputtext==false && iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].options.Length>((int) (0)))
+			{
+				List<string> options=parse(replacesharp2(iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].options),';');
+
+				Rectangle rk=display.screenrect;
+
+				RectTransform rectdrop=userdropdown.GetComponent<RectTransform>();
+
+				if(talsaromain.playermode)
+				{
+					Vector3 v3=userdropdown.transform.parent.transform.lossyScale;
+					rectdrop.transform.position=new Vector3(((editablex+editablecx/2))*v3.x,((rk.Height-30f*progscale)-editabley+6f)*v3.y);
+				}
+				else
+				{
+					rectdrop.transform.position=new Vector3(((editablex+editablecx/2)),((rk.Height-30f*progscale)-editabley+6f));
+				}
+				rectdrop.sizeDelta=new Vector2(200f,((float) (editablecy-6)));
+
+				Dropdown drop=userdropdown.GetComponent<Dropdown>();
+				drop.ClearOptions();
+
+				drop.AddOptions(options);
+
+				int n2=options.Count;
+				int j;
+				for(j=((int) (0));j<n2;j++)
+				{
+					if(options[(int) (j)]==INTER.myiS._iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)])
+					{
+						if(options[(int) (j)]!=((language.newlang=="fr")? "(edition...)" : "(edit...)"))
+						{
+							drop.SetValueWithoutNotify(j);
+							break;
+						}
+					}
+				}
+				if(j==n2)
+				{
+					List<string> options2=new List<string>();
+					options2.Add(INTER.myiS._iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)]);
+					drop.AddOptions(options2);
+					drop.SetValueWithoutNotify(j);
+				}
+				userdropdown.SetActive(true);
+				drop.Show();
+
+				editing=((int) (4));
+				return;
+			}
+			else
+			{
+				if(INTER.myiS._iSis[(int) (editableitem)].values.Count>editableitemvaluepos)
+				{
+					value=INTER.myiS._iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)];
+					editsavevalue=value;
+				}
+			}
+		}
+
+		Rectangle k=display.screenrect;
+
+		RectTransform rect=uservalinput.GetComponent<RectTransform>();
+
+		int ex=editablecx-((int) (10));
+		int ey=editablecy-((int) (6));
+		if(ex<((int) (50)))
+		{
+			ex=((int) (50));
+		}
+		if(ey<((int) (20)))
+		{
+			ey=((int) (20));
+		}
+
+		if(talsaromain.playermode)
+		{
+			Vector3 v3=uservalinput.transform.parent.transform.lossyScale;
+
+			rect.transform.position=new Vector3(((editablex+editablecx/2))*v3.x,((((float) (k.Height))-30f*progscale)-editabley+6f)*v3.y);
+			rect.sizeDelta=new Vector2(((float) (ex)),((float) (ey)));
+		}
+		else
+		{
+			rect.transform.position=new Vector3(((editablex+editablecx/2)),((((float) (k.Height))-30f*progscale)-editabley+6f));
+			rect.sizeDelta=new Vector2(((float) (ex)),((float) (ey)));
+		}
+
+		uservalinput.SetActive(true);
+
+		InputField inputfield=uservalinput.GetComponentInChildren<InputField>();
+		inputfield.textComponent.fontSize=ey*2/3;
+		inputfield.text=value;
+		inputfield.ActivateInputField();
+		editing=((int) (1));
+		pleaseupdateedit=((int) (2));
+		pleaseupdateeditcount=3;
+	}
+
+	private void closeedit(int validate)
+	{
+		editable=((int) (0));
+		if(validate==((int) (0)))
+		{
+			if(editableitem<iscratch.iSis.Count && iscratch.iSis[(int) (editableitem)].values.Count>editableitemvaluepos)
+			{
+				iscratch.iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)]=editsavevalue;
+				display.pleaseinvalidate++;
+			}
+		}
+	}
+
+	public void optionvaluechange()
+	{
+		Dropdown drop=userdropdown.GetComponentInChildren<Dropdown>();
+		if(!drop)
+		{
+			return;
+		}
+		Text text=drop.GetComponentInChildren<Text>();
+		if(!text)
+		{
+			return;
+		}
+		if(text.text==language.gettranslation("(édition...)"))
+		{
+			closeedit(0);
+			userdropdown.SetActive(false);
+			editing=((int) (0));
+			
+			editable=((int) (2));
+			createedit(true);
+			return;
+		}
+		if(editing==((int) (4)))
+		{
+			changed++;
+			INTER.myiS._iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)]=text.text;
+			display.pleaseinvalidate++;
+			closeedit(0);
+			userdropdown.SetActive(false);
+		}
+		userdropdown.SetActive(false);
+		editing=((int) (0));
+	}
+
+	public void editvaluechange()
+	{
+		InputField input=uservalinput.GetComponentInChildren<InputField>();
+		if(!input)
+		{
+			return;
+		}
+		if(editable==((int) (1)))
+		{
+			iscratch.iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)]=input.text;
+			display.pleaseinvalidate++;
+			pleaseupdateedit=((int) (1));
+			pleaseupdateeditcount=3;
+		}
+		if(editable==((int) (2)))
+		{
+			changed++;
+			INTER.myiS._iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)]=input.text;
+			display.pleaseinvalidate++;
+			pleaseupdateedit=((int) (2));
+			pleaseupdateeditcount=3;
+		}
+	}
+
+	public void editvalueenter()
+	{
+		if(over==((int) (1)))
+		{
+			return;
+		}
+		if(Input.touchCount>((int) (0)))
+		{
+			return;
+		}
+		uservalinput.SetActive(false);
+		editing=((int) (0));
+		editable=((int) (0));
+	}
+
+	private bool issamefamily(int o1, int o2)
+	{
+		if(o1==((int) (-1)) || o2==((int) (-1)))
+		{
+			return false;
+		}
+		if(o1==o2)
+		{
+			return true;
+		}
+		if(INTER.myiS._iSis[(int) (o1)].after!=((int) (-1)))
+		{
+			if(issamefamily(INTER.myiS._iSis[(int) (o1)].after,o2))
+			{
+				return true;
+			}
+		}
+		if(INTER.myiS._iSis[(int) (o1)].after2!=((int) (-1)))
+		{
+			if(issamefamily(INTER.myiS._iSis[(int) (o1)].after2,o2))
+			{
+				return true;
+			}
+		}
+		if(INTER.myiS._iSis[(int) (o1)].after3!=((int) (-1)))
+		{
+			if(issamefamily(INTER.myiS._iSis[(int) (o1)].after3,o2))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	private void addblocktoprog(int block)
+	{
+		display.pleaseinvalidate++;
+		changed++;
+		if(helpaddblock)
+		{
+			helpaddblock.SetActive(false);
+		}
+		if(helpmoveblock)
+		{
+			helpmoveblock.SetActive(true);
+		}
+		iscratch._iSi _iSi=iscratch.iSis[(int) (dragingitem)];
+		_iSi.valuesblock=display.clonelist(_iSi.valuesblock);
+		_iSi.values=display.clonelist(_iSi.values);
+		_iSi.pcvalues=display.clonelist(_iSi.pcvalues);
+		_iSi.isnum=display.clonelist(_iSi.isnum);
+		_iSi.pccvalues=display.clonelist(_iSi.pccvalues);
+		_iSi.varindex=display.clonelist(_iSi.varindex);
+		INTER.myiS._iSis.Add(_iSi);
+	}
+
+	private void FixedUpdate()
+	{
+		if(editing==((int) (1)))
+		{
+			if(keys)
+			{
+				keys.SetActive(true);
+				if(keys.transform.position.y<((float) (200)))
+				{
+					keys.transform.position=new Vector3(
+							       keys.transform.position.x,
+							       keys.transform.position.y+((float) (50)),
+							       keys.transform.position.z);
+				}
+				else
+				{
+					keys.transform.position=new Vector3(
+							       keys.transform.position.x,
+							       ((float) (201)),
+							       keys.transform.position.z);
+				}
+			}
+		}
+		else
+		{
+			if(keys)
+			{
+				if(keys.transform.position.y>((float) (-400)))
+				{
+					keys.transform.position=new Vector3(
+							       keys.transform.position.x,
+							       keys.transform.position.y-((float) (50)),
+							       keys.transform.position.z);
+				}
+				else
+				{
+					keys.transform.position=new Vector3(
+							       keys.transform.position.x,
+							       ((float) (-401)),
+							       keys.transform.position.z);
+					keys.SetActive(false);
+				}
+			}
+		}
+		InputField inputfield=null;
+		if(uservalinput)
+		{
+			inputfield=uservalinput.GetComponentInChildren<InputField>();
+		}
+		if(pleaseset>((int) (0)) && inputfield)
+		{
+			inputfield.caretPosition=caretpos;
+			inputfield.selectionAnchorPosition=ap;
+			inputfield.selectionFocusPosition=fp;
+			pleaseset--;
+			if(pleaseset==((int) (0)))
+			{
+				if(pleaseaddstring!="")
+				{
+					if(pleaseaddstring=="Enter")
+					{
+						uservalinput.SetActive(false);
+						editing=((int) (0));
+						editable=((int) (0));
+						over=((int) (0));
+
+						closeedit(1);
+					}
+					else
+					{
+						inputfield.ProcessEvent(Event.KeyboardEvent(pleaseaddstring));
+					}
+				}
+				inputfield.ForceLabelUpdate();
+			}
+		}
+		else
+		if((over==((int) (0))) || (clicked==((int) (1))))
+		{
+			clicked=((int) (0));
+			if(inputfield)
+			{
+				if(caretpos!=inputfield.caretPosition || ap!=inputfield.selectionAnchorPosition || fp!=inputfield.selectionFocusPosition)
+				{
+					caretpos=inputfield.caretPosition;
+					ap=inputfield.selectionAnchorPosition;
+					fp=inputfield.selectionFocusPosition;
+				}
+			}
+		}
+	}
+
+	private string blocktotext(int blk)
+	{
+		string cur="";
+
+		List<iscratch._iSu> iSus=new List<iscratch._iSu>();
+		iscratch.iS_parseblockname(INTER.myiS._iSis[(int) (blk)].name,ref iSus);
+
+		int n=iSus.Count;
+		for(int i=((int) (0));i<n;i++)
+		{
+			int type=iSus[(int) (i)].type;
+			switch(type)
+			{
+			case 1:
+				cur+=iSus[(int) (i)].str;
+				break;
+			case 3:
+			{
+				int v=INTER.myiS._iSis[(int) (blk)].valuesblock[(int) (i)];
+				if(v==-1)
+				{
+					cur+=INTER.myiS._iSis[(int) (blk)].values[(int) (i)];
+				}
+				else
+				{
+					cur+=blocktotext(v);
+				}
+			}	break;
+			case 4:
+			{
+				int v=INTER.myiS._iSis[(int) (blk)].valuesblock[(int) (i)];
+				if(v!=-1)
+				{
+					cur+=blocktotext(v);
+				}
+			}	break;
+			}
+		}
+		return cur;
+	}
+
+
+	private string topython(int level, int start)
+	{
+		string cur="";
+		int first=((int) (0));
+		int last=INTER.myiS._iSis.Count;
+
+		if(level>((int) (0)))
+		{
+			first=start;
+			last=start+((int) (1));
+		}
+		for(int i=first;i<last;i++)
+		{
+			if(level>((int) (0)) || (INTER.myiS._iSis[(int) (i)].before==-1 && INTER.myiS._iSis[(int) (i)].valueof==-1 && INTER.myiS._iSis[(int) (i)].type==((int) iscratch.BLOCKTYPE.hat)))
+			{
+				int fromstart=i;
+				do
+				{
+					if(cur.Length>((int) (0)))
+					{
+						cur+="\n";
+					}
+					for(int l=((int) (0));l<level;l++)
+					{
+						cur+="\t";
+					}
+					cur+=blocktotext(fromstart);
+					// if after2 then enclosing block
+					if(INTER.myiS._iSis[(int) (fromstart)].after2!=-1)
+					{
+						cur+="\n";
+						cur+=topython(level+1,INTER.myiS._iSis[(int) (fromstart)].after2);
+					}
+					// if else block
+					if(INTER.myiS._iSis[(int) (fromstart)].type==((int) iscratch.BLOCKTYPE.statement))
+					{
+						cur+="\n";
+						for(int l=((int) (0));l<level;l++)
+						{
+							cur+="\t";
+						}
+						cur+="else:";
+					}
+					// if after3 then enclosing block for else part
+					if(INTER.myiS._iSis[(int) (fromstart)].after3!=-1)
+					{
+						cur+="\n";
+						cur+=topython(level+1,INTER.myiS._iSis[(int) (fromstart)].after3);
+					}
+					fromstart=INTER.myiS._iSis[(int) (fromstart)].after;
+				} while(fromstart!=-1);
+			}
+		}
+		return cur;
+	}
+
+	public void addavariablechanged()
+	{
+		if(variablename.text.Length==0 || (variablename.text[0]>='0' && variablename.text[0]<='9'))
+		{
+			addavariableokbutton.SetActive(false);
+		}
+		else
+		{
+			int i;
+			for(i=((int) (0));i<INTER.myiS._iVis.Count;i++)
+			{
+				if(INTER.myiS._iVis[(int) (i)].name==variablename.text)
+				{
+					break;
+				}
+			}
+			if(i==INTER.myiS._iVis.Count)
+			{
+				addavariableokbutton.SetActive(true);
+			}
+			else
+			{
+				addavariableokbutton.SetActive(false);
+			}
+		}
+	}
+
+	public void addaviableok()
+	{
+		addavariable.SetActive(false);
+		iscratch._iVi vi;
+		vi.name=variablename.text;
+		vi.svalue="";
+		vi.isnum=((int) (1));
+		vi.value=((double) (0));
+		INTER.myiS._iVis.Add(vi);
+	}
+
+	public void addaviablecancel()
+	{
+		addavariable.SetActive(false);
+	}
+
+
+	public void editavariablechanged()
+	{
+		if(editvariablename.text.Length==0 || (editvariablename.text[0]>='0' && editvariablename.text[0]<='9'))
+		{
+			editavariableokbutton.SetActive(false);
+		}
+		else
+		{
+			int i;
+			for(i=((int) (0));i<INTER.myiS._iVis.Count;i++)
+			{
+				if(INTER.myiS._iVis[(int) (i)].name==editvariablename.text)
+				{
+					break;
+				}
+			}
+			if(i==INTER.myiS._iVis.Count)
+			{
+				editavariableokbutton.SetActive(true);
+			}
+			else
+			{
+				editavariableokbutton.SetActive(false);
+			}
+		}
+	}
+
+	private void iS_renamevariable(ref iscratch._iS iS, string oldname, string newname)
+	{
+		int n=iS._iVis.Count;
+		int i;
+		for(i=((int) (0));i<n;i++)
+		{
+			if(iS._iVis[(int) (i)].name==oldname)
+			{
+				iscratch._iVi _iVi;
+				_iVi=iS._iVis[(int) (i)];
+				_iVi.name=newname;
+				iS._iVis[(int) (i)]=_iVi;
+				break;
+			}
+		}
+		if(i==n)
+		{
+			return;
+		}
+		n=iS._iSis.Count;
+		for(i=((int) (0));i<n;i++)
+		{
+			uint id=iS._iSis[(int) (i)].id;
+			if((id==((uint) (1024*1024*256))))	// block "variable" 256x1024x1024
+			{
+				if(iS._iSis[(int) (i)].values[(int) (1)]==oldname)
+				{
+					iS._iSis[(int) (i)].values[(int) (1)]=newname;
+				}
+			}
+			if(id>((uint) (1024*1024*256)))	// block defined by user
+			{
+				if(iS._iSis[(int) (i)].name==oldname)
+				{
+					iscratch._iSi _iSi;
+					_iSi=iS._iSis[(int) (i)];
+					_iSi.name=newname;
+					iS._iSis[(int) (i)]=_iSi;
+				}
+			}
+		}
+		forcepaletteupdate=((int) (1));
+	}
+
+	private void iS_deletevariable(ref iscratch._iS iS, string name)
+	{
+		int n=iS._iVis.Count;
+		int i;
+		for(i=((int) (0));i<n;i++)
+		{
+			if(iS._iVis[(int) (i)].name==name)
+			{
+				iS._iVis.RemoveAt(i);
+				break;
+			}
+		}
+		if(i==n)
+		{
+			return;
+		}
+
+		List<uint> redotd=new List<uint>();
+
+		n=iS._iSis.Count;
+		for(i=((int) (0));i<n;i++)
+		{
+			uint id=iS._iSis[(int) (i)].id;
+			if((id==((uint) (1024*1024*256))))	// block "variable" 256x1024x1024
+			{
+				if(iS._iSis[(int) (i)].values[(int) (1)]==name)
+				{
+					redotd.Add((uint) (i));
+				}
+			}
+			if(id>((uint) (1024*1024*256)))	// block defined by user
+			{
+				if(iS._iSis[(int) (i)].name==name)
+				{
+					redotd.Add((uint) (i));
+				}
+			}
+		}
+		n=redotd.Count;
+		for(i=n;i>((int) (0));i--)
+		{
+			iscratch.is_deleteblock(ref iS, (int) redotd[(int) (i-1)]);
+		}
+	}
+
+	public void editaviabledelete()
+	{
+		editavariable.SetActive(false);
+		iS_deletevariable(ref INTER.myiS, oldvariablename.text);
+		forcepaletteupdate=((int) (1));
+	}
+
+	public void editaviableok()
+	{
+		editavariable.SetActive(false);
+		iS_renamevariable(ref INTER.myiS,oldvariablename.text,editvariablename.text);
+	}
+
+	public void editaviablecancel()
+	{
+		editavariable.SetActive(false);
+	}
+
+	private void Update()
+	{
+		if(talsaromain.globalrun)
+		{
+			running.SetActive(true);
+			notrunning.SetActive(false);
+			if(talsaromain.selectedObjects.Count==((int) (1)))
+			{
+				progrunning.transform.parent.gameObject.SetActive(true);
+				prognotrunning.transform.parent.gameObject.SetActive(true);
+				if(talsaromain.hasruningprogram(talsaromain.selectedObjects[(int) (0)])>((int) (0)))
+				{
+					if(pythonprog)
+					{
+						pythonprog.readOnly=true;
+					}
+					progrunning.SetActive(true);
+					prognotrunning.SetActive(false);
+				}
+				else
+				{
+					if(pythonprog)
+					{
+						pythonprog.readOnly=false;
+					}
+					progrunning.SetActive(false);
+					prognotrunning.SetActive(true);
+				}
+			}
+			else
+			{
+				if(pythonprog)
+				{
+					pythonprog.readOnly=true;
+				}
+				progrunning.transform.parent.gameObject.SetActive(false);
+				prognotrunning.transform.parent.gameObject.SetActive(false);
+			}
+		}
+		else
+		{
+			if(pythonprog)
+			{
+				pythonprog.readOnly=false;
+			}
+			running.SetActive(false);
+			notrunning.SetActive(true);
+			progrunning.transform.parent.gameObject.SetActive(false);
+			prognotrunning.transform.parent.gameObject.SetActive(false);
+		}
+		if(INTER==null)
+		{
+			return;
+		}
+		if(changed>((int) (0)))
+		{
+			if(pythonprog)
+			{
+				disablescriptwarning=((int) (1));
+				pythonprog.text=topython(((int) (0)),-1);
+				lastprog=pythonprog.text;
+			}
+			changed=((int) (0));
+		}
+
+		float v=disable? 0f : Input.GetAxis("Mouse ScrollWheel");
+		if(editing==((int) (0)) && onpeditor==((int) (0)))
+		{
+			// only if editing==0
+			float m=((float) (0));
+			if(v!=((float) (0)))
+			{
+				m+=v;
+				display.pleaseinvalidate++;
+				if(helpzoom)
+				{
+					helpzoom.SetActive(false);
+				}
+			}
+			if(!disable && Input.touchCount==((int) (2)))
+			{
+				Touch touchZero=Input.GetTouch(((int) (0)));
+				Touch touchOne=Input.GetTouch(((int) (1)));
+				Vector2 touchZeroPrevPos=touchZero.position-touchZero.deltaPosition;
+				Vector2 touchOnePrevPos=touchOne.position-touchOne.deltaPosition;
+				float prevMagnitude=(touchZeroPrevPos-touchOnePrevPos).magnitude;
+				float currentMagnitude=(touchZero.position-touchOne.position).magnitude;
+				float deltaMagnitudeDiff=(prevMagnitude-currentMagnitude)/100f;
+				if(deltaMagnitudeDiff>((float) (0.1)))
+				{
+					deltaMagnitudeDiff=((float) (0.1));
+				}
+				if(deltaMagnitudeDiff<((float) (-0.1)))
+				{
+					deltaMagnitudeDiff=-((float) (0.1));
+				}
+				m+=deltaMagnitudeDiff;
+                                display.pleaseinvalidate++;
+				if(helpzoom)
+				{
+					helpzoom.SetActive(false);
+				}
+			}
+
+			palettescale+=m/((float) (10));
+			if(palettescale<((float) (0.1)))
+			{
+				palettescale=((float) (0.1));
+			}
+			if(palettescale>((float) (2)))
+			{
+				palettescale=((float) (2));
+			}
+			progscale=palettescale;
+		}
+
+		if(pleaseupdateeditcount>((int) (0)))
+		{
+			pleaseupdateeditcount--;
+		}
+		else
+		{
+			// update of the edit box wwhile zooming if a string value is currently edited
+			if(pleaseupdateedit==((int) (1)))
+			{
+				pleaseupdateedit=((int) (0));
+				int nip=piPis.Count;
+				for(int i=((int) (0));i<nip;i++)
+				{
+					if((int) (piPis[(int) (i)].index)==editableitem)
+					{
+						if(piPis[(int) (i)].iSus.Count>editableitemvaluepos)
+						{
+							editablecx=((int) (((float) (piPis[(int) (i)].iSus[(int) (editableitemvaluepos)].editcx))*palettescale));
+							RectTransform rect=uservalinput.GetComponent<RectTransform>();
+							rect.sizeDelta=new Vector2(((float) (editablecx-((int) (10)))),((float) (editablecy-((int) (6)))));
+							Rectangle r=display.screenrect;
+							rect.transform.position=new Vector3(((float) (editablex+editablecx/2)),((float) (r.Height))-30f*progscale-((float) (editabley))+6f*progscale);
+						}
+					}
+				}
+			}
+			// update of the edit box wwhile zooming if a string value is currently edited
+			if(pleaseupdateedit==((int) (2)))
+			{
+				pleaseupdateedit=((int) (0));
+				int nipp=iPisP.Count;
+				for(int i=((int) (0));i<nipp;i++)
+				{
+					if((int) (iPisP[(int) (i)].index)==editableitem)
+					{
+						if(iPisP[(int) (i)].iSus.Count>editableitemvaluepos)
+						{
+							editablecx=((int) (((float) (iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].editcx))*progscale));
+							RectTransform rect=uservalinput.GetComponent<RectTransform>();
+							int ex=editablecx-((int) (6));
+							int ey=editablecy-((int) (10));
+							if(ex<((int) (50)))
+							{
+								ex=((int) (50));
+							}
+							if(ey<((int) (20)))
+							{
+								ey=((int) (20));
+							}
+							rect.sizeDelta=new Vector2(((float) (ex)),((float) (ey)));
+							Rectangle r=display.screenrect;
+							rect.transform.position=new Vector3(((float) (editablex+editablecx/2)),((float) (r.Height))-30f*progscale-((float) (editabley))+6f*progscale);
+						}
+					}
+				}
+			}
+		}
+
+		if(pleaseupdatedropdowncount>((int) (0)))
+		{
+			pleaseupdatedropdowncount--;
+		}
+		else
+		{
+			// update of the drop-down while zooming if a value is currently selected
+			if(pleaseupdatedropdown==((int) (1)))
+			{
+				pleaseupdatedropdown=((int) (0));
+				int nip=piPis.Count;
+				for(int i=((int) (0));i<nip;i++)
+				{
+					if((int) (piPis[(int) (i)].index)==editableitem)
+					{
+						if(piPis[(int) (i)].iSus.Count>editableitemvaluepos)
+						{
+							editablecx=((int) (((float) (piPis[(int) (i)].iSus[(int) (editableitemvaluepos)].editcx))*palettescale));
+							RectTransform rect=userdropdown.GetComponent<RectTransform>();
+							rect.sizeDelta=new Vector2(((float) (editablecx-((int) (10)))),((float) (editablecy-((int) (6)))));
+							Rectangle r=display.screenrect;
+							rect.transform.position=new Vector3(((float) (editablex+editablecx/2)),((float) (r.Height))-30f*progscale-((float) (editabley))+6f);
+						}
+					}
+				}
+			}
+			// update of the drop-down while zooming if a value is currently selected
+			if(pleaseupdatedropdown==((int) (2)))
+			{
+				pleaseupdatedropdown=((int) (0));
+				int nipp=iPisP.Count;
+				for(int i=((int) (0));i<nipp;i++)
+				{
+					if((int) (iPisP[(int) (i)].index)==editableitem)
+					{
+						if(iPisP[(int) (i)].iSus.Count>editableitemvaluepos)
+						{
+							editablecx=((int) (((float) (iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].editcx))*progscale));
+							RectTransform rect=userdropdown.GetComponent<RectTransform>();
+							rect.sizeDelta=new Vector2(((float) (editablecx-((int) (10)))),((float) (editablecy-((int) (6)))));
+							Rectangle r=display.screenrect;
+							rect.transform.position=new Vector3(((float) (editablex+editablecx/2)),((float) (r.Height))-30f*progscale-((float) (editabley))+6f);
+						}
+					}
+				}
+			}
+		}
+
+		int x=(int) (Input.mousePosition.x);
+		int y=(int) (display.screenrect.Height-Input.mousePosition.y);
+		if(disable)
+		{
+			x=((int) (0));
+			y=((int) (0));
+		}
+
+		if((scrollingpalette!=((int) (0))) && (lbuttondown!=((int) (0))))
+		{
+			Rectangle r=display.screenrect;
+
+			offsetscrollpalettey=scrolly-y;
+			if(offsetscrollpalettey<((int) (0)))
+			{
+				offsetscrollpalettey=((int) (0));
+			}
+			if(offsetscrollpalettey+r.Bottom>maxpalettey)
+			{
+				offsetscrollpalettey=maxpalettey-r.Bottom;
+			}
+			display.pleaseinvalidate++;
+		}
+		else
+		if(((scrollingprogx!=((int) (0))) || (scrollingprogy!=((int) (0)))) && (lbuttondown!=((int) (0))))
+		{
+			Rectangle r=display.screenrect;
+			if(scrollingprogy!=((int) (0)))
+			{
+				offsetscrollprogy=scrollprogy-y;
+				if(offsetscrollprogy<((int) (0)))
+				{
+					offsetscrollprogy=((int) (0));
+				}
+				if(offsetscrollprogy+r.Bottom>maxprogy)
+				{
+					offsetscrollprogy=maxprogy-r.Bottom;
+				}
+			}
+			if(scrollingprogx!=((int) (0)))
+			{
+				int vref=r.Right-display.palw(r.Right);
+				offsetscrollprogx=scrollprogx-x;
+				if(offsetscrollprogx<((int) (0)))
+				{
+					offsetscrollprogx=((int) (0));
+				}
+				if(offsetscrollprogx+vref>maxprogx)
+				{
+					offsetscrollprogx=maxprogx-vref;
+				}
+			}
+			display.pleaseinvalidate++;
+		}
+		else
+		{
+			Rectangle r=display.screenrect;
+			r.Right=((int) ((float) (r.Right)*palettescale));
+			r.Bottom=((int) ((float) (r.Bottom)/palettescale));
+			r.Right=display.palw(r.Right);
+
+			if(((x!=((int) (0))) || (y!=((int) (0)))) && (r.IsPointInRect(new Point(x,y)) || curselectedpaletteitem!=((int) (-1))))
+			{
+				overpalette=((int) (1));
+			}
+			else
+			{
+				overpalette=((int) (0));
+			}
+
+			if(lastoverpalette!=overpalette)
+			{
+				display.pleaseinvalidate++;
+				lastoverpalette=overpalette;
+			}
+
+			if(INTER.myiS.runing==((int) (0)))
+			{
+				possiblelandingvalueprogitem= -1;
+				possiblelandingvalueitem= -1;
+				possiblelandingitem= -1;
+				possiblelandingitemprog= -1;
+				curselectedpalettecat=((int) (-1));
+				curselectedui=((int) (-1));
+				
+				if(dragingitem!=((int) (-1)))// drag palette item to program
+				{
+					if(iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.valueint))
+					{
+						int n=iPisP.Count;
+						for(int i=((int) (0));i<n;i++)
+						{
+							uint ni=iPisP[(int) (i)].index;
+							int n2=iPisP[(int) (i)].iSus.Count;
+							for(int k=((int) (0));k<n2;k++)
+							{
+								if(iPisP[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.input) && iPisP[(int) (i)].iSus[(int) (k)].options=="" && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[(int) (k)]==-1)
+								{
+									int lx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x));
+									int ly=((int) (iPisP[(int) (i)].iSus[(int) (k)].y));
+									if(dragx>=lx-((int) (100)) && dragx<=lx+((int) (100)) && dragy>=ly-((int) (100)) && dragy<=ly+((int) (100)))
+									{
+										possiblelandingvalueitem=((int) (ni));
+										possiblelandingvaluepositem=((int) (k));
+										possiblelandingitem=((int) (dragingitem));
+										possiblelandingx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x))-((int) (14));
+										possiblelandingy=((int) (iPisP[(int) (i)].iSus[(int) (k)].y));
+										i=((int) (n));
+										break;
+									}
+								}
+							}
+						}
+					}
+					if(iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.valueblock))
+					{
+						int n=iPisP.Count;
+						for(int i=((int) (0));i<n;i++)
+						{
+							uint ni=iPisP[(int) (i)].index;
+							int n2=iPisP[(int) (i)].iSus.Count;
+							for(int k=((int) (0));k<n2;k++)
+							{
+								if(iPisP[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.inputblock) && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[(int) (k)]==-1)
+								{
+									int lx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x));
+									int ly=((int) (iPisP[(int) (i)].iSus[(int) (k)].y));
+									if(dragx>=lx-((int) (100)) && dragx<=lx+((int) (100)) && dragy>=ly-((int) (100)) && dragy<=ly+((int) (100)))
+									{
+										possiblelandingvalueitem=((int) (ni));
+										possiblelandingvaluepositem=((int) (k));
+										possiblelandingitem=((int) (dragingitem));
+										possiblelandingx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x))-((int) (14));
+										possiblelandingy=((int) (iPisP[(int) (i)].iSus[(int) (k)].y));
+										i=((int) (n));
+										break;
+									}
+								}
+							}
+						}
+					}
+					if(iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.action) || iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.comment) || iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.statement) || iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.evt) || iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.loop))
+					{
+						Rectangle rs=display.screenrect;
+						int n=iPisP.Count;
+						for(int i=((int) (0));i<n;i++)
+						{
+							uint ni=iPisP[(int) (i)].index;
+							if(INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.statement) && INTER.myiS._iSis[(int) (ni)].after3==-1)
+							{
+								int lx=((int) (iPisP[(int) (i)].x));
+								int ly=((int) (iPisP[(int) (i)].area3y));
+								if(dragx-display.palw(rs.Right)>=lx-((int) (100)) && dragx-display.palw(rs.Right)<=lx+((int) (100)) && dragy>=ly-((int) (100)) && dragy<=ly+((int) (100)))
+								{
+									possiblelandingbeforeitem=((int) (ni));
+									possiblelandingitem=((int) (dragingitem));
+									possiblelandingitemarea=((int) (3));
+									possiblelandingx=((int) (iPisP[(int) (i)].x));
+									possiblelandingy=((int) (iPisP[(int) (i)].area3y));
+									break;
+								}
+							}
+							if(INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.action) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.comment) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.hat) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.statement) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.evt))
+							{
+								if(INTER.myiS._iSis[(int) (ni)].after==-1)
+								{
+									int lx=((int) (iPisP[(int) (i)].x));
+									int ly=((int) (iPisP[(int) (i)].y+iPisP[(int) (i)].cy-17));
+									if(dragx-display.palw(rs.Right)>=lx-((int) (100)) && dragx-display.palw(rs.Right)<=lx+((int) (100)) && dragy>=ly-((int) (100)) && dragy<=ly+((int) (100)))
+									{
+										possiblelandingbeforeitem=((int) (ni));
+										possiblelandingitem=((int) (dragingitem));
+										possiblelandingitemarea=((int) (1));
+										possiblelandingx=((int) (lx));
+										possiblelandingy=((int) (ly));
+										break;
+									}
+								}
+							}
+							if(INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.statement) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.evt) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.comment) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.loop))
+							{
+								if(INTER.myiS._iSis[(int) (ni)].after2==-1)
+								{
+									int lx=((int) (iPisP[(int) (i)].x));
+									int ly=((int) (iPisP[(int) (i)].area2y));
+									if(dragx-display.palw(rs.Right)>=lx-((int) (100)) && dragx-display.palw(rs.Right)<=lx+((int) (100)) && dragy>=ly-((int) (100)) && dragy<=ly+((int) (100)))
+									{
+										possiblelandingbeforeitem=((int) (ni));
+										possiblelandingitem=((int) (dragingitem));
+										possiblelandingitemarea=((int) (2));
+										possiblelandingx=((int) (lx));
+										possiblelandingy=((int) (ly));
+										break;
+									}
+								}
+							}
+						}
+					}
+					int cur_x=((int) (((float) (x))/palettescale));
+					int cur_y=((int) (((float) (y))/palettescale));
+					if(dragx!=dragxstart+cur_x-dragmousex || dragy!=dragystart+cur_y-dragmousey)
+					{
+						dragx=dragxstart+cur_x-dragmousex;
+						dragy=dragystart+cur_y-dragmousey;
+						display.pleaseinvalidate++;
+					}
+				}
+				else
+				if(movingitem!=((int) (-1)))// drag prog item to prog
+				{
+					if(INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.valueint))
+					{
+						Rectangle rs=display.screenrect;
+						int n=iPisP.Count;
+						for(int i=((int) (0));i<n;i++)
+						{
+							uint ni=iPisP[(int) (i)].index;
+							if(movingitem!=(long) (ni))
+							{
+								int n2=iPisP[(int) (i)].iSus.Count;
+								for(int k=((int) (0));k<n2;k++)
+								{
+									if(iPisP[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.input) && iPisP[(int) (i)].iSus[(int) (k)].options=="" && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[(int) (k)]==-1)
+									{
+										int lx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x))+((int) ((float) (offsetscrollprogx)/progscale));
+										int ly=((int) (iPisP[(int) (i)].iSus[(int) (k)].y))+((int) ((float) (offsetscrollprogy)/progscale));
+										if(movex+display.palw(rs.Right)>=lx-((int) (100)) && movex+display.palw(rs.Right)<=lx+((int) (100)) && movey>=ly-((int) (100)) && movey<=ly+((int) (100)))
+										{
+											possiblelandingvalueprogitem=((int) (ni));
+											possiblelandingvaluepositem=((int) (k));
+											possiblelandingitem=((int) (movingitem));
+											possiblelandingxprog=lx-((int) (14));
+											possiblelandingyprog=ly;
+											i=((int) (n));
+											break;
+										}
+									}
+								}
+							}
+						}
+					}
+					if(INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.valueblock))
+					{
+						Rectangle rs=display.screenrect;
+						int n=iPisP.Count;
+						for(int i=((int) (0));i<n;i++)
+						{
+							uint ni=iPisP[(int) (i)].index;
+							if(movingitem!=(long) (ni))
+							{
+								int n2=iPisP[(int) (i)].iSus.Count;
+								for(int k=((int) (0));k<n2;k++)
+								{
+									if(iPisP[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.inputblock) && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[(int) (k)]==-1)
+									{
+										int lx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x))+((int) ((float) (offsetscrollprogx)/progscale));
+										int ly=((int) (iPisP[(int) (i)].iSus[(int) (k)].y))+((int) ((float) (offsetscrollprogy)/progscale));
+										if(movex+display.palw(rs.Right)>=lx-((int) (100)) && movex+display.palw(rs.Right)<=lx+((int) (100)) && movey>=ly-((int) (100)) && movey<=ly+((int) (100)))
+										{
+											possiblelandingvalueprogitem=((int) (ni));
+											possiblelandingvaluepositem=((int) (k));
+											possiblelandingitem=((int) (movingitem));
+											possiblelandingxprog=lx-((int) (14));
+											possiblelandingyprog=ly;
+											i=((int) (n));
+											break;
+										}
+									}
+								}
+							}
+						}
+					}
+					if(INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.action) || INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.comment) || INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.statement) || INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.evt) || INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.loop))
+					{
+						int n=iPisP.Count;
+						for(int i=((int) (0));i<n;i++)
+						{
+							uint ni=iPisP[(int) (i)].index;
+							if(!issamefamily(movingitem,(int) (ni)))
+							{
+								if(INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.action) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.statement) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.evt) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.comment) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.hat))
+								{
+									if(INTER.myiS._iSis[(int) (ni)].after==-1 || INTER.myiS._iSis[(int) (ni)].after==movingitem)
+									{
+										int lx=((int) (iPisP[(int) (i)].x))+((int) ((float) (offsetscrollprogx)/progscale));
+										int ly=((int) (iPisP[(int) (i)].y+iPisP[(int) (i)].cy-17))+((int) ((float) (offsetscrollprogy)/progscale));
+										if(movex>=lx-((int) (100)) && movex<=lx+((int) (100)) && movey>=ly-((int) (100)) && movey<=ly+((int) (100)))
+										{
+											possiblelandingitemarea=((int) (1));
+											possiblelandingbeforeitemprog=((int) (ni));
+											possiblelandingitemprog=((int) (movingitem));
+											possiblelandingxprog=((int) (lx));
+											possiblelandingyprog=((int) (ly));
+											break;
+										}
+									}
+								}
+								if(INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.statement) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.evt) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.comment) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.loop))
+								{
+									if(INTER.myiS._iSis[(int) (ni)].after2==-1 || INTER.myiS._iSis[(int) (ni)].after2==movingitem)
+									{
+										int lx=((int) (iPisP[(int) (i)].x))+((int) ((float) (offsetscrollprogx)/progscale));
+										int ly=((int) (iPisP[(int) (i)].area2y))+((int) ((float) (offsetscrollprogy)/progscale));
+										if(movex>=lx-((int) (100)) && movex<=lx+((int) (100)) && movey>=ly-((int) (100)) && movey<=ly+((int) (100)))
+										{
+											possiblelandingbeforeitemprog=((int) (ni));
+											possiblelandingitemprog=((int) (movingitem));
+											possiblelandingitemarea=((int) (2));
+											possiblelandingx=((int) (lx));
+											possiblelandingy=((int) (ly));
+											break;
+										}
+									}
+								}
+								if(INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.statement))
+								{
+									if(INTER.myiS._iSis[(int) (ni)].after3==-1 || INTER.myiS._iSis[(int) (ni)].after3==movingitem)
+									{
+										int lx=((int) (iPisP[(int) (i)].x))+((int) ((float) (offsetscrollprogx)/progscale));
+										int ly=((int) (iPisP[(int) (i)].area3y))+((int) ((float) (offsetscrollprogy)/progscale));
+										if(movex>=lx-((int) (100)) && movex<=lx+((int) (100)) && movey>=ly-((int) (100)) && movey<=ly+((int) (100)))
+										{
+											possiblelandingbeforeitemprog=((int) (ni));
+											possiblelandingitemprog=((int) (movingitem));
+											possiblelandingitemarea=((int) (3));
+											possiblelandingx=((int) (lx));
+											possiblelandingy=((int) (ly));
+											break;
+										}
+									}
+									if(INTER.myiS._iSis[(int) (ni)].after3==-1 || INTER.myiS._iSis[(int) (ni)].after3==movingitem)
+									{
+										int lx=((int) (iPisP[(int) (i)].x))+((int) ((float) (offsetscrollprogx)/progscale));
+										int ly=((int) (iPisP[(int) (i)].area3y))+((int) ((float) (offsetscrollprogy)/progscale));
+										if(movex>=lx-((int) (100)) && movex<=lx+((int) (100)) && movey>=ly-((int) (100)) && movey<=ly+((int) (100)))
+										{
+											possiblelandingbeforeitemprog=((int) (ni));
+											possiblelandingitemprog=((int) (movingitem));
+											possiblelandingitemarea=((int) (3));
+											possiblelandingx=((int) (lx));
+											possiblelandingy=((int) (ly));
+											break;
+										}
+									}
+								}
+							}
+						}
+					}
+					int cur_x=((int) (((float) (x))/progscale));
+					int cur_y=((int) (((float) (y))/progscale));
+					if(movex!=movexstart+cur_x-movemousex || movey!=moveystart+cur_y-movemousey)
+					{
+						movex=movexstart+cur_x-movemousex;
+						movey=moveystart+cur_y-movemousey;
+						display.pleaseinvalidate++;
+					}
+				}
+				else
+				{
+					Rectangle nk=display.screenrect;
+					float rx=((float) (x));
+					float ry=((float) (y));
+					rx/=palettescale;
+					ry/=palettescale;
+					int i=((int) (0));
+
+					int n=iscratch._iScs.Count;
+
+					if(rx<display.palw(nk.Right))
+					{
+						for(i=((int) (0));i<n;i++)
+						{
+							if(rx>=iscratch._iScs[(int) (i)].x-((long) (iscratch._iScs[(int) (i)].cx/2u)) && rx<=iscratch._iScs[(int) (i)].x+((long) (iscratch._iScs[(int) (i)].cx/2u)) && ry>=iscratch._iScs[(int) (i)].y-((long) (iscratch._iScs[(int) (i)].cy)) && ry<=iscratch._iScs[(int) (i)].y+((long) (iscratch._iScs[(int) (i)].cy)))
+							{
+								curselectedpalettecat=((int) (i));
+								break;
+							}
+						}
+
+						n=iUis.Count;
+						for(i=((int) (0));i<n;i++)
+						{
+							if(rx>=iUis[(int) (i)].x && rx<=iUis[(int) (i)].x+((long) (iUis[(int) (i)].cx)) && ry>=iUis[(int) (i)].y && ry<=iUis[(int) (i)].y+((long) (iUis[(int) (i)].cy)))
+							{
+								curselectedui=((int) (i));
+								break;
+							}
+						}
+					}
+					n=piPis.Count;
+
+					int osc=curselectedpaletteitem;
+					curselectedpaletteitem=((int) (-1));
+					G++;
+					if(rx<display.palw(nk.Right) || osc!=((int) (-1)))
+					{
+						for(i=((int) (0));i<n;i++)
+						{
+							if(rx>=piPis[(int) (i)].x && rx<=piPis[(int) (i)].x+piPis[(int) (i)].cx && ry>=piPis[(int) (i)].y && ry<=piPis[(int) (i)].y+piPis[(int) (i)].cy)
+							{
+								curselectedpaletteitem=(int) (piPis[(int) (i)].index);
+								G++;
+								break;
+							}
+						}
+					}
+
+					if(lbuttondown==((int) (0)))
+					{
+						if(curselectedpaletteitem!=osc)
+						{
+							display.pleaseinvalidate++;
+						}
+						if(curselectedpaletteitem!=((int) (-1)))
+						{
+							editable=((int) (0));
+
+							int ni=piPis[(int) (i)].iSus.Count;
+
+							for(int k=((int) (0));k<ni;k++)
+							{
+								int ex=((int) (piPis[(int) (i)].iSus[(int) (k)].editx));
+								int ey=((int) (piPis[(int) (i)].iSus[(int) (k)].edity));
+								int ecx=((int) (piPis[(int) (i)].iSus[(int) (k)].editcx));
+								int ecy=((int) (piPis[(int) (i)].iSus[(int) (k)].editcy));
+
+								if(piPis[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.input) && rx>=ex && rx<=ex+ecx && ry>=ey && ry<=ey+ecy)
+								{
+									editablex=((int) (((float) (ex))*palettescale));
+									editabley=((int) (((float) (ey))*palettescale));
+									editablecx=((int) (((float) (ecx))*palettescale));
+									editablecy=((int) (((float) (ecy))*palettescale));
+									editableitem=((int) (piPis[(int) (i)].index));
+									editableitemvaluepos=((int) (k));
+									editable=((int) (1));
+								}
+							}
+						}
+						else
+						{
+							if(editing==((int) (0)))
+							{
+								int prevcurselectedprogitem=curselectedprogitem;
+								curselectedprogitem=((int) (-1));
+
+								n=iPisP.Count;
+								rx-=display.palw(nk.Right);
+
+								int minniveau=((int) (-2));
+								int minvalueof=((int) (-2));
+								int besti=((int) (-1));
+
+								for(i=((int) (0));i<n;i++)
+								{
+									if(rx>=iPisP[(int) (i)].x && rx<=iPisP[(int) (i)].x+iPisP[(int) (i)].cx && ry>=iPisP[(int) (i)].y && ry<=iPisP[(int) (i)].y+iPisP[(int) (i)].cy)
+									{
+										int itemp=((int) (iPisP[(int) (i)].index));
+										if(itemp>=0 && itemp<INTER.myiS._iSis.Count)
+										{
+											if(INTER.myiS._iSis[(int) (itemp)].enclosedlevel>minniveau)
+											{
+												minniveau=INTER.myiS._iSis[(int) (itemp)].enclosedlevel;
+												curselectedprogitem=itemp;
+												besti=((int) (i));
+											}
+											else
+											if(INTER.myiS._iSis[(int) (itemp)].enclosedlevel==minniveau)
+											{
+												if(INTER.myiS._iSis[(int) (itemp)].valueoflevel>minvalueof)
+												{
+													minvalueof=INTER.myiS._iSis[(int) (itemp)].valueoflevel;
+													curselectedprogitem=itemp;
+													besti=((int) (i));
+												}
+											}
+										}
+									}
+								}
+								i=besti;
+								if(curselectedprogitem!=prevcurselectedprogitem)
+								{
+									display.pleaseinvalidate++;
+								}
+								if(curselectedprogitem!=((int) (-1)))
+								{
+									editable=((int) (0));
+
+									int ni=iPisP[(int) (i)].iSus.Count;
+
+									for(int k=((int) (0));k<ni;k++)
+									{
+										int itemp=((int) (iPisP[(int) (i)].index));
+										int ex=((int) (iPisP[(int) (i)].iSus[(int) (k)].editx));
+										int ey=((int) (iPisP[(int) (i)].iSus[(int) (k)].edity));
+										int ecx=((int) (iPisP[(int) (i)].iSus[(int) (k)].editcx));
+										int ecy=((int) (iPisP[(int) (i)].iSus[(int) (k)].editcy));
+
+										if(iPisP[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.input) && INTER.myiS._iSis[(int) (itemp)].valuesblock.Count>k && INTER.myiS._iSis[(int) (itemp)].valuesblock[(int) (k)]==-1)
+										{
+											if(rx+display.palw(nk.Right)>=ex && rx+display.palw(nk.Right)<=ex+ecx && ry>=ey && ry<=ey+ecy)
+											{
+												editablex=((int) (((float) (ex))*progscale));
+												editabley=((int) (((float) (ey))*progscale));
+												editablecx=((int) (((float) (ecx))*progscale));
+												editablecy=((int) (((float) (ecy))*progscale));
+												editableitem=((int) (itemp));
+												editableitemvaluepos=((int) (k));
+												editable=((int) (2));
+											}
+										}
+									}
+								}
+							}
+							if(curselectedpaletteitem!=osc)
+							{
+								display.pleaseinvalidate++;
+							}
+						}
+					}
+				}
+			}
+		}
+		if((disable==false) && Input.GetMouseButtonDown(((int) (0))))
+		{
+			lbuttondown=((int) (1));
+			bool nonscroll=true;
+			if((curselectedui==((int) (-1)))
+			&& (curselectedpaletteitem==((int) (-1)))
+			&& (curselectedprogitem==((int) (-1)))
+			&& (curselectedpalettecat==((int) (-1)))
+			&& (movingitem==((int) (-1)))
+			&& (dragingitem==((int) (-1)))
+			&& (editing==((int) (0)))
+			&& (onpeditor==((int) (0))))
+			{
+				Rectangle r=display.screenrect;
+				if(overpalette!=((int) (0)))
+				{
+					if(x>=display.palw(r.Right)/((int) (7)))
+					{
+						scrolly=y+offsetscrollpalettey;
+						scrollingpalette=((int) (1));
+						nonscroll=false;
+					}
+				}
+				else
+				{
+					if(canscrollprogx!=((int) (0)))
+					{
+						scrollprogx=x+offsetscrollprogx;
+						scrollingprogx=((int) (1));
+					}
+					if(canscrollprogy!=((int) (0)))
+					{
+						scrollprogy=y+offsetscrollprogy;
+						scrollingprogy=((int) (1));
+					}
+					if(canscrollprogx!=((int) (0)) || canscrollprogy!=((int) (0)))
+					{
+						nonscroll=false;
+					}
+				}
+			}
+			if(nonscroll)
+			{
+				if(INTER.myiS.runing==((int) (0)))
+				{
+					if(editing!=((int) (0)) && over==((int) (0)))
+					{
+						if(editing!=((int) (4)))
+						{
+							closeedit(1);
+						}
+					}
+					else
+					if(editable==((int) (0)))
+					{
+						if(curselectedpaletteitem!=((int) (-1)))
+						{
+							int n=piPis.Count;
+							int i;
+							for(i=((int) (0));i<n;i++)
+							{
+								if((int) (piPis[(int) (i)].index)==curselectedpaletteitem)
+								{
+									break;
+								}
+							}
+							if(i<n)
+							{
+								dragingitem=curselectedpaletteitem;
+								curselectedpaletteitem=((int) (-1));
+								dragxstart=piPis[(int) (i)].x;
+								dragystart=piPis[(int) (i)].y;
+								dragmousex=((int) (((float) (x))/palettescale));
+								dragmousey=((int) (((float) (y))/palettescale));
+								dragx=dragxstart;
+								dragy=dragystart;
+							}
+						}
+						else
+						if(curselectedprogitem!=((int) (-1)))
+						{
+							if(helpmoveblock)
+							{
+								helpmoveblock.SetActive(false);
+							}
+							Rectangle r=display.screenrect;
+							movingitem=curselectedprogitem;
+							iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
+							_iSi.dontdraw=1;
+							INTER.myiS._iSis[(int) (movingitem)]=_iSi;
+
+							movexstart=INTER.myiS._iSis[(int) (curselectedprogitem)].x;
+							if(INTER.myiS._iSis[(int) (curselectedprogitem)].valueof!=-1)
+							{
+								movexstart-=display.palw(r.Right);
+							}
+							moveystart=INTER.myiS._iSis[(int) (curselectedprogitem)].y;
+							movemousex=((int) ((float) (x)/progscale));
+							movemousey=((int) ((float) (y)/progscale));
+							movex=movexstart;
+							movey=moveystart;
+						}
+					}
+				}
+			}
+		}
+		if((disable==false) && Input.GetMouseButtonUp(((int) (0))))
+		{
+			display.pleaseinvalidate++;
+			lbuttondown=((int) (0));
+			if(scrollingpalette!=((int) (0)))
+			{
+				scrollingpalette=((int) (0));
+			}
+			else
+			if(scrollingprogx!=((int) (0)) || scrollingprogy!=((int) (0)))
+			{
+				scrollingprogx=((int) (0));
+				scrollingprogy=((int) (0));
+			}
+			else
+			if(INTER.myiS.runing==((int) (0)))
+			{
+				if(editable!=((int) (0)) && editing==((int) (0)) && onpeditor==((int) (0)))
+				{
+					createedit(false);
+				}
+				else
+				{
+					if(editing==((int) (4)))
+					{
+						if(uservalinput.transform.parent.GetComponent<userinput>().overdropdownscrollbar==false)
+						{
+							userdropdown.SetActive(false);
+							editing=((int) (0));
+						}
+					}
+					if(curselectedpalettecat!=((int) (-1)))
+					{
+						offsetscrollpalettey=((int) (0));
+						curcat=curselectedpalettecat+((int) (1));
+						display.pleaseinvalidate++;
+					}
+					else
+					if(curselectedui!=((int) (-1)))
+					{
+						if(iUis[(int) (curselectedui)].id==((int) (4096)))	// add variable
+						{
+							variablename.text="";
+							addavariableokbutton.SetActive(false);
+							addavariable.SetActive(true);
+						}
+						if(iUis[(int) (curselectedui)].id>((int) (4096)))	// edit variable
+						{
+							editvariablename.text=INTER.myiS._iVis[(int) (iUis[(int) (curselectedui)].id-((int) (4096))-1)].name;
+							oldvariablename.text=editvariablename.text;
+							editavariableokbutton.SetActive(false);
+							editavariable.SetActive(true);
+						}
+					}
+					else
+					{
+						if(dragingitem!=((int) (-1)))// drag palette item to program
+						{
+							INTER.myiS.modified=((int) (1));
+							Rectangle r=display.screenrect;
+							if(dragx>=display.palw(r.Right) && dragy>=((int) (0)))
+							{
+								addblocktoprog(dragingitem);
+								int ni=INTER.myiS._iSis.Count-((int) (1));
+								if(possiblelandingvalueitem!=((int) (-1)))
+								{
+									iscratch._iSi _iSi=INTER.myiS._iSis[(int) (ni)];
+									_iSi.valueof=possiblelandingvalueitem;
+									_iSi.posvalueof=possiblelandingvaluepositem;
+									_iSi.valueoflevel=INTER.myiS._iSis[(int) (possiblelandingvalueitem)].valueoflevel+((int) (1));
+									INTER.myiS._iSis[(int) (ni)]=_iSi;
+									INTER.myiS._iSis[(int) (possiblelandingvalueitem)].valuesblock[(int) (possiblelandingvaluepositem)]=((int) (ni));
+								}
+								else
+								if(possiblelandingitem!=((int) (-1)))
+								{
+									if(possiblelandingitemarea==((int) (1)))
+									{
+										iscratch._iSi _iSi=INTER.myiS._iSis[(int) (ni)];
+										_iSi.before=((int) (possiblelandingbeforeitem));
+										_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitem].enclosedlevel);
+										_iSi.beforearea=((int) (1));
+										INTER.myiS._iSis[(int) (ni)]=_iSi;
+
+										iscratch._iSi _iSi2=INTER.myiS._iSis[(int) (possiblelandingbeforeitem)];
+										_iSi2.after=ni;
+										INTER.myiS._iSis[(int) (possiblelandingbeforeitem)]=_iSi2;
+									}
+									if(possiblelandingitemarea==((int) (2)))
+									{
+										iscratch._iSi _iSi=INTER.myiS._iSis[(int) (ni)];
+										_iSi.before=((int) (possiblelandingbeforeitem));
+										_iSi.beforearea=((int) (2));
+										_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitem].enclosedlevel)+((int) (1));
+										INTER.myiS._iSis[(int) (ni)]=_iSi;
+
+										iscratch._iSi _iSi2=INTER.myiS._iSis[(int) (possiblelandingbeforeitem)];
+										_iSi2.after2=ni;
+										INTER.myiS._iSis[(int) (possiblelandingbeforeitem)]=_iSi2;
+									}
+									if(possiblelandingitemarea==((int) (3)))
+									{
+										iscratch._iSi _iSi=INTER.myiS._iSis[(int) (ni)];
+										_iSi.before=((int) (possiblelandingbeforeitem));
+										_iSi.beforearea=((int) (3));
+										_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitem].enclosedlevel)+((int) (1));
+										INTER.myiS._iSis[(int) (ni)]=_iSi;
+
+										iscratch._iSi _iSi2=INTER.myiS._iSis[(int) (possiblelandingbeforeitem)];
+										_iSi2.after3=ni;
+										INTER.myiS._iSis[(int) (possiblelandingbeforeitem)]=_iSi2;
+									}
+								}
+								iscratch._iSi _iSi3=INTER.myiS._iSis[(int) (ni)];
+								_iSi3.x=dragx+((int) ((float) (offsetscrollprogx)/progscale))-display.palw(r.Right);
+								_iSi3.y=dragy+((int) ((float) (offsetscrollprogy)/progscale));
+								INTER.myiS._iSis[(int) (ni)]=_iSi3;
+
+								updatealldeeplevels();
+							}
+							dragingitem=((int) (-1));
+						}
+						if(movingitem!=((int) (-1)))// drag prog item to prog
+						{
+							INTER.myiS.modified=((int) (1));
+							if(movex<((int) (0)))
+							{
+								recursivedelete(movingitem);
+								int n=tobedeleted.Count;
+								for(int i=((int) (0));i<n;i++)
+								{
+									int k=((int) (tobedeleted[(int) (i)]));
+									for(int l=((int) (i+1));l<n;l++)
+									{
+										if(tobedeleted[(int) (l)]>k)
+										{
+											tobedeleted[(int) (l)]--;
+										}
+									}
+									iscratch.is_deleteblock(ref INTER.myiS, k);
+									changed++;
+								}
+								tobedeleted.Clear();
+
+								movingitem=((int) (-1));
+							}
+							else
+							{
+								if(movex>=((int) (0)) && movey>=((int) (0)))
+								{
+									changed++;
+									int valueofbefore=((int) INTER.myiS._iSis[(int) (movingitem)].valueof);
+									if(valueofbefore!=-1)
+									{
+										int posvalueof=((int) INTER.myiS._iSis[(int) (movingitem)].posvalueof);
+										INTER.myiS._iSis[(int) (valueofbefore)].valuesblock[(int) (posvalueof)]=((int) (-1));
+									}
+									iscratch._iSi _iSim=INTER.myiS._iSis[(int) (movingitem)];
+									_iSim.valueoflevel= -1;
+									INTER.myiS._iSis[(int) (movingitem)]=_iSim;
+									updatealldeeplevels();
+
+									_iSim.valueof= -1;
+									INTER.myiS._iSis[(int) (movingitem)]=_iSim;
+
+									if(possiblelandingvalueprogitem!=((int) (-1)))
+									{
+										_iSim.valueof=((int) (possiblelandingvalueprogitem));
+										_iSim.posvalueof=((int) (possiblelandingvaluepositem));
+										_iSim.valueoflevel=INTER.myiS._iSis[(int) (possiblelandingvalueprogitem)].valueoflevel+((int) (1));
+										INTER.myiS._iSis[(int) (movingitem)]=_iSim;
+										INTER.myiS._iSis[(int) (possiblelandingvalueprogitem)].valuesblock[(int) (possiblelandingvaluepositem)]=((int) (movingitem));
+									}
+									else
+									if(possiblelandingitemprog!=((int) (-1)))
+									{
+										if(INTER.myiS._iSis[(int) (movingitem)].before!=-1)
+										{
+											if(INTER.myiS._iSis[(int) (movingitem)].beforearea==((int) (1)))
+											{
+												iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
+												_iSi.after= -1;
+												INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
+											}
+											else
+											if(INTER.myiS._iSis[(int) (movingitem)].beforearea==((int) (2)))
+											{
+												iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
+												_iSi.after2= -1;
+												INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
+											}
+											else
+											{
+												iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
+												_iSi.after3= -1;
+												INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
+											}
+										}
+										if(possiblelandingitemarea==((int) (1)))
+										{
+											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
+											_iSi.before=((int) (possiblelandingbeforeitemprog));
+											_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitemprog].enclosedlevel);
+											_iSi.beforearea=((int) (1));
+											INTER.myiS._iSis[(int) (movingitem)]=_iSi;
+
+											iscratch._iSi _iSi0=INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)];
+											_iSi0.after=((int) (movingitem));
+											INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)]=_iSi0;
+										}
+										else
+										if(possiblelandingitemarea==((int) (2)))
+										{
+											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
+											_iSi.before=((int) (possiblelandingbeforeitemprog));
+											_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitemprog].enclosedlevel);
+											_iSi.beforearea=((int) (2));
+											INTER.myiS._iSis[(int) (movingitem)]=_iSi;
+
+											iscratch._iSi _iSi0=INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)];
+											_iSi0.after2=((int) (movingitem));
+											INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)]=_iSi0;
+										}
+										else
+										{
+											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
+											_iSi.before=((int) (possiblelandingbeforeitemprog));
+											_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitemprog].enclosedlevel);
+											_iSi.beforearea=((int) (3));
+											INTER.myiS._iSis[(int) (movingitem)]=_iSi;
+
+											iscratch._iSi _iSi0=INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)];
+											_iSi0.after3=((int) (movingitem));
+											INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)]=_iSi0;
+										}
+									}
+									else
+									if(INTER.myiS._iSis[(int) (movingitem)].before!=-1)
+									{
+										if(INTER.myiS._iSis[(int) (movingitem)].beforearea==((int) (1)))
+										{
+											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
+											_iSi.after= -1;
+											INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
+										}
+										else
+										if(INTER.myiS._iSis[(int) (movingitem)].beforearea==((int) (2)))
+										{
+											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
+											_iSi.after2= -1;
+											INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
+										}
+										else
+										{
+											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
+											_iSi.after3= -1;
+											INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
+										}
+										{
+											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
+											_iSi.before= -1;
+											_iSi.beforearea=((int) (0));
+											_iSi.enclosedlevel= -1;
+											INTER.myiS._iSis[(int) (movingitem)]=_iSi;
+										}
+									}
+
+									{
+										iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
+										_iSi.x=((int) (movex));
+										_iSi.y=((int) (movey));
+										INTER.myiS._iSis[(int) (movingitem)]=_iSi;
+									}
+									
+									updatealldeeplevels();
+								}
+								iscratch._iSi _iSi4=INTER.myiS._iSis[(int) (movingitem)];
+								_iSi4.dontdraw=((int) (0));
+								INTER.myiS._iSis[(int) (movingitem)]=_iSi4;
+								movingitem=((int) (-1));
+							}
+						}
+					}
+				}
+			}
+		}
+		if(dragingitem!=((int) (-1)) || movingitem!=((int) (-1)))
+		{
+			if((Input.GetMouseButton(((int) (0))))==false)
+			{
+				dragingitem=((int) (-1));
+				movingitem=((int) (-1));
+			}
+		}
+	}
+
+	public void run()
+	{
+		if(sconsole)
+		{
+			sconsole.text="";
+		}
+		if(completion.complistison)
+		{
+			completion.hidew();
+		}
+		if(progmode!=((int) (1)) && INTER.myiS.runing!=((int) (1)))
+		{
+			INTER.myiS.runing=((int) (1));
+		}
+	}
+
+	public void stop()
+	{
+		INTER.myiS.runing=((int) (0));
+	}
+
+	private static int fwrite(string s, int len1, int len2, ref List<byte> f)
+	{
+		for(int i=((int) (0));i<len1*len2/((int) (2));i++)
+		{
+			ushort c=((ushort) (0));
+			c=((ushort) (s[(int) (i)]));
+			byte b;
+			b=((byte) (c&((ushort) (0xff))));
+			f.Add(b);
+			b=((byte) (c>>((int) (8))));
+			f.Add(b);
+		}
+		return len2;
+	}
+
+	private static int fread(ref string s, int len1, int len2, List<byte> f, ref int pos)
+	{
+		s="";
+		for(int i=((int) (0));i<len1*len2/((int) (2));i++)
+		{
+			ushort c=((ushort) (0));
+			c=f[(int) (pos++)];
+			c|=((ushort) (((ushort) (f[(int) (pos++)]))<<((int) (8))));
+			s+=((char) (c)).ToString();
+		}
+		return len2;
+	}
+
+	private static int writestring(ref List<byte> f, string s)
+	{
+		uint len2=((uint) (s.Length));
+		int r=fwrite(len2,((int) (4)),((int) (1)),ref f);
+		if(r<((int) (0)))
+		{
+			return r;
+		}
+		if(len2>((int) (0)))
+		{
+			r=fwrite(s,s.Length*((int) (2)),((int) (1)),ref f);
+			if(r<((int) (0)))
+			{
+				return r;
+			}
+		}
+		return 0;
+	}
+
+	private static int readstring(List<byte> f, ref int pos, ref string s)
+	{
+		uint len2=((uint) (0));
+		int r=fread(ref len2,((int) (4)),((int) (1)),f,ref pos);
+		if(r<((int) (0)))
+		{
+			return r;
+		}
+		if(len2>((int) (0)))
+		{
+			r=fread(ref s,((int) len2)*((int) (2)),((int) (1)),f,ref pos);
+			if(r<((int) (0)))
+			{
+				return r;
+			}
+		}
+		return 0;
+	}
+
+	private static int fwrite(uint u, int len1, int len2, ref List<byte> f)
+	{
+		byte[] b1=new byte[((int) (4))];
+		b1=BitConverter.GetBytes(u);
+		for(long i=((int) (0));i<((int) (4));i++)
+		{
+			f.Add(b1[(int) (i)]);
+		}
+		return len2;
+	}
+
+	private static int fread(ref uint u, int len1, int len2, List<byte> f, ref int pos)
+	{
+		byte[] b1=new byte[((int) (4))];
+		for(long i=((int) (0));i<((int) (4));i++)
+		{
+			b1[(int) (i)]=f[(int) (pos++)];
+		}
+		u=BitConverter.ToUInt32(b1,((int) (0)));
+		return len2;
+	}
+
+	private static int fread(ref int u, int len1, int len2, List<byte> f, ref int pos)
+	{
+		byte[] b1=new byte[((int) (4))];
+		for(long i=((int) (0));i<((int) (4));i++)
+		{
+			b1[(int) (i)]=f[(int) (pos++)];
+		}
+		u=((int) (BitConverter.ToInt32(b1,((int) (0)))));
+		return len2;
+	}
+
+	private static int fwrite(int u, int len1, int len2, ref List<byte> f)
+	{
+		byte[] b1=new byte[((int) (4))];
+		b1=BitConverter.GetBytes(u);
+		for(long i=((int) (0));i<((int) (4));i++)
+		{
+			f.Add(b1[(int) (i)]);
+		}
+		return len2;
+	}
+
+	private static uint FILEVERSION=((uint) (102));
+
+	public static int iS_save(ref iscratch._iS iS, ref string sout)
+	{
+		List<byte> b=new List<byte>();
+		if(fwrite("ISCRATCH",((int) (16)),((int) (1)),ref b)!=((int) (1)))
+		{
+			return((int) (-2));
+		}
+		if(fwrite(FILEVERSION,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+		{
+			return((int) (-3));
+		}
+		int nv=(iS._iVis==null)? ((int) (0)) : iS._iVis.Count;
+		int ns=(iS._iSis==null)? ((int) (0)) : iS._iSis.Count;
+		if(fwrite(nv,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+		{
+			return((int) (-4));
+		}
+		if(fwrite(ns,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+		{
+			return((int) (-5));
+		}
+		for(int i=((int) (0));i<nv;i++)
+		{
+			if(writestring(ref b,iS._iVis[(int) (i)].name)<((int) (0)))
+			{
+				return((int) (-6));
+			}
+		}
+
+		for(int i=((int) (0));i<ns;i++)
+		{
+			List<iscratch._iSu> iSus=new List<iscratch._iSu>();
+			iscratch.iS_parseblockname(iS._iSis[(int) (i)].name,ref iSus);
+			int isuser=1;
+			if(FILEVERSION<((int) (101)))
+			{
+				if(writestring(ref b,iS._iSis[(int) (i)].name)<((int) (0)))
+				{
+					return((int) (-7));
+				}
+			}
+			if(fwrite(iS._iSis[(int) (i)].id,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			{
+				return((int) (-8));
+			}
+			if(FILEVERSION>=((int) (102)))
+			{
+				if(iS._iSis[(int) (i)].id>=((int) (256*1024*1024)))
+				{
+					if(writestring(ref b,iS._iSis[(int) (i)].name)<((int) (0)))
+					{
+						return((int) (-108));
+					}
+					isuser=0;
+				}
+			}
+			if((FILEVERSION<((int) (101))) || (isuser==((int) (0))))
+			{
+                                // color is computed and no need to be saved in file version 101 and later
+				if(fwrite(iS._iSis[(int) (i)].pcolor,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				{
+					return((int) (-9));
+				}
+				if(fwrite(iS._iSis[(int) (i)].fcolor,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				{
+					return((int) (-10));
+				}
+				if(fwrite(iS._iSis[(int) (i)].type,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				{
+					return((int) (-11));
+				}
+				if(fwrite(iS._iSis[(int) (i)].cat,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				{
+					return((int) (-12));
+				}
+			}
+			if(fwrite(iS._iSis[(int) (i)].before,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			{
+				return((int) (-13));
+			}
+			if(fwrite(iS._iSis[(int) (i)].beforearea,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			{
+				return((int) (-14));
+			}
+			if(fwrite(iS._iSis[(int) (i)].after,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			{
+				return((int) (-15));
+			}
+			if(fwrite(iS._iSis[(int) (i)].after2,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			{
+				return((int) (-16));
+			}
+			if(fwrite(iS._iSis[(int) (i)].after3,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			{
+				return((int) (-17));
+			}
+			if(fwrite(iS._iSis[(int) (i)].valueof,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			{
+				return((int) (-18));
+			}
+			if(fwrite(iS._iSis[(int) (i)].posvalueof,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			{
+				return((int) (-19));
+			}
+			if(fwrite(iS._iSis[(int) (i)].x,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			{
+				return((int) (-20));
+			}
+			if(fwrite(iS._iSis[(int) (i)].y,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			{
+				return((int) (-21));
+			}
+			int nj=iS._iSis[(int) (i)].values.Count;
+			if(fwrite(nj,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			{
+				return((int) (-22));
+			}
+			for(int j=((int) (0));j<nj;j++)
+			{
+				string s=iS._iSis[(int) (i)].values[(int) (j)];
+				if(writestring(ref b,s)<((int) (0)))
+				{
+					return((int) (-23));
+				}
+				if(fwrite(iS._iSis[(int) (i)].valuesblock[(int) (j)],((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				{
+					return((int) (-24));
+				}
+			}
+		}
+		sout="";
+		for(int i=((int) (0));i<b.Count;i++)
+		{
+			sout+=b[(int) (i)].ToString("x2");
+		}
+		return((int) (0));
+	}
+
+	public static void iS_fixoptions(ref iscratch._iS iS, GameObject o)
+	{
+		int n=iS._iSis.Count;
+		for(int i=((int) (0));i<n;i++)
+		{
+			List<iscratch._iSu> iSus=new List<iscratch._iSu>();
+			iscratch.iS_parseblockname(iS._iSis[(int) (i)].name,ref iSus);
+			int n2=iSus.Count;
+			for(int k=((int) (0));k<n2;k++)
+			{
+				if(iSus[(int) (k)].options!=null && iSus[(int) (k)].options.Length>((int) (0)) && iS._iSis[(int) (i)].values.Count>k && iS._iSis[(int) (i)].values[(int) (k)]!=null && iS._iSis[(int) (i)].values[(int) (k)].Length>((int) (0)))
+				{
+					string[] options=iSus[(int) (k)].options.Split(';');
+					int n3=options.Length;
+					int i2;
+					for(i2=((int) (0));i2<n3;i2++)
+					{
+						if(options[(int) (i2)]==iS._iSis[(int) (i)].values[(int) (k)])
+						{
+							break;
+						}
+					}
+					if(i2==n3)
+					{
+						// option not found
+						if(o)
+						{
+							int j;
+							for(j=((int) (0));j<iscratch.iSis.Count;j++)
+							{
+								if(iscratch.iSis[(int) (j)].id==iS._iSis[(int) (i)].id)
+								{
+									break;
+								}
+							}
+							if(j<iscratch.iSis.Count)
+							{
+								string svsname=iscratch.iSis[(int) (j)].name;
+								string svlang=language.newlang;
+								if(language.newlang=="fr")
+								{
+									language.newlang="en";
+								}
+								else
+								{
+									language.newlang="fr";
+								}
+								talsaromain.initblockandcats(o);
+								string useids=iscratch.iSis[(int) (j)].name;
+								List<iscratch._iSu> iSu1=new List<iscratch._iSu>();
+								iscratch.iS_parseblockname(useids,ref iSu1);
+								List<iscratch._iSu> iSu2=new List<iscratch._iSu>();
+								iscratch.iS_parseblockname(svsname,ref iSu2);
+
+								if(iSu1.Count==iSu2.Count && iSu1.Count>k)
+								{
+									if(iSu1[(int) (k)].options!=null && iSu1[(int) (k)].options.Length>((int) (0)))
+									{
+										string[] english=iSu1[(int) (k)].options.Split(';');
+										string[] french=iSu2[(int) (k)].options.Split(';');
+										for(int l=((int) (0));l<english.Length;l++)
+										{
+											if(english[(int) (l)]==iS._iSis[(int) (i)].values[(int) (k)])
+											{
+												iS._iSis[(int) (i)].values[(int) (k)]=french[(int) (l)];
+											}
+										}
+									}
+								}
+								language.newlang=svlang;
+								talsaromain.initblockandcats(o);
+							}
+						}
+					}
+				}
+			}
+		}
+	}
+
+	public static int iS_load(GameObject o, ref iscratch._iS iS, string sin)
+	{
+		if(o)
+		{
+			talsaromain.initblockandcats(o);
+		}
+		changed++;
+		int r=0;
+		List<byte> b=new List<byte>();
+		for(int i = 0; i < sin.Length / 2; i++)
+		{
+			byte toto=Convert.ToByte(sin.Substring(i * 2, 2), 16);
+			b.Add(toto);
+		}
+		string sw="";
+		if(fread(ref sw,((int) (16)),((int) (1)),b,ref r)!=((int) (1)))
+		{
+			return((int) (-2));
+		}
+		if(sw!="ISCRATCH")
+		{
+			return((int) (-3));
+		}
+		uint v=((uint) (0));
+		if(fread(ref v,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+		{
+			return((int) (-4));
+		}
+		uint nv=((uint) (0));
+		uint ns=((uint) (0));
+		if(fread(ref nv,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+		{
+			return((int) (-5));
+		}
+		if(fread(ref ns,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+		{
+			return((int) (-6));
+		}
+		for(int i=((int) (0));i<nv;i++)
+		{
+			iscratch._iVi _iVi=new iscratch._iVi();
+			_iVi.name="";
+			if(readstring(b,ref r,ref _iVi.name)<((int) (0)))
+			{
+				return((int) (-7));
+			}
+			_iVi.svalue="";
+			_iVi.isnum=((int) (1));
+			_iVi.value=((double) (0));
+			iS._iVis.Add(_iVi);
+		}
+		for(uint i=((uint) (0));i<ns;i++)
+		{
+			iscratch._iSi s=new iscratch._iSi();
+			s.id=((uint) (0));
+			s.name="";
+			s.pcolor=((uint) (0));
+			s.fcolor=((uint) (0));
+			s.type=((int) (0));
+			s.cat=((int) (-1));
+			s.before=((int) (-1));
+			s.beforearea=((int) (0));
+			s.after=((int) (-1));
+			s.after2=((int) (-1));
+			s.after3=((int) (-1));
+			s.valueof=((int) (-1));
+			s.posvalueof=((int) (-1));
+			s.x=((int) (0));
+			s.y=((int) (0));
+			s.values=new List<string>();
+			s.valuesblock=new List<int>();
+			s.valueoflevel=((int) (-1));
+			s.enclosedlevel=((int) (-1));
+			s.cx=((uint) (0));
+			s.cy=((uint) (0));
+			s.area2x=((int) (0));
+			s.area2y=((int) (0));
+			s.area3x=((int) (0));
+			s.area3y=((int) (0));
+			s.dontdraw=((int) (0));
+			s.preview=((int) (0));
+			s.stat=((int) (0));
+			s.next=((int) (0));
+			s.time=((double) (0));
+			s.curtime=((double) (0));
+			s.pcvalues=new List<double>();
+			s.isnum=new List<int>();
+			s.pccvalues=new List<int>();
+			s.varindex=new List<int>();
+			s.obj=null;
+			s.cat=((int) (-1));
+			s.pcolor=((uint) (0));
+			s.fcolor=((uint) (0));
+			s.id=((uint) (0));
+			s.extradata=((int) (0));
+			s.extrastatus=((int) (0));
+			if(v<((int) (101)) && readstring(b,ref r,ref s.name)<((int) (0)))
+			{
+				return((int) (-8));
+			}
+			if(fread(ref s.id,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			{
+				return((int) (-9));
+			}
+
+			int isuser=((int) (1));
+			if(v>=((int) (102)))
+			{
+				if(s.id>=((int) (256*1024*1024)))
+				{
+					isuser=((int) (0));
+					if(readstring(b,ref r,ref s.name)<((int) (0)))
+					{
+						return((int) (-108));
+					}
+				}
+			}
+
+			if(v>=((int) (101)) && isuser==((int) (1)))
+			{
+				// get from internal list
+				int n=iscratch.iSis.Count;
+				int j;
+				for(j=((int) (0));j<n;j++)
+				{
+					if(iscratch.iSis[(int) (j)].id==s.id)
+					{
+						break;
+					}
+				}
+				if(j<n)
+				{
+					s.name=iscratch.iSis[(int) (j)].name;
+					s.pcolor=iscratch.iSis[(int) (j)].pcolor;
+					s.fcolor=iscratch.iSis[(int) (j)].fcolor;
+					s.type=iscratch.iSis[(int) (j)].type;
+					s.cat=iscratch.iSis[(int) (j)].cat;
+				}
+				else
+				{
+					postloadprocessrequired=((int) (10));
+				}
+			}
+			else
+			{
+				if(fread(ref s.pcolor,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				{
+					return((int) (-10));
+				}
+				if(fread(ref s.fcolor,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				{
+					return((int) (-11));
+				}
+				if(fread(ref s.type,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				{
+					return((int) (-12));
+				}
+				if(fread(ref s.cat,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				{
+					return((int) (-13));
+				}
+			}
+			if(fread(ref s.before,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			{
+				return((int) (-14));
+			}
+			if(fread(ref s.beforearea,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			{
+				return((int) (-15));
+			}
+			if(fread(ref s.after,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			{
+				return((int) (-16));
+			}
+			if(fread(ref s.after2,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			{
+				return((int) (-17));
+			}
+			if(fread(ref s.after3,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			{
+				return((int) (-18));
+			}
+			if(fread(ref s.valueof,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			{
+				return((int) (-19));
+			}
+			if(fread(ref s.posvalueof,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			{
+				return((int) (-20));
+			}
+			if(fread(ref s.x,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			{
+				return((int) (-21));
+			}
+			if(fread(ref s.y,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			{
+				return((int) (-22));
+			}
+			int nj=((int) (0));
+			if(fread(ref nj,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			{
+				return((int) (-23));
+			}
+			for(int j=((int) (0));j<nj;j++)
+			{
+				string val="";
+				if(readstring(b,ref r,ref val)<((int) (0)))
+				{
+					return((int) (-24));
+				}
+				s.values.Add(val);
+				int valueblock=((int) (0));
+				if(fread(ref valueblock,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				{
+					return((int) (-25));
+				}
+				s.valuesblock.Add(valueblock);
+			}
+
+			s.lastdebuginfos="";
+
+			iS._iSis.Add(s);
+		}
+		return((int) (0));
+	}
+
+	public void OnB(string T)
+	{
+		InputField i=uservalinput.GetComponentInChildren<InputField>();
+		i.ActivateInputField();
+		pleaseaddstring=T;
+		pleaseset=((int) (2));
+		clicked=((int) (1));
+	}
+	public void OnOver()
+	{
+		over=((int) (1));
+	}
+	public void OnEndOver()
+	{
+		over=((int) (0));
+	}
+
+	private static int maxline=((int) (4));
+
+	private static int howmanylines(string s)
+	{
+		int l=((int) (1));
+		int i;
+		do
+		{
+			i=s.IndexOf('\n');
+			if(i>=((int) (0)))
+			{
+				l++;
+				s=s.Substring(i+((int) (1)));
+			}
+		} while(i>=((int) (0)));
+		return l;
+	}
+
+	private static void supfirstline(ref string s)
+	{
+		int i=s.IndexOf('\n');
+		if(i>=((int) (0)))
+		{
+			s=s.Substring(i+((int) (1)));
+		}
+	}
+
+	public static void cout(string s)
+	{
+		if(!sconsole)
+		{
+			return;
+		}
+		sconsole.text+=s;
+
+		int l2=howmanylines(sconsole.text);
+		for(int i=maxline;i<l2;i++)
+		{
+			s=sconsole.text;
+			supfirstline(ref s);
+			sconsole.text=s;
+		}
+	}
+
+	private List<int> tobedeleted=new List<int>();
+
+	public void ondownpeditor()
+	{
+		onpeditor=((int) (1));
+	}
+
+	public void onuppeditor()
+	{
+		onpeditor=((int) (0));
+	}
+}
