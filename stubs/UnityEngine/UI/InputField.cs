@@ -1,0 +1,310 @@
+// Stand-in for Unity's UI InputField (UnityEngine.UI.InputField): Unity is not available here. It holds its text and
+// caret, types key events at the caret as Unity does (ProcessEvent, or the frame's key events while it is focused), and
+// shows its text in its textComponent.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    // typing, shared by InputField and TMP_InputField
+    internal static class InputEditing
+    {
+        internal enum Check { None, Digit, Integer, Decimal, Alphanumeric, Name, EmailAddress }
+        internal enum Result { None, Changed, Moved, Finish, Cancel }
+
+        internal static char validate(Check check, string text, int pos, char c)
+        {
+            switch (check)
+            {
+                case Check.Digit: return char.IsDigit(c) ? c : '\0';
+                case Check.Integer:
+                    if (char.IsDigit(c)) return pos == 0 && text.StartsWith("-") ? '\0' : c;
+                    return c == '-' && pos == 0 && !text.StartsWith("-") ? c : '\0';
+                case Check.Decimal:
+                    if (char.IsDigit(c)) return pos == 0 && text.StartsWith("-") ? '\0' : c;
+                    if (c == '-') return pos == 0 && !text.StartsWith("-") ? c : '\0';
+                    return (c == '.' || c == ',') && text.IndexOf('.') < 0 && text.IndexOf(',') < 0 ? c : '\0';
+                case Check.Alphanumeric: return char.IsLetterOrDigit(c) ? c : '\0';
+                case Check.Name: return char.IsLetter(c) || c == ' ' || c == '\'' || c == '-' ? c : '\0';
+                case Check.EmailAddress: return char.IsLetterOrDigit(c) || "@.!#$%&'*+-/=?^_`{|}~".IndexOf(c) >= 0 ? c : '\0';
+            }
+            return c;
+        }
+
+        // the text a setter stores: no newline in a single-line field, validated, cut to the limit
+        internal static string clean(string value, bool multiline, int limit, Func<string, int, char, char> validator)
+        {
+            value = (value ?? "").Replace("\0", "");
+            if (!multiline) value = value.Replace("\n", "").Replace("\t", "");
+            if (validator != null)
+            {
+                string r = "";
+                foreach (char c in value)
+                {
+                    if (limit > 0 && r.Length >= limit) break;
+                    char v = validator(r, r.Length, c);
+                    if (v != '\0') r += v;
+                }
+                return r;
+            }
+            return limit > 0 && value.Length > limit ? value.Substring(0, limit) : value;
+        }
+
+        static int linestart(string t, int p) { return p <= 0 ? 0 : t.LastIndexOf('\n', p - 1) + 1; }
+        static int lineend(string t, int p) { int i = t.IndexOf('\n', p); return i < 0 ? t.Length : i; }
+
+        // one key press at the caret (the selection runs from anchor to caret), as typing does
+        internal static Result key(Event e, ref string text, ref int caret, ref int anchor, bool multiline, bool newlineonreturn,
+            bool readOnly, int limit, Func<string, int, char, char> validator)
+        {
+            if (e == null || e.type != EventType.KeyDown) return Result.None;
+            text = text ?? "";
+            caret = Mathf.Clamp(caret, 0, text.Length);
+            anchor = Mathf.Clamp(anchor, 0, text.Length);
+            int a = Math.Min(caret, anchor), b = Math.Max(caret, anchor), c0 = caret;
+            bool shift = e.shift, ctrl = e.control || (e.modifiers & EventModifiers.Command) != 0;
+            int to = -1;
+            switch (e.keyCode)
+            {
+                case KeyCode.Backspace:
+                case KeyCode.Delete:
+                    if (readOnly) return Result.None;
+                    if (a == b)
+                    {
+                        if (e.keyCode == KeyCode.Backspace) { if (a == 0) return Result.None; a--; }
+                        else { if (b >= text.Length) return Result.None; b++; }
+                    }
+                    text = text.Remove(a, b - a);
+                    caret = anchor = a;
+                    return Result.Changed;
+                case KeyCode.LeftArrow: to = a != b && !shift ? a : Math.Max(0, caret - 1); break;
+                case KeyCode.RightArrow: to = a != b && !shift ? b : Math.Min(text.Length, caret + 1); break;
+                case KeyCode.Home: to = multiline && !ctrl ? linestart(text, caret) : 0; break;
+                case KeyCode.End: to = multiline && !ctrl ? lineend(text, caret) : text.Length; break;
+                case KeyCode.UpArrow:
+                case KeyCode.DownArrow:
+                    if (!multiline) { to = e.keyCode == KeyCode.UpArrow ? 0 : text.Length; break; }
+                    int start = linestart(text, caret), col = caret - start;
+                    if (e.keyCode == KeyCode.UpArrow) to = start == 0 ? 0 : Math.Min(linestart(text, start - 1) + col, start - 1);
+                    else { int end = lineend(text, caret); to = end >= text.Length ? text.Length : Math.Min(end + 1 + col, lineend(text, end + 1)); }
+                    break;
+                case KeyCode.A:
+                    if (ctrl) { anchor = 0; caret = text.Length; return Result.Moved; }
+                    break;
+                case KeyCode.Escape: return Result.Cancel;
+                case KeyCode.Return:
+                case KeyCode.KeypadEnter:
+                    if (!newlineonreturn) return Result.Finish;
+                    return insert('\n', ref text, ref caret, ref anchor, a, b, readOnly, limit, validator);
+            }
+            if (to >= 0)
+            {
+                caret = to;
+                if (!shift) anchor = to;
+                return caret != c0 || anchor != caret ? Result.Moved : Result.None;
+            }
+            char ch = e.character;
+            if (ch == '\0' || ch == 127 || ctrl) return Result.None;
+            if (ch == '\r' || ch == 3) ch = '\n';
+            if (!multiline && (ch == '\t' || ch == '\n')) return Result.None;
+            return insert(ch, ref text, ref caret, ref anchor, a, b, readOnly, limit, validator);
+        }
+
+        static Result insert(char ch, ref string text, ref int caret, ref int anchor, int a, int b, bool readOnly, int limit,
+            Func<string, int, char, char> validator)
+        {
+            if (readOnly) return Result.None;
+            string rest = text.Remove(a, b - a);
+            if (validator != null) ch = validator(rest, a, ch);
+            if (ch == '\0' || (limit > 0 && rest.Length >= limit)) return Result.None;
+            text = rest.Insert(a, ch.ToString());
+            caret = anchor = a + 1;
+            return Result.Changed;
+        }
+    }
+
+    public class InputField : Selectable, IUpdateSelectedHandler, IPointerClickHandler, ISubmitHandler
+    {
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum InputType { Standard, AutoCorrect, Password }
+        public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
+        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+
+        [SerializeField] protected Text m_TextComponent;
+        [SerializeField] protected Graphic m_Placeholder;
+        [SerializeField] ContentType m_ContentType;
+        [SerializeField] InputType m_InputType;
+        [SerializeField] char m_AsteriskChar = '*';
+        [SerializeField] LineType m_LineType;
+        [SerializeField] CharacterValidation m_CharacterValidation;
+        [SerializeField] int m_CharacterLimit;
+        [SerializeField] bool m_ReadOnly;
+        [SerializeField] bool m_ShouldActivateOnSelect = true;
+        [SerializeField] SubmitEvent m_OnSubmit = new SubmitEvent(), m_OnEndEdit = new SubmitEvent();
+        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+        [SerializeField] protected string m_Text = "";
+        [NonSerialized] OnValidateInput m_OnValidateInput;
+        [NonSerialized] int m_Caret, m_Anchor;
+        [NonSerialized] bool m_AllowInput, m_WasCanceled;
+        [NonSerialized] string m_OriginalText = "";
+
+        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
+        public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; } }
+        public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; enforce(); UpdateLabel(); } }
+        public InputType inputType { get { return m_InputType; } set { m_InputType = value; m_ContentType = ContentType.Custom; UpdateLabel(); } }
+        public LineType lineType { get { return m_LineType; } set { m_LineType = value; if (m_ContentType != ContentType.Standard && m_ContentType != ContentType.Autocorrected) m_ContentType = ContentType.Custom; } }
+        public CharacterValidation characterValidation { get { return m_CharacterValidation; } set { m_CharacterValidation = value; m_ContentType = ContentType.Custom; } }
+        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); SetText(m_Text, true); } }
+        public char asteriskChar { get { return m_AsteriskChar; } set { m_AsteriskChar = value; UpdateLabel(); } }
+        public bool readOnly { get { return m_ReadOnly; } set { m_ReadOnly = value; } }
+        public bool multiLine { get { return m_LineType != LineType.SingleLine; } }
+        public bool shouldActivateOnSelect { get { return m_ShouldActivateOnSelect; } set { m_ShouldActivateOnSelect = value; } }
+        public OnValidateInput onValidateInput { get { return m_OnValidateInput; } set { m_OnValidateInput = value; } }
+        public SubmitEvent onSubmit { get { return m_OnSubmit; } set { m_OnSubmit = value; } }
+        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
+        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public bool isFocused { get { return m_AllowInput; } }
+        public bool wasCanceled { get { return m_WasCanceled; } }
+
+        public string text { get { return m_Text; } set { SetText(value, true); } }
+        public void SetTextWithoutNotify(string input) { SetText(input, false); }
+        public int caretPosition { get { return m_Caret; } set { m_Caret = m_Anchor = clamp(value); } }
+        public int selectionAnchorPosition { get { return m_Anchor; } set { m_Anchor = clamp(value); } }
+        public int selectionFocusPosition { get { return m_Caret; } set { m_Caret = clamp(value); } }
+        int clamp(int p) { return Mathf.Clamp(p, 0, m_Text.Length); }
+
+        void enforce()
+        {
+            switch (m_ContentType)
+            {
+                case ContentType.Standard: m_InputType = InputType.Standard; m_CharacterValidation = CharacterValidation.None; return;
+                case ContentType.Autocorrected: m_InputType = InputType.AutoCorrect; m_CharacterValidation = CharacterValidation.None; return;
+                case ContentType.Custom: return;
+            }
+            m_LineType = LineType.SingleLine;
+            m_InputType = m_ContentType == ContentType.Password || m_ContentType == ContentType.Pin ? InputType.Password : InputType.Standard;
+            m_CharacterValidation = m_ContentType == ContentType.IntegerNumber || m_ContentType == ContentType.Pin ? CharacterValidation.Integer
+                : m_ContentType == ContentType.DecimalNumber ? CharacterValidation.Decimal
+                : m_ContentType == ContentType.Alphanumeric ? CharacterValidation.Alphanumeric
+                : m_ContentType == ContentType.Name ? CharacterValidation.Name
+                : m_ContentType == ContentType.EmailAddress ? CharacterValidation.EmailAddress : CharacterValidation.None;
+        }
+
+        Func<string, int, char, char> validator()
+        {
+            if (m_OnValidateInput != null) return (t, i, c) => m_OnValidateInput(t, i, c);
+            if (m_CharacterValidation == CharacterValidation.None) return null;
+            InputEditing.Check check = (InputEditing.Check)Enum.Parse(typeof(InputEditing.Check), m_CharacterValidation.ToString());
+            return (t, i, c) => InputEditing.validate(check, t, i, c);
+        }
+
+        void SetText(string value, bool sendCallback)
+        {
+            string v = InputEditing.clean(value, multiLine, m_CharacterLimit, validator());
+            if (v == m_Text) return;
+            m_Text = v;
+            m_Caret = clamp(m_Caret);
+            m_Anchor = clamp(m_Anchor);
+            if (sendCallback) m_OnValueChanged.Invoke(m_Text);
+            UpdateLabel();
+        }
+
+        void OnEnable() { if (m_Text == null) m_Text = ""; UpdateLabel(); }
+        void OnDisable() { DeactivateInputField(); }
+
+        public void ForceLabelUpdate() { UpdateLabel(); }
+        protected void UpdateLabel()
+        {
+            if (m_TextComponent != null)
+                m_TextComponent.text = m_InputType == InputType.Password ? new string(m_AsteriskChar, m_Text.Length) : m_Text;
+            if (m_Placeholder != null) m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
+        }
+
+        // focus: the field takes typing, with its text selected
+        public void ActivateInputField()
+        {
+            if (!IsActive() || !IsInteractable() || m_AllowInput) return;
+            EventSystem es = EventSystem.current;
+            if (es != null && es.currentSelectedGameObject != gameObject && !es.alreadySelecting) es.SetSelectedGameObject(gameObject);
+            m_AllowInput = true;
+            m_OriginalText = m_Text;
+            m_WasCanceled = false;
+            m_Anchor = 0;
+            m_Caret = m_Text.Length;
+            UpdateLabel();
+        }
+
+        public void DeactivateInputField()
+        {
+            if (!m_AllowInput) return;
+            m_AllowInput = false;
+            if (IsInteractable())
+            {
+                if (m_WasCanceled) text = m_OriginalText;
+                m_Caret = m_Anchor = 0;
+                m_OnEndEdit.Invoke(m_Text);
+            }
+            UpdateLabel();
+        }
+
+        public void ProcessEvent(Event e) { apply(e); }
+
+        // returns false once the key ended the edit
+        bool apply(Event e)
+        {
+            string t = m_Text;
+            int caret = m_Caret, anchor = m_Anchor;
+            var r = InputEditing.key(e, ref t, ref caret, ref anchor, multiLine, m_LineType == LineType.MultiLineNewline, m_ReadOnly, m_CharacterLimit, validator());
+            m_Caret = caret; m_Anchor = anchor;
+            switch (r)
+            {
+                case InputEditing.Result.Changed:
+                    m_Text = t;
+                    m_OnValueChanged.Invoke(m_Text);
+                    UpdateLabel();
+                    break;
+                case InputEditing.Result.Finish:
+                    m_OnSubmit.Invoke(m_Text);
+                    DeactivateInputField();
+                    return false;
+                case InputEditing.Result.Cancel:
+                    m_WasCanceled = true;
+                    DeactivateInputField();
+                    return false;
+            }
+            return true;
+        }
+
+        // while focused, the frame's key events type into the field
+        public virtual void OnUpdateSelected(BaseEventData eventData)
+        {
+            if (!m_AllowInput) return;
+            foreach (Event e in Event.queue.ToArray())
+                if (e.type == EventType.KeyDown && !apply(e)) break;
+            eventData.Use();
+        }
+
+        public override void OnSelect(BaseEventData eventData)
+        {
+            base.OnSelect(eventData);
+            if (m_ShouldActivateOnSelect) ActivateInputField();
+        }
+        public override void OnDeselect(BaseEventData eventData)
+        {
+            DeactivateInputField();
+            base.OnDeselect(eventData);
+        }
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left) ActivateInputField();
+        }
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            if (IsActive() && IsInteractable() && !m_AllowInput) ActivateInputField();
+        }
+    }
+}
