@@ -33,5 +33,17 @@ namespace Tests
         }
 
         public static GameObject Find(string path) { return Session.Find(path); }
+
+        // runs frames until DONE holds (a server's answer arrives over real, asynchronous HTTP)
+        public void Until(System.Func<bool> done)
+        {
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(clock.ElapsedMilliseconds < 10000, "no answer in 10 s");
+                session.Frames(1);
+                System.Threading.Thread.Sleep(1);
+            }
+        }
     }
 }
