@@ -7,6 +7,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using Color = UnityEngine.Color;
 
 public class iseditor : MonoBehaviour
 {

@@ -199,9 +199,9 @@ public class subsensorproximity : MonoBehaviour, IFunction
         {
             root = root.transform.parent.gameObject;
         }
-        foreach (props.prop prop in props)
+        for (int i = 0; i < props.Length; i++)
         {
-            prop.go = gameObject;
+            props[i].go = gameObject;
         }
         if (mbs)
         {

@@ -45,6 +45,20 @@ public class iscratch : MonoBehaviour
 		public const int loop = 8;  
 	}
 
+	// Mêmes types sous les noms de l'éditeur (iseditor) et du dessin (display)
+	public enum BLOCKTYPE { hat = bt.starter, action = bt.regular, valueint = bt.value, valueblock = bt.bvalue, evt = bt.If, statement = bt.ifelse, loop = bt.forever, comment = bt.loop }
+	public enum blocktypes { NAME = bt.starter, WHILE = bt.regular, IF = bt.value, SWITCH = bt.bvalue, INPUT = bt.If, INPUTBOX = bt.ifelse, FORFROMTO = bt.forever, FORRANGE = bt.loop }
+	public enum BLOCKISYPE { input = su.Value, inputblock = su.Bvalue }
+	public enum blockelemtypes { TXT = su.String, VALUELIST = su.String2, OPTIONS = su.Value, BLOCK = su.Bvalue }
+
+	// Identifiants des blocs de base (définitions dans language, _i 10001); VAR et au-delà: les variables
+	public const uint BEHAVIOR = 0x6000001, KEYR = 0x6000002, KEYW = 0x6000003;
+	public const uint TIMER = 0x7000001, REPEAT = 0x7000002, IF = 0x7000003, WHILE = 0x7000004, WAIT = 0x7000005, XVARS = 0x7000007;
+	public const uint PLUS = 0x8000002, MINUS = 0x8000003, MUL = 0x8000004, DIV = 0x8000005, BOOLLT = 0x8000006, BOOLEQ = 0x8000007, BOOLGT = 0x8000008;
+	public const uint BOOLAND = 0x8000009, BOOLOR = 0x800000a, BOOLNOT = 0x800000b, GENRANDOMINT = 0x800000c;
+	public const uint CONSOLEON = 0xfff0001, CONSOLEOFF = 0xfff0002, PRINT = 0xfff0003, COMMENT = 0xfff0004;
+	public const uint VAR = 0x10000000;
+
 	public struct _iSc
 	{
 		public uint id;

@@ -9,6 +9,7 @@ public class text3d : MonoBehaviour {
 	private string thetext;
 
 	bool textdirty;
+	bool uidirty;
 	public void show(bool show) {
 		TM.gameObject.SetActive (show);
 	}

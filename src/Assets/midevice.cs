@@ -1,0 +1,18 @@
+using UnityEngine;
+
+// Names a device built in the device editor (root object): its name (Python module, Scratch category), its id on
+// the server and its catalogue category; saved by lands.
+public class midevice: MonoBehaviour {
+
+	public string devicename;
+	public int deviceid;
+	public string catname;
+}
+
+// Classes imported by "using static" in the sub-part scripts; they hold nothing.
+public static class mdevice {
+}
+public static class mz80 {
+}
+public static class miscellaneoussupplies {
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine's audio (Unity is not available here): nothing is played.
+namespace UnityEngine
+{
+    public class AudioSource : Behaviour
+    {
+    }
+}
