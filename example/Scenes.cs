@@ -13,6 +13,8 @@ namespace Example
 
         public static void Register(string[] options)
         {
+            robot = "mbot";
+            program = blocks = null;
             for (int i = 0; i + 1 < options.Length; i += 2)
             {
                 switch (options[i])
@@ -24,6 +26,7 @@ namespace Example
                 }
             }
             SceneManager.Register(0, "start", StartScene);
+            SceneManager.Register(3, "simulation", Simulation);
         }
 
         // scene 0: the language choice and the start button (startwebgl)
