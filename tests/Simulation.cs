@@ -12,7 +12,9 @@ namespace Tests
         {
             string file = Path.GetTempFileName();
             File.WriteAllText(file, program);
-            return new Run("simulation", "--robot", "mbot", "--program", file);
+            Run run = new Run("simulation", "--robot", "mbot", "--program", file);
+            File.Delete(file);
+            return run;
         }
 
         static string Console() { return Run.Find("Canvas/Console").GetComponent<TMP_InputField>().text; }
