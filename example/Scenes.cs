@@ -28,6 +28,7 @@ namespace Example
             SceneManager.Register(0, "start", StartScene);
             SceneManager.Register(1, "login", LoginScene);
             SceneManager.Register(3, "simulation", Simulation);
+            SceneManager.Register(9, "rigs", Rigs);
         }
 
         // scene 0: the language choice and the start button (startwebgl)

@@ -10,6 +10,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using TMPro;
+using SixThreeZero.UI;
 
 namespace Example
 {
@@ -29,6 +30,8 @@ namespace Example
             commands["select"] = a => Select(Find(a[1]), int.Parse(a[2]));
             commands["toggle"] = a => Toggle(Find(a[1]), a[2] == "on");
             commands["slide"] = a => Slide(Find(a[1]), number(a[2]));
+            // the open colour picker: a colour chosen with OK, or Cancel
+            commands["color"] = a => { if (!(a[1] == "cancel" ? UI_ColorPicker.Cancel() : UI_ColorPicker.Pick(new Color32(byte.Parse(a[1]), byte.Parse(a[2]), byte.Parse(a[3]), 255)))) throw new InvalidOperationException("no colour picker open"); };
             commands["show"] = a => output.Write(Show(Find(a[1])));
         }
 

@@ -31,6 +31,7 @@ namespace Example
             Transform program = Build.Object("Program", editor.transform).transform;
             editor.progrunning = Build.Object("Running", program);
             editor.prognotrunning = Build.Object("NotRunning", program);
+            Props();
             switch (robot)
             {
                 case "mbot": Mbot(); break;

@@ -51,7 +51,7 @@ namespace Example
             b.rlinesensor = Build.Object("RightLine", w, typeof(RectTransform));
             b.llinesensor = Build.Object("LeftLine", w, typeof(RectTransform));
             b.anytime = Build.Object("Anytime", panel, typeof(RectTransform));
-            b.bodycolor = Build.Add<Image>("BodyColor", b.anytime.transform);
+            b.bodycolor = Build.Button("BodyColor", b.anytime.transform, null, b.setbodycolor).GetComponent<Image>();
             return o;
         }
 

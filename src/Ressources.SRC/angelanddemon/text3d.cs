@@ -6,7 +6,7 @@ public class text3d : MonoBehaviour {
 	public UnityEngine.UI.InputField IF;
 	private msystem M;
 
-	private string thetext;
+	private string thetext="";
 
 	bool textdirty;
 	bool uidirty;
@@ -27,7 +27,7 @@ public class text3d : MonoBehaviour {
 	}
 
 	public void OnColorChanged(Color32 col) {
-		TM.color = col;
+		TM.color = col; uidirty = true;
 		talsaromain.scenechanged = true;
 		talsaromain.pleaseenableinteract = true;
 	}
