@@ -9,8 +9,6 @@ namespace Tests
 {
     public class State
     {
-        static string Show(string path) { return Example.Session.Show(Run.Find(path)); }
-
         [Fact]
         public void S9_save_load_and_clone_carry_each_systems_state()
         {
@@ -45,13 +43,13 @@ namespace Tests
                 Assert.True(m.load(ref saved, ref pos));
                 Assert.Equal(end, pos);
             }
-            string shown = run.Do("frames 2", "show Mbot/Body", "show Mbot/Panel/Anytime/BodyColor", "show Strip", "show Sphere/Panel/Color", "show Label/Text", "show Label/Panel/Field");
-            Assert.Contains("color: RGBA(51, 102, 204, 255)", shown);
-            Assert.Contains("image: RGBA(51, 102, 204, 255)", shown);
-            Assert.DoesNotContain("RGBA(40, 50, 60, 255)", shown);
-            Assert.DoesNotContain("RGBA(70, 80, 90, 255)", shown);
-            Assert.Contains("textmesh:  RGBA(255, 255, 255, 255)", shown);
-            Assert.Contains("input: \n", shown);
+            run.Do("frames 2");
+            Assert.Contains("color: RGBA(51, 102, 204, 255)", run.Do("show Mbot/Body"));
+            Assert.Contains("image: RGBA(51, 102, 204, 255)", run.Do("show Mbot/Panel/Anytime/BodyColor"));
+            Assert.Contains("color: RGBA(255, 255, 255, 255)", run.Do("show Strip"));
+            Assert.Contains("image: RGBA(255, 255, 255, 255)", run.Do("show Sphere/Panel/Color"));
+            Assert.Contains("textmesh:  RGBA(255, 255, 255, 255)", run.Do("show Label/Text"));
+            Assert.Contains("input: \n", run.Do("show Label/Panel/Field"));
             Assert.Empty(PlayerLoop.exceptions);
         }
 
@@ -111,9 +109,9 @@ namespace Tests
             run.Do("color cancel", "frames 1");
             Assert.Contains(before, run.Do("show " + body));
             Assert.True(play.interactable);
-            string shown = run.Do("click " + button, "color 200 100 0", "frames 1", "show " + body, "show " + button);
-            Assert.Contains(shows + ": " + (shows == "textmesh" ? " " : "") + "RGBA(200, 100, 0, 255)", shown);
-            Assert.Contains("image: RGBA(200, 100, 0, 255)", shown);
+            run.Do("click " + button, "color 200 100 0", "frames 1");
+            Assert.Contains("RGBA(200, 100, 0, 255)", run.Do("show " + body));
+            Assert.Contains("image: RGBA(200, 100, 0, 255)", run.Do("show " + button));
             Assert.Null(UI_ColorPicker.current);
             Assert.True(play.interactable);
         }
