@@ -34,6 +34,7 @@ namespace Example
             switch (robot)
             {
                 case "mbot": Mbot(); break;
+                case "device": Device(); break;
                 default: throw new ArgumentException("unknown robot " + robot);
             }
         }

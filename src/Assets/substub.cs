@@ -445,7 +445,7 @@ public class substub : MonoBehaviour, IFunction {
                                                 }
                                             }
                                         }
-                                        f.transform.GetChild(k).transform.SetParent(wr.transform);
+                                        f.transform.GetChild(k).transform.SetParent(everytime.transform);
                                         f2.anchoredPosition = new Vector2(f2.anchoredPosition.x, f2.anchoredPosition.y + pos);
                                     }
 
