@@ -18,17 +18,17 @@ namespace Example
         {
             subbasicbody b = Part<subbasicbody>(name, parent, PrimitiveType.Cube, true);
             b.gameObject.AddComponent<midevice>().devicename = name;
-            b.GetComponent<misubdevice>().subdevicename = "";
             Transform w = Panel(b.gameObject, false);
             foreach (string image in new[] { "Manual", "Auto" }) Build.Add<Image>(image, w).gameObject.AddComponent<EventTrigger>();
             return b.gameObject;
         }
 
-        // a motorised wheel turning about its hinge; its settings stand in the hinge (subbasicwheel.initialize reads
-        // them): motor on, at most 360 degrees/s, torque 1
+        // a motorised wheel turning about its hinge; its settings (motor on, at most 360 degrees/s, torque 1) stand in
+        // the hinge too, where subbasicwheel.initialize reads them
         public static GameObject Wheel(string name, Transform parent)
         {
             subbasicwheel w = Part<subbasicwheel>(name, parent, PrimitiveType.Cylinder, true);
+            w.usemotor = true;
             w.transform.localRotation = Quaternion.Euler(0, 0, 90);
             w.transform.localScale = new Vector3(0.6f, 0.05f, 0.6f);
             HingeJoint h = w.gameObject.AddComponent<HingeJoint>();
