@@ -24,6 +24,7 @@ namespace Example
                 }
             }
             SceneManager.Register(0, "start", StartScene);
+            SceneManager.Register(8, "merger", MergerScene);
         }
 
         // scene 0: the language choice and the start button (startwebgl)

@@ -4,7 +4,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -30,6 +32,7 @@ namespace Example
             commands["toggle"] = a => Toggle(Find(a[1]), a[2] == "on");
             commands["slide"] = a => Slide(Find(a[1]), number(a[2]));
             commands["show"] = a => output.Write(Show(Find(a[1])));
+            commands["call"] = a => Call(Find(a[1]), a[2], a[3], a.Skip(4).ToArray());
         }
 
         // starts the program on a scene, by its name or index, as its first frame
@@ -44,7 +47,8 @@ namespace Example
         // runs one command; false when the user quits
         public bool Execute(string line)
         {
-            string[] a = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            // words; "words in quotes" make one (paths of names with spaces)
+            string[] a = Regex.Matches(line, "(?<!\\S)\"(?<q>[^\"]*)\"(?!\\S)|\\S+").Select(m => m.Groups["q"].Success ? m.Groups["q"].Value : m.Value).ToArray();
             if (a.Length == 0 || a[0].StartsWith("#")) return true;
             if (a[0] == "quit") return false;
             if (!commands.TryGetValue(a[0], out Action<string[]> command)) throw new ArgumentException("unknown command: " + a[0]);
@@ -77,6 +81,17 @@ namespace Example
                     if (t != null) return t.gameObject;
                 }
             throw new ArgumentException("no object at " + path);
+        }
+
+        // a public method of a component (by its class name), as an inspector button calls it, with its arguments; prints
+        // what it returns
+        void Call(GameObject g, string component, string method, string[] args)
+        {
+            Component c = g.GetComponents<Component>().First(x => x.GetType().Name == component);
+            MethodInfo m = c.GetType().GetMethods().First(x => x.Name == method && x.GetParameters().Length == args.Length);
+            object[] values = m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+            object r = m.Invoke(m.IsStatic ? null : c, BindingFlags.DoNotWrapExceptions, null, values, null);
+            if (m.ReturnType != typeof(void)) output.WriteLine(Convert.ToString(r, CultureInfo.InvariantCulture));
         }
 
         // a click as the event system gives it: pointer down, up and click on the object or its first parent
@@ -134,6 +149,9 @@ namespace Example
             line("active", g.activeInHierarchy);
             line("position", g.transform.position);
             line("rotation", g.transform.eulerAngles);
+            line("scale", g.transform.localScale);
+            if (g.transform.childCount > 0) line("children", string.Join(", ", g.transform.Cast<Transform>().Select(t => t.name)));
+            line("components", string.Join(", ", g.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name)));
             foreach (Component c in g.GetComponents<Component>())
             {
                 switch (c)
@@ -151,6 +169,13 @@ namespace Example
                     case Renderer r: if (r.sharedMaterial != null) line("color", (Color32)r.sharedMaterial.color); break;
                     case HingeJoint h: line("motor", h.useMotor + " " + h.motor.targetVelocity + " " + h.motor.force); break;
                     case TextMesh m: line("textmesh", m.text + " " + (Color32)m.color); break;
+                    case MeshFilter f: if (f.sharedMesh != null) line("mesh", f.sharedMesh.name + ", " + f.sharedMesh.vertexCount + " vertices, " + f.sharedMesh.triangles.Length / 3 + " triangles"); break;
+                    case LODGroup l: foreach (LOD lod in l.GetLODs()) line("lod", lod.screenRelativeTransitionHeight + ": " + string.Join(", ", lod.renderers.Select(r => r.name))); break;
+                    case AdvancedMergerToolkit.Merger m:
+                        foreach (AdvancedMergerToolkit.MergerLOD lod in m.lods ?? new List<AdvancedMergerToolkit.MergerLOD>())
+                            line("lod " + lod.lodLevel, lod.numberObjects + " objects, " + lod.numberVerticesInLod + " vertices, " + lod.numberFacesInLod + " faces");
+                        line("error", AdvancedMergerToolkit.Merger.ErrorMessage);
+                        break;
                 }
             }
             return b.ToString();

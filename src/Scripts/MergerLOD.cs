@@ -51,7 +51,7 @@ namespace AdvancedMergerToolkit
 
         public bool IsValid(Merger merger, bool displayDialogue = true)
         {
-            if (lodType == EMergerLodType.Regular)
+            if (lodType == EMergerLodType.GenerateMesh)
             {
                 if (materialsToIgnore != null)
                 {
@@ -131,20 +131,9 @@ namespace AdvancedMergerToolkit
 
             for (int i = 0; i < myObjs.Count; i++)
             {
-                Mesh mesh;
-
-                MeshFilter meshFilt = myObjs[i].gameObject.GetComponent<MeshFilter>();
-                if (meshFilt != null)
-                {
-                    mesh = meshFilt.sharedMesh;
-                }
-                else
-                {
-                    mesh = myObjs[i].gameObject.GetComponent<SkinnedMeshRenderer>().sharedMesh;
-                }
-
-                numberVerticesInLod += mesh.vertexCount;
-                numberFacesInLod += mesh.triangles.Length / 3;
+                //each object is one submesh of a renderer: count the vertices and faces of that submesh
+                numberVerticesInLod += myObjs[i].mesh.vertexCount;
+                numberFacesInLod += myObjs[i].mesh.triangles.Count / 3;
             }
         }
 

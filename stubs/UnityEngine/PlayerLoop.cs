@@ -404,6 +404,8 @@ namespace UnityEngine
                 foreach (var pair in map.ToArray())
                     if (pair.Key is Component c && !(c is Transform)) copyfields(c, (Object)pair.Value, map);
                 Hierarchy.add(clone);
+                // in world space, the clone starts at the original's world position and rotation
+                if (worldstays) clone.transform.SetPositionAndRotation(src.transform.position, src.transform.rotation);
                 if (parent != null) clone.transform.SetParent(parent, worldstays);
                 place?.Invoke(clone.transform);
             });

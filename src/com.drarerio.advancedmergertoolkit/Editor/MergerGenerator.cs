@@ -39,7 +39,7 @@ namespace AdvancedMergerToolkit
                 List<Vector3> gridPositions = new List<Vector3>();
                 List<Vector3> gridSizes = new List<Vector3>();
                 List<GameObject> availableObjects;
-                if (main.mergerGrid.gridType != EMergerGridType.None)
+                if (main.mergerGrid.gridType != EGridType.None)
                     availableObjects = main.mergerGrid.GetAvailableObjects(main, out gridPositions, out gridSizes);
                 else
                     availableObjects = main.GetAvailableObjects();
@@ -52,7 +52,7 @@ namespace AdvancedMergerToolkit
                 MergerFunctions.PrepareFolders(namingData);
                 MergerSavedData materialMergerData = GenerateMaterialMergerData(main, namingData, mergerLODs, availableObjects);
 
-                if (main.mergerGrid.gridType != EMergerGridType.None)
+                if (main.mergerGrid.gridType != EGridType.None)
                 {
                     List<List<GameObject>> gridObjects = main.mergerGrid.SplitIntoGrid_ByType(availableObjects, gridPositions, gridSizes);
 
@@ -321,7 +321,7 @@ namespace AdvancedMergerToolkit
                 GameObject lodObj = null;
                 switch (lods[i].lodType)
                 {
-                    case EMergerLodType.DefaultMerger:
+                    case EMergerLodType.GenerateMesh:
                         lodObj = GenerateLODLevel(parent.transform, main, namingData, i, lods[i], objs, materialMergerData);
                         break;
                     case EMergerLodType.SpecificObject:
@@ -330,7 +330,7 @@ namespace AdvancedMergerToolkit
                 }
                 if (lodObj != null)
                 {
-                    Renderer[] lodsRenderers = lodObj.GetComponentsInChildren<Renderer>();
+                    Renderer[] lodsRenderers = lodObj.GetComponentsInChildren<Renderer>(true);
                     lodMergerObjects[i] = new LOD(lods[i].lodPercentage / 100f, lodsRenderers);
                 }
 
@@ -415,7 +415,7 @@ namespace AdvancedMergerToolkit
             namingData.SetLodName(lodLevel);
             GameObject go = new GameObject(namingData.nameLod);
             go.transform.SetCleanParent(parentObject);
-            List<MergerObjectInfo> mergerObjs = lodObject.GetMergerObjects(objs, combineAll: true);
+            List<MergerObjectInfo> mergerObjs = lodObject.GetMergerObjects(objs, true, true);
 
             if (main.IsMergeMaterialsEnabled(lodLevel))
             {
@@ -499,7 +499,7 @@ namespace AdvancedMergerToolkit
                 customLodObj.transform.SetParent(go.transform);
 
             MergerFunctions.DestroyObjectDelegate destroyObjDelegate = MergerFunctions.GetDestroyObjectFunction();
-            LODGroup[] lodsToEdit = go.GetComponentsInChildren<LODGroup>();
+            LODGroup[] lodsToEdit = go.GetComponentsInChildren<LODGroup>(true);
 
             foreach (LODGroup lodGroup in lodsToEdit)
             {

@@ -30,8 +30,8 @@ namespace AdvancedMergerToolkit {
 			if (materials == null) {
 				materials = new List<Material> ();
 			}
-			if (objects == null) {
-				objects = new List<GameObject> ();
+			if (this.objects == null) {
+				this.objects = new List<GameObject> ();
 			}
 
 			List<GameObject> objects = new List<GameObject> ();
@@ -60,7 +60,7 @@ namespace AdvancedMergerToolkit {
 			materialMerger.specificMaterials = specificMaterials;
 			materialMerger.genericMaterial = genericMaterial;
 			materialMerger.mergeMaterial = true;
-			materialMerger.materialMergerType = EMergerMaterialType.Default;
+			materialMerger.materialMergerType = EMergerMaterialType.MergeMaterials;
 
 			MergerSavedData savedData = materialMerger.GenerateMaterialMergerData (objectInfo, namingData);
 			savedLinkedData = savedData.materialsLink;
