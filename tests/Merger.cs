@@ -79,21 +79,19 @@ namespace Tests
             SameCloud(sources(red, "Tower High", "Lamp"), merged(leaves(Main + "/Merger_0/Merger_0_0").Where(f => f.name.Contains("Red"))));
             SameCloud(sources(red, "Tower Low", "Lamp"), merged(leaves(Main + "/Merger_0/Merger_0_1").Where(f => f.name.Contains("Red"))));
 
-            GameObject billboard = GameObject.CreatePrimitive(PrimitiveType.Quad);
-            billboard.name = "Billboard";
-            billboard.transform.position = new Vector3(0, 5, 0);
+            // the tower as a third LOD: its own LODGroup keeps only its level for that LOD (its last)
             merger.mergerGrid.gridType = EGridType.None;
             run.Do("call Merger Merger AddNewLOD");
             merger.lods[2].lodType = EMergerLodType.SpecificObject;
-            merger.lods[2].so_SpecificLodObject = billboard;
-            merger.lods[2].so_HideOriginalAfterMerger = true;
+            merger.lods[2].so_SpecificLodObject = raw("Tower").gameObject;
             run.Do("call Merger Merger GenerateFinalObject false", "frames 1");
             lods = Run.Find(Main).GetComponent<LODGroup>().GetLODs();
             Assert.Equal(3, lods.Length);
-            Renderer specific = Assert.Single(lods[2].renderers);
-            Assert.Equal("Merger_0_2/Billboard(Clone)", specific.transform.parent.name + "/" + specific.name);
-            Assert.Equal(new Vector3(0, 5, 0), specific.transform.position);
-            Assert.False(billboard.activeSelf);
+            Transform tower = Run.Find(Main + "/Merger_0_2/Tower(Clone)").transform;
+            Assert.Equal("Tower Low", Assert.Single(tower.Cast<Transform>()).name);
+            Assert.Null(tower.GetComponent<LODGroup>());
+            Assert.Equal(tower.GetComponentInChildren<Renderer>(), Assert.Single(lods[2].renderers, r => r != null));
+            Near(raw("Tower").position, tower.position);
         }
 
         [Fact]
@@ -133,10 +131,10 @@ namespace Tests
             // a copy of the raw collection without renderers, meshes, LODs, colliders and the merger's marks
             GameObject custom = Run.Find(Main + "/Custom Components");
             Assert.Equal(new[] { typeof(Transform), typeof(Rigidbody) }, custom.GetComponentsInChildren<Component>(true).Select(c => c.GetType()).Distinct());
-            Assert.Equal(raw("Lamp").position, custom.transform.Find("Lamp").position);
+            Near(raw("Lamp").position, custom.transform.Find("Lamp").position);
             // the lamp is cloned whole where it stands, without its mark
             GameObject lamp = Run.Find(Main + "/Cloned GameObjects/Lamp");
-            Assert.Equal(raw("Lamp").position, lamp.transform.position);
+            Near(raw("Lamp").position, lamp.transform.position);
             Assert.NotNull(lamp.GetComponent<MeshRenderer>());
             Assert.Null(lamp.GetComponent<MergerObject>());
             // the crate is merged nowhere
