@@ -4,7 +4,7 @@ using UnityEngine;
 namespace AdvancedMergerToolkit {
 	public static class MeshFunctions
 	{
-		public const int UV_CHANNELS = 8;
+		private const int UV_CHANNELS = 8;
 
 		//one MeshData per submesh that has a material
 		public static List<MeshData> SplitSubMeshesIntoMeshes(Mesh mesh, Transform transform, Material[] materials, Renderer renderer) {
