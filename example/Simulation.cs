@@ -34,6 +34,9 @@ namespace Example
             switch (robot)
             {
                 case "mbot": Mbot(); break;
+                case "codey": Codey(); break;
+                case "dash": Dash(); break;
+                case "aandd": AngelDemon(); break;
                 default: throw new ArgumentException("unknown robot " + robot);
             }
         }

@@ -406,6 +406,7 @@ namespace UnityEngine
                 Hierarchy.add(clone);
                 if (parent != null) clone.transform.SetParent(parent, worldstays);
                 place?.Invoke(clone.transform);
+                PlayerLoop.refresh(clone);
             });
             if (original is Component oc) return (Object)map[oc];
             return clone;

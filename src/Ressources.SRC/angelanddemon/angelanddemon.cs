@@ -31,7 +31,7 @@ public class angelanddemon : MonoBehaviour, IFunction {
 
 	private string frblockdef =
 		"regular#2#e000008#Mot. droit {V:100}% et Mot. gauche {V:100}%#f06080#f0bfff\r\nregular#2#e000007#Tirer un projectile#f06080#f0bfff\r\nvalue#2#e000006#Distance à un ennemi en cm#f06080#f0bfff\r\nvalue#2#e000005#Distance à autre chose qu'un ennemi en cm#f06080#f0bfff";
-	private string frcatdef = "Angel and Daemon#2#ff6699";
+	private string frcatdef = "Anges et démons#2#ff6699";
 	private string[] pwordsfr = new string [] { 
 		"aandd",
 		"Bibilothèque pour angel and daemon",
@@ -209,7 +209,7 @@ public class angelanddemon : MonoBehaviour, IFunction {
 				if (ir < -100) {ir = -100;}
 				glm = ir;
 				grm = il;
-				driving.Drive (glm, grm);
+				driving.Drive (grm, glm);
 			}
 			break;
 			case "aandd_shoot":
@@ -328,7 +328,7 @@ public class angelanddemon : MonoBehaviour, IFunction {
 					driving.Drive ((int)((scrm.value-0.5f)*400.0f), (int)((sclm.value-0.5f)*400.0f));
 				}
 			} else {
-				driving.Drive (glm, grm);
+				driving.Drive (grm, glm);
 				if (M.monitoredios) {
 					sclm.enabled = true;
 					sclm.value =1.0f- (0.5f-((float)glm/200.0f));

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using KreliStudio;
 using PythonSharp.Expressions;
-using iscratch;
+using static iscratch;
 using AltSDK;
 
 public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
