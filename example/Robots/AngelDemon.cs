@@ -11,11 +11,9 @@ namespace Example
         static GameObject AngelDemon()
         {
             Box("Enemy", new Vector3(0, 0.5f, 1.6f), new Vector3(1, 1, 0.2f), 9);
-            GameObject o = Build.Object("AngelDemon");
-            Transform t = o.transform;
-            SystemParts(o, "Angel & Demon").monitoredios = true;
-            angelanddemon b = o.AddComponent<angelanddemon>();
-            b.driving = o.AddComponent<Driving>();
+            angelanddemon b = Robot<angelanddemon>("AngelDemon", "Angel & Demon");
+            Transform t = b.transform;
+            b.driving = t.gameObject.AddComponent<Driving>();
             b.driving.hjl = Wheel("LeftWheel", t, -0.5f);
             b.driving.hjr = Wheel("RightWheel", t, 0.5f);
             b.se = Part("EnemySensor", t, new Vector3(0, 0.5f, 0.5f)).AddComponent<Angelanddemonussensor>();
@@ -38,7 +36,7 @@ namespace Example
             b.textedistance = Build.Text("EnemyDistanceText", w, "");
             b.nedistance = Build.Slider("Distance", w, 0, 400, 400);
             b.textnedistance = Build.Text("DistanceText", w, "");
-            return o;
+            return t.gameObject;
         }
     }
 }

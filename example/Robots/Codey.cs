@@ -13,11 +13,9 @@ namespace Example
         {
             Box("Patch", new Vector3(0, 0.005f, 0.5f), new Vector3(0.4f, 0.01f, 0.4f), 0).AddComponent<MeshRenderer>().sharedMaterial =
                 new Material(Shader.Find("Standard")) { color = new Color32(255, 128, 0, 255) };
-            GameObject o = Build.Object("Codey");
-            Transform t = o.transform;
-            SystemParts(o, "Codey Rocky").monitoredios = true;
-            codeyrocky b = o.AddComponent<codeyrocky>();
-            b.val = o.AddComponent<values>();
+            codeyrocky b = Robot<codeyrocky>("Codey", "Codey Rocky");
+            Transform t = b.transform;
+            b.val = t.gameObject.AddComponent<values>();
             b.val.lwheel = Wheel("LeftWheel", t, -0.4f);
             b.val.rwheel = Wheel("RightWheel", t, 0.4f);
             b.psensor = Part("Sensor", t, new Vector3(0, 0.1f, 0.5f)).AddComponent<processsensor>();
@@ -40,7 +38,7 @@ namespace Example
             b.tg = Build.Text("GreenText", w, "");
             b.sb = Build.Slider("Blue", w, 0, 255, 0);
             b.tb = Build.Text("BlueText", w, "");
-            return o;
+            return t.gameObject;
         }
     }
 }

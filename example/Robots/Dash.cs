@@ -10,10 +10,8 @@ namespace Example
     {
         static GameObject Dash()
         {
-            GameObject o = Build.Object("Dash");
-            Transform t = o.transform;
-            SystemParts(o, "Dash").monitoredios = true;
-            dashanddot b = o.AddComponent<dashanddot>();
+            dashanddot b = Robot<dashanddot>("Dash", "Dash");
+            Transform t = b.transform;
             b.lwheel = Wheel("LeftWheel", t, -0.5f);
             b.rwheel = Wheel("RightWheel", t, 0.5f);
             b.sensor = Part("Sensor", t, new Vector3(0, 0.5f, 0.5f)).AddComponent<dashdotsensor>();
@@ -30,7 +28,7 @@ namespace Example
             b.th = Build.Text("HeadText", w, "");
             b.sce = Build.Add<Scrollbar>("Eye", w);
             b.te = Build.Text("EyeText", w, "");
-            return o;
+            return t.gameObject;
         }
     }
 }

@@ -10,10 +10,8 @@ namespace Example
     {
         static GameObject Mbot()
         {
-            GameObject o = Build.Object("Mbot");
-            Transform t = o.transform;
-            SystemParts(o, "mBot").monitoredios = true;
-            mbot b = o.AddComponent<mbot>();
+            mbot b = Robot<mbot>("Mbot", "mBot");
+            Transform t = b.transform;
             b.lwheel = Wheel("LeftWheel", t, -0.5f);
             b.rwheel = Wheel("RightWheel", t, 0.5f);
             b.us = Part("Ultrasonic", t, new Vector3(0, 0.5f, 0.5f)).AddComponent<mbotussensor>();
@@ -38,7 +36,15 @@ namespace Example
             b.llinesensor = Build.Object("LeftLine", w, typeof(RectTransform));
             b.anytime = Build.Object("Anytime", w.parent, typeof(RectTransform));
             b.bodycolor = Build.Add<Image>("BodyColor", b.anytime.transform);
-            return o;
+            return t.gameObject;
+        }
+
+        // a robot at the origin facing +z: its script on a system whose I/O panel is monitored
+        static T Robot<T>(string name, string displayname) where T : Component
+        {
+            GameObject o = Build.Object(name);
+            SystemParts(o, displayname).monitoredios = true;
+            return o.AddComponent<T>();
         }
 
         static GameObject Part(string name, Transform parent, Vector3 position, params System.Type[] components)
