@@ -35,6 +35,9 @@ namespace Example
             {
                 case "mbot": Mbot(); break;
                 case "device": Device(); break;
+                case "codey": Codey(); break;
+                case "dash": Dash(); break;
+                case "aandd": AngelDemon(); break;
                 default: throw new ArgumentException("unknown robot " + robot);
             }
         }

@@ -408,6 +408,7 @@ namespace UnityEngine
                 if (worldstays) clone.transform.SetPositionAndRotation(src.transform.position, src.transform.rotation);
                 if (parent != null) clone.transform.SetParent(parent, worldstays);
                 place?.Invoke(clone.transform);
+                PlayerLoop.refresh(clone);
             });
             if (original is Component oc) return (Object)map[oc];
             return clone;
