@@ -8,11 +8,13 @@ namespace Example
 {
     public static partial class Scenes
     {
-        // the run's options: --robot NAME, --program FILE, --blocks FILE
+        // the run's options: --robot NAME, --program FILE, --blocks FILE, --login password|code
         public static string robot = "mbot", program, blocks;
 
         public static void Register(string[] options)
         {
+            signedin = false;
+            loginby = "password";
             for (int i = 0; i + 1 < options.Length; i += 2)
             {
                 switch (options[i])
@@ -20,11 +22,14 @@ namespace Example
                     case "--robot": robot = options[i + 1]; break;
                     case "--program": program = options[i + 1]; break;
                     case "--blocks": blocks = options[i + 1]; break;
+                    case "--login": loginby = options[i + 1]; break;
                     default: throw new ArgumentException("unknown option " + options[i]);
                 }
             }
             SceneManager.Register(0, "start", StartScene);
             SceneManager.Register(1, "login", LoginScene);
+            SceneManager.Register(2, "menu", MenuScene);
+            SceneManager.Register(5, "setup", SetupScene);
         }
 
         // scene 0: the language choice and the start button (startwebgl)

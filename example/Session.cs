@@ -10,6 +10,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using TMPro;
+using XenStudio.UI;
+using SimpleFileBrowser;
 
 namespace Example
 {
@@ -30,6 +32,9 @@ namespace Example
             commands["toggle"] = a => Toggle(Find(a[1]), a[2] == "on");
             commands["slide"] = a => Slide(Find(a[1]), number(a[2]));
             commands["show"] = a => output.Write(Show(Find(a[1])));
+            // the button's text may have spaces: the longest run of words that names a button of an open box
+            commands["answer"] = a => Enumerable.Range(1, a.Length - 1).Reverse().First(k => EasyMessageBox.Answer(string.Join(" ", a, 1, k), a.Skip(k + 1).ToArray()));
+            commands["choose"] = a => FileBrowser.Choose(string.Join(" ", a.Skip(1)));
         }
 
         // starts the program on a scene, by its name or index, as its first frame
@@ -38,7 +43,7 @@ namespace Example
             Scenes.Register(options);
             if (int.TryParse(scene, out int index)) SceneManager.LoadScene(index);
             else SceneManager.LoadScene(scene);
-            Frames(1);
+            Execute("frames 1");
         }
 
         // runs one command; false when the user quits
@@ -48,7 +53,14 @@ namespace Example
             if (a.Length == 0 || a[0].StartsWith("#")) return true;
             if (a[0] == "quit") return false;
             if (!commands.TryGetValue(a[0], out Action<string[]> command)) throw new ArgumentException("unknown command: " + a[0]);
+            List<EasyMessageBox> boxes = EasyMessageBox.open.ToList();
+            FileBrowser dialog = FileBrowser.current;
             command(a);
+            // the boxes and the file dialog that it opened, as the user sees them
+            foreach (EasyMessageBox b in EasyMessageBox.open.Except(boxes))
+                output.Write("box: " + b.message + " [" + string.Join(" | ", b.buttons.Where(t => t != null).Concat(b.placeholders.Select(p => "<" + p + ">"))) + "]\n");
+            FileBrowser d = FileBrowser.current;
+            if (d != null && d != dialog) output.Write("files: " + d.title + (d.mode == 1 ? " [" + string.Join(" | ", FileBrowserHelpers.cloudfiles) + "]" : "") + "\n");
             return true;
         }
 
@@ -65,15 +77,17 @@ namespace Example
 
         static float number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-        // a GameObject path from a root of the scene, inactive objects included
+        // a GameObject path from a root of the scene, inactive objects included; a number N that names no child is the
+        // child at index N (the rows of a table)
         public static GameObject Find(string path)
         {
-            string[] parts = path.Split(new[] { '/' }, 2);
+            string[] parts = path.Split('/');
             foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
                 if (root.name == parts[0])
                 {
-                    if (parts.Length == 1) return root;
-                    Transform t = root.transform.Find(parts[1]);
+                    Transform t = root.transform;
+                    for (int i = 1; t != null && i < parts.Length; i++)
+                        t = t.Find(parts[i]) ?? (int.TryParse(parts[i], out int n) && n < t.childCount ? t.GetChild(n) : null);
                     if (t != null) return t.gameObject;
                 }
             throw new ArgumentException("no object at " + path);

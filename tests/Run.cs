@@ -20,6 +20,8 @@ namespace Tests
             Debug.echo = false;
             language.newlang = "fr";
             language.oldlang = "fr";
+            XenStudio.UI.EasyMessageBox.open.Clear();
+            SimpleFileBrowser.FileBrowser.reset();
             session = new Session(output) { pace = false };
             session.Start(scene, options);
         }

@@ -23,6 +23,14 @@ namespace Tests
             return server;
         }
 
+        // the server's table NAME holds these rows, id*field*... (test data written by hand into its data copy)
+        public static string[] Table(string name, params string[] rows)
+        {
+            string path = Path.Combine(Start().DataFolder, name + ".txt");
+            if (rows.Length > 0) File.WriteAllLines(path, rows);
+            return File.ReadAllLines(path);
+        }
+
         // the worktree's root, found upwards from the build output
         static string Root()
         {
