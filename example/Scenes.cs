@@ -13,6 +13,8 @@ namespace Example
 
         public static void Register(string[] options)
         {
+            robot = "mbot";
+            program = blocks = null;
             signedin = false;
             loginby = "password";
             for (int i = 0; i + 1 < options.Length; i += 2)
@@ -29,6 +31,7 @@ namespace Example
             SceneManager.Register(0, "start", StartScene);
             SceneManager.Register(1, "login", LoginScene);
             SceneManager.Register(2, "menu", MenuScene);
+            SceneManager.Register(3, "simulation", Simulation);
             SceneManager.Register(5, "setup", SetupScene);
         }
 
