@@ -33,6 +33,8 @@ namespace Example
             SceneManager.Register(2, "menu", MenuScene);
             SceneManager.Register(3, "simulation", Simulation);
             SceneManager.Register(5, "setup", SetupScene);
+            SceneManager.Register(6, "pupils", PupilsScene);
+            SceneManager.Register(7, "groups", GroupsScene);
         }
 
         // scene 0: the language choice and the start button (startwebgl)

@@ -1,7 +1,10 @@
 // The screens behind the licence check (menu, setup, pupils, groups), opened with the login statics of the server
 // stand-in's account, as example/ opens them.
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using SimpleFileBrowser;
 using XenStudio.UI;
@@ -18,6 +21,22 @@ namespace Tests
             return code;
         }
 
+        // runs frames until the table is filled again, after the box of the server's answer when one is awaited
+        static void Filled(Run run, bool box = false)
+        {
+            run.Until(() => (!box || EasyMessageBox.open.Count > 0) && !Run.Find("Canvas/Loading").activeSelf && !Run.Find("Canvas/Importing").activeSelf);
+        }
+
+        // the table's rows but the last (the new one) as the user sees them: the shown cells, not the buttons
+        static string[] Rows()
+        {
+            Transform rows = Run.Find("Canvas/Rows").transform;
+            string cell(Transform c) => c.GetComponent<Toggle>() ? (c.GetComponent<Toggle>().isOn ? "on" : "off") : c.GetComponent<InputField>().text;
+            return Enumerable.Range(0, rows.childCount - 1).Select(rows.GetChild)
+                .Select(r => string.Join(" | ", Enumerable.Range(0, r.childCount).Select(r.GetChild).Where(c => c.gameObject.activeSelf && !c.GetComponent<buts>()).Select(cell)))
+                .Where(r => r.Length > 0).ToArray();
+        }
+
         [Fact]
         public void N3_the_menu_shows_the_licence_line_and_keeps_the_device_editor_for_Premium()
         {
@@ -32,8 +51,8 @@ namespace Tests
         [Fact]
         public void N3_after_a_connection_code_login_the_pupil_signs_in_with_the_rights_of_the_group()
         {
-            StandIn.Table("pupils", "4*1*grp:ann*pw");
-            StandIn.Table("groups", "3*1*grp*maze*1*0");
+            StandIn.Write("pupils", "4*1*grp:ann*pw");
+            StandIn.Write("groups", "3*1*grp*maze*1*0");
             Run run = new Run("menu", "--login", "code");
             Assert.Equal(new[] { "Nom d'utilisateur", "Mot de passe" }, EasyMessageBox.open.Single().placeholders);
             Assert.False(Run.Find("Canvas/SceneEditor").activeSelf);
@@ -74,7 +93,7 @@ namespace Tests
         [Fact]
         public void N4_behind_the_Premium_gate_share_out_gives_the_code_of_the_chosen_scene()
         {
-            StandIn.Table("scenes", "7*1*Maze one*2026-01-05 10:00:00", "8*1*abc*2026-01-05 10:00:00", "9*2*Other*2026-01-05 10:00:00");
+            StandIn.Write("scenes", "7*1*Maze one*2026-01-05 10:00:00", "8*1*abc*2026-01-05 10:00:00", "9*2*Other*2026-01-05 10:00:00");
             Run run = new Run("setup");
             login.talsarouserstatus = "2";   // as the login of a Premium account leaves it
             run.Do("click Canvas/ShareOut");
@@ -91,12 +110,117 @@ namespace Tests
         [InlineData("99", "L'import a échoué", 1)]
         public void N4_share_in_imports_the_scene_of_a_code(string scene, string message, int copies)
         {
-            StandIn.Table("scenes", "7*1*Maze one*2026-01-05 10:00:00");
+            StandIn.Write("scenes", "7*1*Maze one*2026-01-05 10:00:00");
             Run run = new Run("setup");
             run.Do("click Canvas/ShareIn", "answer OK " + Code(scene));
             run.Until(() => EasyMessageBox.open.Count > 0);
             Assert.Equal(message, EasyMessageBox.open[0].message);
-            Assert.Equal(copies, StandIn.Table("scenes").Count(r => r.Contains("*1*Maze one*")));
+            Assert.Equal(copies, StandIn.Read("scenes").Count(r => r.Contains("*1*Maze one*")));
+        }
+    
+        [Fact]
+        public void N5_the_pupils_table_lists_the_pupils_with_their_challenge_progress_and_filters_them()
+        {
+            StandIn.Write("pupils", "2*1*ann*pw1", "3*1*bob*pw2", "4*9*zoe*pw9");
+            StandIn.Write("progress", "2*7*Maze one*2026-01-05 10:00:00*3*2");
+            Run run = new Run("pupils");
+            Filled(run);
+            Assert.Equal(new[] { "ann | pw1", "Maze one | 05/01/2026 10:00:00 | 3 | 2", "bob | pw2" }, Rows());
+            run.Do("type Canvas/Filter bo", "click Canvas/Refresh");
+            Filled(run);
+            Assert.Equal(new[] { "bob | pw2" }, Rows());
+        }
+
+        [Fact]
+        public void N5_adding_editing_deleting_one_and_deleting_all_change_the_servers_pupils()
+        {
+            StandIn.Write("pupils", "2*1*ann*pw1", "4*9*zoe*pw9");
+            StandIn.Write("progress");
+            Run run = new Run("pupils");
+            Filled(run);
+            run.Do("type Canvas/Rows/1/0 bob", "type Canvas/Rows/1/1 pw2", "click Canvas/Rows/1/6/Val");
+            Filled(run, true);
+            Assert.Equal(new[] { "2*1*ann*pw1", "4*9*zoe*pw9", "5*1*bob*pw2" }, StandIn.Read("pupils"));
+            run.Do("answer OK", "type Canvas/Rows/0/1 pw3", "click Canvas/Rows/0/6/Val");
+            Filled(run, true);
+            Assert.Equal(new[] { "2*1*ann*pw3", "4*9*zoe*pw9", "5*1*bob*pw2" }, StandIn.Read("pupils"));
+            run.Do("answer OK", "click Canvas/Rows/0/6/Del", "answer Oui");
+            Filled(run, true);
+            Assert.Equal(new[] { "4*9*zoe*pw9", "5*1*bob*pw2" }, StandIn.Read("pupils"));
+            Assert.Equal(new[] { "bob | pw2" }, Rows());
+            run.Do("answer OK", "click Canvas/DeleteAll", "answer Oui");
+            Filled(run, true);
+            Assert.Equal(new[] { "4*9*zoe*pw9" }, StandIn.Read("pupils"));
+            Assert.Empty(Rows());
+        }
+
+        [Theory]
+        [InlineData("ann", "Ce nom existe déjà")]
+        [InlineData("a^b", "Echec : *NOK")]   // a name that the server's answers cannot carry
+        public void N5_a_refused_pupil_is_not_added_and_the_box_says_why(string name, string message)
+        {
+            StandIn.Write("pupils", "2*1*ann*pw1");
+            StandIn.Write("progress");
+            Run run = new Run("pupils");
+            Filled(run);
+            run.Do("type Canvas/Rows/1/0 " + name, "type Canvas/Rows/1/1 pw2", "click Canvas/Rows/1/6/Val");
+            Filled(run, true);
+            Assert.Equal(message, EasyMessageBox.open.Single().message);
+            Assert.Equal(new[] { "2*1*ann*pw1" }, StandIn.Read("pupils"));
+        }
+
+        [Fact]
+        public void N5_export_writes_the_pupils_as_a_CSV_and_import_adds_the_pupils_of_one()
+        {
+            StandIn.Write("pupils", "2*1*ann*pw1");
+            StandIn.Write("progress", "2*7*Maze one*2026-01-05 10:00:00*3*2");
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
+            Run run = new Run("pupils");
+            Filled(run);
+            run.Do("click Canvas/Export", "choose " + file);
+            Assert.Equal(new[] { "ann;pw1" }, File.ReadAllLines(file));
+            File.WriteAllLines(file, new[] { "\"bob\";\"pw2\"", "carl,pw3", "dan" });
+            run.Do("click Canvas/Import", "choose " + file, "frames 1");
+            Filled(run);
+            File.Delete(file);
+            string[] pupils = StandIn.Read("pupils");
+            Assert.Equal(new[] { "2*1*ann*pw1", "3*1*bob*pw2", "4*1*carl*pw3" }, pupils.Take(3));
+            Assert.Matches(@"^5\*1\*dan\*[0-9]{8}$", pupils[3]);
+            Assert.Equal(new[] { "ann", "Maze one", "bob", "carl", "dan" }, Rows().Select(r => r.Split(" | ")[0]));
+        }
+
+        [Fact]
+        public void N6_the_groups_table_lists_adds_edits_and_deletes_groups()
+        {
+            StandIn.Write("groups", "3*1*grp*maze*1*0", "5*9*other*x*0*0");
+            Run run = new Run("groups");
+            Filled(run);
+            Assert.Equal(new[] { "grp | maze | on | off" }, Rows());
+            run.Do("type Canvas/Rows/1/0 grpb", "type Canvas/Rows/1/1 maze two", "toggle Canvas/Rows/1/3 on", "click Canvas/Rows/1/4/Val");
+            Filled(run, true);
+            Assert.Equal(new[] { "3*1*grp*maze*1*0", "5*9*other*x*0*0", "6*1*grpb*maze two*0*1" }, StandIn.Read("groups"));
+            run.Do("answer OK", "toggle Canvas/Rows/0/2 off", "click Canvas/Rows/0/4/Val");
+            Filled(run, true);
+            Assert.Equal("3*1*grp*maze*0*0", StandIn.Read("groups")[0]);
+            run.Do("answer OK", "click Canvas/Rows/1/4/Del", "answer Oui");
+            Filled(run, true);
+            Assert.Equal(new[] { "3*1*grp*maze*0*0", "5*9*other*x*0*0" }, StandIn.Read("groups"));
+            Assert.Equal(new[] { "grp | maze | off | off" }, Rows());
+        }
+
+        [Fact]
+        public void N6_import_adds_the_groups_of_a_CSV()
+        {
+            StandIn.Write("groups", "3*1*grp*maze*1*0");
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllLines(file, new[] { "grpb;maze two", "\"grpc\",maze" });
+            Run run = new Run("groups");
+            Filled(run);
+            run.Do("click Canvas/Import", "choose " + file, "frames 1");
+            Filled(run);
+            File.Delete(file);
+            Assert.Equal(new[] { "3*1*grp*maze*1*0", "4*1*grpb*maze two*0*0", "5*1*grpc*maze*0*0" }, StandIn.Read("groups"));
+            Assert.Equal(new[] { "grp | maze | on | off", "grpb | maze two | off | off", "grpc | maze | off | off" }, Rows());
         }
     }
 }

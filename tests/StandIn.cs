@@ -23,12 +23,15 @@ namespace Tests
             return server;
         }
 
-        // the server's table NAME holds these rows, id*field*... (test data written by hand into its data copy)
-        public static string[] Table(string name, params string[] rows)
+        // the rows id*field*... of a table of the server's data copy: test data written by hand, and what the server wrote
+        public static void Write(string table, params string[] rows)
         {
-            string path = Path.Combine(Start().DataFolder, name + ".txt");
-            if (rows.Length > 0) File.WriteAllLines(path, rows);
-            return File.ReadAllLines(path);
+            File.WriteAllLines(Path.Combine(Start().DataFolder, table + ".txt"), rows);
+        }
+
+        public static string[] Read(string table)
+        {
+            return Array.FindAll(File.ReadAllLines(Path.Combine(Start().DataFolder, table + ".txt")), l => !l.StartsWith("#"));
         }
 
         // the worktree's root, found upwards from the build output

@@ -222,9 +222,10 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
         public Component GetComponentInChildren(Type t) { return GetComponentInChildren(t, false); }
+        // as Unity documents it: the object itself is searched whether active or not, its children when active
         public Component GetComponentInChildren(Type t, bool includeInactive)
         {
-            return GetComponentsInChildren(t, includeInactive).FirstOrDefault();
+            return GetComponent(t) ?? GetComponentsInChildren(t, includeInactive).FirstOrDefault();
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }

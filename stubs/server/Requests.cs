@@ -138,15 +138,24 @@ namespace TalsaroStandIn
             return Answer.Text(g == null ? Fail : "*OKI$" + g[3] + "$" + g[4] + "$" + g[5]);
         }
 
-        // T*OWNERID, 5*OWNERID*FILTER (mainscript.cs:960, 976) -> *OKI* + rows ID^NAME^PASSWORD^ID^^^ joined by '§'.
+        // T*OWNERID, 5*OWNERID*FILTER (mainscript.cs:960, 976) -> *OKI* + rows ID^NAME^PASSWORD^ID^^^ joined by '§', each
+        // pupil's row followed by its challenge rows ^^SCENEID^CHALLENGE^LASTTRY^TRIES^LEVEL (mainscript.cs:360-387).
         Answer PupilList(string owner, string filter)
         {
             List<string> rows = new List<string>();
+            Table progress = Open("progress");
             foreach (string[] p in Open("pupils").Rows)
             {
                 if (p[1] == owner && p[2].IndexOf(filter, System.StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     rows.Add(p[0] + "^" + p[2] + "^" + p[3] + "^" + p[0] + "^^^");
+                    foreach (string[] c in progress.Rows)
+                    {
+                        if (c[0] == p[0])
+                        {
+                            rows.Add("^^" + string.Join("^", c, 1, 5));
+                        }
+                    }
                 }
             }
             return Answer.Text("*OKI*" + string.Join("§", rows));

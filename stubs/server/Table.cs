@@ -16,6 +16,7 @@ namespace TalsaroStandIn
             { "groups", "id*ownerid*name*scenes*sceneeditor*deviceeditor" },
             { "devices", "id*ownerid*name*category*date" },
             { "scenes", "id*ownerid*name*date" },
+            { "progress", "pupilid*sceneid*challenge*lasttry*tries*level" },
         };
 
         readonly string path;

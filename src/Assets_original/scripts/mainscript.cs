@@ -1267,7 +1267,7 @@ public class mainscript : MonoBehaviour
             {
                 string name = mainscript.GOS[i, 0].GetComponent<InputField>().text;
                 string password = mainscript.GOS[i, 1].GetComponent<InputField>().text;
-                lines.Add(name + ";" + password);
+                if (name.Length > 0) lines.Add(name + ";" + password);
             }
         }
         try

@@ -247,6 +247,13 @@ public class mainscriptgrps : MonoBehaviour
             refresh();
             return;
         }
+        if (addids != null && addids.Count > 0 && addpasswords.Count > 0 && addinprogress == 0)
+        {
+            addinprogress = 1;
+            Immporting.gameObject.SetActive(true);
+            Immporting.text = addids[0];
+            addgrp(addids[0], addpasswords[0], false, false);
+        }
         if (pleasefill > 0)
         {
             pleasefill--;
