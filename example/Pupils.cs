@@ -13,17 +13,7 @@ namespace Example
             mainscript s = main.AddComponent<mainscript>();
             s.xyz = main.AddComponent<xyz>();
             SignedIn(s.xyz);
-            Table t = new Table(canvas);
-            s.subuserscode = t.code;
-            s.content = t.content;
-            s.colcontent = t.columns;
-            s.colnamemodel = t.title;
-            s.linemodel = t.line;
-            s.ifmodel = t.cell;
-            s.buttonsemodel = t.buttons;
-            s.buttonsemodel2 = t.open;
-            s.loading = t.loading;
-            s.Immporting = t.importing;
+            new Table(canvas).Wire(s);
             s.filter = Build.Input("Filter", canvas, "Filtre");
             Build.Button("Refresh", canvas, "Filtre", s.refresh);
             Build.Button("Import", canvas, "Importer", s.onimport);
@@ -59,6 +49,14 @@ namespace Example
                 loading = Panel("Loading", canvas, "Chargement en cours...", null, null);
                 importing = Build.Text("Importing", canvas, "");
                 importing.gameObject.SetActive(false);
+            }
+
+            // the screen's fields of the same names in both screens (the groups' one alone has a toggle model)
+            public void Wire(MonoBehaviour s)
+            {
+                string[] fields = { "subuserscode", "colcontent", "content", "colnamemodel", "linemodel", "ifmodel", "togglemodel", "buttonsemodel", "buttonsemodel2", "loading", "Immporting" };
+                object[] values = { code, columns, content, title, line, cell, toggle, buttons, open, loading, importing };
+                for (int i = 0; i < fields.Length; i++) s.GetType().GetField(fields[i])?.SetValue(s, values[i]);
             }
 
             // validate (or open) and delete; a button's label is its own graphic, as the screens relabel a hidden one
