@@ -8,13 +8,15 @@ namespace Example
 {
     public static partial class Scenes
     {
-        // the run's options: --robot NAME, --program FILE, --blocks FILE
+        // the run's options: --robot NAME, --program FILE, --blocks FILE, --login password|code
         public static string robot = "mbot", program, blocks;
 
         public static void Register(string[] options)
         {
             robot = "mbot";
             program = blocks = null;
+            signedin = false;
+            loginby = "password";
             for (int i = 0; i + 1 < options.Length; i += 2)
             {
                 switch (options[i])
@@ -22,13 +24,18 @@ namespace Example
                     case "--robot": robot = options[i + 1]; break;
                     case "--program": program = options[i + 1]; break;
                     case "--blocks": blocks = options[i + 1]; break;
+                    case "--login": loginby = options[i + 1]; break;
                     default: throw new ArgumentException("unknown option " + options[i]);
                 }
             }
             SceneManager.Register(0, "start", StartScene);
             SceneManager.Register(1, "login", LoginScene);
+            SceneManager.Register(2, "menu", MenuScene);
             SceneManager.Register(3, "simulation", Simulation);
             SceneManager.Register(8, "merger", MergerScene);
+            SceneManager.Register(5, "setup", SetupScene);
+            SceneManager.Register(6, "pupils", PupilsScene);
+            SceneManager.Register(7, "groups", GroupsScene);
         }
 
         // scene 0: the language choice and the start button (startwebgl)
