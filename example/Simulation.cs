@@ -14,7 +14,7 @@ namespace Example
         static void Simulation()
         {
             Build.Object("Main Camera", null, typeof(Camera)).tag = "MainCamera";
-            Box("Floor", new Vector3(0, -0.05f, 0), new Vector3(20, 0.1f, 20), 0);
+            Box("floor", new Vector3(0, -0.05f, 0), new Vector3(20, 0.1f, 20), 0);
             Box("Obstacle", new Vector3(0, 0.5f, 3), Vector3.one, 0);
             Box("Line", new Vector3(0.2f, 0.005f, 0.5f), new Vector3(0.2f, 0.01f, 10), 8);
             Transform canvas = Build.Canvas().transform;
@@ -34,6 +34,8 @@ namespace Example
             switch (robot)
             {
                 case "mbot": Mbot(); break;
+                case "tello": Tello(); break;
+                case "manager": Manager(); break;
                 default: throw new ArgumentException("unknown robot " + robot);
             }
         }

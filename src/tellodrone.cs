@@ -324,7 +324,12 @@ public class tellodrone: MonoBehaviour, PythonSharp.Language.IFunction
 			  int m=piS._iSis[count].pccvalues[7];
 			  
 	    					DM.navigatetomp(m,x/10f,y/10f,z/10f);
-    
+        if(next!=-1) tobeactivated=next;
+               si=piS._iSis[count];
+            
+            INTER.setstat(ref si.stat,(byte)DETAIL.ACTIVE);
+
+            piS._iSis[count]=si;
 	                          break;
 	}
     }

@@ -7,17 +7,17 @@ namespace Tests
 {
     public class Simulation
     {
-        // the simulation scene with the mBot holding the program
-        static Run Start(string program)
+        // the simulation scene with the robot (the mBot by default) holding the program
+        internal static Run Start(string program, string robot = "mbot")
         {
             string file = Path.GetTempFileName();
             File.WriteAllText(file, program);
-            Run run = new Run("simulation", "--robot", "mbot", "--program", file);
+            Run run = new Run("simulation", "--robot", robot, "--program", file);
             File.Delete(file);
             return run;
         }
 
-        static string Console() { return Run.Find("Canvas/Console").GetComponent<TMP_InputField>().text; }
+        internal static string Console() { return Run.Find("Canvas/Console").GetComponent<TMP_InputField>().text; }
 
         [Fact]
         public void S1_a_python_program_drives_the_mbot_and_reads_its_sensors()

@@ -3,5 +3,8 @@ namespace UnityEngine
 {
     public class AudioSource : Behaviour
     {
+        public float pitch { get; set; } = 1f;
+        public void Play() { }
+        public void Stop() { }
     }
 }
