@@ -17,11 +17,13 @@ namespace Example
             Rigidbody r = o.AddComponent<Rigidbody>();
             // the rotors' lift at rest (dronemanage's equilibrium force, 4 x 1.2017) bears its weight
             r.mass = 4 * 1.2017f / 9.81f;
+            // it stays level (the visible body tilts); dronemanage frees it when it crashes
             r.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ;
             SystemParts(o, "Tello");
             dronemanage d = o.AddComponent<dronemanage>();
             d.audios = o.AddComponent<AudioSource>();
-            d.subdrone = Part("Body", t, Vector3.zero);
+            // the body tilts with the moves; its material "body" takes the colour picked (tellodrone)
+            d.subdrone = Shape("Body", t, Vector3.zero, "body", Color.white).gameObject;
             d.power = new float[4];
             d.motors = new drone[4];
             d.h = new GameObject[4];
