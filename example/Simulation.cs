@@ -34,6 +34,7 @@ namespace Example
             switch (robot)
             {
                 case "mbot": Mbot(); break;
+                case "device": Device(); break;
                 case "tello": Tello(); break;
                 case "manager": Manager(); break;
                 default: throw new ArgumentException("unknown robot " + robot);
