@@ -2,8 +2,8 @@
 // messages on the console when a step ends, when all are done and when the challenge is lost.
 public static class challengehandle
 {
-    public static bool[] done = new bool[0];
-    public static bool lost;
+    static bool[] done = new bool[0];
+    static bool lost;
 
     public static void initialize(int steps)
     {
