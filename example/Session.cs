@@ -4,13 +4,17 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using TMPro;
 using SixThreeZero.UI;
+using XenStudio.UI;
+using SimpleFileBrowser;
 
 namespace Example
 {
@@ -33,6 +37,10 @@ namespace Example
             // the open colour picker: a colour chosen with OK, or Cancel
             commands["color"] = a => { if (!(a[1] == "cancel" ? UI_ColorPicker.Cancel() : UI_ColorPicker.Pick(new Color32(byte.Parse(a[1]), byte.Parse(a[2]), byte.Parse(a[3]), 255)))) throw new InvalidOperationException("no colour picker open"); };
             commands["show"] = a => output.Write(Show(Find(a[1])));
+            commands["call"] = a => Call(Find(a[1]), a[2], a[3], a.Skip(4).ToArray());
+            // the button's text may have spaces: the longest run of words that names a button of an open box
+            commands["answer"] = a => Enumerable.Range(1, a.Length - 1).Reverse().First(k => EasyMessageBox.Answer(string.Join(" ", a, 1, k), a.Skip(k + 1).ToArray()));
+            commands["choose"] = a => FileBrowser.Choose(string.Join(" ", a.Skip(1)));
         }
 
         // starts the program on a scene, by its name or index, as its first frame
@@ -41,17 +49,25 @@ namespace Example
             Scenes.Register(options);
             if (int.TryParse(scene, out int index)) SceneManager.LoadScene(index);
             else SceneManager.LoadScene(scene);
-            Frames(1);
+            Execute("frames 1");
         }
 
         // runs one command; false when the user quits
         public bool Execute(string line)
         {
-            string[] a = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            // words; "words in quotes" make one (paths of names with spaces)
+            string[] a = Regex.Matches(line, "(?<!\\S)\"(?<q>[^\"]*)\"(?!\\S)|\\S+").Select(m => m.Groups["q"].Success ? m.Groups["q"].Value : m.Value).ToArray();
             if (a.Length == 0 || a[0].StartsWith("#")) return true;
             if (a[0] == "quit") return false;
             if (!commands.TryGetValue(a[0], out Action<string[]> command)) throw new ArgumentException("unknown command: " + a[0]);
+            List<EasyMessageBox> boxes = EasyMessageBox.open.ToList();
+            FileBrowser dialog = FileBrowser.current;
             command(a);
+            // the boxes and the file dialog that it opened, as the user sees them
+            foreach (EasyMessageBox b in EasyMessageBox.open.Except(boxes))
+                output.Write("box: " + b.message + " [" + string.Join(" | ", b.buttons.Where(t => t != null).Concat(b.placeholders.Select(p => "<" + p + ">"))) + "]\n");
+            FileBrowser d = FileBrowser.current;
+            if (d != null && d != dialog) output.Write("files: " + d.title + (d.mode == 1 ? " [" + string.Join(" | ", FileBrowserHelpers.cloudfiles) + "]" : "") + "\n");
             return true;
         }
 
@@ -68,18 +84,31 @@ namespace Example
 
         static float number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-        // a GameObject path from a root of the scene, inactive objects included
+        // a GameObject path from a root of the scene, inactive objects included; a number N that names no child is the
+        // child at index N (the rows of a table)
         public static GameObject Find(string path)
         {
-            string[] parts = path.Split(new[] { '/' }, 2);
+            string[] parts = path.Split('/');
             foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
                 if (root.name == parts[0])
                 {
-                    if (parts.Length == 1) return root;
-                    Transform t = root.transform.Find(parts[1]);
+                    Transform t = root.transform;
+                    for (int i = 1; t != null && i < parts.Length; i++)
+                        t = t.Find(parts[i]) ?? (int.TryParse(parts[i], out int n) && n < t.childCount ? t.GetChild(n) : null);
                     if (t != null) return t.gameObject;
                 }
             throw new ArgumentException("no object at " + path);
+        }
+
+        // a public method of a component (by its class name), as an inspector button calls it, with its arguments; prints
+        // what it returns
+        void Call(GameObject g, string component, string method, string[] args)
+        {
+            Component c = g.GetComponents<Component>().First(x => x.GetType().Name == component);
+            MethodInfo m = c.GetType().GetMethods().First(x => x.Name == method && x.GetParameters().Length == args.Length);
+            object[] values = m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+            object r = m.Invoke(m.IsStatic ? null : c, BindingFlags.DoNotWrapExceptions, null, values, null);
+            if (m.ReturnType != typeof(void)) output.WriteLine(Convert.ToString(r, CultureInfo.InvariantCulture));
         }
 
         // a click as the event system gives it: pointer down, up and click on the object or its first parent
@@ -137,6 +166,9 @@ namespace Example
             line("active", g.activeInHierarchy);
             line("position", g.transform.position);
             line("rotation", g.transform.eulerAngles);
+            line("scale", g.transform.localScale);
+            if (g.transform.childCount > 0) line("children", string.Join(", ", g.transform.Cast<Transform>().Select(t => t.name)));
+            line("components", string.Join(", ", g.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name)));
             foreach (Component c in g.GetComponents<Component>())
             {
                 switch (c)
@@ -154,6 +186,13 @@ namespace Example
                     case Renderer r: if (r.sharedMaterial != null) line("color", (Color32)r.sharedMaterial.color); break;
                     case HingeJoint h: line("motor", h.useMotor + " " + h.motor.targetVelocity + " " + h.motor.force); break;
                     case TextMesh m: line("textmesh", m.text + " " + (Color32)m.color); break;
+                    case MeshFilter f: if (f.sharedMesh != null) line("mesh", f.sharedMesh.name + ", " + f.sharedMesh.vertexCount + " vertices, " + f.sharedMesh.triangles.Length / 3 + " triangles"); break;
+                    case LODGroup l: foreach (LOD lod in l.GetLODs()) line("lod", lod.screenRelativeTransitionHeight + ": " + string.Join(", ", lod.renderers.Select(r => r.name))); break;
+                    case AdvancedMergerToolkit.Merger m:
+                        foreach (AdvancedMergerToolkit.MergerLOD lod in m.lods ?? new List<AdvancedMergerToolkit.MergerLOD>())
+                            line("lod " + lod.lodLevel, lod.numberObjects + " objects, " + lod.numberVerticesInLod + " vertices, " + lod.numberFacesInLod + " faces");
+                        line("error", AdvancedMergerToolkit.Merger.ErrorMessage);
+                        break;
                 }
             }
             return b.ToString();

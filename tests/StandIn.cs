@@ -23,6 +23,17 @@ namespace Tests
             return server;
         }
 
+        // the rows id*field*... of a table of the server's data copy: test data written by hand, and what the server wrote
+        public static void Write(string table, params string[] rows)
+        {
+            File.WriteAllLines(Path.Combine(Start().DataFolder, table + ".txt"), rows);
+        }
+
+        public static string[] Read(string table)
+        {
+            return Array.FindAll(File.ReadAllLines(Path.Combine(Start().DataFolder, table + ".txt")), l => !l.StartsWith("#"));
+        }
+
         // the worktree's root, found upwards from the build output
         static string Root()
         {
