@@ -732,6 +732,7 @@ public class tellodrone: MonoBehaviour, PythonSharp.Language.IFunction
           
         if(uidirty)
         {
+         bodycolor.color=getbodycolor();
          uidirty=false;
         }
         

@@ -78,6 +78,26 @@ namespace Tests
         }
 
         [Fact]
+        public void S9_codey_rockys_sensor_slider_is_saved_loaded_and_cloned()
+        {
+            Run run = new Run("simulation", "--robot", "codey");
+            GameObject codey = Run.Find("Codey");
+            GameObject copy = UnityEngine.Object.Instantiate(codey);
+            KreliStudio.UIRadialSlider slider = codey.GetComponent<codeyrocky>().radialsliderrotatesensors;
+            slider.Value = 30;
+            byte[] saved = null;
+            codey.GetComponent<msystem>().save(ref saved);
+            copy.GetComponent<msystem>().clone(codey.GetComponent<msystem>());
+            run.Do("frames 1");
+            Assert.Equal(30, copy.GetComponent<codeyrocky>().radialsliderrotatesensors.Value);
+            slider.Value = 90;
+            int pos = 4;
+            Assert.True(codey.GetComponent<msystem>().load(ref saved, ref pos));
+            Assert.Equal((4, 8, 30f), (BitConverter.ToInt32(saved, 0), pos, slider.Value));
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
         public void S10_the_labels_text_shows_in_the_current_language_and_the_label_hides_until_the_scene_stops()
         {
             Run run = new Run("simulation");
@@ -91,13 +111,14 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("Strip/Panel/Color", "Strip", "color")]
-        [InlineData("Sphere/Panel/Color", "Sphere", "color")]
-        [InlineData("Mbot/Panel/Anytime/BodyColor", "Mbot/Body", "color")]
-        [InlineData("Label/Panel/Color", "Label/Text", "textmesh")]
-        public void S11_the_colour_button_opens_the_picker_which_previews_paints_or_cancels(string button, string body, string shows)
+        [InlineData("mbot", "Strip/Panel/Color", "Strip", "color")]
+        [InlineData("mbot", "Sphere/Panel/Color", "Sphere", "color")]
+        [InlineData("mbot", "Mbot/Panel/Anytime/BodyColor", "Mbot/Body", "color")]
+        [InlineData("mbot", "Label/Panel/Color", "Label/Text", "textmesh")]
+        [InlineData("tello", "Tello/Panel/Anytime/BodyColor", "Tello/Body", "color")]
+        public void S11_the_colour_button_opens_the_picker_which_previews_paints_or_cancels(string robot, string button, string body, string shows)
         {
-            Run run = new Run("simulation");
+            Run run = new Run("simulation", "--robot", robot);
             string before = run.Do("show " + body).Split('\n').First(l => l.StartsWith("  " + shows));
             Button play = Run.Find("Canvas/Run").GetComponent<Button>();
             run.Do("click " + button, "frames 1");

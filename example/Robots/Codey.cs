@@ -24,6 +24,7 @@ namespace Example
             b.led = Shape("Led", t, new Vector3(0, 1, 0.3f), "led", Color.black).gameObject.AddComponent<VolumetricLineBehavior>();
             Transform w = Panel(t, out b.whenrun, out b.autoimage, out b.manualimage, out b.sclm, out b.scrm, out b.tlm, out b.trm);
             b.anytime = Build.Object("Anytime", w.parent, typeof(RectTransform));
+            b.radialsliderrotatesensors = Build.Add<KreliStudio.UIRadialSlider>("RotateSensors", b.anytime.transform);
             b.sledr = Build.Slider("LedRed", w, 0, 1, 0);
             b.sledg = Build.Slider("LedGreen", w, 0, 1, 0);
             b.sledb = Build.Slider("LedBlue", w, 0, 1, 0);

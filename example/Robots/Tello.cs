@@ -58,6 +58,7 @@ namespace Example
             d.rotate = Stick("Rotate", a);
             d.to = Build.Add<Image>("TakeOff", a);
             b.anytime = Build.Object("Anytime", panel, typeof(RectTransform));
+            b.bodycolor = Build.Button("BodyColor", b.anytime.transform, null, b.setbodycolor).GetComponent<Image>();
             Box("Mission Pad 1", new Vector3(-3, 0.005f, 7), new Vector3(2, 0.01f, 2), 0);
             return o;
         }
