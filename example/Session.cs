@@ -30,6 +30,9 @@ namespace Example
             commands["toggle"] = a => Toggle(Find(a[1]), a[2] == "on");
             commands["slide"] = a => Slide(Find(a[1]), number(a[2]));
             commands["show"] = a => output.Write(Show(Find(a[1])));
+            commands["key"] = a => Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true), a[2] == "down");
+            // the pointer at X Y (pixels from the bottom left), its left button down or up, or the wheel turned by V
+            commands["mouse"] = a => { Input.mousePosition = new Vector3(number(a[1]), number(a[2])); if (a[3] == "wheel") Input.SetAxis("Mouse ScrollWheel", number(a[4])); else if (a[3] != "move") Input.SetMouseButton(0, a[3] == "down"); };
         }
 
         // starts the program on a scene, by its name or index, as its first frame
@@ -151,6 +154,8 @@ namespace Example
                     case Renderer r: if (r.sharedMaterial != null) line("color", (Color32)r.sharedMaterial.color); break;
                     case HingeJoint h: line("motor", h.useMotor + " " + h.motor.targetVelocity + " " + h.motor.force); break;
                     case TextMesh m: line("textmesh", m.text + " " + (Color32)m.color); break;
+                    // the block canvas's last paint: each text drawn, at the mouse position of its box's centre
+                    case display d: if (display.ge != null) foreach (var s in display.ge.Graphics.strings) line("drawn", s.text + " @ " + (int)(s.rect.X + s.rect.Width / 2) + " " + (int)(display.screenrect.Height - s.rect.Y - s.rect.Height / 2)); break;
                 }
             }
             return b.ToString();

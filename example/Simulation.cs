@@ -36,6 +36,7 @@ namespace Example
                 case "mbot": Mbot(); break;
                 default: throw new ArgumentException("unknown robot " + robot);
             }
+            EditorPanel(main, editor, UnityEngine.Object.FindObjectOfType<msystem>().gameObject);
         }
 
         static GameObject Box(string name, Vector3 position, Vector3 size, int layer)

@@ -599,8 +599,7 @@ public class iseditor : MonoBehaviour
 
 	private void closeedit(int validate)
 	{
-		editable=((int) (0));
-		if(validate==((int) (0)))
+		if(validate==((int) (0)) && editable==((int) (1)))	// a palette value: its saved one back
 		{
 			if(editableitem<iscratch.iSis.Count && iscratch.iSis[(int) (editableitem)].values.Count>editableitemvaluepos)
 			{
@@ -608,6 +607,7 @@ public class iseditor : MonoBehaviour
 				display.pleaseinvalidate++;
 			}
 		}
+		editable=((int) (0));
 	}
 
 	public void optionvaluechange()
@@ -2265,13 +2265,13 @@ public class iseditor : MonoBehaviour
 		}
 		if(progmode!=((int) (1)) && INTER.myiS.runing!=((int) (1)))
 		{
-			INTER.myiS.runing=((int) (1));
+			INTER.run();
 		}
 	}
 
 	public void stop()
 	{
-		INTER.myiS.runing=((int) (0));
+		INTER.stop();
 	}
 
 	private static int fwrite(string s, int len1, int len2, ref List<byte> f)

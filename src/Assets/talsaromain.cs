@@ -11,6 +11,8 @@ public class talsaromain : MonoBehaviour
 	public GameObject[] msubprefabs;	// sub-part prefabs, by msubsystem.internalname (lands)
 	public Button runbutton;
 	public Button stopbutton;
+	public iseditor editor;	// the program editor: blocks drawn by display, Python script helped by completion
+	public display blocks;
 
 	public static bool playermode;
 	public static bool globalrun;
@@ -64,6 +66,21 @@ public class talsaromain : MonoBehaviour
 		if (p && p.isrunning()) r++;
 		if (I && I.isrunning()) r++;
 		return r;
+	}
+
+	// the editor opens on the system o: its block program (one interpretor for the editor, its drawing and the live
+	// values), its palette and its Python words
+	public void openeditor(GameObject o)
+	{
+		selectedObjects = new List<GameObject> { o };
+		iscratch.INTER = editor.INTER = blocks.INTER = o.GetComponent<interpretor>();
+		initblockandcats(o);
+		string[] words = null;
+		o.GetComponent<ipython>().getpwords(ref words);
+		completion.words = words;
+		completion.pleaseinit = true;
+		openscratchtime = Environment.TickCount;
+		display.pleaseinvalidate++;
 	}
 
 	// the Scratch palette for o in the current language: the base categories and blocks, then the system's own
