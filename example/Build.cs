@@ -99,10 +99,10 @@ namespace Example
 
         public static GameObject Canvas(string name = "Canvas")
         {
-            GameObject c = Object(name, null, typeof(RectTransform));
+            // the event system first: the focused field takes the frame's keys before the scene's scripts read them
             if (UnityEngine.EventSystems.EventSystem.current == null)
                 Object("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
-            return c;
+            return Object(name, null, typeof(RectTransform));
         }
     }
 }

@@ -1060,6 +1060,15 @@ public class iseditor : MonoBehaviour
 		{
 			return;
 		}
+		for(int k=((int) (0));k<iS._iSis.Count;k++)	// the later variables' blocks follow their variable's index
+		{
+			if(iS._iSis[(int) (k)].id>(uint) (1024*1024*256+i+1))
+			{
+				iscratch._iSi _iSi=iS._iSis[(int) (k)];
+				_iSi.id--;
+				iS._iSis[(int) (k)]=_iSi;
+			}
+		}
 
 		List<uint> redotd=new List<uint>();
 

@@ -41,13 +41,13 @@ namespace Tests
             return ((int)u.x + 10, (int)u.y + 20);
         }
 
-        // a palette block's hit box, its category shown first
+        // a palette block's hit box, its category (Variables for a variable not drawn yet) shown afresh first
         static iscratch._iPi Palette(Run run, string name)
         {
             int i = iscratch.iSis.FindIndex(b => b.name.StartsWith(name));
-            iscratch._iSc c = iscratch._iScs[iscratch.iSis[i].cat - 1];
-            if (iseditor.curcat != iscratch.iSis[i].cat) Click(run, c.x, c.y);
-            return iseditor.piPis.First(p => p.index == i);
+            iscratch._iSc c = iscratch._iScs[i < 0 ? iscratch._iScs.Count - 1 : iscratch.iSis[i].cat - 1];
+            Click(run, c.x, c.y);
+            return iseditor.piPis.First(p => p.index == iscratch.iSis.FindIndex(b => b.name.StartsWith(name)));
         }
         static iscratch._iPi Prog(int block) { return iseditor.iPisP.First(p => p.index == block); }
 
@@ -151,6 +151,121 @@ namespace Tests
             Assert.Equal("When a key is pressed\nWait 2.5 seconds", Script);
             // the palette's key blocks keep their own option
             Assert.Equal(2, Drawn.Count(t => t == "space"));
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
+        public void B4_variables_are_added_renamed_and_deleted_with_their_blocks()
+        {
+            Run run = Open();
+            Add(run, "When starts up", 100, 100);
+            iscratch._iPi hat = Prog(0);
+            Add(run, "Wait {V:1}", hat.x, hat.y + hat.cy - 17);
+            iscratch._iSc vars = iscratch._iScs[5];
+            Click(run, vars.x, vars.y);
+            iscratch._iUi plus = iseditor.iUis.Single();
+            Assert.Equal(0x1000, plus.id);
+            GameObject add = Run.Find("Canvas/Editor/AddVariable"), ok = Run.Find("Canvas/Editor/AddVariable/OK");
+            foreach (string name in new[] { "speed", "count", "speed" })
+            {
+                Click(run, plus.x + (int)plus.cx / 2, plus.y + (int)plus.cy / 2);
+                Assert.True(add.activeSelf);
+                run.Do("type Canvas/Editor/AddVariable/Name 1x");
+                Assert.False(ok.activeSelf);
+                run.Do("type Canvas/Editor/AddVariable/Name " + name);
+                run.Do(ok.activeSelf ? "click Canvas/Editor/AddVariable/OK" : "click Canvas/Editor/AddVariable/Cancel");
+                Assert.False(add.activeSelf);
+            }
+            Assert.Equal("speed count", string.Join(" ", Run.Find("Mbot").GetComponent<interpretor>().myiS._iVis.Select(v => v.name)));
+            iscratch._iSu slot = Prog(1).iSus[1];
+            Add(run, "speed", (int)slot.x - 14 - PW, (int)slot.y);
+            iscratch._iPi wait = Prog(1);
+            Add(run, "Set", wait.x, wait.y + wait.cy - 17);
+            Add(run, "count", 600, 600);
+            Assert.Equal("When starts up\nWait speed seconds\nSet speed to 0", Script);
+            // "..." of speed: a name starting with a digit or already used is refused
+            Palette(run, "speed");
+            GameObject edit = Run.Find("Canvas/Editor/EditVariable"), editok = Run.Find("Canvas/Editor/EditVariable/OK");
+            void dots() { iscratch._iUi u = iseditor.iUis.First(b => b.id == 0x1001); Click(run, u.x + (int)u.cx / 2, u.y + (int)u.cy / 2); }
+            dots();
+            Assert.True(edit.activeSelf);
+            Assert.Equal("speed", Run.Find("Canvas/Editor/EditVariable/Old").GetComponent<Text>().text);
+            foreach (string refused in new[] { "2v", "count" })
+            {
+                run.Do("type Canvas/Editor/EditVariable/Name " + refused);
+                Assert.False(editok.activeSelf);
+            }
+            run.Do("type Canvas/Editor/EditVariable/Name v", "click Canvas/Editor/EditVariable/OK");
+            Assert.False(edit.activeSelf);
+            Palette(run, "v");
+            Assert.Equal("v", Blocks[2].name);
+            Assert.Equal("v", Blocks[3].values[1]);
+            Assert.Contains("v", Drawn);
+            // deleted with its blocks; count keeps its own
+            dots();
+            run.Do("click Canvas/Editor/EditVariable/Delete");
+            Palette(run, "count");
+            Assert.Equal("count", string.Join(" ", Run.Find("Mbot").GetComponent<interpretor>().myiS._iVis.Select(v => v.name)));
+            Assert.Equal(new[] { "When starts up", "Wait {V:1} seconds", "count" }, Blocks.Select(b => b.name));
+            Assert.Equal(-1, Blocks[1].valuesblock[1]);
+            Assert.Equal(iscratch.VAR + 1, Blocks[2].id);
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
+        public void B5_the_program_shows_as_text_the_modes_switch_the_wheel_zooms_and_a_drag_on_empty_space_scrolls()
+        {
+            Run run = Open();
+            Add(run, "When starts up", 100, 100);
+            Add(run, "Forever", 100, 235);
+            Assert.Equal("When starts up\nForever", Script);
+            GameObject view = Run.Find("Canvas/Editor/BlockView"), python = Run.Find("Canvas/Editor/Python");
+            string[] buttons = { "Both", "Script", "Blocks" };
+            foreach ((string mode, bool blocks, bool script) in new[] { ("Script", false, true), ("Blocks", true, false), ("Both", true, true) })
+            {
+                run.Do("click Canvas/Editor/" + mode, "frames 1");
+                Assert.Equal((blocks, script), (view.activeSelf, python.activeSelf));
+                Assert.Equal(buttons.Select(b => b == mode ? Color.cyan : Color.white), buttons.Select(b => Run.Find("Canvas/Editor/" + b).GetComponent<Button>().colors.normalColor));
+            }
+            // the wheel: from 0.5, in to 2 at most, out to 0.1 at least; the drawing follows
+            float y() { var e = display.ge.Graphics.strings.First(t => t.text == "Events").rect; return e.Y + e.Height / 2; }
+            float y05 = y();
+            foreach ((float turn, float scale) in new[] { (50f, 2f), (-50f, 0.1f), (4f, 0.5f) })
+            {
+                run.Do($"mouse 1000 300 wheel {turn}", "frames 2");
+                Assert.Equal(scale, iseditor.palettescale, 3);
+                Assert.Equal(y05 * scale / 0.5f, y(), 1);
+            }
+            // a drag on empty program space scrolls it
+            int x0 = Prog(0).x;
+            Drag(run, PW + 900, 900, PW + 700, 900);
+            Assert.Equal(100, iseditor.offsetscrollprogx);
+            Assert.Equal(x0 - 200, Prog(0).x);
+            Assert.Equal(x0 - 200, Prog(1).x);
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
+        public void B7_the_python_editor_lists_the_mbot_words_with_their_help_inserts_the_chosen_one_and_colours_the_text()
+        {
+            Run run = Open();
+            GameObject window = Run.Find("Canvas/Editor/Completion");
+            string list() { return Run.Find("Canvas/Editor/Completion/List").GetComponent<TMP_Text>().text; }
+            string help() { return Run.Find("Canvas/Editor/Completion/Help").GetComponent<TMP_Text>().text; }
+            run.Do("click Canvas/Editor/Python", "key M down", "key M up", "key B down", "key B up", "frames 2");
+            Assert.Equal("mb", Script);
+            Assert.True(window.activeSelf);
+            Assert.Equal("<color=#00c000ff>mbot</color>\nmbot.mot(50,50)\nmbot.rightled(100,0,0)\nmbot.leftled(100,0,0)\nmbot.usdist()\n"
+                + "mbot.rightlinesensor()\nmbot.leftlinesensor()\n", list());
+            Assert.Equal("mBot library", help());
+            run.Do("key DownArrow down", "frames 1", "key DownArrow up", "frames 1");
+            Assert.StartsWith("mbot\n<color=#00c000ff>mbot.mot(50,50)</color>", list());
+            Assert.StartsWith("mbot.mot(<right>,<left>)", help());
+            run.Do("key Return down", "frames 1", "key Return up", "frames 2");
+            Assert.Equal("mbot.mot(50,50)", Script);
+            Assert.False(window.activeSelf);
+            Assert.Equal("<color=#006000ff>mbot.mot</color>(<color=#c06000ff>5</color><color=#c06000ff>0</color>,<color=#c06000ff>5</color><color=#c06000ff>0</color>)",
+                Run.Find("Canvas/Editor/Syntax").GetComponent<TMP_InputField>().text);
             Assert.Empty(PlayerLoop.exceptions);
         }
     }
