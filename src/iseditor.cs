@@ -1782,6 +1782,7 @@ public class iseditor : MonoBehaviour
 							{
 								int prevcurselectedprogitem=curselectedprogitem;
 								curselectedprogitem=((int) (-1));
+								editable=((int) (0));	// nothing under the pointer: no slot to open
 
 								n=iPisP.Count;
 								rx-=display.palw(nk.Right);

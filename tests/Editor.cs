@@ -140,6 +140,10 @@ namespace Tests
             run.Do("type Canvas/Editor/UserInput/Value 2.5", "frames 1");
             Assert.False(field.activeSelf);
             Assert.Equal("2.5", Blocks[0].values[1]);
+            // the pointer gone from the slot, a click elsewhere opens nothing
+            Click(run, iscratch._iScs[0].x, iscratch._iScs[0].y);
+            Assert.False(field.activeSelf);
+            Assert.Equal(1, iseditor.curcat);
             ClickSlot(run, 1, 1);
             Assert.True(options.activeSelf);
             Assert.Equal("space up down right left a", string.Join(" ", options.transform.Find("Dropdown List").GetComponentsInChildren<Text>().Take(6).Select(t => t.text)));
@@ -266,6 +270,33 @@ namespace Tests
             Assert.False(window.activeSelf);
             Assert.Equal("<color=#006000ff>mbot.mot</color>(<color=#c06000ff>5</color><color=#c06000ff>0</color>,<color=#c06000ff>5</color><color=#c06000ff>0</color>)",
                 Run.Find("Canvas/Editor/Syntax").GetComponent<TMP_InputField>().text);
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
+        public void The_editor_runs_its_systems_block_program_afresh_and_shows_the_running_blocks_live_values()
+        {
+            Run run = Open();
+            Add(run, "When starts up", 100, 100);
+            iscratch._iPi hat = Prog(0);
+            Add(run, "Print", hat.x, hat.y + hat.cy - 17);
+            ClickSlot(run, 1, 1);
+            run.Do("type Canvas/Editor/UserInput/Value hi", "frames 1");
+            iscratch._iPi print = Prog(1);
+            Add(run, "Wait {V:1}", print.x, print.y + print.cy - 17);
+            ClickSlot(run, 2, 1);
+            run.Do("type Canvas/Editor/UserInput/Value 100", "frames 1");
+            GameObject mbot = Run.Find("Mbot");
+            TMP_InputField mini = Run.Find("Mbot/miniconsolepanel/Console").GetComponent<TMP_InputField>();
+            run.Do("click Canvas/Run", "frames 3");
+            Assert.Equal("hi\n", mini.text);
+            Click(run, PW + 900, 900);
+            Assert.Contains(Drawn, t => System.Text.RegularExpressions.Regex.IsMatch(t, @"^\d+\.\d\d s$"));
+            run.Do("click Canvas/Editor/Program/Running", "frames 2");
+            Assert.Equal(0, talsaromain.hasruningprogram(mbot));
+            run.Do("click Canvas/Editor/Program/NotRunning", "frames 3");
+            Assert.Equal(1, talsaromain.hasruningprogram(mbot));
+            Assert.Equal("hi\nhi\n", mini.text);
             Assert.Empty(PlayerLoop.exceptions);
         }
     }
