@@ -154,8 +154,8 @@ namespace Example
                     case Renderer r: if (r.sharedMaterial != null) line("color", (Color32)r.sharedMaterial.color); break;
                     case HingeJoint h: line("motor", h.useMotor + " " + h.motor.targetVelocity + " " + h.motor.force); break;
                     case TextMesh m: line("textmesh", m.text + " " + (Color32)m.color); break;
-                    // the block canvas's last paint: each text drawn, at the mouse position of its box's centre
-                    case display d: if (display.ge != null) foreach (var s in display.ge.Graphics.strings) line("drawn", s.text + " @ " + (int)(s.rect.X + s.rect.Width / 2) + " " + (int)(display.screenrect.Height - s.rect.Y - s.rect.Height / 2)); break;
+                    // the block canvas's last paint: each text drawn, at a mouse position 10 px into its box, at mid height
+                    case display d: if (display.ge != null) foreach (var s in display.ge.Graphics.strings) line("drawn", s.text + " @ " + (int)(s.rect.X + 10) + " " + (int)(display.screenrect.Height - s.rect.Y - s.rect.Height / 2)); break;
                 }
             }
             return b.ToString();

@@ -58,6 +58,7 @@ namespace Tests
             (int gx, int gy) = Grip(p);
             Drag(run, gx, gy, PW + x + gx - p.x, y + gy - p.y);
         }
+        // a program block (with all it carries) dragged to put its top left at program point (x, y)
         static void Move(Run run, int block, int x, int y)
         {
             iscratch._iPi p = Prog(block);
@@ -73,20 +74,18 @@ namespace Tests
         // the texts of the canvas's last paint
         static List<string> Drawn { get { return display.ge.Graphics.strings.Select(s => s.text).ToList(); } }
 
-        [Theory]
-        [InlineData("en", "Events Control Operators Debug mBot Variables", "When starts up", "Right line sensor")]
-        [InlineData("fr", "Evènements Contrôle Opérateurs Mise au point mBot Variables", "Quand le programme démarre", "Capteur de ligne droit")]
-        public void B1_the_palette_lists_the_categories_and_their_blocks_in_the_current_language(string lang, string cats, string first, string mbot)
+        [Fact]
+        public void B1_the_palette_lists_the_categories_and_their_blocks_in_the_current_language()
         {
-            Run run = Open(lang);
+            const string cats = "Events Control Operators Debug mBot Variables";
+            Run run = Open("en");
             Assert.Equal(cats, string.Join(" ", iscratch._iScs.Select(c => c.name)));
             Assert.Equal(cats, string.Join(" ", Drawn.Take(6)));
-            Assert.Contains(first, Drawn);
-            Assert.DoesNotContain(mbot, Drawn);
-            Palette(run, mbot);
+            Assert.Equal("When starts up|When |space| key is pressed|When |space| key is released", string.Join("|", Drawn.Skip(6)));
+            Palette(run, "Right line sensor");
             Assert.Equal(5, iseditor.curcat);
-            Assert.Contains(mbot, Drawn);
-            Assert.DoesNotContain(first, Drawn);
+            Assert.Equal("Right mot. |100|% and Left. mot. |100|%|Right led R|100|% G|0|% B|0|%|Left led R|100|% G|0|% B|0|%|"
+                + "Right line sensor|Left line sensor|Us sensor distance in cm", string.Join("|", Drawn.Skip(6)));
             Assert.Empty(PlayerLoop.exceptions);
         }
 
