@@ -51,16 +51,30 @@ namespace Tests
         }
         static iscratch._iPi Prog(int block) { return iseditor.iPisP.First(p => p.index == block); }
 
-        // a palette block dragged to put its top left at program point (x, y)
-        static void Add(Run run, string name, int x, int y)
+        // the program point where a reporter plugs into slot PART of program block B
+        static (int, int) Into(int block, int part)
         {
+            iscratch._iSu u = Prog(block).iSus[part];
+            return ((int)u.x - 14 - PW, (int)u.y);
+        }
+        // a palette block dragged to put its top left at program point (x, y)
+        static void Add(Run run, string name, (int x, int y) at)
+        {
+            (int x, int y) = at;
             iscratch._iPi p = Palette(run, name);
             (int gx, int gy) = Grip(p);
             Drag(run, gx, gy, PW + x + gx - p.x, y + gy - p.y);
         }
-        // a program block (with all it carries) dragged to put its top left at program point (x, y)
-        static void Move(Run run, int block, int x, int y)
+        // the program point where a block stacks under program block B
+        static (int, int) Below(int block)
         {
+            iscratch._iPi p = Prog(block);
+            return (p.x, p.y + p.cy - 17);
+        }
+        // a program block (with all it carries) dragged to put its top left at program point (x, y)
+        static void Move(Run run, int block, (int x, int y) at)
+        {
+            (int x, int y) = at;
             iscratch._iPi p = Prog(block);
             (int gx, int gy) = Grip(p);
             Drag(run, gx, gy, x + gx - p.x, y + gy - p.y);
@@ -93,22 +107,19 @@ namespace Tests
         public void B2_blocks_stack_nest_plug_move_with_their_children_and_go_back_to_the_palette()
         {
             Run run = Open();
-            Add(run, "When starts up", 100, 100);
-            iscratch._iPi hat = Prog(0);
-            Add(run, "Wait {V:1}", hat.x, hat.y + hat.cy - 17);
+            Add(run, "When starts up", (100, 100));
+            Add(run, "Wait {V:1}", Below(0));
             Assert.Equal("When starts up\nWait 1 seconds", Script);
-            iscratch._iPi wait = Prog(1);
-            Add(run, "Repeat {V}", wait.x, wait.y + wait.cy - 17);
+            Add(run, "Repeat {V}", Below(1));
             iscratch._iPi repeat = Prog(2);
-            Add(run, "Print", repeat.x, repeat.area2y);
-            iscratch._iSu slot = Prog(1).iSus[1];
-            Add(run, "{V} + {V}", (int)slot.x - 14 - PW, (int)slot.y);
+            Add(run, "Print", (repeat.x, repeat.area2y));
+            Add(run, "{V} + {V}", Into(1, 1));
             Assert.Equal("When starts up\nWait  +  seconds\nRepeat  times\n\tPrint ", Script);
             Assert.Equal((0, 1, 2, 1, 2), (Blocks[1].before, Blocks[2].before, Blocks[3].before, Blocks[2].beforearea, Blocks[3].beforearea));
             Assert.Equal((1, 1, 4), (Blocks[4].valueof, Blocks[4].posvalueof, Blocks[1].valuesblock[1]));
             // the wait taken off the hat carries its reporter, the repeat and its body
             int wx = Prog(1).x, rx = Blocks[4].x;
-            Move(run, 1, 600, 200);
+            Move(run, 1, (600, 200));
             Assert.Equal((-1, -1, 1), (Blocks[0].after, Blocks[1].before, Blocks[2].before));
             Assert.InRange(Prog(1).x, 597, 603);
             Assert.InRange(Prog(2).x, 597, 603);
@@ -116,9 +127,9 @@ namespace Tests
             Assert.Equal(Prog(1).x - wx, Blocks[4].x - rx);
             Assert.Equal("When starts up", Script);
             // back under the hat, then onto the palette with all it carries
-            Move(run, 1, hat.x, hat.y + hat.cy - 17);
+            Move(run, 1, Below(0));
             Assert.Equal("When starts up\nWait  +  seconds\nRepeat  times\n\tPrint ", Script);
-            Move(run, 1, -300, Prog(1).y);
+            Move(run, 1, (-300, Prog(1).y));
             Assert.Equal(new[] { "When starts up" }, Blocks.Select(b => b.name));
             Assert.Equal(-1, Blocks[0].after);
             Assert.Equal("When starts up", Script);
@@ -129,8 +140,8 @@ namespace Tests
         public void B3_a_slot_opens_its_field_or_its_option_list_and_the_block_keeps_the_value()
         {
             Run run = Open();
-            Add(run, "Wait {V:1}", 100, 400);
-            Add(run, "When {V", 100, 100);
+            Add(run, "Wait {V:1}", (100, 400));
+            Add(run, "When {V", (100, 100));
             GameObject field = Run.Find("Canvas/Editor/UserInput/Value"), options = Run.Find("Canvas/Editor/UserInput/Options");
             ClickSlot(run, 0, 1);
             Assert.True(field.activeSelf);
@@ -149,8 +160,7 @@ namespace Tests
             run.Do("select Canvas/Editor/UserInput/Options 5", "frames 1");
             Assert.False(options.activeSelf);
             Assert.Equal("a", Blocks[1].values[1]);
-            iscratch._iPi hat = Prog(1);
-            Move(run, 0, hat.x, hat.y + hat.cy - 17);
+            Move(run, 0, Below(1));
             Assert.Equal("When a key is pressed\nWait 2.5 seconds", Script);
             // the palette's key blocks keep their own option
             Assert.Equal(2, Drawn.Count(t => t == "space"));
@@ -161,9 +171,8 @@ namespace Tests
         public void B4_variables_are_added_renamed_and_deleted_with_their_blocks()
         {
             Run run = Open();
-            Add(run, "When starts up", 100, 100);
-            iscratch._iPi hat = Prog(0);
-            Add(run, "Wait {V:1}", hat.x, hat.y + hat.cy - 17);
+            Add(run, "When starts up", (100, 100));
+            Add(run, "Wait {V:1}", Below(0));
             iscratch._iSc vars = iscratch._iScs[5];
             Click(run, vars.x, vars.y);
             iscratch._iUi plus = iseditor.iUis.Single();
@@ -180,11 +189,9 @@ namespace Tests
                 Assert.False(add.activeSelf);
             }
             Assert.Equal("speed count", string.Join(" ", Run.Find("Mbot").GetComponent<interpretor>().myiS._iVis.Select(v => v.name)));
-            iscratch._iSu slot = Prog(1).iSus[1];
-            Add(run, "speed", (int)slot.x - 14 - PW, (int)slot.y);
-            iscratch._iPi wait = Prog(1);
-            Add(run, "Set", wait.x, wait.y + wait.cy - 17);
-            Add(run, "count", 600, 600);
+            Add(run, "speed", Into(1, 1));
+            Add(run, "Set", Below(1));
+            Add(run, "count", (600, 600));
             Assert.Equal("When starts up\nWait speed seconds\nSet speed to 0", Script);
             // "..." of speed: a name starting with a digit or already used is refused
             Palette(run, "speed");
@@ -219,8 +226,8 @@ namespace Tests
         public void B5_the_program_shows_as_text_the_modes_switch_the_wheel_zooms_and_a_drag_on_empty_space_scrolls()
         {
             Run run = Open();
-            Add(run, "When starts up", 100, 100);
-            Add(run, "Forever", 100, 235);
+            Add(run, "When starts up", (100, 100));
+            Add(run, "Forever", Below(0));
             Assert.Equal("When starts up\nForever", Script);
             GameObject view = Run.Find("Canvas/Editor/BlockView"), python = Run.Find("Canvas/Editor/Python");
             string[] buttons = { "Both", "Script", "Blocks" };
@@ -276,13 +283,11 @@ namespace Tests
         public void The_editor_runs_its_systems_block_program_afresh_and_shows_the_running_blocks_live_values()
         {
             Run run = Open();
-            Add(run, "When starts up", 100, 100);
-            iscratch._iPi hat = Prog(0);
-            Add(run, "Print", hat.x, hat.y + hat.cy - 17);
+            Add(run, "When starts up", (100, 100));
+            Add(run, "Print", Below(0));
             ClickSlot(run, 1, 1);
             run.Do("type Canvas/Editor/UserInput/Value hi", "frames 1");
-            iscratch._iPi print = Prog(1);
-            Add(run, "Wait {V:1}", print.x, print.y + print.cy - 17);
+            Add(run, "Wait {V:1}", Below(1));
             ClickSlot(run, 2, 1);
             run.Do("type Canvas/Editor/UserInput/Value 100", "frames 1");
             GameObject mbot = Run.Find("Mbot");
