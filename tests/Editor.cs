@@ -246,12 +246,14 @@ namespace Tests
                 Assert.Equal(scale, iseditor.palettescale, 3);
                 Assert.Equal(y05 * scale / 0.5f, y(), 1);
             }
-            // a drag on empty program space scrolls it
+            // a drag on empty program space scrolls it, and back (the offset outlives the scene)
             int x0 = Prog(0).x;
             Drag(run, PW + 900, 900, PW + 700, 900);
             Assert.Equal(100, iseditor.offsetscrollprogx);
             Assert.Equal(x0 - 200, Prog(0).x);
             Assert.Equal(x0 - 200, Prog(1).x);
+            Drag(run, PW + 700, 900, PW + 900, 900);
+            Assert.Equal(0, iseditor.offsetscrollprogx);
             Assert.Empty(PlayerLoop.exceptions);
         }
 
