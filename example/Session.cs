@@ -41,6 +41,9 @@ namespace Example
             // the button's text may have spaces: the longest run of words that names a button of an open box
             commands["answer"] = a => Enumerable.Range(1, a.Length - 1).Reverse().First(k => EasyMessageBox.Answer(string.Join(" ", a, 1, k), a.Skip(k + 1).ToArray()));
             commands["choose"] = a => FileBrowser.Choose(string.Join(" ", a.Skip(1)));
+            commands["key"] = a => Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true), a[2] == "down");
+            // the pointer at X Y (pixels from the bottom left), its left button down or up, or the wheel turned by V
+            commands["mouse"] = a => { Input.mousePosition = new Vector3(number(a[1]), number(a[2])); if (a[3] == "wheel") Input.SetAxis("Mouse ScrollWheel", number(a[4])); else if (a[3] != "move") Input.SetMouseButton(0, a[3] == "down"); };
         }
 
         // starts the program on a scene, by its name or index, as its first frame
@@ -193,6 +196,8 @@ namespace Example
                             line("lod " + lod.lodLevel, lod.numberObjects + " objects, " + lod.numberVerticesInLod + " vertices, " + lod.numberFacesInLod + " faces");
                         line("error", AdvancedMergerToolkit.Merger.ErrorMessage);
                         break;
+                    // the block canvas's last paint: each text drawn, at a mouse position 10 px into its box, at mid height
+                    case display d: if (display.ge != null) foreach (var s in display.ge.Graphics.strings) line("drawn", s.text + " @ " + (int)(s.rect.X + 10) + " " + (int)(display.screenrect.Height - s.rect.Y - s.rect.Height / 2)); break;
                 }
             }
             return b.ToString();

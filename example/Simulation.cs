@@ -32,17 +32,18 @@ namespace Example
             editor.progrunning = Build.Object("Running", program);
             editor.prognotrunning = Build.Object("NotRunning", program);
             Props();
-            switch (robot)
+            GameObject system = robot switch
             {
-                case "mbot": Mbot(); break;
-                case "device": Device(); break;
-                case "codey": Codey(); break;
-                case "dash": Dash(); break;
-                case "aandd": AngelDemon(); break;
-                case "tello": Tello(); break;
-                case "manager": Manager(); break;
-                default: throw new ArgumentException("unknown robot " + robot);
-            }
+                "mbot" => Mbot(),
+                "device" => Device(),
+                "codey" => Codey(),
+                "dash" => Dash(),
+                "aandd" => AngelDemon(),
+                "tello" => Tello(),
+                "manager" => Manager(),
+                _ => throw new ArgumentException("unknown robot " + robot)
+            };
+            EditorPanel(main, editor, system);
         }
 
         static GameObject Box(string name, Vector3 position, Vector3 size, int layer)

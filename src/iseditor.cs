@@ -599,8 +599,7 @@ public class iseditor : MonoBehaviour
 
 	private void closeedit(int validate)
 	{
-		editable=((int) (0));
-		if(validate==((int) (0)))
+		if(validate==((int) (0)) && editable==((int) (1)))	// a palette value: its saved one back
 		{
 			if(editableitem<iscratch.iSis.Count && iscratch.iSis[(int) (editableitem)].values.Count>editableitemvaluepos)
 			{
@@ -608,6 +607,7 @@ public class iseditor : MonoBehaviour
 				display.pleaseinvalidate++;
 			}
 		}
+		editable=((int) (0));
 	}
 
 	public void optionvaluechange()
@@ -1059,6 +1059,15 @@ public class iseditor : MonoBehaviour
 		if(i==n)
 		{
 			return;
+		}
+		for(int k=((int) (0));k<iS._iSis.Count;k++)	// the later variables' blocks follow their variable's index
+		{
+			if(iS._iSis[(int) (k)].id>(uint) (1024*1024*256+i+1))
+			{
+				iscratch._iSi _iSi=iS._iSis[(int) (k)];
+				_iSi.id--;
+				iS._iSis[(int) (k)]=_iSi;
+			}
 		}
 
 		List<uint> redotd=new List<uint>();
@@ -1773,6 +1782,7 @@ public class iseditor : MonoBehaviour
 							{
 								int prevcurselectedprogitem=curselectedprogitem;
 								curselectedprogitem=((int) (-1));
+								editable=((int) (0));	// nothing under the pointer: no slot to open
 
 								n=iPisP.Count;
 								rx-=display.palw(nk.Right);
@@ -2265,13 +2275,13 @@ public class iseditor : MonoBehaviour
 		}
 		if(progmode!=((int) (1)) && INTER.myiS.runing!=((int) (1)))
 		{
-			INTER.myiS.runing=((int) (1));
+			INTER.run();
 		}
 	}
 
 	public void stop()
 	{
-		INTER.myiS.runing=((int) (0));
+		INTER.stop();
 	}
 
 	private static int fwrite(string s, int len1, int len2, ref List<byte> f)
