@@ -1,6 +1,8 @@
 // Scene "merger" (8): a Merger of the Advanced Merger Toolkit with its raw collection (mesh objects under scaled parents
 // sharing two materials, a LODGroup, an object left out, an object duplicated), its combined collection, two LODs and a
-// grid of two divisions, as the inspector would have set them: it merges on start. Beside it, a Merger just added.
+// grid of two divisions, as the inspector would have set them: it merges on start. Beside it, a Merger just added, and
+// Mergers of one LOD that merge on start (example/MergerJobs.cs): a material atlas, pre-baked material data, skinned
+// characters and lightmapped objects.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -77,6 +79,10 @@ namespace Example
             Merger added = Build.Object("New Merger").AddComponent<Merger>();
             added.lods = new List<MergerLOD> { new MergerLOD { lodLevel = 0, mergerMaterial = new MergerMaterial() } };
             added.mergerGrid = new MergerGrid();
+
+            MaterialMergers();
+            SkinnedMergers();
+            LightmapMerger();
         }
 
         static Transform Place(Transform t, Vector3 position, Vector3? scale = null)

@@ -191,6 +191,13 @@ namespace Example
                         line("error", AdvancedMergerToolkit.Merger.ErrorMessage);
                         break;
                 }
+                // what a Merger made of a renderer: its material's textures, its lightmap, its skinned mesh's bones
+                if (c is Renderer x && x.sharedMaterial != null && x.GetComponentInParent<AdvancedMergerToolkit.Merger>() != null)
+                {
+                    line("material", string.Join(", ", x.sharedMaterial.GetTexturePropertyNames().Select(p => x.sharedMaterial.GetTexture(p)).Where(t => t != null).Select(t => t.name + " " + t.width + "x" + t.height).Prepend(x.sharedMaterial.name)));
+                    line("lightmap", x.lightmapIndex + " " + x.lightmapScaleOffset);
+                    if (x is SkinnedMeshRenderer s && s.sharedMesh != null) line("skinned", s.sharedMesh.vertexCount + " vertices, bones " + string.Join(", ", s.bones.Select(t => t.name)));
+                }
             }
             return b.ToString();
         }

@@ -224,5 +224,157 @@ namespace Tests
             Near(new Vector3(-3 + cell / 2, 0.5f, 0), box.localPosition);
             Assert.False(box.gameObject.activeSelf);
         }
+
+        // the Mergers of one LOD beside it (example/MergerJobs.cs)
+        static Merger mergerOf(string name) { return Run.Find(name).GetComponent<Merger>(); }
+        static Vector3 world(Component c, Vector3 v) { return c.transform.localToWorldMatrix.MultiplyPoint3x4(v); }
+        // the index of the one vertex of the merged mesh at this world position
+        static int vertexAt(MeshFilter merged, Vector3 position)
+        {
+            Vector3[] vs = merged.sharedMesh.vertices;
+            return Enumerable.Range(0, vs.Length).Single(i => (world(merged, vs[i]) - position).magnitude < 1e-3f);
+        }
+        static void SameColor(Color a, Color b) { Assert.True(Mathf.Abs(a.r - b.r) + Mathf.Abs(a.g - b.g) + Mathf.Abs(a.b - b.b) + Mathf.Abs(a.a - b.a) < 0.03f, a + " != " + b); }
+
+        [Fact]
+        public void M2_the_textures_are_packed_into_an_atlas_per_setting_on_one_material_and_the_uvs_sample_them_there()
+        {
+            new Run("merger");
+            MeshFilter leaf = Assert.Single(leaves("Atlas/Combined Collection/Atlas"));
+            Material merged = leaf.GetComponent<MeshRenderer>().sharedMaterial;
+            Assert.Equal("Merged", merged.name);
+            Texture2D albedo = (Texture2D)merged.GetTexture("_MainTex"), normal = (Texture2D)merged.GetTexture("_BumpMap");
+            Assert.Equal(new[] { "Merged_Albedo", "Merged_Normal" }, new[] { albedo.name, normal.name });
+            Vector2[] uv = leaf.sharedMesh.uv;
+            // each piece's texture (tiled and offset as its material shows it, tinted by its colour; a plain colour for
+            // the door) and normal map (flat without one) where its inner vertices now sample the atlases
+            foreach (string name in new[] { "Wall", "Lawn", "Door" })
+            {
+                MeshFilter source = Run.Find("Atlas/Raw Collection/" + name).GetComponent<MeshFilter>();
+                Material m = source.GetComponent<MeshRenderer>().sharedMaterial;
+                Texture2D texture = (Texture2D)m.mainTexture, bump = (Texture2D)m.GetTexture("_BumpMap");
+                Vector3[] vs = source.sharedMesh.vertices;
+                Vector2[] su = source.sharedMesh.uv;
+                foreach (int i in Enumerable.Range(0, vs.Length).Where(i => su[i].x % 1 != 0 && su[i].y % 1 != 0))
+                {
+                    Vector2 at = uv[vertexAt(leaf, world(source, vs[i]))];
+                    Vector2 tiled = Vector2.Scale(su[i], m.mainTextureScale) + m.mainTextureOffset;
+                    SameColor(texture == null ? m.color : texture.GetPixelBilinear(tiled.x, tiled.y) * m.color, albedo.GetPixelBilinear(at.x, at.y));
+                    SameColor(bump == null ? new Color(0.5f, 0.5f, 1) : bump.GetPixelBilinear(su[i].x, su[i].y), normal.GetPixelBilinear(at.x, at.y));
+                }
+            }
+        }
+
+        [Fact]
+        public void M3_the_baked_material_data_of_the_first_merge_gives_the_next_one_the_same_material_and_rects()
+        {
+            Run run = new Run("merger");
+            MergerMaterialBakedData baked = mergerOf("Baked Atlas").lods[0].mergerMaterial.bakedData[0];
+            List<MergerMaterialObjectsLink> links = baked.savedLinkedData;
+            Assert.Equal(new[] { "Bricks", "Grass", "Paint" }, links.Select(l => l.originalMaterial.name));
+            Material merged = Assert.Single(links.Select(l => l.targetMaterial).Distinct());
+            Vector2[] uv = null;
+            for (int pass = 0; pass < 2; pass++)
+            {
+                MeshFilter leaf = Assert.Single(leaves("Baked Atlas/Combined Collection/Baked Atlas"));
+                Assert.Same(merged, leaf.GetComponent<MeshRenderer>().sharedMaterial);
+                // each piece's uvs in the rect of its material
+                foreach (string name in new[] { "Wall", "Door" })
+                {
+                    MeshFilter source = Run.Find("Baked Atlas/Raw Collection/" + name).GetComponent<MeshFilter>();
+                    Rect rect = links.Single(l => l.originalMaterial == source.GetComponent<MeshRenderer>().sharedMaterial).targetRect;
+                    Vector3[] vs = source.sharedMesh.vertices;
+                    Vector2[] su = source.sharedMesh.uv;
+                    for (int i = 0; i < vs.Length; i++)
+                        Near(Vector2.Scale(su[i], rect.size) + rect.min, leaf.sharedMesh.uv[vertexAt(leaf, world(source, vs[i]))]);
+                }
+                Assert.True(uv == null || uv.SequenceEqual(leaf.sharedMesh.uv));
+                uv = leaf.sharedMesh.uv;
+                run.Do("call \"Baked Atlas\" Merger GenerateFinalObject false", "frames 1");
+                Assert.Same(links, baked.savedLinkedData);
+            }
+        }
+
+        [Fact]
+        public void M6_skinned_meshes_and_a_static_one_merge_into_one_skinned_mesh_on_the_skeleton()
+        {
+            Run run = new Run("merger");
+            const string Armature = "Character/Raw Collection/Armature";
+            SkinnedMeshRenderer merged = Run.Find("Character/Raw Collection/mergerSM_Character").GetComponentInChildren<SkinnedMeshRenderer>();
+            Assert.Equal("mergerSM_Character_0_0_Skin_0_0_0", merged.name);
+            SkinnedMeshRenderer body = Run.Find("Character/Raw Collection/Body").GetComponent<SkinnedMeshRenderer>(), sleeve = Run.Find("Character/Raw Collection/Sleeve").GetComponent<SkinnedMeshRenderer>();
+            MeshFilter hat = Run.Find(Armature + "/Hips/Spine/Head/Hat").GetComponent<MeshFilter>();
+            Assert.True(merged.enabled);
+            Assert.All(new Renderer[] { body, sleeve, hat.GetComponent<Renderer>() }, r => Assert.False(r.enabled));
+            // the bones of each skinned mesh, then the hat as one bone; bind poses at the skeleton's pose of now
+            Transform[] bones = merged.bones;
+            Assert.Equal(new[] { "Hips", "Spine", "Spine", "Arm", "Hat" }, bones.Select(b => b.name));
+            Matrix4x4[] bindposes = merged.sharedMesh.bindposes;
+            for (int b = 0; b < bones.Length; b++)
+                for (int k = 0; k < 16; k++)
+                    Assert.True(Mathf.Abs(bones[b].worldToLocalMatrix[k] - bindposes[b][k]) < 1e-4f);
+            BoneWeight[] weights = merged.sharedMesh.boneWeights;
+            Assert.Equal(merged.sharedMesh.vertexCount, weights.Length);
+            Assert.All(weights.Skip(18), w => Assert.True(w.boneIndex0 == 4 && w.weight0 == 1));
+            Assert.Equal(new[] { 0, 1, 2, 3 }, weights.Take(18).SelectMany(w => new[] { w.boneIndex0, w.boneIndex1 }).Distinct().OrderBy(i => i));
+
+            // the spine bent: the merged mesh follows as the parts do
+            Run.Find(Armature + "/Hips/Spine").transform.localRotation = Quaternion.Euler(0, 20, 40);
+            List<Vector3> baked(SkinnedMeshRenderer r)
+            {
+                Mesh m = new Mesh();
+                r.BakeMesh(m);
+                return m.vertices.Select(v => Matrix4x4.TRS(r.transform.position, r.transform.rotation, Vector3.one).MultiplyPoint3x4(v)).ToList();
+            }
+            SameCloud(baked(body).Concat(baked(sleeve)).Concat(hat.sharedMesh.vertices.Select(v => world(hat, v))).ToList(), baked(merged));
+
+            // a copy of the character holds the merged mesh on its copy of the skeleton, the original keeps its meshes
+            const string Copy = "Character Copy/Combined Collection";
+            for (int pass = 0; pass < 2; pass++)
+            {
+                Assert.Equal(new[] { "Armature", "Body", "mergerSM_Character Copy", "Sleeve" }, Run.Find(Copy).transform.Cast<Transform>().Select(t => t.name).OrderBy(n => n));
+                SkinnedMeshRenderer copy = Assert.Single(Run.Find(Copy).GetComponentsInChildren<Renderer>(true)) as SkinnedMeshRenderer;
+                Assert.Equal("mergerSM_Character Copy_0_0_Skin_0_0_0", copy.name);
+                Assert.All(copy.bones, b => Assert.True(b.IsChildOf(Run.Find(Copy + "/Armature").transform)));
+                Assert.Equal(3, Run.Find("Character Copy/Raw Collection").GetComponentsInChildren<Renderer>(true).Length);
+                run.Do("call \"Character Copy\" Merger GenerateFinalObject false", "frames 1");
+            }
+        }
+
+        [Fact]
+        public void M8_lightmapped_objects_merge_per_lightmap_with_their_uv2_in_its_part_and_the_others_in_rects_of_their_own()
+        {
+            new Run("merger");
+            MeshFilter[] parts = leaves("Lightmapped/Combined Collection/Lightmapped");
+            Assert.Equal(new[] { -1, 0, 1 }, parts.Select(f => f.GetComponent<Renderer>().lightmapIndex).OrderBy(i => i));
+            foreach (MeshFilter f in parts)
+            {
+                MergerManualLightmapSetup setup = f.GetComponent<MergerManualLightmapSetup>();
+                Assert.Equal(f.GetComponent<Renderer>().lightmapIndex == -1, setup == null);
+                Assert.Equal(new Vector4(1, 1, 0, 0), f.GetComponent<Renderer>().lightmapScaleOffset);
+                Assert.True(setup == null || setup.bakedLightmapIndex == f.GetComponent<Renderer>().lightmapIndex);
+            }
+            List<Rect> own = new List<Rect>();
+            foreach (MeshRenderer source in Run.Find("Lightmapped/Raw Collection").GetComponentsInChildren<MeshRenderer>(true))
+            {
+                MeshFilter part = parts.Single(f => f.GetComponent<Renderer>().lightmapIndex == source.lightmapIndex);
+                Mesh mesh = source.GetComponent<MeshFilter>().sharedMesh;
+                Vector2[] uv2 = mesh.uv2;
+                Vector2[] mapped = mesh.vertices.Select(v => part.sharedMesh.uv2[vertexAt(part, world(source, v))]).ToArray();
+                // the unbaked: the rect that its uv2 (0 to 1) fills
+                Vector4 so = source.lightmapScaleOffset;
+                if (source.lightmapIndex == -1)
+                {
+                    Rect r = Rect.MinMaxRect(mapped.Min(u => u.x), mapped.Min(u => u.y), mapped.Max(u => u.x), mapped.Max(u => u.y));
+                    own.Add(r);
+                    so = new Vector4(r.width, r.height, r.x, r.y);
+                }
+                for (int i = 0; i < uv2.Length; i++)
+                    Near(new Vector2(uv2[i].x * so.x + so.z, uv2[i].y * so.y + so.w), mapped[i]);
+            }
+            Assert.Equal(2, own.Count);
+            Assert.False(own[0].Overlaps(own[1]));
+            Assert.All(own, r => Assert.True(r.xMin >= 0 && r.yMin >= 0 && r.xMax <= 1 && r.yMax <= 1 && r.width > 0.1f));
+        }
     }
 }

@@ -392,9 +392,9 @@ namespace AdvancedMergerToolkit
                 DestroyGeneratedSkinnedObjects(skinnedTargetSkeletonTransform);
                 return;
             }
-            if (combined.childCount > 0)
+            for (int i = combined.childCount - 1; i >= 0; i--)
             {
-                MergerFunctions.GetDestroyObjectFunction()(combined.GetChild(0).gameObject);
+                MergerFunctions.GetDestroyObjectFunction()(combined.GetChild(i).gameObject);
             }
         }
 

@@ -255,7 +255,7 @@ namespace AdvancedMergerToolkit {
 				List<TextureData> textureData = textures [i];
 				for (int j = 0; j < textureData.Count; j++) {
 					if (!textureData [j].hasData) {
-						textureData [j].SetAsSingleColor (materialSettings.textures [i].defaultTextureColor, 32);
+						textureData [j].SetAsSingleColor (materialSettings.textures [i].defaultTextureColor * textureData [j].color, 32);
                     }
 				}
 			}
