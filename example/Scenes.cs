@@ -36,6 +36,7 @@ namespace Example
             SceneManager.Register(5, "setup", SetupScene);
             SceneManager.Register(6, "pupils", PupilsScene);
             SceneManager.Register(7, "groups", GroupsScene);
+            SceneManager.Register(9, "rigs", Rigs);
         }
 
         // scene 0: the language choice and the start button (startwebgl)
