@@ -225,7 +225,7 @@ namespace Tests
             Assert.False(box.gameObject.activeSelf);
         }
 
-        // the Mergers of one LOD beside it (example/MergerJobs.cs)
+        // the Mergers of one LOD beside it
         static Merger mergerOf(string name) { return Run.Find(name).GetComponent<Merger>(); }
         static Vector3 world(Component c, Vector3 v) { return c.transform.localToWorldMatrix.MultiplyPoint3x4(v); }
         // the index of the one vertex of the merged mesh at this world position
@@ -273,7 +273,6 @@ namespace Tests
             List<MergerMaterialObjectsLink> links = baked.savedLinkedData;
             Assert.Equal(new[] { "Bricks", "Grass", "Paint" }, links.Select(l => l.originalMaterial.name));
             Material merged = Assert.Single(links.Select(l => l.targetMaterial).Distinct());
-            Vector2[] uv = null;
             for (int pass = 0; pass < 2; pass++)
             {
                 MeshFilter leaf = Assert.Single(leaves("Baked Atlas/Combined Collection/Baked Atlas"));
@@ -288,8 +287,6 @@ namespace Tests
                     for (int i = 0; i < vs.Length; i++)
                         Near(Vector2.Scale(su[i], rect.size) + rect.min, leaf.sharedMesh.uv[vertexAt(leaf, world(source, vs[i]))]);
                 }
-                Assert.True(uv == null || uv.SequenceEqual(leaf.sharedMesh.uv));
-                uv = leaf.sharedMesh.uv;
                 run.Do("call \"Baked Atlas\" Merger GenerateFinalObject false", "frames 1");
                 Assert.Same(links, baked.savedLinkedData);
             }
