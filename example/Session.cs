@@ -199,6 +199,13 @@ namespace Example
                     // the block canvas's last paint: each text drawn, at a mouse position 10 px into its box, at mid height
                     case display d: if (display.ge != null) foreach (var s in display.ge.Graphics.strings) line("drawn", s.text + " @ " + (int)(s.rect.X + 10) + " " + (int)(display.screenrect.Height - s.rect.Y - s.rect.Height / 2)); break;
                 }
+                // what a Merger made of a renderer: its material's textures, its lightmap, its skinned mesh's bones
+                if (c is Renderer x && x.sharedMaterial != null && x.GetComponentInParent<AdvancedMergerToolkit.Merger>() != null)
+                {
+                    line("material", string.Join(", ", x.sharedMaterial.GetTexturePropertyNames().Select(p => x.sharedMaterial.GetTexture(p)).Where(t => t != null).Select(t => t.name + " " + t.width + "x" + t.height).Prepend(x.sharedMaterial.name)));
+                    line("lightmap", x.lightmapIndex + " " + x.lightmapScaleOffset);
+                    if (x is SkinnedMeshRenderer s && s.sharedMesh != null) line("skinned", s.sharedMesh.vertexCount + " vertices, bones " + string.Join(", ", s.bones.Select(t => t.name)));
+                }
             }
             return b.ToString();
         }
