@@ -29,6 +29,9 @@ namespace Example
             commands["select"] = a => Select(Find(a[1]), int.Parse(a[2]));
             commands["toggle"] = a => Toggle(Find(a[1]), a[2] == "on");
             commands["slide"] = a => Slide(Find(a[1]), number(a[2]));
+            // a KeyCode name (Space, UpArrow, Keypad1), or a key as Event.KeyboardEvent names it (space, up, a, 1)
+            commands["key"] = a => Input.SetKey(a[1].Length > 1 && Enum.TryParse(a[1], true, out KeyCode k) ? k : Event.KeyboardEvent(a[1]).keyCode,
+                a[2] == "down");
             commands["show"] = a => output.Write(Show(Find(a[1])));
         }
 

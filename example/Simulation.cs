@@ -1,5 +1,6 @@
 // Scene 3, the simulation (main controller talsaromain): the parts every run shares, and the robot chosen by --robot.
 using System;
+using System.Collections;
 using System.IO;
 using UnityEngine;
 using TMPro;
@@ -18,7 +19,8 @@ namespace Example
             Box("Obstacle", new Vector3(0, 0.5f, 3), Vector3.one, 0);
             Box("Line", new Vector3(0.2f, 0.005f, 0.5f), new Vector3(0.2f, 0.01f, 10), 8);
             Transform canvas = Build.Canvas().transform;
-            talsaromain main = Build.Object("Main").AddComponent<talsaromain>();
+            // keystats: the keys the block programs' key hats read
+            talsaromain main = Build.Object("Main", null, typeof(keystats)).AddComponent<talsaromain>();
             main.runbutton = Build.Button("Run", canvas, null, main.run);
             main.stopbutton = Build.Button("Stop", canvas, null, main.stop);
             console = Build.TmpInput("Console", canvas);
@@ -48,7 +50,7 @@ namespace Example
         }
 
         // what every system holds: msystem with its mini console (the first child, as lands finds it), ipython with the
-        // --program text and the scene's console, interpretor
+        // --program text and the scene's console, interpretor with the --blocks program (iS_save's hex text)
         static msystem SystemParts(GameObject o, string displayname)
         {
             GameObject mini = Build.Object("miniconsolepanel", o.transform, typeof(RectTransform));
@@ -62,8 +64,17 @@ namespace Example
             ipython p = o.AddComponent<ipython>();
             p.sconsole = console;
             if (program != null) p.prog = File.ReadAllText(program);
-            o.AddComponent<interpretor>();
+            interpretor I = o.AddComponent<interpretor>();
+            if (blocks != null) I.StartCoroutine(Load(o, I, File.ReadAllText(blocks).Trim()));
             return m;
+        }
+
+        // a saved block program is loaded once the system has started, its own blocks then in the palette
+        static IEnumerator Load(GameObject o, interpretor I, string text)
+        {
+            yield return null;
+            int r = iseditor.iS_load(o, ref I.myiS, text);
+            if (r < 0) Debug.LogError("--blocks: not a saved block program (" + r + ")");
         }
     }
 }

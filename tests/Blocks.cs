@@ -1,0 +1,228 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class Blocks
+    {
+        // a block program built in code as the editor leaves it: blocks linked by their indexes, one value per title
+        // part ("|" between parts, e.g. "|1|" for "Wait {V:1} seconds")
+        class Prog
+        {
+            public iscratch._iS iS = new iscratch._iS { _iSis = new List<iscratch._iSi>(), _iVis = new List<iscratch._iVi>() };
+
+            // a block stacked under block `to` (area 1), in its mouth (2) or its else-mouth (3); to -1: a hat
+            public int B(uint id, int to, int area, string values, string name = "")
+            {
+                List<string> v = values.Split('|').ToList();
+                iS._iSis.Add(new iscratch._iSi { id = id, name = name, type = id < setvar ? 0 : id == setvar ? 2 : 3, before = to,
+                    beforearea = area, after = -1, after2 = -1, after3 = -1, valueof = -1, posvalueof = -1, values = v, valuesblock = v.Select(s => -1).ToList() });
+                int i = iS._iSis.Count - 1;
+                if (to < 0) return i;
+                iscratch._iSi t = iS._iSis[to];
+                if (area == 1) t.after = i; else if (area == 2) t.after2 = i; else t.after3 = i;
+                iS._iSis[to] = t;
+                return i;
+            }
+
+            // a reporter plugged into part `part` of block `to`
+            public int V(uint id, int to, int part, string values, string name = "")
+            {
+                int i = B(id, -1, 0, values, name);
+                iscratch._iSi b = iS._iSis[i];
+                b.valueof = to;
+                b.posvalueof = part;
+                iS._iSis[i] = b;
+                iS._iSis[to].valuesblock[part] = i;
+                return i;
+            }
+
+            public string Save()
+            {
+                string s = "";
+                Assert.Equal(0, iseditor.iS_save(ref iS, ref s));
+                return s;
+            }
+        }
+
+        // the blocks' ids as language.cs defines them (10001), and the mBot's own blocks
+        const uint start = 0x6000001, pressed = 0x6000002, released = 0x6000003, wait = 0x7000001, forever = 0x7000002, ifthen = 0x7000003,
+            ifelse = 0x7000004, waituntil = 0x7000005, until = 0x7000006, repeat = 0x7000007, plus = 0x8000002, minus = 0x8000003,
+            mul = 0x8000004, div = 0x8000005, lt = 0x8000006, eq = 0x8000007, gt = 0x8000008, and = 0x8000009, or = 0x800000a,
+            not = 0x800000b, random = 0x800000c, open = 0xfff0001, close = 0xfff0002, print = 0xfff0003;
+        // "Set variable", and variable k's reporter is setvar + k + 1, as the palette makes them (iscratch)
+        const uint setvar = 0x10000000;
+        const uint usdist = 0xe000000, rightline = 0xe000001, leftline = 0xe000002, mot = 0xe000008, rightled = 0xe000009, leftled = 0xe00000a;
+
+        // the simulation scene with the mBot holding the saved program (--blocks)
+        static Run Start(Prog p)
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, p.Save());
+            Run run = new Run("simulation", "--robot", "mbot", "--blocks", file);
+            File.Delete(file);
+            return run;
+        }
+
+        static string MiniConsole() { return Run.Find("Mbot/miniconsolepanel/Console").GetComponent<TMP_InputField>().text; }
+
+        [Fact]
+        public void S7_a_block_program_drives_the_mbot_and_reads_its_sensors()
+        {
+            // the blocks of S1's Python program: motors, LEDs, then forever: distance and line sensor on the mini console
+            Prog p = new Prog();
+            int b = p.B(start, -1, 0, "");
+            b = p.B(mot, b, 1, "|50||-30|");
+            b = p.B(rightled, b, 1, "|100||0||0|");
+            b = p.B(leftled, b, 1, "|0||0||100|");
+            b = p.B(open, b, 1, "");
+            int loop = p.B(forever, b, 1, "|");
+            b = p.B(print, loop, 2, "|");
+            p.V(usdist, b, 1, "");
+            int choice = p.B(ifelse, b, 1, "|||");
+            p.V(rightline, choice, 1, "");
+            p.B(print, choice, 2, "|droite");
+            b = p.B(ifthen, choice, 3, "||");
+            p.V(leftline, b, 1, "");
+            p.B(print, b, 2, "|\"gauche\"");
+            Run run = Start(p);
+            Assert.Contains("active: False", run.Do("show Mbot/miniconsolepanel"));
+            string shown = run.Do("click Canvas/Run", "frames 5", "show Mbot/miniconsolepanel", "show Mbot/LeftWheel", "show Mbot/RightWheel",
+                "show Mbot/RightLed", "show Mbot/LeftLed");
+            Assert.StartsWith("miniconsolepanel\n  active: True", shown);
+            Assert.Contains("motor: True -60 100", shown);
+            Assert.Contains("motor: True 100 100", shown);
+            Assert.Contains("color: RGBA(255, 0, 0, 255)", shown);
+            Assert.Contains("color: RGBA(0, 0, 255, 255)", shown);
+            // as in Python (S1): the right sensor reads False over the line
+            Assert.Equal("20\ngauche\n", MiniConsole());
+            // nothing in front: 400; the line under the left sensor only
+            Run.Find("Obstacle").transform.position = new Vector3(10, 0.5f, 3);
+            Run.Find("Line").transform.position = new Vector3(-0.2f, 0.005f, 0.5f);
+            run.Do("frames 3");
+            Assert.Equal("400\ndroite\n", MiniConsole());
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        // variables a, b, c, d: a = 0, repeat 3 (a = a + 2), repeat until a > 20 (a = a * 2), if a < 0 or a = 24
+        // (b = a / 4), if not (a = 24 and a < 0) (c = b - 10) else (c = 1), d = random 1..3, print a
+        static Prog Computing()
+        {
+            Prog p = new Prog();
+            foreach (string n in new[] { "a", "b", "c", "d" }) p.iS._iVis.Add(new iscratch._iVi { name = n });
+            int set(int to, int area, string values) { return p.B(setvar, to, area, values, "Mettre {V[a;b;c;d]:a} à {V:0}"); }
+            int get(int to, int part, int var) { return p.V(setvar + 1 + (uint)var, to, part, "", p.iS._iVis[var].name); }
+            int b = set(p.B(start, -1, 0, ""), 1, "|a||0");
+            int loop = p.B(repeat, b, 1, "|3||");
+            get(p.V(plus, set(loop, 2, "|a||"), 3, "||2"), 0, 0);
+            loop = p.B(until, loop, 1, "||");
+            get(p.V(gt, loop, 1, "||20"), 0, 0);
+            get(p.V(mul, set(loop, 2, "|a||"), 3, "||2"), 0, 0);
+            int test = p.B(ifthen, loop, 1, "||");
+            int both = p.V(or, test, 1, "||");
+            get(p.V(lt, both, 0, "||0"), 0, 0);
+            get(p.V(eq, both, 2, "||24"), 0, 0);
+            get(p.V(div, set(test, 2, "|b||"), 3, "||4"), 0, 0);
+            test = p.B(ifelse, test, 1, "|||");
+            both = p.V(and, p.V(not, test, 1, "|"), 1, "||");
+            get(p.V(eq, both, 0, "||24"), 0, 0);
+            get(p.V(lt, both, 2, "||0"), 0, 0);
+            get(p.V(minus, set(test, 2, "|c||"), 3, "||10"), 0, 1);
+            set(test, 3, "|c||1");
+            b = set(test, 1, "|d||");
+            p.V(random, b, 3, "|1||3");
+            get(p.B(print, b, 1, "|"), 1, 0);
+            return p;
+        }
+
+        [Fact]
+        public void S7_loops_conditions_operators_and_variables_compute_as_in_python()
+        {
+            Run run = Start(Computing());
+            run.Do("click Canvas/Run", "frames 20");
+            List<iscratch._iVi> vars = Run.Find("Mbot").GetComponent<interpretor>().myiS._iVis;
+            Assert.Equal(new double[] { 24, 6, -4 }, vars.Take(3).Select(v => v.value));
+            Assert.InRange(vars[3].value, 1, 3);
+            Assert.Equal("24\n", MiniConsole());
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
+        public void S7_key_hats_waits_and_the_mini_console()
+        {
+            // space pressed: open the console, wait 0.1 s, print; a released: wait until nothing is ahead, close it
+            Prog p = new Prog();
+            int b = p.B(pressed, -1, 0, "|espace|");
+            b = p.B(open, b, 1, "");
+            b = p.B(wait, b, 1, "|0.1|");
+            p.B(print, b, 1, "|pressée");
+            b = p.B(released, -1, 0, "|a|");
+            b = p.B(waituntil, b, 1, "|");
+            p.V(usdist, p.V(gt, b, 1, "||100"), 0, "");
+            p.B(close, b, 1, "");
+            Run run = Start(p);
+            // the wait counts real time
+            run.session.pace = true;
+            string panel = "show Mbot/miniconsolepanel";
+            Transform obstacle = Run.Find("Obstacle").transform;
+            Assert.Contains("active: False", run.Do("click Canvas/Run", "frames 3", panel));
+            Assert.Contains("active: True", run.Do("key space down", "frames 3", panel));
+            Assert.Equal("", MiniConsole());
+            run.Do("frames 8");
+            Assert.Equal("pressée\n", MiniConsole());
+            // a pressed with nothing ahead, then released with the obstacle back, then the obstacle goes
+            obstacle.position += new Vector3(10, 0, 0);
+            Assert.Contains("active: True", run.Do("key a down", "frames 3", panel));
+            obstacle.position -= new Vector3(10, 0, 0);
+            Assert.Contains("active: True", run.Do("key space up", "key a up", "frames 3", panel));
+            obstacle.position += new Vector3(10, 0, 0);
+            Assert.Contains("active: False", run.Do("frames 3", panel));
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
+        public void B6_a_saved_program_loads_back_with_the_same_blocks_links_values_and_variables()
+        {
+            Prog p = Computing();
+            p.B(mot, -1, 0, "|50||-30|");
+            Start(p);
+            GameObject mbot = Run.Find("Mbot");
+            iscratch._iS l = mbot.GetComponent<interpretor>().myiS;
+            Assert.Equal(p.iS._iVis.Select(v => v.name), l._iVis.Select(v => v.name));
+            static string links(iscratch._iSi s) => $"{s.id:x} {s.before} {s.beforearea} {s.after} {s.after2} {s.after3} {s.valueof} "
+                + $"{s.posvalueof} {s.x} {s.y} {string.Join("|", s.values)} {string.Join(",", s.valuesblock)}";
+            Assert.Equal(p.iS._iSis.Select(links), l._iSis.Select(links));
+            // the variables' blocks keep their saved names; the others take their name and kind from the palette
+            static IEnumerable<string> named(iscratch._iS iS) => iS._iSis.Where(s => s.id >= setvar).Select(s => s.name + s.type);
+            Assert.Equal(named(p.iS), named(l));
+            Assert.Equal(("Répéter {V} fois{2:^}", 8), (l._iSis[2].name, l._iSis[2].type));
+            Assert.Equal("Mot. droit {V:100}% et Mot. gauche {V:100}%", l._iSis.Last().name);
+            // not a saved program
+            iscratch._iS none = new iscratch._iS { _iSis = new List<iscratch._iSi>(), _iVis = new List<iscratch._iVi>() };
+            Assert.Equal(-3, iseditor.iS_load(mbot, ref none, string.Concat("not a block program".Select(c => ((int)c).ToString("x2")))));
+            Assert.Empty(none._iSis);
+        }
+
+        [Fact]
+        public void B6_options_saved_in_french_are_remapped_when_run_in_english()
+        {
+            Prog p = new Prog();
+            p.B(open, p.B(pressed, -1, 0, "|haut|"), 1, "");
+            string saved = p.Save();
+            Run run = new Run("simulation", "--robot", "mbot");
+            language.newlang = "en";
+            GameObject mbot = Run.Find("Mbot");
+            interpretor I = mbot.GetComponent<interpretor>();
+            Assert.Equal(0, iseditor.iS_load(mbot, ref I.myiS, saved));
+            string shown = run.Do("click Canvas/Run", "key up down", "frames 3", "show Mbot/miniconsolepanel", "key up up", "frames 1");
+            language.newlang = "fr";
+            Assert.Equal("up", I.myiS._iSis[0].values[1]);
+            Assert.Contains("active: True", shown);
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+    }
+}
