@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -58,15 +57,7 @@ namespace Tests
         const uint setvar = 0x10000000;
         const uint usdist = 0xe000000, rightline = 0xe000001, leftline = 0xe000002, mot = 0xe000008, rightled = 0xe000009, leftled = 0xe00000a;
 
-        // the simulation scene with the mBot holding the saved program (--blocks)
-        static Run Start(Prog p)
-        {
-            string file = Path.GetTempFileName();
-            File.WriteAllText(file, p.Save());
-            Run run = new Run("simulation", "--robot", "mbot", "--blocks", file);
-            File.Delete(file);
-            return run;
-        }
+        static Run Start(Prog p) { return Simulation.Start(p.Save(), "--blocks"); }
 
         static string MiniConsole() { return Run.Find("Mbot/miniconsolepanel/Console").GetComponent<TMP_InputField>().text; }
 

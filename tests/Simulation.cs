@@ -7,12 +7,12 @@ namespace Tests
 {
     public class Simulation
     {
-        // the simulation scene with the mBot holding the program
-        static Run Start(string program)
+        // the simulation scene with the mBot holding the program (--blocks: a saved block program)
+        internal static Run Start(string program, string option = "--program")
         {
             string file = Path.GetTempFileName();
             File.WriteAllText(file, program);
-            Run run = new Run("simulation", "--robot", "mbot", "--program", file);
+            Run run = new Run("simulation", "--robot", "mbot", option, file);
             File.Delete(file);
             return run;
         }
