@@ -57,7 +57,7 @@ namespace Tests
         const uint setvar = 0x10000000;
         const uint usdist = 0xe000000, rightline = 0xe000001, leftline = 0xe000002, mot = 0xe000008, rightled = 0xe000009, leftled = 0xe00000a;
 
-        static Run Start(Prog p) { return Simulation.Start(p.Save(), "--blocks"); }
+        static Run Start(Prog p) { return Simulation.Start(p.Save(), "mbot", "--blocks"); }
 
         static string MiniConsole() { return Run.Find("Mbot/miniconsolepanel/Console").GetComponent<TMP_InputField>().text; }
 
