@@ -34,17 +34,20 @@ namespace Example
             editor.progrunning = Build.Object("Running", program);
             editor.prognotrunning = Build.Object("NotRunning", program);
             Props();
+            GameObject o;
             switch (robot)
             {
-                case "mbot": Mbot(); break;
-                case "device": Device(); break;
-                case "codey": Codey(); break;
-                case "dash": Dash(); break;
-                case "aandd": AngelDemon(); break;
-                case "tello": Tello(); break;
-                case "manager": Manager(); break;
+                case "mbot": o = Mbot(); break;
+                case "device": o = Device(); break;
+                case "codey": o = Codey(); break;
+                case "dash": o = Dash(); break;
+                case "aandd": o = AngelDemon(); break;
+                case "tello": o = Tello(); break;
+                case "manager": o = Manager(); break;
                 default: throw new ArgumentException("unknown robot " + robot);
             }
+            // the robot's saved block program (iS_save's hex text)
+            if (blocks != null) main.StartCoroutine(Load(o, File.ReadAllText(blocks).Trim()));
         }
 
         static GameObject Box(string name, Vector3 position, Vector3 size, int layer)
@@ -57,7 +60,7 @@ namespace Example
         }
 
         // what every system holds: msystem with its mini console (the first child, as lands finds it), ipython with the
-        // --program text and the scene's console, interpretor with the --blocks program (iS_save's hex text)
+        // --program text and the scene's console, interpretor
         static msystem SystemParts(GameObject o, string displayname)
         {
             GameObject mini = Build.Object("miniconsolepanel", o.transform, typeof(RectTransform));
@@ -71,16 +74,15 @@ namespace Example
             ipython p = o.AddComponent<ipython>();
             p.sconsole = console;
             if (program != null) p.prog = File.ReadAllText(program);
-            interpretor I = o.AddComponent<interpretor>();
-            if (blocks != null) I.StartCoroutine(Load(o, I, File.ReadAllText(blocks).Trim()));
+            o.AddComponent<interpretor>();
             return m;
         }
 
         // a saved block program is loaded once the system has started, its own blocks then in the palette
-        static IEnumerator Load(GameObject o, interpretor I, string text)
+        static IEnumerator Load(GameObject o, string text)
         {
             yield return null;
-            int r = iseditor.iS_load(o, ref I.myiS, text);
+            int r = iseditor.iS_load(o, ref o.GetComponent<interpretor>().myiS, text);
             if (r < 0) Debug.LogError("--blocks: not a saved block program (" + r + ")");
         }
     }

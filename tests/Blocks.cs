@@ -57,9 +57,9 @@ namespace Tests
         const uint setvar = 0x10000000;
         const uint usdist = 0xe000000, rightline = 0xe000001, leftline = 0xe000002, mot = 0xe000008, rightled = 0xe000009, leftled = 0xe00000a;
 
-        static Run Start(Prog p) { return Simulation.Start(p.Save(), "mbot", "--blocks"); }
+        static Run Start(Prog p, string robot = "mbot") { return Simulation.Start(p.Save(), robot, "--blocks"); }
 
-        static string MiniConsole() { return Run.Find("Mbot/miniconsolepanel/Console").GetComponent<TMP_InputField>().text; }
+        static string MiniConsole(string robot = "Mbot") { return Run.Find(robot + "/miniconsolepanel/Console").GetComponent<TMP_InputField>().text; }
 
         [Fact]
         public void S7_a_block_program_drives_the_mbot_and_reads_its_sensors()
