@@ -215,5 +215,101 @@ namespace Tests
             Assert.Contains("active: True", shown);
             Assert.Empty(PlayerLoop.exceptions);
         }
+
+        // a hat "when the program starts" and the blocks under it, one after the other (id, values)
+        static Prog Stack(params (uint id, string values)[] blocks)
+        {
+            Prog p = new Prog();
+            int b = p.B(start, -1, 0, "");
+            foreach ((uint id, string values) in blocks) b = p.B(id, b, 1, values);
+            return p;
+        }
+
+        [Fact]
+        public void S7_codey_rocky_blocks_light_its_led_turn_rocky_show_a_text_and_read_its_colour_sensor()
+        {
+            Prog p = Stack((0xe000002, "|rouge||10"), (0xe000002, "|vert||20"), (0xe000002, "|bleu||30"),
+                (0xe000003, "Tourner à droite||50|"), (0xe000000, "|Hi|"), (print, "|"), (print, "|"));
+            // the colour sensor's green, and the reflected light
+            p.V(0xe000008, 6, 1, "|verte|");
+            p.V(0xe000006, 7, 1, "");
+            Run run = Start(p, "codey");
+            string shown = run.Do("click Canvas/Run", "frames 5", "show Codey/Led", "show Codey/LeftWheel", "show Codey/RightWheel", "show Codey/Display");
+            Assert.Contains("color: RGBA(10, 20, 30, 255)", shown);
+            Assert.Contains("motor: True 500 100", shown);
+            Assert.Contains("motor: True -500 100", shown);
+            Assert.Contains("textmesh: Hi", shown);
+            Assert.Equal("128\n49\n", MiniConsole("Codey"));
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
+        public void S7_dash_blocks_drive_it_turn_its_head_show_its_eye_and_read_the_distance()
+        {
+            Prog p = Stack((0xe000008, "|50||-30|"), (0xe000007, "|45|"), (0xe000006, "|5"), (wait, "|0.1|"), (print, "|"));
+            p.V(0xe000000, 5, 1, "");
+            Run run = Start(p, "dash");
+            // the head and the eye move on the wall clock
+            run.session.pace = true;
+            string shown = run.Do("click Canvas/Run", "frames 14", "show Dash/LeftWheel", "show Dash/RightWheel");
+            Assert.Contains("motor: True -300 100", shown);
+            Assert.Contains("motor: True 500 100", shown);
+            Assert.Equal(45, Run.Find("Dash/Head").transform.localEulerAngles.y, 3);
+            for (int i = 0; i < 12; i++) Assert.Equal(i < 9, Run.Find("Dash/Head/Eye/Segment" + i).activeSelf);
+            Assert.Equal("20\n", MiniConsole("Dash"));
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
+        public void S7_angel_and_demon_blocks_drive_it_shoot_and_read_the_distances()
+        {
+            Prog p = Stack((0xe000008, "|50||-30|"), (0xe000007, ""), (wait, "|0.1|"), (print, "|"), (print, "|"));
+            p.V(0xe000006, 4, 1, "");
+            p.V(0xe000005, 5, 1, "");
+            Run run = Start(p, "aandd");
+            // the catapult times itself on the wall clock
+            run.session.pace = true;
+            string shown = run.Do("click Canvas/Run", "frames 15", "show AngelDemon/RightWheel", "show AngelDemon/LeftWheel");
+            Assert.Contains("motor: True -100 100", shown);
+            Assert.Contains("motor: True -60 100", shown);
+            Assert.Equal("10\n20\n", MiniConsole("AngelDemon"));
+            Assert.True(Run.Find("Projectile(Clone)").GetComponent<Rigidbody>().velocity.z > 1);
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
+        public void S7_tello_blocks_take_off_and_set_the_drone_s_height_position_and_heading()
+        {
+            Prog p = Stack((0xe000000, ""), (0xe000003, "|50|"), (0xe000007, "|100|"), (0xe000005, "|20|"), (0xe000009, "|90|"),
+                (0xe00000a, "|30|"));
+            Run run = Start(p, "tello");
+            dronemanage d = Run.Find("Tello").GetComponent<dronemanage>();
+            run.Do("click Canvas/Run", "frames 3");
+            // as tello.takeoff(), up(50), forward(100), left(20), turncw(90), turnccw(30): 1 unit is 10 cm; it starts at
+            // x -3, z -3 facing +z
+            Assert.Equal("1 15 -5 7 60", $"{d.fly_takeoff} {d.requestedflylevel} {d.gflyx} {d.gflyz} {d.requestedrotation}");
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
+        public void S7_manager_blocks_run_show_and_count_the_systems_and_tell_the_challenge_steps()
+        {
+            // as S6's Python: wait 0.1 s, stop Robot*, start Robot1, hide Robot*, show Robot1, select Robot*, wait until one Robot*
+            // is started, print how many Robot* touch Target and Robot2's x, 2 steps, step 2 done
+            Prog p = Stack((wait, "|0.1|"), (0xe000002, "|Robot"), (0xe000001, "|Robot1"), (0xe000005, "|Robot"), (0xe000006, "|Robot1"),
+                (0xe000004, "|Robot"), (waituntil, "|"), (print, "|"), (print, "|"), (0xe000007, "|2"), (0xe000008, "|2"));
+            p.V(0xe000000, p.V(eq, 7, 1, "||1"), 0, "|Robot");
+            p.V(0xe000003, 8, 1, "|Robot||Target");
+            p.V(0xe00000a, 9, 1, "|Position X||Robot2");
+            Run run = Start(p, "manager");
+            run.session.pace = true;
+            string shown = run.Do("click Canvas/Run", "frames 10", "show Robot1/Label", "show Robot2/Label");
+            Assert.Equal("1\n0.4000000059604645\n", MiniConsole("Manager"));
+            Assert.Equal(new[] { "Robot1", "Robot2" }, RLD.RTObjectSelection.Get.SelectedObjects.ConvertAll(o => o.name));
+            Assert.Contains("Label\n  active: True\n  position: (-4.0", shown);
+            Assert.Contains("Label\n  active: False\n  position: (4.0", shown);
+            Assert.Equal("Niveau 2 terminé\n", Simulation.Console());
+            Assert.Empty(PlayerLoop.exceptions);
+        }
     }
 }
