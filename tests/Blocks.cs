@@ -57,6 +57,15 @@ namespace Tests
         const uint setvar = 0x10000000;
         const uint usdist = 0xe000000, rightline = 0xe000001, leftline = 0xe000002, mot = 0xe000008, rightled = 0xe000009, leftled = 0xe00000a;
 
+        // a hat "when the program starts" and the blocks under it, one after the other (id, values)
+        static Prog Stack(params (uint id, string values)[] blocks)
+        {
+            Prog p = new Prog();
+            int b = p.B(start, -1, 0, "");
+            foreach ((uint id, string values) in blocks) b = p.B(id, b, 1, values);
+            return p;
+        }
+
         static Run Start(Prog p, string robot = "mbot") { return Simulation.Start(p.Save(), robot, "--blocks"); }
 
         static string MiniConsole(string robot = "Mbot") { return Run.Find(robot + "/miniconsolepanel/Console").GetComponent<TMP_InputField>().text; }
@@ -65,14 +74,8 @@ namespace Tests
         public void S7_a_block_program_drives_the_mbot_and_reads_its_sensors()
         {
             // the blocks of S1's Python program: motors, LEDs, then forever: distance and line sensor on the mini console
-            Prog p = new Prog();
-            int b = p.B(start, -1, 0, "");
-            b = p.B(mot, b, 1, "|50||-30|");
-            b = p.B(rightled, b, 1, "|100||0||0|");
-            b = p.B(leftled, b, 1, "|0||0||100|");
-            b = p.B(open, b, 1, "");
-            int loop = p.B(forever, b, 1, "|");
-            b = p.B(print, loop, 2, "|");
+            Prog p = Stack((mot, "|50||-30|"), (rightled, "|100||0||0|"), (leftled, "|0||0||100|"), (open, ""), (forever, "|"));
+            int b = p.B(print, 5, 2, "|");
             p.V(usdist, b, 1, "");
             int choice = p.B(ifelse, b, 1, "|||");
             p.V(rightline, choice, 1, "");
@@ -214,15 +217,6 @@ namespace Tests
             Assert.Equal("up", I.myiS._iSis[0].values[1]);
             Assert.Contains("active: True", shown);
             Assert.Empty(PlayerLoop.exceptions);
-        }
-
-        // a hat "when the program starts" and the blocks under it, one after the other (id, values)
-        static Prog Stack(params (uint id, string values)[] blocks)
-        {
-            Prog p = new Prog();
-            int b = p.B(start, -1, 0, "");
-            foreach ((uint id, string values) in blocks) b = p.B(id, b, 1, values);
-            return p;
         }
 
         [Fact]
