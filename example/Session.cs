@@ -34,6 +34,9 @@ namespace Example
             commands["select"] = a => Select(Find(a[1]), int.Parse(a[2]));
             commands["toggle"] = a => Toggle(Find(a[1]), a[2] == "on");
             commands["slide"] = a => Slide(Find(a[1]), number(a[2]));
+            // a KeyCode name (Space, UpArrow, Keypad1), or a key as Event.KeyboardEvent names it (space, up, a, 1)
+            commands["key"] = a => Input.SetKey(a[1].Length > 1 && Enum.TryParse(a[1], true, out KeyCode k) ? k : Event.KeyboardEvent(a[1]).keyCode,
+                a[2] == "down");
             // the open colour picker: a colour chosen with OK, or Cancel
             commands["color"] = a => { if (!(a[1] == "cancel" ? UI_ColorPicker.Cancel() : UI_ColorPicker.Pick(new Color32(byte.Parse(a[1]), byte.Parse(a[2]), byte.Parse(a[3]), 255)))) throw new InvalidOperationException("no colour picker open"); };
             commands["show"] = a => output.Write(Show(Find(a[1])));
@@ -41,7 +44,6 @@ namespace Example
             // the button's text may have spaces: the longest run of words that names a button of an open box
             commands["answer"] = a => Enumerable.Range(1, a.Length - 1).Reverse().First(k => EasyMessageBox.Answer(string.Join(" ", a, 1, k), a.Skip(k + 1).ToArray()));
             commands["choose"] = a => FileBrowser.Choose(string.Join(" ", a.Skip(1)));
-            commands["key"] = a => Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true), a[2] == "down");
             // the pointer at X Y (pixels from the bottom left), its left button down or up, or the wheel turned by V
             commands["mouse"] = a => { Input.mousePosition = new Vector3(number(a[1]), number(a[2])); if (a[3] == "wheel") Input.SetAxis("Mouse ScrollWheel", number(a[4])); else if (a[3] != "move") Input.SetMouseButton(0, a[3] == "down"); };
         }

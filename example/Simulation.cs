@@ -1,5 +1,6 @@
 // Scene 3, the simulation (main controller talsaromain): the parts every run shares, and the robot chosen by --robot.
 using System;
+using System.Collections;
 using System.IO;
 using UnityEngine;
 using TMPro;
@@ -18,7 +19,8 @@ namespace Example
             Box("Obstacle", new Vector3(0, 0.5f, 3), Vector3.one, 0);
             Box("Line", new Vector3(0.2f, 0.005f, 0.5f), new Vector3(0.2f, 0.01f, 10), 8);
             Transform canvas = Build.Canvas().transform;
-            talsaromain main = Build.Object("Main").AddComponent<talsaromain>();
+            // keystats: the keys the block programs' key hats read
+            talsaromain main = Build.Object("Main", null, typeof(keystats)).AddComponent<talsaromain>();
             main.runbutton = Build.Button("Run", canvas, null, main.run);
             main.stopbutton = Build.Button("Stop", canvas, null, main.stop);
             console = Build.TmpInput("Console", canvas);
@@ -44,6 +46,8 @@ namespace Example
                 _ => throw new ArgumentException("unknown robot " + robot)
             };
             EditorPanel(main, editor, system);
+            // the robot's saved block program (iS_save's hex text)
+            if (blocks != null) main.StartCoroutine(Load(system, File.ReadAllText(blocks).Trim()));
         }
 
         static GameObject Box(string name, Vector3 position, Vector3 size, int layer)
@@ -72,6 +76,14 @@ namespace Example
             if (program != null) p.prog = File.ReadAllText(program);
             o.AddComponent<interpretor>();
             return m;
+        }
+
+        // a saved block program is loaded once the system has started, its own blocks then in the palette
+        static IEnumerator Load(GameObject o, string text)
+        {
+            yield return null;
+            int r = iseditor.iS_load(o, ref o.GetComponent<interpretor>().myiS, text);
+            if (r < 0) Debug.LogError("--blocks: not a saved block program (" + r + ")");
         }
     }
 }

@@ -7,12 +7,12 @@ namespace Tests
 {
     public class Simulation
     {
-        // the simulation scene with the robot (the mBot by default) holding the program
-        internal static Run Start(string program, string robot = "mbot")
+        // the simulation scene with the robot (the mBot by default) holding the program (--blocks: a saved block program)
+        internal static Run Start(string program, string robot = "mbot", string option = "--program")
         {
             string file = Path.GetTempFileName();
             File.WriteAllText(file, program);
-            Run run = new Run("simulation", "--robot", robot, "--program", file);
+            Run run = new Run("simulation", "--robot", robot, option, file);
             File.Delete(file);
             return run;
         }
