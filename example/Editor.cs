@@ -3,6 +3,7 @@
 // panels, the program's run/stop buttons, and Canvas/Edit that opens it on the system.
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using AltSDK2.Runtime.IGUI;
 using TMPro;
 
@@ -59,7 +60,19 @@ namespace Example
             editor.editavariableokbutton = Build.Button("OK", editor.editavariable.transform, "OK", editor.editaviableok).gameObject;
             Build.Button("Delete", editor.editavariable.transform, "Delete", editor.editaviabledelete);
             Build.Button("Cancel", editor.editavariable.transform, "Cancel", editor.editaviablecancel);
-            foreach (GameObject g in new[] { value.gameObject, options.gameObject, editor.addavariable, editor.editavariable }) g.SetActive(false);
+            // the on-screen keys, which slide in while a field is edited; the pointer over them keeps the field open
+            editor.keys = Build.Object("Keys", t, typeof(RectTransform));
+            editor.keys.transform.position = new Vector3(0, -401, 0);
+            EventTrigger over = editor.keys.AddComponent<EventTrigger>();
+            foreach (var (type, call) in new[] { (EventTriggerType.PointerEnter, (UnityEngine.Events.UnityAction)editor.OnOver), (EventTriggerType.PointerExit, editor.OnEndOver) })
+            {
+                EventTrigger.Entry e = new EventTrigger.Entry { eventID = type };
+                e.callback.AddListener(d => call());
+                over.triggers.Add(e);
+            }
+            foreach (string k in new[] { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", ".", "-", "backspace", "Enter" })
+                Build.Button(k, editor.keys.transform, k, () => editor.OnB(k));
+            foreach (GameObject g in new[] { value.gameObject, options.gameObject, editor.addavariable, editor.editavariable, editor.keys }) g.SetActive(false);
             // the selected system's own run/stop while the simulation runs
             editor.prognotrunning.AddComponent<Button>().onClick.AddListener(editor.run);
             editor.progrunning.AddComponent<Button>().onClick.AddListener(editor.stop);

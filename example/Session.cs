@@ -24,6 +24,7 @@ namespace Example
         // frames last 20 ms of real time, as some project code times itself with Environment.TickCount
         public bool pace = true;
         readonly Dictionary<string, Action<string[]>> commands = new Dictionary<string, Action<string[]>>();
+        static GameObject[] hovered = new GameObject[0];
 
         public Session(TextWriter output)
         {
@@ -118,10 +119,16 @@ namespace Example
 
         // a click as the event system gives it: pointer down, up and click on the object or its first parent
         // that handles them
+        // the pointer first moves onto the object: the objects it leaves get their exit event, those it enters (the object
+        // and its parents) their enter event
         public static void Click(GameObject g)
         {
             if (!g.activeInHierarchy) return;
             PointerEventData e = new PointerEventData(EventSystem.current);
+            GameObject[] now = g.GetComponentsInParent<Transform>().Select(t => t.gameObject).ToArray();
+            foreach (GameObject o in hovered.Except(now)) if (o) ExecuteEvents.Execute(o, e, ExecuteEvents.pointerExitHandler);
+            foreach (GameObject o in now.Except(hovered)) ExecuteEvents.Execute(o, e, ExecuteEvents.pointerEnterHandler);
+            hovered = now;
             ExecuteEvents.ExecuteHierarchy(g, e, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(g, e, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.ExecuteHierarchy(g, e, ExecuteEvents.pointerClickHandler);

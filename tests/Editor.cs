@@ -150,6 +150,14 @@ namespace Tests
             run.Do("type Canvas/Editor/UserInput/Value 2.5", "frames 1");
             Assert.False(field.activeSelf);
             Assert.Equal("2.5", Blocks[0].values[1]);
+            // the on-screen keys type into the open field, the pointer over them; Enter stores the value
+            ClickSlot(run, 0, 1);
+            run.Do("frames 1", "click Canvas/Editor/Keys/backspace", "frames 3", "click Canvas/Editor/Keys/7", "frames 3",
+                "click Canvas/Editor/Keys/.", "frames 3", "click Canvas/Editor/Keys/5", "frames 3");
+            Assert.Equal("7.5", field.GetComponent<InputField>().text);
+            run.Do("click Canvas/Editor/Keys/Enter", "frames 3");
+            Assert.False(field.activeSelf);
+            Assert.Equal("7.5", Blocks[0].values[1]);
             // the pointer gone from the slot, a click elsewhere opens nothing
             Click(run, iscratch._iScs[0].x, iscratch._iScs[0].y);
             Assert.False(field.activeSelf);
@@ -161,7 +169,7 @@ namespace Tests
             Assert.False(options.activeSelf);
             Assert.Equal("a", Blocks[1].values[1]);
             Move(run, 0, Below(1));
-            Assert.Equal("When a key is pressed\nWait 2.5 seconds", Script);
+            Assert.Equal("When a key is pressed\nWait 7.5 seconds", Script);
             // the palette's key blocks keep their own option
             Assert.Equal(2, Drawn.Count(t => t == "space"));
             Assert.Empty(PlayerLoop.exceptions);
