@@ -290,6 +290,15 @@ namespace Tests
         }
 
         [Fact]
+        public void S12_a_script_written_in_the_editor_is_the_program_that_runs()
+        {
+            Run run = Open();
+            run.Do("click Canvas/Editor/Script", "type Canvas/Editor/Python import mbot; mbot.mot(10,20)", "click Canvas/Run", "frames 5");
+            Assert.Contains("motor: True 40 ", run.Do("show Mbot/LeftWheel"));
+            Assert.Equal("import mbot; mbot.mot(10,20)", Run.Find("Mbot").GetComponent<ipython>().prog);
+        }
+
+        [Fact]
         public void The_editor_runs_its_systems_block_program_afresh_and_shows_the_running_blocks_live_values()
         {
             Run run = Open();

@@ -30,6 +30,8 @@ public class talsaromain : MonoBehaviour
 	{
 		if (globalrun) return;
 		globalrun = true;
+		// a script written in the editor (pure script mode) is the edited system's Python program
+		if (iseditor.purescript && editor && selectedObjects.Count > 0) selectedObjects[0].GetComponent<ipython>().prog = editor.pythonprog.text;
 		foreach (msystem m in FindObjectsOfType<msystem>())
 		{
 			m.run();
