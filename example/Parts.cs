@@ -41,6 +41,12 @@ namespace Example
             return w.gameObject;
         }
 
+        // a custom geometry under its parent: a cube until a .glb is imported into it
+        public static GameObject Geometry(string name, Transform parent)
+        {
+            return Part<subgeometrycustom>(name, parent, PrimitiveType.Cube, false).gameObject;
+        }
+
         // a caster ball fixed to its parent
         public static GameObject Sphere(string name, Transform parent)
         {

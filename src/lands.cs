@@ -1108,6 +1108,7 @@ public class lands : MonoBehaviour
 			{
 				if (_fieldstobesaved[j].fieldname.Equals(S, StringComparison.OrdinalIgnoreCase) && (_fieldstobesaved[j].type == fields[i].ReflectedType))
 				{
+					if ((fields[i].GetValue(C) == null) || !canbeserializedw(fields[i].FieldType, fields[i].Name)) break; // as written below
 					count++;
 					break;
 				}
@@ -1121,7 +1122,7 @@ public class lands : MonoBehaviour
 			{
 				if (_fieldstobesaved[j].fieldname.Equals(S, StringComparison.OrdinalIgnoreCase) && (_fieldstobesaved[j].type == pis[i].ReflectedType))
 				{
-					if (!canbeserializedw(pis[i].PropertyType, pis[i].Name)) break;
+					if ((pis[i].GetValue(C) == null) || !canbeserializedw(pis[i].PropertyType, pis[i].Name)) break; // as written below
 					count++;
 					break;
 				}
