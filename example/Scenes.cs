@@ -32,6 +32,7 @@ namespace Example
             SceneManager.Register(1, "login", LoginScene);
             SceneManager.Register(2, "menu", MenuScene);
             SceneManager.Register(3, "simulation", Simulation);
+            SceneManager.Register(4, "deviceeditor", DeviceEditorScene);
             SceneManager.Register(8, "merger", MergerScene);
             SceneManager.Register(5, "setup", SetupScene);
             SceneManager.Register(6, "pupils", PupilsScene);

@@ -12,6 +12,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using TMPro;
+using SixThreeZero.UI;
 using XenStudio.UI;
 using SimpleFileBrowser;
 
@@ -38,6 +39,11 @@ namespace Example
             // the button's text may have spaces: the longest run of words that names a button of an open box
             commands["answer"] = a => Enumerable.Range(1, a.Length - 1).Reverse().First(k => EasyMessageBox.Answer(string.Join(" ", a, 1, k), a.Skip(k + 1).ToArray()));
             commands["choose"] = a => FileBrowser.Choose(string.Join(" ", a.Skip(1)));
+            commands["color"] = a => { if (!(a[1] == "cancel" ? UI_ColorPicker.Cancel() : UI_ColorPicker.Pick(new Color32(byte.Parse(a[1]), byte.Parse(a[2]), byte.Parse(a[3]), 255)))) throw new InvalidOperationException("no colour picker open"); };
+            // the runtime editor (RLD): clicking an object in the scene (none: the void), dragging the shown gizmo's
+            // handle, which moves the selected objects by X Y Z
+            commands["pick"] = a => RLD.RTObjectSelection.Get.ClickSelect(a.Length > 1 ? Find(a[1]) : null);
+            commands["drag"] = a => Drag(new Vector3(number(a[1]), number(a[2]), number(a[3])));
         }
 
         // starts the program on a scene, by its name or index, as its first frame
@@ -77,6 +83,14 @@ namespace Example
                 long left = 20 - (Environment.TickCount64 - start);
                 if (pace && left > 0) System.Threading.Thread.Sleep((int)left);
             }
+        }
+
+        static void Drag(Vector3 d)
+        {
+            RLD.Gizmo g = Enum.GetValues<RLD.ObjectSelectionGizmoId>().Select(RLD.RTObjectSelectionGizmos.Get.GetGizmoById).First(x => x.IsEnabled);
+            foreach (GameObject o in RLD.RTObjectSelection.Get.SelectedObjects) o.transform.position += d;
+            g.DragUpdate(0);
+            g.DragEnd(0);
         }
 
         static float number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
@@ -184,6 +198,7 @@ namespace Example
                     case HingeJoint h: line("motor", h.useMotor + " " + h.motor.targetVelocity + " " + h.motor.force); break;
                     case TextMesh m: line("textmesh", m.text + " " + (Color32)m.color); break;
                     case MeshFilter f: if (f.sharedMesh != null) line("mesh", f.sharedMesh.name + ", " + f.sharedMesh.vertexCount + " vertices, " + f.sharedMesh.triangles.Length / 3 + " triangles"); break;
+                    case TreeDiagramAndTreeList.TreeDiagram d: foreach (var s in d.data.series) line("series " + s.id, string.Join(", ", s.dataList.Select(x => x.id + " " + x.name + (x.check ? " (selected)" : "")))); break;
                     case LODGroup l: foreach (LOD lod in l.GetLODs()) line("lod", lod.screenRelativeTransitionHeight + ": " + string.Join(", ", lod.renderers.Select(r => r.name))); break;
                     case AdvancedMergerToolkit.Merger m:
                         foreach (AdvancedMergerToolkit.MergerLOD lod in m.lods ?? new List<AdvancedMergerToolkit.MergerLOD>())

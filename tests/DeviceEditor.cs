@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Example;
 using Xunit;
 
@@ -9,6 +10,68 @@ namespace Tests
     // the device editor (scene 4) and the bytes of a device (lands)
     public class DeviceEditor
     {
+        // the scene in English, opened as Unity's editor opens it, on the server stand-in
+        static Run Editor()
+        {
+            StandIn.Start();
+            Run run = new Run("deviceeditor");
+            language.newlang = "en";
+            run.Do("frames 2");
+            return run;
+        }
+
+        const string content = "Canvas/Inspector/Scroll/Viewport/Content";
+
+        // the path of the inspector's row with that title
+        static string Row(string title)
+        {
+            Transform c = Run.Find(content).transform;
+            for (int i = 0; i < c.childCount; i++)
+                if (c.GetChild(i).GetComponent<uiprop>() && c.GetChild(i).Find("Title").GetComponent<Text>().text == title) return content + "/" + i;
+            throw new System.ArgumentException("no row " + title);
+        }
+
+        [Fact]
+        public void D1_a_wheel_spawned_with_the_body_selected_joins_it_and_the_tree()
+        {
+            Run run = Editor();
+            run.Do("click Canvas/Library/Body", "frames 3", "pick Body(Clone)", "click Canvas/Library/Wheel", "frames 3");
+            Assert.Equal("New system", Run.Find("Body(Clone)").GetComponent<midevice>().devicename);
+            Assert.Equal("Body(Clone)", Run.Find("Body(Clone)/Wheel(Clone)").transform.parent.name);
+            Assert.Contains("series Main: 0 subbasicbody\n  series 0: 1 subbasicwheel\n", run.Do("show Canvas/Tree"));
+            // with nothing selected, a wheel refuses to spawn alone and goes
+            Assert.Contains("box: A wheel must have a parent [OK]", run.Do("pick", "click Canvas/Library/Wheel", "frames 3"));
+            run.Do("answer OK", "frames 1");
+            Assert.Single(Object.FindObjectsOfType<subbasicwheel>());
+            Assert.DoesNotContain("2 subbasicwheel", run.Do("show Canvas/Tree"));
+        }
+
+        [Fact]
+        public void D2_the_wheel_shows_its_properties_per_component_and_takes_edits()
+        {
+            Run run = Editor();
+            run.Do("click Canvas/Library/Body", "frames 3", "pick Body(Clone)", "click Canvas/Library/Wheel", "click Canvas/Library/Led", "frames 3",
+                "pick Body(Clone)/Wheel(Clone)", "frames 3");
+            Transform wheel = Run.Find("Body(Clone)/Wheel(Clone)").transform;
+            Assert.Equal(new[] { "Name", "Subsysetm", "Transform", "Physic", "Wheel" },
+                Run.Find(content).GetComponentsInChildren<inspectorgroup>().Select(g => g.title.text));
+            run.Do("type " + Row("Position (m)") + "/X 0.05", "type " + Row("Size (m)") + "/X 0.12", "type " + Row("Maximum speed (degrees/s)") + "/Value 180",
+                "toggle " + Row("Use motor") + "/Value off");
+            Assert.Equal(0.5f, wheel.localPosition.x, 4);
+            Assert.Equal(1.2f, wheel.localScale.x, 4);
+            Assert.Contains("motor: False 180 1\n", run.Do("show Body(Clone)/Wheel(Clone)"));
+            // a size of 0 is refused: the field turns red, the wheel keeps its size
+            run.Do("type " + Row("Size (m)") + "/Y 0");
+            Assert.Equal(Color.red, Run.Find(Row("Size (m)") + "/Y/Text").GetComponent<Text>().color);
+            Assert.Equal(0.05f, wheel.localScale.y, 4);
+            // a gizmo drag shows the new position
+            run.Do("drag 1 0 0", "frames 1");
+            Assert.Contains("input: 0.1500", run.Do("show " + Row("Position (m)") + "/X"));
+            // the LED's colour from the picker
+            run.Do("pick Body(Clone)/Led(Clone)", "frames 3");
+            run.Do("click " + Row("Color") + "/Swatch", "color 0 0 255");
+            Assert.Contains("color: RGBA(0, 0, 255, 255)", run.Do("show Body(Clone)/Led(Clone)"));
+        }
         [Fact]
         public void D5_a_device_to_bytes_and_back_keeps_its_parts()
         {

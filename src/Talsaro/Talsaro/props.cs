@@ -445,7 +445,7 @@ public class props : MonoBehaviour
                             case "Color32":
                                 if (pinfo[i].GetValue(c) != (object)oldcol) // sinon pas besoin d'affecter
                                 {
-                                    pinfo[i].SetValue(c, oldcol);
+                                    pinfo[i].SetValue(c, col);
                                 }
                                 break;
                         }
