@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Example;
@@ -29,6 +31,33 @@ namespace Tests
             for (int i = 0; i < c.childCount; i++)
                 if (c.GetChild(i).GetComponent<uiprop>() && c.GetChild(i).Find("Title").GetComponent<Text>().text == title) return content + "/" + i;
             throw new System.ArgumentException("no row " + title);
+        }
+
+        // a toast shows, then the scene takes the user's actions again
+        static void After(Run run, string toast)
+        {
+            run.Until(() => Run.Find("Canvas/Messages/" + toast).activeSelf);
+            run.Until(() => Run.Find("Canvas/Tools").activeSelf);
+        }
+
+        static void Listed(Run run, string dialog)
+        {
+            run.Until(() => Run.Find("Canvas/" + dialog + "/Files").GetComponent<TMP_Dropdown>().enabled);
+            run.Do("frames 1");
+        }
+
+        // a body with a wheel, and a 100 x 100 vignette loaded from a .png
+        static Color32 Device(Run run)
+        {
+            Texture2D t = new Texture2D(100, 100);
+            Color32 c = new Color32(200, 100, 50, 255);
+            t.SetPixels32(Enumerable.Repeat(c, 10000).ToArray());
+            string png = Path.GetTempFileName() + ".png";
+            File.WriteAllBytes(png, t.EncodeToPNG());
+            run.Do("click Canvas/Library/Body", "frames 3", "pick Body(Clone)", "click Canvas/Library/Wheel", "frames 3");
+            run.Do("click " + Row("Load vignette") + "/Load", "choose " + png);
+            File.Delete(png);
+            return c;
         }
 
         [Fact]
@@ -103,6 +132,52 @@ namespace Tests
             Assert.Equal((true, 360f, false), (left.useMotor, left.motor.targetVelocity, right.useMotor));
             Assert.Equal(Color.red, back[0].transform.Find("Shell").GetComponent<Renderer>().sharedMaterial.color);
             Assert.Equal(new Color32(0, 255, 0, 255), back[0].transform.Find("Led").GetComponent<subledonecolor>().ledcolor);
+        }
+    
+
+        [Fact]
+        public void D3_a_device_saved_on_the_server_is_listed_loaded_back_and_deleted()
+        {
+            Run run = Editor();
+            Color32 vignette = Device(run);
+            run.Do("click Canvas/Tools/Save");
+            Listed(run, "SaveDialog");
+            // a name with a forbidden character is refused
+            run.Do("type Canvas/SaveDialog/Name Bad;name");
+            Assert.False(Run.Find("Canvas/SaveDialog/OK").activeSelf);
+            run.Do("type Canvas/SaveDialog/Name Rover", "click Canvas/SaveDialog/OK");
+            After(run, "SaveOk");
+            Assert.Contains(StandIn.Read("devices"), r => r.Split('*')[2] == "Rover");
+
+            run.Do("click Canvas/Tools/Clear", "click Canvas/Tools/Load");
+            Listed(run, "LoadDialog");
+            const string item = "\"Canvas/LoadDialog/Files/Dropdown List/Viewport/Content/Item 0: Rover/";
+            Assert.Contains("text: Rover\n", run.Do("show " + item + "filename\""));
+            Assert.Matches("text: \\d{4}-\\d\\d-\\d\\d", run.Do("show " + item + "date\""));
+            run.Do("click Canvas/LoadDialog/OK", "frames 1");
+            run.Until(() => GameObject.Find("Body(Clone)/Wheel(Clone)") != null);
+            Assert.Single(Object.FindObjectsOfType<subbasicwheel>());
+            Assert.Contains("series 0: 1 subbasicwheel", run.Do("show Canvas/Tree"));
+            // the icon of the list is the device's vignette again
+            Assert.All(subbasicbody.vignette.GetPixels32(), p => Assert.Equal(vignette, p));
+
+            // a name the server does not know: nothing loads
+            After(run, "LoadOk");
+            run.Do("click Canvas/Tools/Load");
+            Listed(run, "LoadDialog");
+            run.Do("type Canvas/LoadDialog/Name Ghost", "click Canvas/LoadDialog/OK");
+            After(run, "LoadError");
+            Assert.Empty(Object.FindObjectsOfType<msubsystem>());
+
+            run.Do("click Canvas/Tools/Load");
+            Listed(run, "LoadDialog");
+            Assert.Contains("box: Delete? [Yes | No]", run.Do("click Canvas/LoadDialog/Delete"));
+            run.Do("answer Yes");
+            After(run, "DeleteOk");
+            Assert.DoesNotContain(StandIn.Read("devices"), r => r.Split('*')[2] == "Rover");
+            run.Do("click Canvas/Tools/Load");
+            Listed(run, "LoadDialog");
+            Assert.Empty(Run.Find("Canvas/LoadDialog/Files").GetComponent<TMP_Dropdown>().options);
         }
     }
 }

@@ -80,13 +80,14 @@ namespace UnityEngine.Networking
             }
             else
             {
+                // the part names in quotes, as Unity writes them (HttpClient leaves them bare)
                 MultipartFormDataContent m = new MultipartFormDataContent();
-                foreach (var (name, value) in form.fields) m.Add(new StringContent(value ?? ""), name);
+                foreach (var (name, value) in form.fields) m.Add(new StringContent(value ?? ""), "\"" + name + "\"");
                 foreach (var (name, data, file, type) in form.files)
                 {
                     ByteArrayContent c = new ByteArrayContent(data ?? new byte[0]);
                     c.Headers.TryAddWithoutValidation("Content-Type", type);
-                    m.Add(c, name, file);
+                    m.Add(c, "\"" + name + "\"", "\"" + file + "\"");
                 }
                 r.uploadHandler.content = m;
             }

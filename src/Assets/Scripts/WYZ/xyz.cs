@@ -951,6 +951,7 @@ public class xyz : MonoBehaviour
                     encrypted = true;
                 }
             }
+            data19 = null;
             if (!encrypted)
             {
                 data19 = webRequest.downloadHandler.data;
