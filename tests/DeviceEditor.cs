@@ -60,6 +60,24 @@ namespace Tests
             return c;
         }
 
+        // a tetrahedron of 4 vertices and 4 triangles in a .glb
+        static string Glb()
+        {
+            SharpGLTF.Schema2.ModelRoot model = SharpGLTF.Schema2.ModelRoot.CreateModel();
+            byte[] bytes<T>(T[] a) { byte[] b = new byte[a.Length * 4]; System.Buffer.BlockCopy(a, 0, b, 0, b.Length); return b; }
+            SharpGLTF.Schema2.Accessor positions = model.CreateAccessor(), indices = model.CreateAccessor();
+            positions.SetVertexData(model.UseBufferView(bytes(new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0, 0, 0, 1 })), 0, 4, SharpGLTF.Schema2.DimensionType.VEC3, SharpGLTF.Schema2.EncodingType.FLOAT, false);
+            indices.SetIndexData(model.UseBufferView(bytes(new[] { 0, 1, 2, 0, 3, 1, 0, 2, 3, 1, 3, 2 })), 0, 12, SharpGLTF.Schema2.IndexEncodingType.UNSIGNED_INT);
+            SharpGLTF.Schema2.Mesh mesh = model.CreateMesh("tetra");
+            SharpGLTF.Schema2.MeshPrimitive p = mesh.CreatePrimitive();
+            p.SetVertexAccessor("POSITION", positions);
+            p.SetIndexAccessor(indices);
+            model.UseScene("scene").CreateNode("tetra").Mesh = mesh;
+            string f = Path.GetTempFileName() + ".glb";
+            model.SaveGLB(f);
+            return f;
+        }
+
         [Fact]
         public void D1_a_wheel_spawned_with_the_body_selected_joins_it_and_the_tree()
         {
@@ -178,6 +196,57 @@ namespace Tests
             run.Do("click Canvas/Tools/Load");
             Listed(run, "LoadDialog");
             Assert.Empty(Run.Find("Canvas/LoadDialog/Files").GetComponent<TMP_Dropdown>().options);
+        }
+    
+
+        [Fact]
+        public void D4_play_stop_delete_duplicate_normalize_fit_import_and_merge()
+        {
+            Run run = Editor();
+            // the vignette and its row show the .png
+            Color32 c = Device(run);
+            Assert.Equal(c, (Color32)subbasicbody.vignette.GetPixel(50, 50));
+            Assert.Equal(c, (Color32)((Texture2D)Run.Find(Row("Load vignette") + "/Vignette").GetComponent<RawImage>().texture).GetPixel(50, 50));
+            Transform body = Run.Find("Body(Clone)").transform, wheel = body.Find("Wheel(Clone)");
+
+            // play: the physics and the parts' play handlers (the LED lights in its colour); stop puts them back
+            run.Do("click Canvas/Library/Led", "frames 3", "click Canvas/Tools/Play", "frames 1", "drag 0 1 0");
+            Assert.True(Physics.autoSimulation);
+            Assert.True(Run.Find("Canvas/Playing").activeSelf);
+            Assert.Contains("color: RGBA(255, 0, 0, 255)", run.Do("show Body(Clone)/Led(Clone)"));
+            run.Do("click Canvas/Tools/Stop");
+            Assert.False(Physics.autoSimulation);
+            Assert.Equal(Vector3.zero, body.position);
+
+            // duplicate the wheel, delete the copy
+            run.Do("pick Body(Clone)/Wheel(Clone)", "frames 3", "click Canvas/ItemTools/Duplicate", "frames 1");
+            Assert.Contains("series 0: 1 subbasicwheel, 2 subledonecolor, 3 subbasicwheel\n", run.Do("show Canvas/Tree"));
+            run.Do("pick \"Body(Clone)/Wheel(Clone)(Clone)\"", "frames 3", "click Canvas/ItemTools/Delete", "frames 1");
+            Assert.Single(Object.FindObjectsOfType<subbasicwheel>());
+            Assert.DoesNotContain("3 subbasicwheel", run.Do("show Canvas/Tree"));
+
+            // normalize the wheel: no rotation, a unit scale, the same place and size
+            Bounds before = wheel.GetComponent<Renderer>().bounds;
+            run.Do("pick Body(Clone)/Wheel(Clone)", "frames 3", "click Canvas/ItemTools/Normalize", "frames 3");
+            Assert.Equal((Quaternion.identity, Vector3.one), (wheel.localRotation, wheel.localScale));
+            Assert.True((wheel.GetComponent<Renderer>().bounds.center - before.center).magnitude < 1e-4f);
+            Assert.True((wheel.GetComponent<Renderer>().bounds.size - before.size).magnitude < 1e-4f);
+            run.Do("click Canvas/ItemTools/FitToView");
+            Assert.Equal(before.center, RLD.RTFocusCamera.Get.LastFocus.Center);
+
+            // a geometry on the body takes the mesh of a .glb
+            string glb = Glb();
+            run.Do("pick Body(Clone)", "frames 3", "click Canvas/Library/Geometry", "frames 3", "pick Body(Clone)/Geometry(Clone)", "frames 3");
+            run.Do("click " + Row("Load geometry") + "/Load", "choose " + glb, "frames 1");
+            File.Delete(glb);
+            Mesh m = body.Find("Geometry(Clone)").GetComponent<MeshFilter>().sharedMesh;
+            Assert.Equal((4, 12), (m.vertexCount, m.triangles.Length));
+            // merged with a geometry under it, it takes that one's mesh (at its pivot, with its scale)
+            run.Do("click Canvas/Library/Geometry", "frames 3");
+            body.Find("Geometry(Clone)/Geometry(Clone)").localScale = new Vector3(2, 3, 4);
+            run.Do("click Canvas/ItemTools/Merge");
+            m = body.Find("Geometry(Clone)").GetComponent<MeshFilter>().sharedMesh;
+            Assert.Equal((24, new Vector3(2, 3, 4)), (m.vertexCount, m.bounds.size));
         }
     }
 }
