@@ -1,5 +1,5 @@
 // Scene 4 "deviceeditor", behind the licence check (Premium only): the device editor (talsarodeviceeditor). Its prefab
-// library (RLD) holds the parts of example/Parts.cs, each spawned by its button in Canvas/Library; the tree of the
+// library (RLD, shown in Canvas/Library) holds the parts of example/Parts.cs, which `spawn NAME` spawns; the tree of the
 // device's parts (TreeDiagram) is Canvas/Tree; the inspector (props) fills Canvas/Inspector/Scroll/Viewport/Content with
 // a group header per component and a row per property, made from its models; the toolbars Canvas/Tools and
 // Canvas/ItemTools (for the selected part), the load and save dialogs and the toasts Canvas/Messages/NAME.
@@ -24,19 +24,9 @@ namespace Example
             e.DeviceTree = Build.Add<TreeDiagram>("Tree", canvas);
             e.colorpicker = Build.Object("ColorPicker", canvas, typeof(RectTransform));
             e.colorpicker.SetActive(false);
-            // the parts' prefabs (inactive, as assets are never in the scene) in the library, a button each
-            Transform prefabs = Build.Object("Prefabs").transform;
-            prefabs.gameObject.SetActive(false);
-            RTPrefabLib lib = RTPrefabLibDb.Get.CreateLib("Parts");
             e.library = Build.Object("Library", canvas, typeof(RectTransform));
-            foreach (GameObject part in new[] { Parts.Body("Body", prefabs), Parts.Wheel("Wheel", prefabs), Parts.Sphere("Sphere", prefabs),
-                Parts.Led("Led", prefabs, new Color32(255, 0, 0, 255)), Parts.RgbLed("Rgb", prefabs), Parts.DistanceSensor("Distance", prefabs),
-                Parts.LineSensor("Line", prefabs), Parts.ProximitySensor("Proximity", prefabs), Parts.ColorSensor("Color", prefabs),
-                Parts.Geometry("Geometry", prefabs) })
-            {
-                RTPrefab p = lib.CreatePrefab(part);
-                Build.Button(part.name, e.library.transform, part.name, () => RTPrefabLibDb.Get.Spawn(p));
-            }
+            RTPrefabLib lib = RTPrefabLibDb.Get.CreateLib("Parts");
+            foreach (GameObject part in PartPrefabs(Parts.Body)) lib.CreatePrefab(part);
             e.inspector = Inspector(canvas);
             e.inspect = e.inspector.gameObject;
             e.toolbox = Tools("Tools", canvas, ("Load", e.load), ("Save", e.save), ("Clear", e.clear), ("Play", e.play), ("Stop", e.stop), ("Quit", e.quit));
@@ -61,6 +51,17 @@ namespace Example
                 t.gameObject.SetActive(false);
                 return t.gameObject;
             }).ToArray();
+        }
+
+        // the parts of a device as the prefab library holds them, the body made by BODY, under an inactive object (assets
+        // are never in the scene)
+        static GameObject[] PartPrefabs(System.Func<string, Transform, GameObject> body)
+        {
+            Transform t = Build.Object("Prefabs").transform;
+            t.gameObject.SetActive(false);
+            return new[] { body("Body", t), Parts.Wheel("Wheel", t), Parts.Sphere("Sphere", t), Parts.Led("Led", t, new Color32(255, 0, 0, 255)),
+                Parts.RgbLed("Rgb", t), Parts.DistanceSensor("Distance", t), Parts.LineSensor("Line", t), Parts.ProximitySensor("Proximity", t),
+                Parts.ColorSensor("Color", t), Parts.Geometry("Geometry", t) };
         }
 
         static GameObject Tools(string name, Transform canvas, params (string name, UnityAction click)[] buttons)

@@ -40,8 +40,9 @@ namespace Example
             commands["answer"] = a => Enumerable.Range(1, a.Length - 1).Reverse().First(k => EasyMessageBox.Answer(string.Join(" ", a, 1, k), a.Skip(k + 1).ToArray()));
             commands["choose"] = a => FileBrowser.Choose(string.Join(" ", a.Skip(1)));
             commands["color"] = a => { if (!(a[1] == "cancel" ? UI_ColorPicker.Cancel() : UI_ColorPicker.Pick(new Color32(byte.Parse(a[1]), byte.Parse(a[2]), byte.Parse(a[3]), 255)))) throw new InvalidOperationException("no colour picker open"); };
-            // the runtime editor (RLD): clicking an object in the scene (none: the void), dragging the shown gizmo's
-            // handle, which moves the selected objects by X Y Z
+            // the runtime editor (RLD): clicking a prefab of the library, an object in the scene (none: the void),
+            // dragging the shown gizmo's handle, which moves the selected objects by X Y Z
+            commands["spawn"] = a => Spawn(a[1]);
             commands["pick"] = a => RLD.RTObjectSelection.Get.ClickSelect(a.Length > 1 ? Find(a[1]) : null);
             commands["drag"] = a => Drag(new Vector3(number(a[1]), number(a[2]), number(a[3])));
         }
@@ -83,6 +84,12 @@ namespace Example
                 long left = 20 - (Environment.TickCount64 - start);
                 if (pace && left > 0) System.Threading.Thread.Sleep((int)left);
             }
+        }
+
+        static void Spawn(string name)
+        {
+            RLD.RTPrefabLibDb db = RLD.RTPrefabLibDb.Get;
+            db.Spawn(Enumerable.Range(0, db.NumLibs).SelectMany(i => Enumerable.Range(0, db.GetLib(i).NumPrefabs).Select(db.GetLib(i).GetPrefab)).First(p => p.Name == name));
         }
 
         static void Drag(Vector3 d)

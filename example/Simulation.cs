@@ -40,6 +40,7 @@ namespace Example
                 case "aandd": AngelDemon(); break;
                 case "tello": Tello(); break;
                 case "manager": Manager(); break;
+                case "catalogue": Catalogue(main); break;
                 default: throw new ArgumentException("unknown robot " + robot);
             }
         }

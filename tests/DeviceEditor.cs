@@ -54,7 +54,7 @@ namespace Tests
             t.SetPixels32(Enumerable.Repeat(c, 10000).ToArray());
             string png = Path.GetTempFileName() + ".png";
             File.WriteAllBytes(png, t.EncodeToPNG());
-            run.Do("click Canvas/Library/Body", "frames 3", "pick Body(Clone)", "click Canvas/Library/Wheel", "frames 3");
+            run.Do("spawn Body", "frames 3", "pick Body(Clone)", "spawn Wheel", "frames 3");
             run.Do("click " + Row("Load vignette") + "/Load", "choose " + png);
             File.Delete(png);
             return c;
@@ -82,12 +82,12 @@ namespace Tests
         public void D1_a_wheel_spawned_with_the_body_selected_joins_it_and_the_tree()
         {
             Run run = Editor();
-            run.Do("click Canvas/Library/Body", "frames 3", "pick Body(Clone)", "click Canvas/Library/Wheel", "frames 3");
+            run.Do("spawn Body", "frames 3", "pick Body(Clone)", "spawn Wheel", "frames 3");
             Assert.Equal("New system", Run.Find("Body(Clone)").GetComponent<midevice>().devicename);
             Assert.Equal("Body(Clone)", Run.Find("Body(Clone)/Wheel(Clone)").transform.parent.name);
             Assert.Contains("series Main: 0 subbasicbody\n  series 0: 1 subbasicwheel\n", run.Do("show Canvas/Tree"));
             // with nothing selected, a wheel refuses to spawn alone and goes
-            Assert.Contains("box: A wheel must have a parent [OK]", run.Do("pick", "click Canvas/Library/Wheel", "frames 3"));
+            Assert.Contains("box: A wheel must have a parent [OK]", run.Do("pick", "spawn Wheel", "frames 3"));
             run.Do("answer OK", "frames 1");
             Assert.Single(Object.FindObjectsOfType<subbasicwheel>());
             Assert.DoesNotContain("2 subbasicwheel", run.Do("show Canvas/Tree"));
@@ -97,7 +97,7 @@ namespace Tests
         public void D2_the_wheel_shows_its_properties_per_component_and_takes_edits()
         {
             Run run = Editor();
-            run.Do("click Canvas/Library/Body", "frames 3", "pick Body(Clone)", "click Canvas/Library/Wheel", "click Canvas/Library/Led", "frames 3",
+            run.Do("spawn Body", "frames 3", "pick Body(Clone)", "spawn Wheel", "spawn Led", "frames 3",
                 "pick Body(Clone)/Wheel(Clone)", "frames 3");
             Transform wheel = Run.Find("Body(Clone)/Wheel(Clone)").transform;
             Assert.Equal(new[] { "Name", "Subsysetm", "Transform", "Physic", "Wheel" },
@@ -195,7 +195,7 @@ namespace Tests
             Assert.DoesNotContain(StandIn.Read("devices"), r => r.Split('*')[2] == "Rover");
             run.Do("click Canvas/Tools/Load");
             Listed(run, "LoadDialog");
-            Assert.Empty(Run.Find("Canvas/LoadDialog/Files").GetComponent<TMP_Dropdown>().options);
+            Assert.DoesNotContain(Run.Find("Canvas/LoadDialog/Files").GetComponent<TMP_Dropdown>().options, o => o.text == "Rover");
         }
     
 
@@ -210,7 +210,7 @@ namespace Tests
             Transform body = Run.Find("Body(Clone)").transform, wheel = body.Find("Wheel(Clone)");
 
             // play: the physics and the parts' play handlers (the LED lights in its colour); stop puts them back
-            run.Do("click Canvas/Library/Led", "frames 3", "click Canvas/Tools/Play", "frames 1", "drag 0 1 0");
+            run.Do("spawn Led", "frames 3", "click Canvas/Tools/Play", "frames 1", "drag 0 1 0");
             Assert.True(Physics.autoSimulation);
             Assert.True(Run.Find("Canvas/Playing").activeSelf);
             Assert.Contains("color: RGBA(255, 0, 0, 255)", run.Do("show Body(Clone)/Led(Clone)"));
@@ -236,13 +236,13 @@ namespace Tests
 
             // a geometry on the body takes the mesh of a .glb
             string glb = Glb();
-            run.Do("pick Body(Clone)", "frames 3", "click Canvas/Library/Geometry", "frames 3", "pick Body(Clone)/Geometry(Clone)", "frames 3");
+            run.Do("pick Body(Clone)", "frames 3", "spawn Geometry", "frames 3", "pick Body(Clone)/Geometry(Clone)", "frames 3");
             run.Do("click " + Row("Load geometry") + "/Load", "choose " + glb, "frames 1");
             File.Delete(glb);
             Mesh m = body.Find("Geometry(Clone)").GetComponent<MeshFilter>().sharedMesh;
             Assert.Equal((4, 12), (m.vertexCount, m.triangles.Length));
             // merged with a geometry under it, it takes that one's mesh (at its pivot, with its scale)
-            run.Do("click Canvas/Library/Geometry", "frames 3");
+            run.Do("spawn Geometry", "frames 3");
             body.Find("Geometry(Clone)/Geometry(Clone)").localScale = new Vector3(2, 3, 4);
             run.Do("click Canvas/ItemTools/Merge");
             m = body.Find("Geometry(Clone)").GetComponent<MeshFilter>().sharedMesh;

@@ -13,12 +13,10 @@ namespace Example
     {
         static GameObject Device()
         {
-            GameObject o = Parts.Body("Robot", null);
+            GameObject o = SystemBody("Robot", null);
             Transform t = o.transform;
             t.position = new Vector3(0, 0.6f, 0);
-            SystemParts(o, "Robot").monitoredios = true;
-            t.Find("miniconsolepanel").SetAsFirstSibling();
-            o.AddComponent<substub>().gs = new List<GameObject> { o,
+            o.GetComponent<substub>().gs = new List<GameObject> { o,
                 At(Parts.Wheel("Left", t), -0.6f, -0.3f, 0), At(Parts.Wheel("Right", t), 0.6f, -0.3f, 0),
                 At(Parts.Sphere("Caster", t), 0, -0.5f, -0.35f),
                 At(Parts.Led("Led", t, new Color32(0, 255, 0, 255)), -0.2f, 0.55f, 0.4f), At(Parts.RgbLed("Rgb", t), 0.2f, 0.55f, 0.4f),
@@ -29,6 +27,16 @@ namespace Example
             Seen("Tape", new Vector3(0.3f, 0.01f, 0.5f), new Vector3(0.1f, 0.02f, 1), Color.black);
             Seen("Patch", new Vector3(-0.3f, 0.01f, 0.3f), new Vector3(0.2f, 0.02f, 0.2f), new Color(0.8f, 0.4f, 0));
             Seen("Ball", new Vector3(0, 0.6f, -0.9f), Vector3.one * 0.2f, Color.white);
+            return o;
+        }
+
+        // the body of a device in the simulation: a system (SystemParts) whose substub relays the programs to its parts
+        static GameObject SystemBody(string name, Transform parent)
+        {
+            GameObject o = Parts.Body(name, parent);
+            SystemParts(o, name).monitoredios = true;
+            o.transform.Find("miniconsolepanel").SetAsFirstSibling();
+            o.AddComponent<substub>();
             return o;
         }
 

@@ -54,7 +54,7 @@ public class misystems: MonoBehaviour {
 		if ( ix >= 0) {
 			n = n.Substring(0,ix);
 		}
-		for (i=0;i<prefabs.Length;i++) {
+		for (i=0;(prefabs != null) && (i<prefabs.Length);i++) {
             if ( n == prefabs[i].UnityPrefab.name) {
                 xyz.loaddevice(n, -1);
                 lastspawned = o;
@@ -87,6 +87,7 @@ public class misystems: MonoBehaviour {
 				}
 				if (zz == num) {
 					MonoSingleton<RTPrefabLibDb>.Get.CreateLib(param[4]);
+					MonoSingleton<RTPrefabLibDb>.Get._LibIndex = zz;
 				}
 				misystems.prefabs[misystems.prefabs.Length-1] = new RTPrefab();
 
@@ -123,6 +124,7 @@ public class misystems: MonoBehaviour {
 						m1.deviceid = int.Parse(param[3]);
 					}
 				}
+				MonoSingleton<RTPrefabLibDb>.Get.Lib.Add(misystems.prefabs[misystems.prefabs.Length-1]);
 			}
 		}
         return 0;
@@ -136,13 +138,28 @@ public class misystems: MonoBehaviour {
 		misystems.ids = new List<string> ();
         misystems.userids = new List<string> ();
         misystems.catnames = new List<string> ();
+        MonoSingleton<RTPrefabLibDb>.Get.PrefabSpawned += (p, o) => { spawn(o); };
     }
 
     // Update is called once per frame
 
     void Update()
     {
-        
+        // the device list, then the bytes of the spawned device, which takes its place with its parts
+        if ( xyz.phase20 == 3) {
+            xyz.phase20 = 0;
+            if ( xyz.answer20.StartsWith("*OKI*")) {
+                doload(xyz.answer20.Substring(5));
+            }
+        }
+        if ( (xyz.phase19 == 4) && lastspawned) {
+            xyz.phase19 = 0;
+            if ( (xyz.data19 != null) && (xyz.data19.Length != 0)) {
+                List<GameObject> l = lands.bytestoobjects(StringCompressor.Decompress(xyz.data19), MM);
+                l[0].GetComponent<substub>().gs = l.FindAll(g => g.GetComponent<msubsystem>());
+            }
+            Destroy(lastspawned);
+        }
     }
 }
 
