@@ -97,13 +97,14 @@ namespace Tests
         public void D2_the_wheel_shows_its_properties_per_component_and_takes_edits()
         {
             Run run = Editor();
-            run.Do("spawn Body", "frames 3", "pick Body(Clone)", "spawn Wheel", "spawn Led", "frames 3",
+            run.Do("spawn Body", "frames 3", "pick Body(Clone)", "spawn Wheel", "frames 3", "spawn Led", "frames 3",
                 "pick Body(Clone)/Wheel(Clone)", "frames 3");
             Transform wheel = Run.Find("Body(Clone)/Wheel(Clone)").transform;
             Assert.Equal(new[] { "Name", "Subsysetm", "Transform", "Physic", "Wheel" },
                 Run.Find(content).GetComponentsInChildren<inspectorgroup>().Select(g => g.title.text));
-            run.Do("type " + Row("Position (m)") + "/X 0.05", "type " + Row("Size (m)") + "/X 0.12", "type " + Row("Maximum speed (degrees/s)") + "/Value 180",
-                "toggle " + Row("Use motor") + "/Value off");
+            run.Do("type " + Row("Name") + "/Value Left", "type " + Row("Position (m)") + "/X 0.05", "type " + Row("Size (m)") + "/X 0.12",
+                "type " + Row("Maximum speed (degrees/s)") + "/Value 180", "toggle " + Row("Use motor") + "/Value off");
+            Assert.Equal("Left", wheel.GetComponent<misubdevice>().subdevicename);
             Assert.Equal(0.5f, wheel.localPosition.x, 4);
             Assert.Equal(1.2f, wheel.localScale.x, 4);
             Assert.Contains("motor: False 180 1\n", run.Do("show Body(Clone)/Wheel(Clone)"));
@@ -119,6 +120,7 @@ namespace Tests
             run.Do("click " + Row("Color") + "/Swatch", "color 0 0 255");
             Assert.Contains("color: RGBA(0, 0, 255, 255)", run.Do("show Body(Clone)/Led(Clone)"));
         }
+
         [Fact]
         public void D5_a_device_to_bytes_and_back_keeps_its_parts()
         {

@@ -145,7 +145,8 @@ public class misystems: MonoBehaviour {
 
     void Update()
     {
-        // the device list, then the bytes of the spawned device, which takes its place with its parts
+        // the device list, then the spawned device's bytes: the device from the server, its parts handed to its substub,
+        // replaces the spawned entry
         if ( xyz.phase20 == 3) {
             xyz.phase20 = 0;
             if ( xyz.answer20.StartsWith("*OKI*")) {
