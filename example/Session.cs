@@ -47,6 +47,11 @@ namespace Example
             commands["choose"] = a => FileBrowser.Choose(string.Join(" ", a.Skip(1)));
             // the pointer at X Y (pixels from the bottom left), its left button down or up, or the wheel turned by V
             commands["mouse"] = a => { Input.mousePosition = new Vector3(number(a[1]), number(a[2])); if (a[3] == "wheel") Input.SetAxis("Mouse ScrollWheel", number(a[4])); else if (a[3] != "move") Input.SetMouseButton(0, a[3] == "down"); };
+            // the runtime editor (RLD): clicking a prefab of the library, an object in the scene (none: the void),
+            // dragging the shown gizmo's handle, which moves the selected objects by X Y Z
+            commands["spawn"] = a => Spawn(a[1]);
+            commands["pick"] = a => RLD.RTObjectSelection.Get.ClickSelect(a.Length > 1 ? Find(a[1]) : null);
+            commands["drag"] = a => Drag(new Vector3(number(a[1]), number(a[2]), number(a[3])));
         }
 
         // starts the program on a scene, by its name or index, as its first frame
@@ -86,6 +91,20 @@ namespace Example
                 long left = 20 - (Environment.TickCount64 - start);
                 if (pace && left > 0) System.Threading.Thread.Sleep((int)left);
             }
+        }
+
+        static void Spawn(string name)
+        {
+            RLD.RTPrefabLibDb db = RLD.RTPrefabLibDb.Get;
+            db.Spawn(Enumerable.Range(0, db.NumLibs).SelectMany(i => Enumerable.Range(0, db.GetLib(i).NumPrefabs).Select(db.GetLib(i).GetPrefab)).First(p => p.Name == name));
+        }
+
+        static void Drag(Vector3 d)
+        {
+            RLD.Gizmo g = Enum.GetValues<RLD.ObjectSelectionGizmoId>().Select(RLD.RTObjectSelectionGizmos.Get.GetGizmoById).First(x => x.IsEnabled);
+            foreach (GameObject o in RLD.RTObjectSelection.Get.SelectedObjects) o.transform.position += d;
+            g.DragUpdate(0);
+            g.DragEnd(0);
         }
 
         static float number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
@@ -199,6 +218,7 @@ namespace Example
                     case HingeJoint h: line("motor", h.useMotor + " " + h.motor.targetVelocity + " " + h.motor.force); break;
                     case TextMesh m: line("textmesh", m.text + " " + (Color32)m.color); break;
                     case MeshFilter f: if (f.sharedMesh != null) line("mesh", f.sharedMesh.name + ", " + f.sharedMesh.vertexCount + " vertices, " + f.sharedMesh.triangles.Length / 3 + " triangles"); break;
+                    case TreeDiagramAndTreeList.TreeDiagram d: foreach (var s in d.data.series) line("series " + s.id, string.Join(", ", s.dataList.Select(x => x.id + " " + x.name + (x.check ? " (selected)" : "")))); break;
                     case LODGroup l: foreach (LOD lod in l.GetLODs()) line("lod", lod.screenRelativeTransitionHeight + ": " + string.Join(", ", lod.renderers.Select(r => r.name))); break;
                     case AdvancedMergerToolkit.Merger m:
                         foreach (AdvancedMergerToolkit.MergerLOD lod in m.lods ?? new List<AdvancedMergerToolkit.MergerLOD>())

@@ -43,6 +43,7 @@ namespace Example
                 "aandd" => AngelDemon(),
                 "tello" => Tello(),
                 "manager" => Manager(),
+                "catalogue" => Catalogue(main),
                 _ => throw new ArgumentException("unknown robot " + robot)
             };
             EditorPanel(main, editor, system);
