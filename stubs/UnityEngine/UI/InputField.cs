@@ -1,6 +1,7 @@
 // Stand-in for Unity's UI InputField (UnityEngine.UI.InputField): Unity is not available here. It holds its text and
 // caret, types key events at the caret as Unity does (ProcessEvent, or the frame's key events while it is focused), and
-// shows its text in its textComponent.
+// shows its text in its textComponent. InputFieldBase holds the body that it shares with TMP_InputField
+// (stubs/TMPro/TMP_InputField.cs).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -124,40 +125,49 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable, IUpdateSelectedHandler, IPointerClickHandler, ISubmitHandler
+    // InputField and TMP_InputField, which differ in their text component (Text or TMP_Text), the text it shows, their
+    // character validations and what TMP adds around them
+    public abstract class InputFieldBase<TText, TValidation> : Selectable, IUpdateSelectedHandler, IPointerClickHandler, ISubmitHandler
+        where TText : MaskableGraphic where TValidation : struct, Enum
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         public enum InputType { Standard, AutoCorrect, Password }
-        public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
         public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
-        [SerializeField] protected Text m_TextComponent;
+        [SerializeField] protected TText m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
         [SerializeField] ContentType m_ContentType;
         [SerializeField] InputType m_InputType;
         [SerializeField] char m_AsteriskChar = '*';
         [SerializeField] LineType m_LineType;
-        [SerializeField] CharacterValidation m_CharacterValidation;
+        [SerializeField] TValidation m_CharacterValidation;
         [SerializeField] int m_CharacterLimit;
         [SerializeField] bool m_ReadOnly;
-        [SerializeField] bool m_ShouldActivateOnSelect = true;
+        [SerializeField] private protected bool m_ShouldActivateOnSelect = true;
+        // TMP_InputField's settings; Unity's InputField keeps them on
+        [SerializeField] private protected bool m_OnFocusSelectAll = true, m_ResetOnDeActivation = true, m_RestoreOriginalTextOnEscape = true;
         [SerializeField] SubmitEvent m_OnSubmit = new SubmitEvent(), m_OnEndEdit = new SubmitEvent();
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] protected string m_Text = "";
         [NonSerialized] OnValidateInput m_OnValidateInput;
-        [NonSerialized] int m_Caret, m_Anchor;
+        [NonSerialized] private protected int m_Caret, m_Anchor;
         [NonSerialized] bool m_AllowInput, m_WasCanceled;
         [NonSerialized] string m_OriginalText = "";
 
-        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
+        // the text component shows s
+        internal abstract void label(string s);
+        // the validation a content type sets
+        internal abstract TValidation validationof(ContentType c);
+
+        public TText textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
         public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; } }
         public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; enforce(); UpdateLabel(); } }
         public InputType inputType { get { return m_InputType; } set { m_InputType = value; m_ContentType = ContentType.Custom; UpdateLabel(); } }
         public LineType lineType { get { return m_LineType; } set { m_LineType = value; if (m_ContentType != ContentType.Standard && m_ContentType != ContentType.Autocorrected) m_ContentType = ContentType.Custom; } }
-        public CharacterValidation characterValidation { get { return m_CharacterValidation; } set { m_CharacterValidation = value; m_ContentType = ContentType.Custom; } }
+        public TValidation characterValidation { get { return m_CharacterValidation; } set { m_CharacterValidation = value; m_ContentType = ContentType.Custom; } }
         public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); SetText(m_Text, true); } }
         public char asteriskChar { get { return m_AsteriskChar; } set { m_AsteriskChar = value; UpdateLabel(); } }
         public bool readOnly { get { return m_ReadOnly; } set { m_ReadOnly = value; } }
@@ -181,24 +191,21 @@ namespace UnityEngine.UI
         {
             switch (m_ContentType)
             {
-                case ContentType.Standard: m_InputType = InputType.Standard; m_CharacterValidation = CharacterValidation.None; return;
-                case ContentType.Autocorrected: m_InputType = InputType.AutoCorrect; m_CharacterValidation = CharacterValidation.None; return;
+                case ContentType.Standard: m_InputType = InputType.Standard; break;
+                case ContentType.Autocorrected: m_InputType = InputType.AutoCorrect; break;
                 case ContentType.Custom: return;
+                default:
+                    m_LineType = LineType.SingleLine;
+                    m_InputType = m_ContentType == ContentType.Password || m_ContentType == ContentType.Pin ? InputType.Password : InputType.Standard;
+                    break;
             }
-            m_LineType = LineType.SingleLine;
-            m_InputType = m_ContentType == ContentType.Password || m_ContentType == ContentType.Pin ? InputType.Password : InputType.Standard;
-            m_CharacterValidation = m_ContentType == ContentType.IntegerNumber || m_ContentType == ContentType.Pin ? CharacterValidation.Integer
-                : m_ContentType == ContentType.DecimalNumber ? CharacterValidation.Decimal
-                : m_ContentType == ContentType.Alphanumeric ? CharacterValidation.Alphanumeric
-                : m_ContentType == ContentType.Name ? CharacterValidation.Name
-                : m_ContentType == ContentType.EmailAddress ? CharacterValidation.EmailAddress : CharacterValidation.None;
+            m_CharacterValidation = validationof(m_ContentType);
         }
 
         Func<string, int, char, char> validator()
         {
             if (m_OnValidateInput != null) return (t, i, c) => m_OnValidateInput(t, i, c);
-            if (m_CharacterValidation == CharacterValidation.None) return null;
-            InputEditing.Check check = (InputEditing.Check)Enum.Parse(typeof(InputEditing.Check), m_CharacterValidation.ToString());
+            if (!Enum.TryParse(m_CharacterValidation.ToString(), out InputEditing.Check check) || check == InputEditing.Check.None) return null;
             return (t, i, c) => InputEditing.validate(check, t, i, c);
         }
 
@@ -219,12 +226,11 @@ namespace UnityEngine.UI
         public void ForceLabelUpdate() { UpdateLabel(); }
         protected void UpdateLabel()
         {
-            if (m_TextComponent != null)
-                m_TextComponent.text = m_InputType == InputType.Password ? new string(m_AsteriskChar, m_Text.Length) : m_Text;
+            if (m_TextComponent != null) label(m_InputType == InputType.Password ? new string(m_AsteriskChar, m_Text.Length) : m_Text);
             if (m_Placeholder != null) m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
         }
 
-        // focus: the field takes typing, with its text selected
+        // focus: the field takes typing (its text selected when onFocusSelectAll)
         public void ActivateInputField()
         {
             if (!IsActive() || !IsInteractable() || m_AllowInput) return;
@@ -233,19 +239,18 @@ namespace UnityEngine.UI
             m_AllowInput = true;
             m_OriginalText = m_Text;
             m_WasCanceled = false;
-            m_Anchor = 0;
-            m_Caret = m_Text.Length;
+            if (m_OnFocusSelectAll) { m_Anchor = 0; m_Caret = m_Text.Length; }
             UpdateLabel();
         }
 
-        public void DeactivateInputField()
+        public void DeactivateInputField(bool clearSelection = false)
         {
             if (!m_AllowInput) return;
             m_AllowInput = false;
             if (IsInteractable())
             {
-                if (m_WasCanceled) text = m_OriginalText;
-                m_Caret = m_Anchor = 0;
+                if (m_WasCanceled && m_RestoreOriginalTextOnEscape) text = m_OriginalText;
+                if (m_ResetOnDeActivation) m_Caret = m_Anchor = 0;
                 m_OnEndEdit.Invoke(m_Text);
             }
             UpdateLabel();
@@ -288,6 +293,30 @@ namespace UnityEngine.UI
             eventData.Use();
         }
 
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left) ActivateInputField();
+        }
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            if (IsActive() && IsInteractable() && !m_AllowInput) ActivateInputField();
+        }
+    }
+
+    public class InputField : InputFieldBase<Text, InputField.CharacterValidation>
+    {
+        public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
+
+        internal override void label(string s) { m_TextComponent.text = s; }
+        internal override CharacterValidation validationof(ContentType c)
+        {
+            return c == ContentType.IntegerNumber || c == ContentType.Pin ? CharacterValidation.Integer
+                : c == ContentType.DecimalNumber ? CharacterValidation.Decimal
+                : c == ContentType.Alphanumeric ? CharacterValidation.Alphanumeric
+                : c == ContentType.Name ? CharacterValidation.Name
+                : c == ContentType.EmailAddress ? CharacterValidation.EmailAddress : CharacterValidation.None;
+        }
+
         public override void OnSelect(BaseEventData eventData)
         {
             base.OnSelect(eventData);
@@ -297,14 +326,6 @@ namespace UnityEngine.UI
         {
             DeactivateInputField();
             base.OnDeselect(eventData);
-        }
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left) ActivateInputField();
-        }
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            if (IsActive() && IsInteractable() && !m_AllowInput) ActivateInputField();
         }
     }
 }
