@@ -57,12 +57,12 @@ namespace TalsaroStandIn
                 case "5": return PupilList(At(f, 1), At(f, 2));
                 case "t": return AddPupil(f);
                 case "Q": return EditPupil(f);
-                case "q": return DeletePupil(f);
+                case "q": return DeleteRow("pupils", f);
                 case "4": return DeleteAllPupils(f);
                 case "6": return GroupList(f);
                 case "7": return AddGroup(f);
                 case "8": return EditGroup(f);
-                case "9": return DeleteGroup(f);
+                case "9": return DeleteRow("groups", f);
                 case "b": return DeviceList(f, true);
                 case "B": return DeviceList(f, false);
                 case "Z": return LoadDevice(f);
@@ -191,15 +191,15 @@ namespace TalsaroStandIn
             return Answer.Text(Ok);
         }
 
-        // q*PUPILID (mainscript.cs:1041) -> *OKI.
-        Answer DeletePupil(string[] f)
+        // q*PUPILID (mainscript.cs:1041) and 9*GROUPID (mainscriptgrps.cs:752): the row of TABLE with that id -> *OKI.
+        Answer DeleteRow(string table, string[] f)
         {
-            Table pupils = Open("pupils");
-            if (pupils.Rows.RemoveAll(r => r[0] == At(f, 1)) == 0)
+            Table t = Open(table);
+            if (t.Rows.RemoveAll(r => r[0] == At(f, 1)) == 0)
             {
                 return Answer.Text(Fail);
             }
-            pupils.Save();
+            t.Save();
             return Answer.Text(Ok);
         }
 
@@ -254,18 +254,6 @@ namespace TalsaroStandIn
             g[3] = At(f, 3);
             g[4] = At(f, 4);
             g[5] = At(f, 5);
-            groups.Save();
-            return Answer.Text(Ok);
-        }
-
-        // 9*GROUPID (mainscriptgrps.cs:752) -> *OKI.
-        Answer DeleteGroup(string[] f)
-        {
-            Table groups = Open("groups");
-            if (groups.Rows.RemoveAll(r => r[0] == At(f, 1)) == 0)
-            {
-                return Answer.Text(Fail);
-            }
             groups.Save();
             return Answer.Text(Ok);
         }
