@@ -263,13 +263,13 @@ namespace UnityEngine
         static readonly HashSet<(Collider, Collider)> triggers = new HashSet<(Collider, Collider)>();
         static readonly HashSet<(Collider, Collider)> collisions = new HashSet<(Collider, Collider)>();
 
-        static Physics()
+        // the physics step joins the loop when the stand-in is loaded
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void init()
         {
             PlayerLoop.physicsstep += () => { if (autoSimulation) Simulate(Time.fixedDeltaTime); };
             PlayerLoop.resethooks += () => { triggers.Clear(); collisions.Clear(); autoSimulation = true; gravity = new Vector3(0, -9.81f, 0); };
         }
-        // the loop's hook is set once this class is touched
-        internal static void init() { }
 
         static Collider[] colliders()
         {
@@ -379,15 +379,5 @@ namespace UnityEngine
             if (body != null && body.gameObject != g)
                 foreach (MonoBehaviour m in body.GetComponents<MonoBehaviour>()) if (m.isActiveAndEnabled) PlayerLoop.message(m, message, arg, true);
         }
-    }
-}
-
-namespace UnityEngine
-{
-    static class PhysicsInit
-    {
-        // the physics step joins the loop when the stand-in is loaded
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void init() { Physics.init(); }
     }
 }

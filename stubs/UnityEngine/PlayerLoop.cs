@@ -119,7 +119,6 @@ namespace UnityEngine
         // hooks filled by the other parts of the stand-in
         internal static Action physicsstep;
         internal static Action<GameObject, PrimitiveType> primitive;
-        internal static Action endofframe;
 
         // what a frame logged as an exception; the host and tests read it
         public static readonly List<Exception> exceptions = new List<Exception>();
@@ -167,7 +166,6 @@ namespace UnityEngine
             }
             Event.current = null;
             runcoroutines(w => w is WaitForEndOfFrame);
-            endofframe?.Invoke();
             Input.endframe();
             foreach (var d in destroys.ToArray())
                 if (d.t <= Time.time) { destroys.Remove(d); destroynow(d.o); }
