@@ -30,7 +30,7 @@ namespace Tests
         public void S8_a_python_program_drives_the_parts_and_reads_what_the_sensors_face()
         {
             Run run = Start("import robot\nrobot.left.setpower(50)\nrobot.led.turnlight(True)\nrobot.rgb.setcolor(100, 0, 0)\nwhile True:\n"
-                + "\tprint(robot.distance.distancesensor(), robot.line.islinedetected(), robot.proximity.isobjectdetected(), robot.color.redcomponent())\n\ttime.sleep(0.1)\n");
+                + "\ttime.sleep(0.1)\n\tprint(robot.distance.distancesensor(), robot.line.islinedetected(), robot.proximity.isobjectdetected(), robot.color.redcomponent())\n");
             string shown = run.Do("click Canvas/Run", "frames 10", "show Robot/Left", "show Robot/Right", "show Robot/Led", "show Robot/Rgb",
                 "show " + panel + "WhenRun/DistanceText", "show " + panel + "WhenRun/LineSeen", "show " + panel + "WhenRun/ColorRedText");
             // 50 % of 360 degrees/s; the right wheel is braked; the LED lights in its colour (green)
@@ -81,21 +81,22 @@ namespace Tests
             Run run = Start();
             GameObject robot = Run.Find("Robot");
             talsaromain.initblockandcats(robot);
-            // when run: left wheel at 50 %, RGB LED red, print the distance, wait until the line is seen, light the LED
+            // when run: left wheel at 50 %, RGB LED red, wait until the line is seen, print the distance, light the LED
             List<iscratch._iSi> p = new List<iscratch._iSi> { Block(iscratch.BEHAVIOR, 1), Block(Id("moteur pour Gauche"), 2, "50"),
-                Block(Id("pour Rgb"), 3, "100", "0", "0"), Block(iscratch.PRINT, 5), Block(Id("pour Distance"), -1),
-                Block(iscratch.WAIT, 7), Block(Id("pour Line"), -1), Block(Id("Allume Led"), -1) };
+                Block(Id("pour Rgb"), 3, "100", "0", "0"), Block(iscratch.WAIT, 5), Block(Id("pour Line"), -1),
+                Block(iscratch.PRINT, 7), Block(Id("pour Distance"), -1), Block(Id("Allume Led"), -1) };
             p[3].valuesblock[1] = 4;
             p[5].valuesblock[1] = 6;
             robot.GetComponent<interpretor>().myiS._iSis = p;
             Run.Find("Tape").SetActive(false);
-            string shown = run.Do("frames 1", "click Canvas/Run", "frames 5", "show Robot/Left", "show Robot/Rgb", "show Robot/Led", "show Robot/miniconsolepanel/Console");
+            string shown = run.Do("frames 1", "click Canvas/Run", "frames 5", "show Robot/Left", "show Robot/Rgb", "show Robot/Led");
             Assert.Contains("motor: True 180 1", shown);
             Assert.Contains("color: RGBA(255, 0, 0, 255)", shown);
             Assert.Contains("color: RGBA(0, 0, 0, 255)", shown);
-            Assert.Contains("input: 0.5\n", shown);
             Run.Find("Tape").SetActive(true);
-            Assert.Contains("color: RGBA(0, 255, 0, 255)", run.Do("frames 3", "show Robot/Led"));
+            shown = run.Do("frames 3", "show Robot/Led", "show Robot/miniconsolepanel/Console");
+            Assert.Contains("color: RGBA(0, 255, 0, 255)", shown);
+            Assert.Contains("input: 0.5\n", shown);
             Assert.Empty(PlayerLoop.exceptions);
         }
 

@@ -38,9 +38,8 @@ namespace Tests
             Transform card = Run.Find("Finish/Card1").transform;
             card.position = new Vector3(5, 0, 5);
             card.rotation = Quaternion.Euler(0, 0, 90);
+            // stopping the scene resets every system (msystem.reset)
             run.Do("click Canvas/Stop", "frames 1");
-            // the scene's reset reaches every system (msystem.reset)
-            Run.Find("Finish").GetComponent<msystem>().reset();
             Assert.Equal(new Vector3(-1, 0.5f, 8), card.position);
             Assert.Equal(Quaternion.identity, card.rotation);
         }

@@ -73,6 +73,33 @@ namespace Tests
         }
 
         [Fact]
+        public void S12_stop_pauses_physics_and_puts_the_system_back_where_it_stood_at_run()
+        {
+            Run run = Start("import tello\ntello.takeoff()\n", "tello");
+            Transform t = Run.Find("Tello").transform;
+            Rigidbody body = t.GetComponent<Rigidbody>();
+            run.Do("frames 20");
+            Assert.False(Physics.autoSimulation);
+            Vector3 stood = t.position;
+            run.Do("click Canvas/Run", "frames 2");
+            Assert.True(Physics.autoSimulation);
+            // dronemanage holds the drone still for 1 s of real time after the start
+            System.Threading.Thread.Sleep(1000);
+            run.Do("frames 100");
+            Assert.True(t.position.y > stood.y + 3);
+            run.Do("click Canvas/Stop", "frames 1");
+            Assert.False(Physics.autoSimulation);
+            Assert.Equal((stood, Vector3.zero), (t.position, body.velocity));
+            run.Do("frames 100");
+            Assert.Equal(stood, t.position);
+            // run again starts from there
+            run.Do("click Canvas/Run", "frames 1");
+            Assert.Equal(stood, t.position);
+            Assert.Equal(1, talsaromain.hasruningprogram(t.gameObject));
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
         public void System_state_bytes_come_back_and_a_short_buffer_is_refused()
         {
             byte[] b = null;

@@ -25,7 +25,8 @@ public class talsaromain : MonoBehaviour
 	public static List<GameObject> selectedObjects = new List<GameObject>();
 	static bool interact = true;
 
-	// play: every system starts, then its Python program or else its block program
+	// play: every system saves its initial pose and starts, then its Python program or else its block program;
+	// physics runs
 	public void run()
 	{
 		if (globalrun) return;
@@ -34,20 +35,23 @@ public class talsaromain : MonoBehaviour
 		if (iseditor.purescript && editor && selectedObjects.Count > 0) selectedObjects[0].GetComponent<ipython>().prog = editor.pythonprog.text;
 		foreach (msystem m in FindObjectsOfType<msystem>())
 		{
+			m.saveinitial();
 			m.run();
 			ipython p = m.GetComponent<ipython>();
 			interpretor I = m.GetComponent<interpretor>();
 			if (p && p.hasprogram()) p.run();
 			else if (I && I.hasprogram()) I.run();
 		}
+		Physics.autoSimulation = true;
 		refreshpanel();
 	}
 
-	// stop: every program, then every system
+	// stop: physics paused, every program, then every system, back at its initial pose and reset
 	public void stop()
 	{
 		if (!globalrun) return;
 		globalrun = false;
+		Physics.autoSimulation = false;
 		foreach (msystem m in FindObjectsOfType<msystem>())
 		{
 			ipython p = m.GetComponent<ipython>();
@@ -55,6 +59,8 @@ public class talsaromain : MonoBehaviour
 			if (p) p.stop();
 			if (I) I.stop();
 			m.stop();
+			m.restore();
+			m.reset();
 		}
 		refreshpanel();
 	}
@@ -205,6 +211,7 @@ public class talsaromain : MonoBehaviour
 
 	void Start()
 	{
+		Physics.autoSimulation = false;
 		refreshpanel();
 	}
 
