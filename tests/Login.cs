@@ -48,6 +48,7 @@ namespace Tests
         [Theory]
         [InlineData("type Canvas/Name teacher", "type Canvas/Password wrong")]
         [InlineData("type Canvas/Code LQAAJP481IO46PS6", "frames 1")]   // a code of another text: T*42
+        [InlineData("type Canvas/Code LQAAJP481IO46PSV", "frames 1")]   // its last symbol mistyped: no hex CRC
         public void N2_a_refused_sign_in_shows_the_failed_panel(string first, string second)
         {
             SignIn(first, second);

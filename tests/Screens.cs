@@ -134,11 +134,12 @@ namespace Tests
         [Fact]
         public void N5_adding_editing_deleting_one_and_deleting_all_change_the_servers_pupils()
         {
+            string zoes = "4*7*Maze one*2026-01-05 10:00:00*1*1";
             StandIn.Write("pupils", "2*1*ann*pw1", "4*9*zoe*pw9");
-            StandIn.Write("progress");
+            StandIn.Write("progress", "2*7*Maze one*2026-01-05 10:00:00*3*2", zoes);
             Run run = new Run("pupils");
             Filled(run);
-            run.Do("type Canvas/Rows/1/0 bob", "type Canvas/Rows/1/1 pw2", "click Canvas/Rows/1/6/Val");
+            run.Do("type Canvas/Rows/2/0 bob", "type Canvas/Rows/2/1 pw2", "click Canvas/Rows/2/6/Val");
             Filled(run, true);
             Assert.Equal(new[] { "2*1*ann*pw1", "4*9*zoe*pw9", "5*1*bob*pw2" }, StandIn.Read("pupils"));
             run.Do("answer OK", "type Canvas/Rows/0/1 pw3", "click Canvas/Rows/0/6/Val");
@@ -148,9 +149,13 @@ namespace Tests
             Filled(run, true);
             Assert.Equal(new[] { "4*9*zoe*pw9", "5*1*bob*pw2" }, StandIn.Read("pupils"));
             Assert.Equal(new[] { "bob | pw2" }, Rows());
+            // a deleted pupil's progress goes with it
+            Assert.Equal(new[] { zoes }, StandIn.Read("progress"));
+            StandIn.Write("progress", zoes, "5*7*Maze one*2026-01-05 10:00:00*1*1");
             run.Do("answer OK", "click Canvas/DeleteAll", "answer Oui");
             Filled(run, true);
             Assert.Equal(new[] { "4*9*zoe*pw9" }, StandIn.Read("pupils"));
+            Assert.Equal(new[] { zoes }, StandIn.Read("progress"));
             Assert.Empty(Rows());
         }
 

@@ -200,6 +200,10 @@ namespace TalsaroStandIn
                 return Answer.Text(Fail);
             }
             t.Save();
+            if (table == "pupils")
+            {
+                DropProgress(t);
+            }
             return Answer.Text(Ok);
         }
 
@@ -209,7 +213,16 @@ namespace TalsaroStandIn
             Table pupils = Open("pupils");
             pupils.Rows.RemoveAll(r => r[1] == At(f, 1));
             pupils.Save();
+            DropProgress(pupils);
             return Answer.Text(Ok);
+        }
+
+        // the challenge progress of the pupils that are gone goes with them (a new pupil may take a deleted one's id)
+        void DropProgress(Table pupils)
+        {
+            Table progress = Open("progress");
+            progress.Rows.RemoveAll(c => pupils.Find(p => p[0] == c[0]) == null);
+            progress.Save();
         }
 
         // 6*OWNERID (mainscriptgrps.cs:702) -> *OKI* + rows ID^NAME^SCENES^SCENEEDITOR^DEVICEEDITOR joined by '§'.

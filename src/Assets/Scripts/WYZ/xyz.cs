@@ -509,7 +509,8 @@ public class xyz : MonoBehaviour
         {
             return false;
         }
-        crc = System.Convert.ToUInt16(work.Substring((int)out_p - 5, 4), 16);
+        try { crc = System.Convert.ToUInt16(work.Substring((int)out_p - 5, 4), 16); }
+        catch (System.FormatException) { return false; }
         work = work.Substring(0, (int)out_p - 5);
         if (_crc16(work, out_p - 5) != crc)
         {
