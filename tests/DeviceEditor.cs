@@ -198,6 +198,7 @@ namespace Tests
             run.Do("click Canvas/Tools/Load");
             Listed(run, "LoadDialog");
             Assert.DoesNotContain(Run.Find("Canvas/LoadDialog/Files").GetComponent<TMP_Dropdown>().options, o => o.text == "Rover");
+            Assert.Throws<System.ArgumentException>(() => Run.Find(item.Trim('"', '/')));
         }
     
 

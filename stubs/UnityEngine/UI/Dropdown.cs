@@ -68,6 +68,8 @@ namespace UnityEngine.UI
             if (m_Template) m_Template.gameObject.SetActive(false);
         }
         void Start() { RefreshShownValue(); }
+        // as Unity's, a disabled dropdown destroys its open list
+        void OnDisable() { DestroyImmediate(m_Dropdown); m_Dropdown = null; }
 
         public void RefreshShownValue()
         {
