@@ -162,7 +162,11 @@ namespace Tests
             Click(run, iscratch._iScs[0].x, iscratch._iScs[0].y);
             Assert.False(field.activeSelf);
             Assert.Equal(1, iseditor.curcat);
+            // with a field open, a click on another slot ends its edit and opens that slot's list
+            ClickSlot(run, 0, 1);
+            Assert.True(field.activeSelf);
             ClickSlot(run, 1, 1);
+            Assert.False(field.activeSelf);
             Assert.True(options.activeSelf);
             Assert.Equal("space up down right left a", string.Join(" ", options.transform.Find("Dropdown List").GetComponentsInChildren<Text>().Take(6).Select(t => t.text)));
             run.Do("select Canvas/Editor/UserInput/Options 5", "frames 1");

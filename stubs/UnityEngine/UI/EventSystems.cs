@@ -1,5 +1,6 @@
 // Stand-in for Unity's UI event system (UnityEngine.EventSystems): Unity is not available here. There is no input
-// module: the host sends a user's action with ExecuteEvents (pointer down, up, click...) and EventSystem selection.
+// module: the host sends a user's action with ExecuteEvents (pointer down, up, click...) and EventSystem selection;
+// but as the input module does, a press of the pointer's button (Input) off the selected object deselects it.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -178,7 +179,11 @@ namespace UnityEngine.EventSystems
 
         void Update()
         {
-            if (current != this || !m_CurrentSelected) return;
+            if (current != this) return;
+            RectTransform selected = m_CurrentSelected ? m_CurrentSelected.transform as RectTransform : null;
+            if (Input.GetMouseButtonDown(0) && m_CurrentSelected && !(selected != null && selected.rect.Contains(selected.InverseTransformPoint(Input.mousePosition))))
+                SetSelectedGameObject(null);
+            if (!m_CurrentSelected) return;
             ExecuteEvents.Execute(m_CurrentSelected, new BaseEventData(this), ExecuteEvents.updateSelectedHandler);
         }
 
