@@ -1103,12 +1103,14 @@ public class iseditor : MonoBehaviour
 		editavariable.SetActive(false);
 		iS_deletevariable(ref INTER.myiS, oldvariablename.text);
 		forcepaletteupdate=((int) (1));
+		changed++;
 	}
 
 	public void editaviableok()
 	{
 		editavariable.SetActive(false);
 		iS_renamevariable(ref INTER.myiS,oldvariablename.text,editvariablename.text);
+		changed++;
 	}
 
 	public void editaviablecancel()

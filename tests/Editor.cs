@@ -223,6 +223,7 @@ namespace Tests
             Assert.Equal("v", Blocks[2].name);
             Assert.Equal("v", Blocks[3].values[1]);
             Assert.Contains("v", Drawn);
+            Assert.Equal("When starts up\nWait v seconds\nSet v to 0", Script);
             // deleted with its blocks; count keeps its own
             dots();
             run.Do("click Canvas/Editor/EditVariable/Delete");
@@ -231,6 +232,7 @@ namespace Tests
             Assert.Equal(new[] { "When starts up", "Wait {V:1} seconds", "count" }, Blocks.Select(b => b.name));
             Assert.Equal(-1, Blocks[1].valuesblock[1]);
             Assert.Equal(iscratch.VAR + 1, Blocks[2].id);
+            Assert.Equal("When starts up\nWait 1 seconds", Script);
             Assert.Empty(PlayerLoop.exceptions);
         }
 
