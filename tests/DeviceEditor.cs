@@ -250,6 +250,9 @@ namespace Tests
             run.Do("click Canvas/ItemTools/Merge");
             m = body.Find("Geometry(Clone)").GetComponent<MeshFilter>().sharedMesh;
             Assert.Equal((24, new Vector3(2, 3, 4)), (m.vertexCount, m.bounds.size));
+            // the wheel deleted, the parts after it keep their parents
+            Assert.Contains("series 0: 1 subledonecolor, 2 subgeometrycustom\n  series 2: 3 subgeometrycustom\n",
+                run.Do("pick Body(Clone)/Wheel(Clone)", "frames 3", "click Canvas/ItemTools/Delete", "frames 1", "show Canvas/Tree"));
         }
     }
 }

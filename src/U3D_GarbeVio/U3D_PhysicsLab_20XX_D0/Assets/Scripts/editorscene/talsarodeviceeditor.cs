@@ -1076,6 +1076,15 @@ public class talsarodeviceeditor : MonoBehaviour
             if (mdevices[i].o == o)
             {
                 mdevices.RemoveAt(i);
+                for (int j = 0; j < mdevices.Count; j++)
+                {
+                    mdevice d = mdevices[j];
+                    if (d.parent > i)
+                    {
+                        d.parent--;
+                        mdevices[j] = d;
+                    }
+                }
                 break;
             }
         }
