@@ -22,6 +22,9 @@ namespace Tests
             // 100 % is 1000 degrees/s: the wheels turn opposite ways
             Assert.Contains("motor: True 500 100", Show(run, "Codey/LeftWheel"));
             Assert.Contains("motor: True -500 100", Show(run, "Codey/RightWheel"));
+            // the panel's bars: 50 % a quarter of the way from the middle
+            Assert.Contains("scrollbar: 0.75", Show(run, "Codey/Panel/WhenRun/LeftMotor"));
+            Assert.Contains("scrollbar: 0.25", Show(run, "Codey/Panel/WhenRun/RightMotor"));
             // the sensor sees the orange patch (255, 128, 0) 0.9 cm below it; components and light in 0..100
             Assert.Equal("100 50 0 49 48\n", Simulation.Console());
             run.Do("frames 12");

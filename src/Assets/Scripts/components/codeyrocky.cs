@@ -672,8 +672,8 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
                 }
 
                 if (M.monitoredios == true) {
-                    sclm.enabled = true; sclm.value = (1-(0.5f - (float)motor2 / 200)); sclm.enabled = false;
-                    scrm.enabled = true; scrm.value = (1-(0.5f - (float)motor1 / 200)); scrm.enabled = false;
+                    sclm.enabled = true; sclm.value = (1-(0.5f - (float)motor2 / 2000)); sclm.enabled = false;
+                    scrm.enabled = true; scrm.value = (1-(0.5f - (float)motor1 / 2000)); scrm.enabled = false;
 
                     sledr.value = led.LineColor.r;
                     sledg.value = led.LineColor.g;
