@@ -3,7 +3,8 @@
 // grid of two divisions, as the inspector would have set them: it merges on start. Beside it, a Merger just added, and
 // Mergers of one LOD that merge on start: "Atlas" merges its materials into one atlas material; "Baked Atlas" merges
 // through pre-baked material data; "Character" merges the skinned meshes of a character onto it, "Character Copy" into a
-// copy of it; "Lightmapped" keeps the lightmaps.
+// copy of it; "Lightmapped" keeps the lightmaps; "Fixed Grid" merges in cells of a fixed size; "Specific LOD" takes a
+// tree with its own LODGroup as its second LOD.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -84,6 +85,7 @@ namespace Example
             MaterialMergers();
             SkinnedMergers();
             LightmapMerger();
+            GridAndLodMergers();
         }
 
         static Transform Place(Transform t, Vector3 position, Vector3? scale = null)
@@ -207,6 +209,29 @@ namespace Example
                 r.lightmapIndex = index;
                 r.lightmapScaleOffset = scaleOffset;
             }
+        }
+
+        static void GridAndLodMergers()
+        {
+            Material wood = new Material(Shader.Find("Standard")) { name = "Wood" };
+            // cells of 4 × 10 × 4 from the lowest corner of the planks: two planks in the first, one in the second
+            Merger grid = LodMerger("Fixed Grid", new Vector3(20, 0, 0), null);
+            grid.mergerGrid = new MergerGrid { gridType = EGridType.FixedSize, gridWorldSize = new Vector3(4, 10, 4) };
+            foreach (var (name, x) in new[] { ("Plank A", -3f), ("Plank B", -1f), ("Plank C", 3f) })
+                Piece(name, grid.raw, new Vector3(x, 0, 0), wood);
+
+            // the field and the tree merged as the first LOD; the tree, at its own level of that LOD, as the second
+            Merger specific = LodMerger("Specific LOD", new Vector3(30, 0, 0), null);
+            Piece("Field", specific.raw, Vector3.zero, wood);
+            GameObject tree = Build.Object("Tree", specific.raw);
+            Place(tree.transform, new Vector3(2, 0, 0));
+            tree.AddComponent<LODGroup>().SetLODs(new[]
+            {
+                new LOD(0.5f, new[] { Shape(PrimitiveType.Sphere, "Tree High", tree.transform, Vector3.zero, wood) }),
+                new LOD(0.1f, new[] { Shape(PrimitiveType.Cube, "Tree Low", tree.transform, Vector3.zero, wood) })
+            });
+            specific.lods[0].lodPercentage = 50;
+            specific.lods.Add(new MergerLOD { lodLevel = 1, lodPercentage = 10, lodType = EMergerLodType.SpecificObject, so_SpecificLodObject = tree, mergerMaterial = new MergerMaterial() });
         }
 
         // a Merger with its collections and one LOD (at 0 %: no LODGroup), merging on start

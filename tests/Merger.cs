@@ -11,7 +11,8 @@ namespace Tests
     {
         const string Main = "Merger/Combined Collection/Merger";
         static Merger merger { get { return Run.Find("Merger").GetComponent<Merger>(); } }
-        static Transform raw(string name) { return merger.raw.GetComponentsInChildren<Transform>(true).First(t => t.name == name); }
+        // an object of a raw collection, the main Merger's first
+        static Transform raw(string name) { return Object.FindObjectsOfType<Merger>().Where(m => m.raw).SelectMany(m => m.raw.GetComponentsInChildren<Transform>(true)).First(t => t.name == name); }
         static MeshFilter[] leaves(string path) { return Run.Find(path).GetComponentsInChildren<MeshFilter>(true); }
         static int vertices(string path) { return leaves(path).Sum(f => f.sharedMesh.vertexCount); }
 
@@ -79,19 +80,16 @@ namespace Tests
             SameCloud(sources(red, "Tower High", "Lamp"), merged(leaves(Main + "/Merger_0/Merger_0_0").Where(f => f.name.Contains("Red"))));
             SameCloud(sources(red, "Tower Low", "Lamp"), merged(leaves(Main + "/Merger_0/Merger_0_1").Where(f => f.name.Contains("Red"))));
 
-            // the tower as a third LOD: its own LODGroup keeps only its level for that LOD (its last)
-            merger.mergerGrid.gridType = EGridType.None;
-            run.Do("call Merger Merger AddNewLOD");
-            merger.lods[2].lodType = EMergerLodType.SpecificObject;
-            merger.lods[2].so_SpecificLodObject = raw("Tower").gameObject;
-            run.Do("call Merger Merger GenerateFinalObject false", "frames 1");
-            lods = Run.Find(Main).GetComponent<LODGroup>().GetLODs();
-            Assert.Equal(3, lods.Length);
-            Transform tower = Run.Find(Main + "/Merger_0_2/Tower(Clone)").transform;
-            Assert.Equal("Tower Low", Assert.Single(tower.Cast<Transform>()).name);
-            Assert.Null(tower.GetComponent<LODGroup>());
-            Assert.Equal(tower.GetComponentInChildren<Renderer>(), Assert.Single(lods[2].renderers, r => r != null));
-            Near(raw("Tower").position, tower.position);
+            // "Specific LOD", merged again: its tree as its second LOD keeps only its own level for that LOD
+            run.Do("call \"Specific LOD\" Merger GenerateFinalObject false", "frames 1");
+            const string specific = "Specific LOD/Combined Collection/Specific LOD";
+            lods = Run.Find(specific).GetComponent<LODGroup>().GetLODs();
+            Assert.Equal(2, lods.Length);
+            Transform tree = Run.Find(specific + "/Specific LOD_0_1/Tree(Clone)").transform;
+            Assert.Equal("Tree Low", Assert.Single(tree.Cast<Transform>()).name);
+            Assert.Null(tree.GetComponent<LODGroup>());
+            Assert.Equal(tree.GetComponentInChildren<Renderer>(), Assert.Single(lods[1].renderers, r => r != null));
+            Near(raw("Tree").position, tree.position);
         }
 
         [Fact]
@@ -102,14 +100,12 @@ namespace Tests
             SameCloud(sources(null, "Tile A", "Tile B", "Tower High", "Lamp"), merged(leaves(Main + "/Merger_0/Merger_0_0")));
             SameCloud(sources(null, "House 1", "House 2", "Two Tone"), merged(leaves(Main + "/Merger_1/Merger_1_0")));
 
-            // cells of 4 × 10 × 4 from the lowest corner of the objects: x from -3, z from -3
-            merger.mergerGrid.gridType = EGridType.FixedSize;
-            merger.mergerGrid.gridWorldSize = new Vector3(4, 10, 4);
-            run.Do("call Merger Merger GenerateFinalObject false", "frames 1");
-            Assert.Equal(3, Run.Find(Main).transform.Cast<Transform>().Count(t => t.name.StartsWith("Merger_")));
-            SameCloud(sources(null, "Tile A", "Tile B", "Lamp"), merged(leaves(Main + "/Merger_0/Merger_0_0")));
-            SameCloud(sources(null, "Tower High"), merged(leaves(Main + "/Merger_1/Merger_1_0")));
-            SameCloud(sources(null, "House 1", "House 2", "Two Tone"), merged(leaves(Main + "/Merger_2/Merger_2_0")));
+            // "Fixed Grid", merged again: cells of 4 × 10 × 4 from the lowest corner of its planks
+            run.Do("call \"Fixed Grid\" Merger GenerateFinalObject false", "frames 1");
+            const string grid = "Fixed Grid/Combined Collection/Fixed Grid";
+            Assert.Equal(new[] { "Fixed Grid_0", "Fixed Grid_1" }, Run.Find(grid).transform.Cast<Transform>().Select(t => t.name));
+            SameCloud(sources(null, "Plank A", "Plank B"), merged(leaves(grid + "/Fixed Grid_0/Fixed Grid_0_0")));
+            SameCloud(sources(null, "Plank C"), merged(leaves(grid + "/Fixed Grid_1/Fixed Grid_1_0")));
         }
 
         [Fact]
