@@ -2,7 +2,6 @@
 // value, shows the chosen option in its caption, and Show() builds the "Dropdown List" from its template as TMP does.
 // Its body is DropdownBase (stubs/UnityEngine/UI/Dropdown.cs), shared with Unity's Dropdown.
 using System;
-using UnityEngine;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -12,13 +11,8 @@ namespace TMPro
         [Serializable]
         public class OptionData : DropdownOptionData
         {
-            [SerializeField] Color m_Color = Color.white;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
-            public OptionData(string text, Sprite image, Color color) { this.text = text; this.image = image; m_Color = color; }
-            public Color color { get { return m_Color; } set { m_Color = value; } }
         }
         internal override void settext(TMP_Text t, string s) { t.text = s; }
     }

@@ -15,8 +15,6 @@ namespace TMPro
         public enum CharacterValidation { None, Digit, Integer, Decimal, Alphanumeric, Name, Regex, EmailAddress, CustomValidator }
         [Serializable] public class SelectionEvent : UnityEvent<string> { }
 
-        [SerializeField] protected RectTransform m_TextViewport;
-        [SerializeField] bool m_RichText = true;
         [SerializeField] SelectionEvent m_OnSelect = new SelectionEvent(), m_OnDeselect = new SelectionEvent();
 
         internal override void label(string s) { m_TextComponent.text = s + "\u200B"; }
@@ -30,25 +28,7 @@ namespace TMPro
                 : c == ContentType.EmailAddress ? CharacterValidation.EmailAddress : CharacterValidation.None;
         }
 
-        public RectTransform textViewport { get { return m_TextViewport; } set { m_TextViewport = value; } }
-        public float pointSize
-        {
-            get { return m_TextComponent != null ? m_TextComponent.fontSize : 0; }
-            set { if (m_TextComponent != null) m_TextComponent.fontSize = value; }
-        }
-        public bool richText { get { return m_RichText; } set { m_RichText = value; if (m_TextComponent != null) m_TextComponent.richText = value; } }
-        public bool onFocusSelectAll { get { return m_OnFocusSelectAll; } set { m_OnFocusSelectAll = value; } }
-        public bool resetOnDeActivation { get { return m_ResetOnDeActivation; } set { m_ResetOnDeActivation = value; } }
-        public bool restoreOriginalTextOnEscape { get { return m_RestoreOriginalTextOnEscape; } set { m_RestoreOriginalTextOnEscape = value; } }
-        public SelectionEvent onSelect { get { return m_OnSelect; } set { m_OnSelect = value; } }
-        public SelectionEvent onDeselect { get { return m_OnDeselect; } set { m_OnDeselect = value; } }
-
-        // no rich text editing here: caret (character) and string positions are the same
-        public int stringPosition { get { return caretPosition; } set { caretPosition = value; } }
-        public int selectionStringAnchorPosition { get { return selectionAnchorPosition; } set { selectionAnchorPosition = value; } }
-        public int selectionStringFocusPosition { get { return selectionFocusPosition; } set { selectionFocusPosition = value; } }
-        public void MoveTextStart(bool shift) { m_Caret = 0; if (!shift) m_Anchor = 0; }
-        public void MoveTextEnd(bool shift) { m_Caret = m_Text.Length; if (!shift) m_Anchor = m_Caret; }
+        public bool onFocusSelectAll { set { m_OnFocusSelectAll = value; } }
 
         public override void OnSelect(BaseEventData eventData)
         {

@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's text components (TMPro: TMP_Text, TextMeshProUGUI, TextMeshPro, TMP_TextInfo): Unity is
+// Stand-in for TextMesh Pro's text components (TMPro: TMP_Text, TextMeshProUGUI, TMP_TextInfo): Unity is
 // not available here. textInfo holds a plain monospace layout of the text (fontSize, line breaks, alignment) in the
 // text's local space, as the mesh update would.
 using System;
@@ -16,14 +16,11 @@ namespace TMPro
     }
     [Flags]
     public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
-    public enum TextOverflowModes { Overflow = 0, Ellipsis = 1, Masking = 2, Truncate = 3, ScrollRect = 4, Page = 5, Linked = 6 }
-
-    public class TMP_FontAsset : ScriptableObject { }
 
     public struct TMP_CharacterInfo
     {
         public char character;
-        public int index, stringLength, lineNumber, pageNumber;
+        public int index, stringLength, lineNumber;
         public float pointSize, origin, xAdvance, ascender, baseLine, descender, scale;
         public Vector3 topLeft, bottomLeft, topRight, bottomRight;
         public bool isVisible;
@@ -52,40 +49,19 @@ namespace TMPro
     public abstract class TMP_Text : MaskableGraphic
     {
         [SerializeField] protected string m_text = "";
-        [SerializeField] protected TMP_FontAsset m_fontAsset;
         [SerializeField] protected float m_fontSize = 36;
-        [SerializeField] protected bool m_enableAutoSizing;
         [SerializeField] protected FontStyles m_fontStyle;
         [SerializeField] protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
-        [SerializeField] protected bool m_isRichText = true, m_enableWordWrapping = true;
-        [SerializeField] protected TextOverflowModes m_overflowMode;
+        [SerializeField] protected bool m_isRichText = true;
         [SerializeField] protected float m_lineSpacing, m_characterSpacing;
         [SerializeField] protected Vector4 m_margin;
         [NonSerialized] TMP_TextInfo m_textInfo;
         [NonSerialized] string m_layoutKey;
 
         public virtual string text { get { return m_text; } set { m_text = value ?? ""; } }
-        public void SetText(string sourceText) { text = sourceText; }
-        public void SetText(string sourceText, bool syncTextInputBox) { text = sourceText; }
-        public TMP_FontAsset font { get { return m_fontAsset; } set { m_fontAsset = value; } }
-        public float fontSize { get { return m_fontSize; } set { m_fontSize = value; } }
-        public bool enableAutoSizing { get { return m_enableAutoSizing; } set { m_enableAutoSizing = value; } }
-        public FontStyles fontStyle { get { return m_fontStyle; } set { m_fontStyle = value; } }
-        public TextAlignmentOptions alignment { get { return m_textAlignment; } set { m_textAlignment = value; } }
-        public bool richText { get { return m_isRichText; } set { m_isRichText = value; } }
-        public bool enableWordWrapping { get { return m_enableWordWrapping; } set { m_enableWordWrapping = value; } }
-        public TextOverflowModes overflowMode { get { return m_overflowMode; } set { m_overflowMode = value; } }
-        public float lineSpacing { get { return m_lineSpacing; } set { m_lineSpacing = value; } }
-        public float characterSpacing { get { return m_characterSpacing; } set { m_characterSpacing = value; } }
-        public Vector4 margin { get { return m_margin; } set { m_margin = value; } }
-        public string GetParsedText() { return TextMetrics.parse(m_text, m_isRichText); }
-        public float preferredWidth { get { return TextMetrics.width(m_text, m_fontSize, m_isRichText) + m_margin.x + m_margin.z; } }
-        public float preferredHeight { get { return TextMetrics.height(GetParsedText(), m_fontSize) + m_margin.y + m_margin.w; } }
-        public Vector2 GetPreferredValues() { return new Vector2(preferredWidth, preferredHeight); }
 
         // the layout follows the text: it is brought up to date whenever it is read
         public TMP_TextInfo textInfo { get { layout(false); return m_textInfo; } }
-        public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) { layout(true); }
 
         void layout(bool force)
         {
@@ -166,5 +142,4 @@ namespace TMPro
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's small services: Debug, Application, Resources, Screen, QualitySettings, PlayerPrefs,
+// Stand-in for UnityEngine's small services: Debug, Application, Resources, Screen, QualitySettings,
 // attributes, UnityEvent and SceneManager (Unity is not available here).
 using System;
 using System.Collections.Generic;
@@ -22,73 +22,37 @@ namespace UnityEngine
             if (echo) Console.Error.WriteLine("[" + t + "] " + s);
         }
         public static void Log(object message) { write(LogType.Log, message); }
-        public static void Log(object message, Object context) { write(LogType.Log, message); }
         public static void LogWarning(object message) { write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { write(LogType.Warning, message); }
         public static void LogError(object message) { write(LogType.Error, message); }
         public static void LogError(object message, Object context) { write(LogType.Error, message); }
-        public static void LogFormat(string format, params object[] args) { write(LogType.Log, string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { write(LogType.Error, string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { write(LogType.Warning, string.Format(format, args)); }
         public static void LogException(Exception e)
         {
             lock (PlayerLoop.exceptions) PlayerLoop.exceptions.Add(e);
             write(LogType.Exception, e);
         }
-        public static void Assert(bool condition) { if (!condition) write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) write(LogType.Assert, message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
     }
-
-    public enum RuntimePlatform { WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13, WebGLPlayer = 17 }
 
     public static class Application
     {
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static string dataPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Program", "Assets");
-        public static string persistentDataPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Program");
-        public static string version { get { return "1.0"; } }
+        public static string dataPath { get; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Program", "Assets");
         // the URLs the program asked to open, in order (nothing is opened)
         public static readonly List<string> openedurls = new List<string>();
         public static void OpenURL(string url) { openedurls.Add(url); }
-        public static void Quit() { quitrequested = true; }
-        public static bool quitrequested;
     }
 
     public static class Screen
     {
-        public static int width { get; set; } = 1280;
-        public static int height { get; set; } = 720;
+        public static int width { get; } = 1280;
+        public static int height { get; } = 720;
         public static bool fullScreen { get; set; }
-        public static float dpi { get { return 96f; } }
     }
 
     public static class QualitySettings
     {
-        static int level;
-        public static void SetQualityLevel(int index) { level = index; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
-        public static int GetQualityLevel() { return level; }
-    }
-
-    public static class PlayerPrefs
-    {
-        static readonly Dictionary<string, object> prefs = new Dictionary<string, object>();
-        public static void SetInt(string key, int value) { prefs[key] = value; }
-        public static void SetFloat(string key, float value) { prefs[key] = value; }
-        public static void SetString(string key, string value) { prefs[key] = value; }
-        public static int GetInt(string key, int d = 0) { return prefs.TryGetValue(key, out object v) && v is int i ? i : d; }
-        public static float GetFloat(string key, float d = 0) { return prefs.TryGetValue(key, out object v) && v is float f ? f : d; }
-        public static string GetString(string key, string d = "") { return prefs.TryGetValue(key, out object v) && v is string s ? s : d; }
-        public static bool HasKey(string key) { return prefs.ContainsKey(key); }
-        public static void DeleteKey(string key) { prefs.Remove(key); }
-        public static void DeleteAll() { prefs.Clear(); }
-        public static void Save() { }
+        public static void SetQualityLevel(int index) { }
     }
 
     public static class Resources
@@ -99,27 +63,14 @@ namespace UnityEngine
 
         public static Object Load(string path) { return assets.TryGetValue(path, out Object o) ? o : null; }
         public static T Load<T>(string path) where T : Object { return Load(path) as T; }
-        public static Object Load(string path, Type t) { Object o = Load(path); return o != null && t.IsInstanceOfType(o) ? o : null; }
         public static T[] FindObjectsOfTypeAll<T>() where T : Object { return Hierarchy.all(typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfTypeAll(Type t) { return Hierarchy.all(t).ToArray(); }
         public static AsyncOperation UnloadUnusedAssets() { AsyncOperation a = new AsyncOperation(); a.complete(); return a; }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute
     {
@@ -134,7 +85,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     // Listeners added by the host as the scene's inspector would (AddPersistentListener) follow an Instantiate
     // to the copies of their targets; those added by code at run time do not, as in Unity.
@@ -142,10 +92,7 @@ namespace UnityEngine.Events
     {
         internal readonly List<Delegate> persistent = new List<Delegate>();
         internal readonly List<Delegate> runtime = new List<Delegate>();
-        public int GetPersistentEventCount() { return persistent.Count; }
-        public void RemoveAllListeners() { runtime.Clear(); }
         protected void add(Delegate d) { runtime.Add(d); }
-        protected void remove(Delegate d) { runtime.Remove(d); }
         public void AddPersistentListener(Delegate d) { persistent.Add(d); }
         protected void invoke(params object[] args)
         {
@@ -172,22 +119,13 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { add(call); }
-        public void RemoveListener(UnityAction call) { remove(call); }
         public void Invoke() { invoke(); }
     }
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { add(call); }
-        public void RemoveListener(UnityAction<T0> call) { remove(call); }
         public void Invoke(T0 arg0) { invoke(arg0); }
-    }
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) { add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { remove(call); }
-        public void Invoke(T0 arg0, T1 arg1) { invoke(arg0, arg1); }
     }
 }
 
@@ -202,8 +140,6 @@ namespace UnityEngine.SceneManagement
         internal int index;
         internal string m_name;
         public string name { get { return m_name; } }
-        public int buildIndex { get { return index; } }
-        public bool isLoaded { get { return true; } }
         public GameObject[] GetRootGameObjects() { return Hierarchy.roots(); }
     }
 
@@ -222,14 +158,11 @@ namespace UnityEngine.SceneManagement
         }
 
         public static Scene GetActiveScene() { return active; }
-        public static int sceneCountInBuildSettings { get { return builders.Count; } }
 
         public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { load(builders.FindIndex(b => b.index == sceneBuildIndex), sceneBuildIndex.ToString(), mode); }
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { load(builders.FindIndex(b => b.name == sceneName), sceneName, mode); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { LoadScene(sceneBuildIndex); AsyncOperation a = new AsyncOperation(); a.complete(); return a; }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { LoadScene(sceneName); AsyncOperation a = new AsyncOperation(); a.complete(); return a; }
 
         static readonly List<(int, LoadSceneMode)> pending = new List<(int, LoadSceneMode)>();
 

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Input, Event, KeyCode and the immediate-mode GUI (which draws nothing): Unity is not
-// available here. The host sets the input state (keys, mouse, wheel, touches) and queues key events.
+// available here. The host sets the input state (keys, mouse, wheel) and queues key events.
 using System;
 using System.Collections.Generic;
 
@@ -18,44 +18,35 @@ namespace UnityEngine
         Mouse0 = 323, Mouse1, Mouse2
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
     {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
+        public Vector2 position { get; }
+        public Vector2 deltaPosition { get; }
     }
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         static readonly bool[] buttons = new bool[3], buttonsdown = new bool[3], buttonsup = new bool[3];
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static readonly List<Touch> touches = new List<Touch>();
 
         public static Vector3 mousePosition { get; set; }
-        public static Vector2 mouseScrollDelta { get { return new Vector2(0, GetAxis("Mouse ScrollWheel")); } }
-        public static bool anyKey { get { return held.Count > 0 || buttons[0] || buttons[1] || buttons[2]; } }
-        public static bool anyKeyDown { get { return down.Count > 0 || buttonsdown[0] || buttonsdown[1] || buttonsdown[2]; } }
         public static int touchCount { get { return touches.Count; } }
-        public static bool touchSupported { get { return false; } }
         public static Touch GetTouch(int i) { return touches[i]; }
 
         public static bool GetKey(KeyCode k) { return held.Contains(k); }
         public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
-        public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
         public static bool GetMouseButton(int b) { return buttons[b]; }
         public static bool GetMouseButtonDown(int b) { return buttonsdown[b]; }
         public static bool GetMouseButtonUp(int b) { return buttonsup[b]; }
         public static float GetAxis(string name) { return axes.TryGetValue(name, out float v) ? v : 0f; }
-        public static float GetAxisRaw(string name) { return GetAxis(name); }
 
         // the host's side: a key or a mouse button goes down or up, the wheel turns, for the next frame
         public static void SetKey(KeyCode k, bool pressed)
         {
             if (pressed && held.Add(k)) down.Add(k);
-            if (!pressed && held.Remove(k)) up.Add(k);
+            if (!pressed) held.Remove(k);
             char c = k >= KeyCode.A && k <= KeyCode.Z ? (char)('a' + (k - KeyCode.A)) : k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9 ? (char)('0' + (k - KeyCode.Alpha0))
                 : k >= KeyCode.Keypad0 && k <= KeyCode.Keypad9 ? (char)('0' + (k - KeyCode.Keypad0)) : k == KeyCode.Space ? ' ' : '\0';
             Event.queue.Add(new Event { type = pressed ? EventType.KeyDown : EventType.KeyUp, keyCode = k, character = pressed ? c : '\0' });
@@ -67,11 +58,10 @@ namespace UnityEngine
             buttons[b] = pressed;
         }
         public static void SetAxis(string name, float value) { axes[name] = value; }
-        public static void SetTouches(params Touch[] t) { touches.Clear(); touches.AddRange(t); }
 
         internal static void endframe()
         {
-            down.Clear(); up.Clear();
+            down.Clear();
             for (int i = 0; i < 3; i++) { buttonsdown[i] = false; buttonsup[i] = false; }
             axes.Remove("Mouse ScrollWheel");
         }
@@ -95,15 +85,9 @@ namespace UnityEngine
         public EventType type { get; set; }
         public KeyCode keyCode { get; set; }
         public char character { get; set; }
-        public Vector2 mousePosition { get; set; }
-        public int button { get; set; }
         public EventModifiers modifiers { get; set; }
         public bool shift { get { return (modifiers & EventModifiers.Shift) != 0; } }
         public bool control { get { return (modifiers & EventModifiers.Control) != 0; } }
-        public bool alt { get { return (modifiers & EventModifiers.Alt) != 0; } }
-        public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
-        public bool isMouse { get { return type <= EventType.MouseDrag; } }
-        public void Use() { type = EventType.Used; }
 
         // "backspace", "return", "tab", "escape", "delete", "space", arrows as "up"/"down"/"left"/"right", or one character
         public static Event KeyboardEvent(string key)
@@ -136,7 +120,6 @@ namespace UnityEngine
     }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
     public class GUIStyleState
     {
@@ -145,28 +128,15 @@ namespace UnityEngine
     public class GUIStyle
     {
         public GUIStyle() { }
-        public GUIStyle(GUIStyle other) { alignment = other.alignment; fontSize = other.fontSize; normal.textColor = other.normal.textColor; }
         public TextAnchor alignment { get; set; }
         public int fontSize { get; set; }
-        public FontStyle fontStyle { get; set; }
-        public GUIStyleState normal { get; set; } = new GUIStyleState();
-        public bool wordWrap { get; set; }
-    }
-    public class GUIContent
-    {
-        public string text { get; set; }
-        public GUIContent() { }
-        public GUIContent(string text) { this.text = text; }
+        public GUIStyleState normal { get; } = new GUIStyleState();
     }
 
     // draws nothing: the labels of the last OnGUI pass are kept for the host to read
     public static class GUI
     {
         public static readonly List<string> labels = new List<string>();
-        public static Color color { get; set; } = Color.white;
-        public static void Label(Rect position, string text) { labels.Add(text); }
         public static void Label(Rect position, string text, GUIStyle style) { labels.Add(text); }
-        public static void Box(Rect position, string text) { labels.Add(text); }
-        public static bool Button(Rect position, string text) { labels.Add(text); return false; }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         internal readonly List<(string name, string value)> fields = new List<(string, string)>();
         internal readonly List<(string name, byte[] data, string file, string type)> files = new List<(string, byte[], string, string)>();
         public void AddField(string fieldName, string value) { fields.Add((fieldName, value)); }
-        public void AddField(string fieldName, int i) { fields.Add((fieldName, i.ToString())); }
         public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
         {
             files.Add((fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
@@ -54,14 +53,13 @@ namespace UnityEngine.Networking
         public string url { get; set; }
         public string method { get; set; }
         public int timeout { get; set; }
-        public DownloadHandler downloadHandler { get; set; } = new DownloadHandlerBuffer();
+        public DownloadHandler downloadHandler { get; } = new DownloadHandlerBuffer();
         public UploadHandler uploadHandler { get; set; }
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public Result result { get; private set; }
         public bool isDone { get; private set; }
         public bool isNetworkError { get { return result == Result.ConnectionError; } }
-        public bool isHttpError { get { return result == Result.ProtocolError; } }
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
 
         public UnityWebRequest() { }
@@ -93,14 +91,6 @@ namespace UnityEngine.Networking
             }
             return r;
         }
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            UnityWebRequest r = new UnityWebRequest(uri, "POST") { uploadHandler = new UploadHandler() };
-            r.uploadHandler.content = new StringContent(postData, Encoding.UTF8, "application/x-www-form-urlencoded");
-            return r;
-        }
-
-        public void SetRequestHeader(string name, string value) { headers[name] = value; }
 
         // the request's address with the scheme, host and port of the PROGRAM_SERVER setting
         public static string redirect(string address)
@@ -142,7 +132,6 @@ namespace UnityEngine.Networking
             return op;
         }
 
-        public void Abort() { }
         public void Dispose() { }
     }
 }

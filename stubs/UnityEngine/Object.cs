@@ -28,7 +28,6 @@ namespace UnityEngine
             set { if (this is Component c && c.m_gameObject != null) c.m_gameObject.name = value; else m_name = value ?? ""; }
         }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return instanceid; }
         public override int GetHashCode() { return instanceid; }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && !this; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
@@ -56,11 +55,6 @@ namespace UnityEngine
             if (!o) return;
             PlayerLoop.destroynow(o);
         }
-        public static void DontDestroyOnLoad(Object o)
-        {
-            GameObject g = o as GameObject ?? (o as Component)?.gameObject;
-            if (g) g.transform.root.gameObject.dontdestroyonload = true;
-        }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
@@ -71,10 +65,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Instantiate((Object)original, position, rotation);
-        }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation, parent);
         }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
@@ -88,7 +78,6 @@ namespace UnityEngine
         {
             return Cloner.instantiate(original, parent, instantiateInWorldSpace, null);
         }
-        public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
         public static Object Instantiate(Object original)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -96,12 +85,7 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-        public static Object FindObjectOfType(Type t) { return FindObjectsOfType(t).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
-        {
-            return Hierarchy.objects(includeInactive, typeof(T)).Cast<T>().ToArray();
-        }
         public static Object[] FindObjectsOfType(Type t) { return Hierarchy.objects(false, t).ToArray(); }
 
         // deep copy of an engine object's data, for Instantiate and the material/mesh copies
@@ -142,7 +126,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return (Transform)components[0]; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_active; } }
         public bool activeInHierarchy
         {
@@ -155,8 +138,6 @@ namespace UnityEngine
         }
         public int layer { get { return m_layer; } set { m_layer = value; } }
         public string tag { get { return m_tag; } set { m_tag = value; } }
-        public bool isStatic { get; set; }
-        public SceneManagement.Scene scene { get { return SceneManagement.SceneManager.GetActiveScene(); } }
         public bool CompareTag(string t) { return m_tag == t; }
 
         public void SetActive(bool value)
@@ -201,14 +182,7 @@ namespace UnityEngine
             foreach (Component c in components) if (c.alive && t.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components) if (c.alive && c.GetType().Name == type) return c;
-            return null;
-        }
-        public bool TryGetComponent<T>(out T c) { c = GetComponent<T>(); return c != null; }
         public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         public Component[] GetComponents(Type t) { return components.Where(c => c.alive && t.IsInstanceOfType(c)).ToArray(); }
 
         internal IEnumerable<GameObject> selfandchildren(bool includeInactive)
@@ -221,7 +195,6 @@ namespace UnityEngine
         }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-        public Component GetComponentInChildren(Type t) { return GetComponentInChildren(t, false); }
         // as Unity documents it: the object itself is searched whether active or not, its children when active
         public Component GetComponentInChildren(Type t, bool includeInactive)
         {
@@ -229,13 +202,6 @@ namespace UnityEngine
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-        public Component[] GetComponentsInChildren(Type t) { return GetComponentsInChildren(t, false); }
         public Component[] GetComponentsInChildren(Type t, bool includeInactive)
         {
             return selfandchildren(includeInactive).SelectMany(g => g.GetComponents(t)).ToArray();
@@ -250,9 +216,6 @@ namespace UnityEngine
             return r.ToArray();
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool found = false;
@@ -260,10 +223,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour m && m.alive) found |= PlayerLoop.message(m, methodName, value, true);
             if (!found && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (GameObject g in selfandchildren(false).ToArray()) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
 
         public static GameObject Find(string name)
@@ -281,9 +240,6 @@ namespace UnityEngine
             }
             return Hierarchy.gameobjects(false).FirstOrDefault(g => g.name == name);
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag) { return Hierarchy.gameobjects(false).FirstOrDefault(g => g.tag == tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Hierarchy.gameobjects(false).Where(g => g.tag == tag).ToArray(); }
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             GameObject g = new GameObject(type.ToString());
@@ -297,35 +253,20 @@ namespace UnityEngine
         internal GameObject m_gameObject;
         public GameObject gameObject { get { return m_gameObject; } }
         public Transform transform { get { return m_gameObject.transform; } }
-        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
         internal override bool alive { get { return !destroyed && m_gameObject != null && !m_gameObject.destroyed; } }
         public bool CompareTag(string t) { return m_gameObject.CompareTag(t); }
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
         public Component GetComponent(Type t) { return m_gameObject.GetComponent(t); }
-        public Component GetComponent(string t) { return m_gameObject.GetComponent(t); }
-        public bool TryGetComponent<T>(out T c) { return m_gameObject.TryGetComponent(out c); }
         public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
-        public void GetComponents<T>(List<T> r) { m_gameObject.GetComponents(r); }
-        public Component[] GetComponents(Type t) { return m_gameObject.GetComponents(t); }
         public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type t) { return m_gameObject.GetComponentInChildren(t); }
         public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public void GetComponentsInChildren<T>(List<T> r) { m_gameObject.GetComponentsInChildren(r); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> r) { m_gameObject.GetComponentsInChildren(includeInactive, r); }
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) { return m_gameObject.GetComponentsInChildren(t, includeInactive); }
         public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInParent<T>(includeInactive); }
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             m_gameObject.SendMessage(methodName, value, options);
-        }
-        public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            m_gameObject.BroadcastMessage(methodName, value, options);
         }
     }
 
@@ -343,7 +284,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started, onenabled;
-        public bool useGUILayout { get; set; } = true;
         public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return PlayerLoop.startcoroutine(this, routine); }
@@ -354,19 +294,9 @@ namespace UnityEngine
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
             object r = m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
             Coroutine c = PlayerLoop.startcoroutine(this, (IEnumerator)r);
-            if (c != null) c.methodname = methodName;
             return c;
         }
-        public void StopCoroutine(Coroutine routine) { PlayerLoop.stopcoroutines(this, c => c == routine); }
-        public void StopCoroutine(IEnumerator routine) { PlayerLoop.stopcoroutines(this, c => c.root == routine); }
-        public void StopCoroutine(string methodName) { PlayerLoop.stopcoroutines(this, c => c.methodname == methodName); }
         public void StopAllCoroutines() { PlayerLoop.stopcoroutines(this, c => true); }
-
-        public void Invoke(string methodName, float time) { PlayerLoop.invoke(this, methodName, time, -1); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.invoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { PlayerLoop.cancelinvoke(this, null); }
-        public void CancelInvoke(string methodName) { PlayerLoop.cancelinvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return PlayerLoop.isinvoking(this, methodName); }
     }
 
     public class ScriptableObject : Object
@@ -385,8 +315,5 @@ namespace UnityEngine
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0, m_Type1, m_Type2;
-        public RequireComponent(Type t) { m_Type0 = t; }
-        public RequireComponent(Type t, Type t2) { m_Type0 = t; m_Type1 = t2; }
-        public RequireComponent(Type t, Type t2, Type t3) { m_Type0 = t; m_Type1 = t2; m_Type2 = t3; }
     }
 }

@@ -12,8 +12,6 @@ namespace UnityEngine
         None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
         FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
     }
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
     public enum PhysicMaterialCombine { Average = 0, Multiply = 1, Minimum = 2, Maximum = 3 }
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
@@ -32,7 +30,6 @@ namespace UnityEngine
     {
         bool m_enabled = true;
         PhysicMaterial m_material;
-        public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
         public bool isTrigger { get; set; }
         public PhysicMaterial sharedMaterial { get { return m_material; } set { m_material = value; } }
         // Unity hands out an instance of the shared material
@@ -44,8 +41,6 @@ namespace UnityEngine
         public Rigidbody attachedRigidbody { get { return gameObject.GetComponentInParent<Rigidbody>(); } }
         public virtual Bounds bounds { get { return worldbounds(new Bounds(Vector3.zero, Vector3.one)); } }
         public Vector3 ClosestPoint(Vector3 position) { return bounds.ClosestPoint(position); }
-        public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
-        public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Physics.cast(this, ray, maxDistance, out hit); }
 
         // the world axis-aligned box around a local box
         protected Bounds worldbounds(Bounds local)
@@ -101,15 +96,10 @@ namespace UnityEngine
     public struct RaycastHit
     {
         Collider m_Collider;
-        Vector3 m_Point, m_Normal;
         float m_Distance;
-        internal RaycastHit(Collider c, Vector3 point, Vector3 normal, float distance) { m_Collider = c; m_Point = point; m_Normal = normal; m_Distance = distance; }
+        internal RaycastHit(Collider c, float distance) { m_Collider = c; m_Distance = distance; }
         public Collider collider { get { return m_Collider; } }
-        public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-        public float distance { get { return m_Distance; } set { m_Distance = value; } }
-        public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
-        public Rigidbody rigidbody { get { return m_Collider == null ? null : m_Collider.attachedRigidbody; } }
+        public float distance { get { return m_Distance; } }
     }
 
     public class ContactPoint
@@ -123,37 +113,24 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
         public Vector3 relativeVelocity { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
-        public int contactCount { get { return contacts.Length; } }
-        public ContactPoint GetContact(int i) { return contacts[i]; }
     }
 
     public class Rigidbody : Component
     {
         internal Vector3 force, torque;
         public float mass { get; set; } = 1f;
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
-        public bool useGravity { get; set; } = true;
+        public float drag { get; }
+        public float angularDrag { get; } = 0.05f;
+        public bool useGravity { get; } = true;
         public bool isKinematic { get; set; }
-        public bool detectCollisions { get; set; } = true;
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
-        public float maxAngularVelocity { get; set; } = 7f;
+        public float maxAngularVelocity { get; } = 7f;
         public RigidbodyConstraints constraints { get; set; }
-        public RigidbodyInterpolation interpolation { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
-        public Vector3 centerOfMass { get; set; }
-        public Vector3 inertiaTensor { get { return Vector3.one * mass; } }
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
         public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
-        public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
         public void AddForce(Vector3 f, ForceMode mode)
         {
             switch (mode)
@@ -165,7 +142,6 @@ namespace UnityEngine
             }
         }
         public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(f), mode); }
-        public void AddTorque(Vector3 t) { AddTorque(t, ForceMode.Force); }
         public void AddTorque(Vector3 t, ForceMode mode)
         {
             switch (mode)
@@ -177,11 +153,6 @@ namespace UnityEngine
             }
         }
         public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) { AddTorque(transform.TransformDirection(t), mode); }
-        public void MovePosition(Vector3 p) { transform.position = p; }
-        public void MoveRotation(Quaternion r) { transform.rotation = r; }
-        public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
-        public bool IsSleeping() { return velocity == Vector3.zero && angularVelocity == Vector3.zero; }
 
         static Vector3 freeze(Vector3 v, RigidbodyConstraints c, int first)
         {
@@ -212,18 +183,6 @@ namespace UnityEngine
         int m_FreeSpin;
         public float targetVelocity { get { return m_TargetVelocity; } set { m_TargetVelocity = value; } }
         public float force { get { return m_Force; } set { m_Force = value; } }
-        public bool freeSpin { get { return m_FreeSpin != 0; } set { m_FreeSpin = value ? 1 : 0; } }
-    }
-    public struct JointLimits
-    {
-        float m_Min, m_Max, m_Bounciness;
-        public float min { get { return m_Min; } set { m_Min = value; } }
-        public float max { get { return m_Max; } set { m_Max = value; } }
-        public float bounciness { get { return m_Bounciness; } set { m_Bounciness = value; } }
-    }
-    public struct JointSpring
-    {
-        public float spring, damper, targetPosition;
     }
 
     public class Joint : Component
@@ -231,23 +190,12 @@ namespace UnityEngine
         public Rigidbody connectedBody { get; set; }
         public Vector3 anchor { get; set; }
         public Vector3 axis { get; set; } = Vector3.right;
-        public Vector3 connectedAnchor { get; set; }
-        public bool autoConfigureConnectedAnchor { get; set; } = true;
-        public float breakForce { get; set; } = Mathf.Infinity;
-        public float breakTorque { get; set; } = Mathf.Infinity;
-        public bool enableCollision { get; set; }
     }
 
     public class HingeJoint : Joint
     {
         public bool useMotor { get; set; }
         public JointMotor motor { get; set; }
-        public bool useLimits { get; set; }
-        public JointLimits limits { get; set; }
-        public bool useSpring { get; set; }
-        public JointSpring spring { get; set; }
-        public float angle { get { return 0f; } }
-        public float velocity { get { return useMotor ? motor.targetVelocity : 0f; } }
     }
 
     public class FixedJoint : Joint { }
@@ -255,10 +203,9 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         public static bool autoSimulation { get; set; } = true;
-        public static bool queriesHitTriggers { get; set; } = true;
+        public static bool queriesHitTriggers { get; } = true;
 
         static readonly HashSet<(Collider, Collider)> triggers = new HashSet<(Collider, Collider)>();
         static readonly HashSet<(Collider, Collider)> collisions = new HashSet<(Collider, Collider)>();
@@ -283,17 +230,7 @@ namespace UnityEngine
             if (!b.IntersectRay(ray, out float d)) return false;
             if (d < 0) d = 0;
             if (d > maxDistance) return false;
-            Vector3 p = ray.GetPoint(d);
-            Vector3 n = Vector3.zero, rel = p - b.center;
-            int axis = 0;
-            float best = -1;
-            for (int i = 0; i < 3; i++)
-            {
-                float e = b.extents[i] > 0 ? Mathf.Abs(rel[i]) / b.extents[i] : 0;
-                if (e > best) { best = e; axis = i; }
-            }
-            n[axis] = Mathf.Sign(rel[axis]);
-            hit = new RaycastHit(c, p, n, d);
+            hit = new RaycastHit(c, d);
             return true;
         }
 
@@ -309,23 +246,11 @@ namespace UnityEngine
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
-        }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         {
             RaycastHit[] hits = RaycastAll(origin, direction, maxDistance, layerMask, q);
             hit = hits.Length > 0 ? hits[0] : default;
             return hits.Length > 0;
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(origin, direction, out RaycastHit hit, maxDistance, layerMask);
-        }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(ray.origin, ray.direction, out hit, maxDistance, layerMask);
         }
 
         // one fixed step: the bodies move, then the overlaps are sent as trigger and collision messages

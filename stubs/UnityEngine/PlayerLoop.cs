@@ -16,9 +16,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float deltaTime { get { return fixedDeltaTime * timeScale; } }
         public static float unscaledDeltaTime { get { return fixedDeltaTime; } }
-        public static float fixedTime { get { return time; } }
-        public static float realtimeSinceStartup { get { return (float)PlayerLoop.clock.Elapsed.TotalSeconds; } }
-        public static float timeSinceLevelLoad { get { return time - PlayerLoop.levelloadtime; } }
         public static int frameCount { get; internal set; }
     }
 
@@ -29,7 +26,6 @@ namespace UnityEngine
 
         internal static void add(GameObject g) { if (!rootlist.Contains(g)) rootlist.Add(g); }
         internal static void removeroot(GameObject g) { rootlist.Remove(g); }
-        internal static int rootindex(GameObject g) { return rootlist.IndexOf(g); }
         internal static GameObject[] roots() { return rootlist.Where(g => !g.destroyed && !g.isasset).ToArray(); }
         internal static GameObject[] allroots() { return rootlist.Where(g => !g.destroyed).ToArray(); }
         internal static IEnumerable<GameObject> gameobjects(bool includeInactive)
@@ -66,29 +62,9 @@ namespace UnityEngine
         public bool MoveNext() { return keepWaiting; }
         public virtual void Reset() { }
     }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         internal void complete() { isDone = true; completed?.Invoke(this); }
     }
@@ -96,8 +72,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
-        internal string methodname;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waiting; // what the coroutine waits for; null = the next frame
         internal float until;
@@ -106,8 +80,6 @@ namespace UnityEngine
 
     public static class PlayerLoop
     {
-        internal static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-        internal static float levelloadtime;
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(Object o, float t)> destroys = new List<(Object, float)>();
@@ -139,8 +111,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
         public static void Frame()
         {
@@ -276,7 +246,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine c = new Coroutine { owner = owner, root = routine };
+            Coroutine c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             coroutines.Add(c);
             step(c);
@@ -340,9 +310,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void invoke(MonoBehaviour m, string name, float t, float repeat) { invokes.Add((m, name, Time.time + t, repeat)); }
-        internal static void cancelinvoke(MonoBehaviour m, string name) { invokes.RemoveAll(i => i.m == m && (name == null || i.name == name)); }
-        internal static bool isinvoking(MonoBehaviour m, string name) { return invokes.Any(i => i.m == m && i.name == name); }
         static void runinvokes()
         {
             foreach (var i in invokes.ToArray())
@@ -360,7 +327,6 @@ namespace UnityEngine
             foreach (GameObject g in Hierarchy.allroots())
                 if (!g.dontdestroyonload) destroynow(g);
             destroys.Clear();
-            levelloadtime = Time.time;
         }
 
         // Resets the whole engine state: the tests start each case from nothing.
@@ -370,7 +336,6 @@ namespace UnityEngine
             behaviours.Clear(); coroutines.Clear(); destroys.Clear(); invokes.Clear(); pending.Clear(); exceptions.Clear();
             loading = 0;
             Time.time = 0; Time.unscaledTime = 0; Time.frameCount = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f;
-            levelloadtime = 0;
             Event.queue.Clear();
             Input.reset();
             resethooks?.Invoke();

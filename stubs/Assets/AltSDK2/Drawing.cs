@@ -20,8 +20,6 @@ namespace AltSDK2.Runtime.Drawing
             return new Color { A = (byte)alpha, R = (byte)red, G = (byte)green, B = (byte)blue };
         }
         public static Color Black { get { return FromArgb(255, 0, 0, 0); } }
-        public static Color White { get { return FromArgb(255, 255, 255, 255); } }
-        public int ToArgb() { return (A << 24) | (R << 16) | (G << 8) | B; }
         public override string ToString() { return "Color [A=" + A + ", R=" + R + ", G=" + G + ", B=" + B + "]"; }
     }
 
@@ -55,8 +53,6 @@ namespace AltSDK2.Runtime.Drawing
         public int Width { get; set; }
         public int Height { get; set; }
         public Rectangle(int x, int y, int width, int height) { X = x; Y = y; Width = width; Height = height; }
-        public int Left { get { return X; } }
-        public int Top { get { return Y; } }
         // setting Right or Bottom moves that edge (the size changes, X and Y stay)
         public int Right { get { return X + Width; } set { Width = value - X; } }
         public int Bottom { get { return Y + Height; } set { Height = value - Y; } }
@@ -111,17 +107,6 @@ namespace AltSDK2.Runtime.Drawing
 
     public interface IGraphics
     {
-        Matrix Transform { get; set; }
-        PixelOffsetMode PixelOffsetMode { get; set; }
-        InterpolationMode InterpolationMode { get; set; }
-        void Clear(Color color);
-        void DrawString(string s, Font font, Color color, RectangleF layoutRectangle, StringFormat format);
-        void FillPath(Color color, GraphicsPath path);
-        void FillPath(Brush brush, GraphicsPath path);
-        void DrawPath(Color color, GraphicsPath path);
-        void DrawPath(Pen pen, GraphicsPath path);
-        void DrawLine(Pen pen, float x1, float y1, float x2, float y2);
-        void FillRectangle(Color color, float x, float y, float width, float height);
         void SetClip(Rectangle rect);
         void ResetClip();
         SizeF MeasureString(string text, Font font);

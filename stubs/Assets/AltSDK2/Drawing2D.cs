@@ -14,7 +14,6 @@ namespace AltSDK2.Runtime.Drawing.Drawing2D
     {
         float m11 = 1, m12, m21, m22 = 1, dx, dy;
 
-        public bool IsIdentity { get { return m11 == 1 && m12 == 0 && m21 == 0 && m22 == 1 && dx == 0 && dy == 0; } }
         public Matrix Clone() { return (Matrix)MemberwiseClone(); }
 
         // prepends the scale, as GDI+ does by default

@@ -5,5 +5,5 @@ using UnityEngine;
 public class Joystick : MonoBehaviour
 {
     public float Horizontal { get; set; }
-    public float Vertical { get; set; }
+    public float Vertical { get; }
 }

@@ -32,7 +32,6 @@ namespace RLD
         public Vector3 Center { get; set; }
         public Vector3 Size { get; set; }
         public bool IsValid { get; set; }
-        public AABB(Bounds bounds) { Center = bounds.center; Size = bounds.size; IsValid = true; }
     }
 
     public class ObjectSelectionChangedEventArgs : EventArgs { }

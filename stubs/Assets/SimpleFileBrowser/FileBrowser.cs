@@ -1,6 +1,5 @@
 // Stand-in for the SimpleFileBrowser asset (the project's customised copy), not available here.
-// ShowLoadDialog and ShowSaveDialog keep the open dialog in FileBrowser.current; the host chooses a file (Choose) or
-// cancels (Cancel).
+// ShowLoadDialog and ShowSaveDialog keep the open dialog in FileBrowser.current; the host chooses a file (Choose).
 using System;
 using System.Collections.Generic;
 
@@ -41,7 +40,6 @@ namespace SimpleFileBrowser
         public string[] extensions;
         public bool allfiles;
         public OnSuccess onSuccess;
-        public OnCancel onCancel;
 
         public static void reset()
         {
@@ -61,22 +59,22 @@ namespace SimpleFileBrowser
         public static bool ShowLoadDialog(OnSuccess onSuccess, OnCancel onCancel, bool folderMode = false, string initialPath = null,
             string title = "Load", string loadButtonText = "Select")
         {
-            return show(false, onSuccess, onCancel, folderMode, initialPath, title, loadButtonText);
+            return show(false, onSuccess, folderMode, initialPath, title, loadButtonText);
         }
 
         public static bool ShowSaveDialog(OnSuccess onSuccess, OnCancel onCancel, bool folderMode = false, string initialPath = null,
             string title = "Save", string saveButtonText = "Save")
         {
-            return show(true, onSuccess, onCancel, folderMode, initialPath, title, saveButtonText);
+            return show(true, onSuccess, folderMode, initialPath, title, saveButtonText);
         }
 
-        static bool show(bool save, OnSuccess onSuccess, OnCancel onCancel, bool folderMode, string initialPath, string title, string button)
+        static bool show(bool save, OnSuccess onSuccess, bool folderMode, string initialPath, string title, string button)
         {
             if (current != null) return false;
             current = new FileBrowser
             {
                 save = save, folderMode = folderMode, mode = Mode, initialPath = initialPath, title = title, buttonText = button,
-                extensions = filters, allfiles = showallfiles, onSuccess = onSuccess, onCancel = onCancel
+                extensions = filters, allfiles = showallfiles, onSuccess = onSuccess
             };
             return true;
         }
@@ -88,15 +86,6 @@ namespace SimpleFileBrowser
             if (d == null) return false;
             current = null;
             d.onSuccess?.Invoke(path);
-            return true;
-        }
-
-        public static bool Cancel()
-        {
-            FileBrowser d = current;
-            if (d == null) return false;
-            current = null;
-            d.onCancel?.Invoke();
             return true;
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Graphics and GL (Unity is not available here); a renderer is not rebuilt: nothing is drawn on
-// screen. Blit, DrawTexture and CopyTexture copy real pixels between textures, as the Merger's atlas needs.
+// screen. DrawTexture copies real pixels between textures, as the Merger's atlas needs.
 using System;
 using System.Collections.Generic;
 
@@ -41,22 +41,7 @@ namespace UnityEngine
                 }
         }
 
-        public static void Blit(Texture source, RenderTexture dest) { Blit(source, dest, null, Vector2.one, Vector2.zero); }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) { Blit(source, dest, mat, Vector2.one, Vector2.zero); }
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { Blit(source, dest, mat, Vector2.one, Vector2.zero); }
-        public static void Blit(Texture source, RenderTexture dest, Vector2 scale, Vector2 offset) { Blit(source, dest, null, scale, offset); }
-        public static void Blit(Texture source, Material mat) { Blit(source, null, mat, Vector2.one, Vector2.zero); }
-        public static void Blit(Texture source, Material mat, int pass) { Blit(source, null, mat, Vector2.one, Vector2.zero); }
-        // the whole of dest (null: the screen, which has no pixels) from the whole of source; dest becomes active
-        static void Blit(Texture source, RenderTexture dest, Material mat, Vector2 scale, Vector2 offset)
-        {
-            RenderTexture.active = dest;
-            if (dest == null) return;
-            fill(dest.D, 0, 0, dest.width, dest.height, source, mat, scale, offset);
-        }
-
         // draws into RenderTexture.active through the GL pixel matrix: the rect's top (its y) gets the texture's top
-        public static void DrawTexture(Rect screenRect, Texture texture) { DrawTexture(screenRect, texture, null, -1); }
         public static void DrawTexture(Rect screenRect, Texture texture, Material mat) { DrawTexture(screenRect, texture, mat, -1); }
         public static void DrawTexture(Rect screenRect, Texture texture, Material mat, int pass)
         {
@@ -64,22 +49,6 @@ namespace UnityEngine
             if (rt == null) return;
             Vector2 a = GL.topixel(rt, screenRect.xMin, screenRect.yMax), b = GL.topixel(rt, screenRect.xMax, screenRect.yMin);
             fill(rt.D, a.x, a.y, b.x, b.y, texture, mat, Vector2.one, Vector2.zero);
-        }
-
-        public static void CopyTexture(Texture src, Texture dst)
-        {
-            if (src == null || dst == null) throw new ArgumentNullException(src == null ? "src" : "dst");
-            CopyTexture(src, 0, 0, 0, 0, src.width, src.height, dst, 0, 0, 0, 0);
-        }
-        public static void CopyTexture(Texture src, int srcElement, int srcMip, int srcX, int srcY, int srcWidth, int srcHeight, Texture dst, int dstElement, int dstMip, int dstX, int dstY)
-        {
-            TextureState s = read(src), d = read(dst);
-            for (int y = 0; y < srcHeight; y++)
-                for (int x = 0; x < srcWidth; x++)
-                {
-                    int sx = srcX + x, sy = srcY + y, dx = dstX + x, dy = dstY + y;
-                    if (sx < s.w && sy < s.h && dx < d.w && dy < d.h && sx >= 0 && sy >= 0 && dx >= 0 && dy >= 0) d.set(dy * d.w + dx, s.at(sx, sy));
-                }
         }
     }
 
@@ -90,25 +59,10 @@ namespace UnityEngine
         static Vector4? matrix;
         static readonly Stack<Vector4?> stack = new Stack<Vector4?>();
         public static bool sRGBWrite { get; set; }
-        public static bool invertCulling { get; set; }
         public static void PushMatrix() { stack.Push(matrix); }
         public static void PopMatrix() { matrix = stack.Count > 0 ? stack.Pop() : null; }
-        public static void LoadIdentity() { matrix = new Vector4(-1, 1, -1, 1); }
-        public static void LoadOrtho() { matrix = new Vector4(0, 1, 0, 1); }
-        public static void LoadPixelMatrix() { matrix = new Vector4(0, target().x, 0, target().y); }
         public static void LoadPixelMatrix(float left, float right, float bottom, float top) { matrix = new Vector4(left, right, bottom, top); }
-        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { Clear(clearDepth, clearColor, backgroundColor, 1f); }
-        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth)
-        {
-            RenderTexture rt = RenderTexture.active;
-            if (rt == null || !clearColor) return;
-            rt.D.ensure();
-            for (int i = 0; i < rt.D.w * rt.D.h; i++) rt.D.set(i, backgroundColor);
-        }
-        public static void Flush() { }
-        public static void IssuePluginEvent(int eventID) { }
 
-        static Vector2 target() { RenderTexture rt = RenderTexture.active; return rt != null ? new Vector2(rt.width, rt.height) : new Vector2(Screen.width, Screen.height); }
         // matrix units to pixels of rt, y from the bottom
         internal static Vector2 topixel(RenderTexture rt, float x, float y)
         {

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Shader and Material (Unity is not available here); a renderer is not rebuilt: nothing is drawn.
-// Shaders are art: Shader.Find gives a blank placeholder of that name. A Material holds its named properties,
-// keywords, tags and render queue.
+// Shaders are art: Shader.Find gives a blank placeholder of that name. A Material holds its named properties and
+// keywords.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,11 +16,10 @@ namespace UnityEngine
         {
             { "_Color", ShaderPropertyType.Color }, { "_MainTex", ShaderPropertyType.Texture }
         };
-        internal int queue = (int)RenderQueue.Geometry;
         internal void declare(string name, ShaderPropertyType t) { if (name != null && !props.ContainsKey(name)) props[name] = t; }
         public object Clone()
         {
-            ShaderState r = new ShaderState { queue = queue };
+            ShaderState r = new ShaderState();
             foreach (var p in props) r.props[p.Key] = p.Value;
             return r;
         }
@@ -29,7 +28,6 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
-        static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         internal ShaderState D { get { return (ShaderState)(state ?? (state = new ShaderState())); } }
         Shader() { state = new ShaderState(); }
 
@@ -38,18 +36,10 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(name)) return null;
             if (found.TryGetValue(name, out Shader s) && s != null) return s;
             s = new Shader { name = name };
-            if (name.Contains("Transparent")) s.D.queue = (int)RenderQueue.Transparent;
             found[name] = s;
             return s;
         }
-        public static int PropertyToID(string name)
-        {
-            if (!ids.TryGetValue(name ?? "", out int id)) ids[name ?? ""] = id = ids.Count + 1;
-            return id;
-        }
         internal static void reset() { found.Clear(); }
-        public bool isSupported { get { return true; } }
-        public int renderQueue { get { return D.queue; } }
     }
 
     internal sealed class MaterialState : ICloneable
@@ -60,10 +50,7 @@ namespace UnityEngine
         internal Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         internal Dictionary<string, Vector4> st = new Dictionary<string, Vector4>(); // texture scale (xy) and offset (zw)
         internal List<string> keywords = new List<string>();
-        internal Dictionary<string, string> tags = new Dictionary<string, string>();
-        internal int queue = -1;
         internal MaterialGlobalIlluminationFlags gi = MaterialGlobalIlluminationFlags.EmissiveIsBlack;
-        internal bool instancing, dsgi;
 
         public object Clone()
         {
@@ -75,8 +62,7 @@ namespace UnityEngine
         {
             floats = new Dictionary<string, float>(s.floats); vectors = new Dictionary<string, Vector4>(s.vectors);
             textures = new Dictionary<string, Texture>(s.textures); st = new Dictionary<string, Vector4>(s.st);
-            keywords = new List<string>(s.keywords); tags = new Dictionary<string, string>(s.tags);
-            queue = s.queue; gi = s.gi;
+            keywords = new List<string>(s.keywords); gi = s.gi;
         }
     }
 
@@ -97,25 +83,18 @@ namespace UnityEngine
         }
 
         // Unity's read/write properties, in its order (lands.cs writes and reads these)
-        public Shader shader { get { return D.shader; } set { if (value != null) D.shader = value; } }
+        public Shader shader { get { return D.shader; } }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
         public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-        public int renderQueue
-        {
-            get { return D.queue >= 0 ? D.queue : D.shader != null ? D.shader.renderQueue : (int)RenderQueue.Geometry; }
-            set { D.queue = value; }
-        }
+        public int renderQueue { set { } }
         public MaterialGlobalIlluminationFlags globalIlluminationFlags { get { return D.gi; } set { D.gi = value; } }
-        public bool doubleSidedGI { get { return D.dsgi; } set { D.dsgi = value; } }
-        public bool enableInstancing { get { return D.instancing; } set { D.instancing = value; } }
         public string[] shaderKeywords
         {
             get { return D.keywords.ToArray(); }
             set { D.keywords = (value ?? new string[0]).Where(k => !string.IsNullOrEmpty(k)).Distinct().ToList(); }
         }
-        public int passCount { get { return 1; } }
 
         void declare(string name, ShaderPropertyType t) { D.shader?.D.declare(name, t); }
         // a value was given to this material (the copy "shader" of Graphics reads only those)
@@ -137,9 +116,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { D.floats[name] = value; declare(name, ShaderPropertyType.Float); }
         public float GetFloat(string name) { return D.floats.TryGetValue(name, out float f) ? f : 0f; }
         public void SetInt(string name, int value) { D.floats[name] = value; declare(name, ShaderPropertyType.Float); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
-        public void SetInteger(string name, int value) { SetInt(name, value); }
-        public int GetInteger(string name) { return GetInt(name); }
         public void SetTexture(string name, Texture value) { D.textures[name] = value; declare(name, ShaderPropertyType.Texture); }
         public Texture GetTexture(string name) { return D.textures.TryGetValue(name, out Texture t) ? t : null; }
         Vector4 st(string name) { return D.st.TryGetValue(name, out Vector4 v) ? v : new Vector4(1, 1, 0, 0); }
@@ -152,17 +128,12 @@ namespace UnityEngine
             IEnumerable<string> declared = D.shader == null ? new string[0] : D.shader.D.props.Where(p => p.Value == ShaderPropertyType.Texture).Select(p => p.Key);
             return declared.Concat(D.textures.Keys).Distinct().ToArray();
         }
-        public void GetTexturePropertyNames(List<string> outNames) { outNames.Clear(); outNames.AddRange(GetTexturePropertyNames()); }
 
         public void EnableKeyword(string keyword) { if (!string.IsNullOrEmpty(keyword) && !D.keywords.Contains(keyword)) D.keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { D.keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return D.keywords.Contains(keyword); }
-        public void SetOverrideTag(string tag, string val) { if (string.IsNullOrEmpty(val)) D.tags.Remove(tag); else D.tags[tag] = val; }
-        public string GetTag(string tag, bool searchFallbacks) { return GetTag(tag, searchFallbacks, ""); }
-        public string GetTag(string tag, bool searchFallbacks, string defaultValue) { return D.tags.TryGetValue(tag, out string v) ? v : defaultValue; }
-        public bool SetPass(int pass) { return true; }
+        public void SetOverrideTag(string tag, string val) { }
 
-        // Unity copies the property values, keywords, render queue and GI flags (not the shader nor the name)
+        // Unity copies the property values, keywords and GI flags (not the shader nor the name)
         public void CopyPropertiesFromMaterial(Material mat)
         {
             if (mat == null) throw new ArgumentNullException("mat");

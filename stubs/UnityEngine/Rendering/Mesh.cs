@@ -72,20 +72,13 @@ namespace UnityEngine
         public Mesh() { state = new MeshState(); }
 
         // property order matters to lands.cs, which sets them back in this order (vertices, then subMeshCount, then triangles)
-        public IndexFormat indexFormat { get { return D.format; } set { D.format = value; } }
+        public IndexFormat indexFormat { set { D.format = value; } }
         public Vector3[] vertices { get { return read(D.v, "vertices"); } set { setvertices(value); } }
         public Vector3[] normals { get { return read(D.n, "normals"); } set { if (fits(value, "normals")) D.n = copy(value); } }
         public Vector4[] tangents { get { return read(D.t, "tangents"); } set { if (fits(value, "tangents")) D.t = copy(value); } }
         public Vector2[] uv { get { return getuv(0); } set { setuv(0, value?.Select(x => (Vector4)x).ToArray(), 2); } }
         public Vector2[] uv2 { get { return getuv(1); } set { setuv(1, value?.Select(x => (Vector4)x).ToArray(), 2); } }
-        public Vector2[] uv3 { get { return getuv(2); } set { setuv(2, value?.Select(x => (Vector4)x).ToArray(), 2); } }
-        public Vector2[] uv4 { get { return getuv(3); } set { setuv(3, value?.Select(x => (Vector4)x).ToArray(), 2); } }
-        public Vector2[] uv5 { get { return getuv(4); } set { setuv(4, value?.Select(x => (Vector4)x).ToArray(), 2); } }
-        public Vector2[] uv6 { get { return getuv(5); } set { setuv(5, value?.Select(x => (Vector4)x).ToArray(), 2); } }
-        public Vector2[] uv7 { get { return getuv(6); } set { setuv(6, value?.Select(x => (Vector4)x).ToArray(), 2); } }
-        public Vector2[] uv8 { get { return getuv(7); } set { setuv(7, value?.Select(x => (Vector4)x).ToArray(), 2); } }
         public Bounds bounds { get { return D.bounds; } set { D.bounds = value; } }
-        public Color[] colors { get { return read(D.c, "colors"); } set { if (fits(value, "colors")) D.c = copy(value); } }
         public Color32[] colors32
         {
             get { return read(D.c, "colors32").Select(x => (Color32)x).ToArray(); }
@@ -116,7 +109,6 @@ namespace UnityEngine
         public BoneWeight[] boneWeights { get { return read(D.bw, "boneWeights"); } set { if (fits(value, "boneWeights")) D.bw = copy(value); } }
         public Matrix4x4[] bindposes { get { return (Matrix4x4[])D.bp.Clone(); } set { D.bp = copy(value); } }
         public int vertexCount { get { return D.v.Length; } }
-        public bool isReadable { get { return D.readable; } }
 
         static T[] copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
         T[] read<T>(T[] a, string what)
@@ -186,66 +178,26 @@ namespace UnityEngine
         }
 
         public void SetVertices(List<Vector3> inVertices) { setvertices(inVertices?.ToArray()); }
-        public void SetVertices(Vector3[] inVertices) { setvertices(inVertices); }
-        public void GetVertices(List<Vector3> vertices) { vertices.Clear(); vertices.AddRange(this.vertices); }
         public void SetNormals(List<Vector3> inNormals) { normals = inNormals?.ToArray(); }
-        public void SetNormals(Vector3[] inNormals) { normals = inNormals; }
-        public void GetNormals(List<Vector3> normals) { normals.Clear(); normals.AddRange(this.normals); }
         public void SetTangents(List<Vector4> inTangents) { tangents = inTangents?.ToArray(); }
-        public void SetTangents(Vector4[] inTangents) { tangents = inTangents; }
-        public void GetTangents(List<Vector4> tangents) { tangents.Clear(); tangents.AddRange(this.tangents); }
-        public void SetColors(List<Color> inColors) { colors = inColors?.ToArray(); }
-        public void SetColors(Color[] inColors) { colors = inColors; }
         public void SetColors(List<Color32> inColors) { colors32 = inColors?.ToArray(); }
-        public void SetColors(Color32[] inColors) { colors32 = inColors; }
-        public void GetColors(List<Color> colors) { colors.Clear(); colors.AddRange(this.colors); }
-        public void GetColors(List<Color32> colors) { colors.Clear(); colors.AddRange(colors32); }
 
         public void SetUVs(int channel, List<Vector2> uvs) { setuv(channel, uvs?.Select(x => (Vector4)x).ToArray(), 2); }
-        public void SetUVs(int channel, List<Vector3> uvs) { setuv(channel, uvs?.Select(x => (Vector4)x).ToArray(), 3); }
-        public void SetUVs(int channel, List<Vector4> uvs) { setuv(channel, uvs?.ToArray(), 4); }
-        public void SetUVs(int channel, Vector2[] uvs) { setuv(channel, uvs?.Select(x => (Vector4)x).ToArray(), 2); }
-        public void SetUVs(int channel, Vector3[] uvs) { setuv(channel, uvs?.Select(x => (Vector4)x).ToArray(), 3); }
-        public void SetUVs(int channel, Vector4[] uvs) { setuv(channel, uvs == null ? null : (Vector4[])uvs.Clone(), 4); }
         Vector4[] uvsof(int channel)
         {
             if (channel < 0 || channel > 7) { Debug.LogError("The uv channel index " + channel + " is out of range [0..7]"); return new Vector4[0]; }
             return read(D.uv[channel] ?? new Vector4[0], "uv");
         }
         public void GetUVs(int channel, List<Vector2> uvs) { uvs.Clear(); uvs.AddRange(uvsof(channel).Select(x => (Vector2)x)); }
-        public void GetUVs(int channel, List<Vector3> uvs) { uvs.Clear(); uvs.AddRange(uvsof(channel).Select(x => (Vector3)x)); }
-        public void GetUVs(int channel, List<Vector4> uvs) { uvs.Clear(); uvs.AddRange(uvsof(channel)); }
 
-        public MeshTopology GetTopology(int submesh) { return checksub(submesh) ? D.subs[submesh].topology : MeshTopology.Triangles; }
-        public uint GetIndexCount(int submesh) { return checksub(submesh) ? (uint)D.subs[submesh].idx.Length : 0u; }
-        public uint GetIndexStart(int submesh)
-        {
-            uint r = 0;
-            for (int i = 0; i < submesh && i < D.subs.Count; i++) r += (uint)D.subs[i].idx.Length;
-            return r;
-        }
-        public uint GetBaseVertex(int submesh) { return 0; }
         public int[] GetTriangles(int submesh) { return GetTriangles(submesh, true); }
         public int[] GetTriangles(int submesh, bool applyBaseVertex)
         {
             if (!checksub(submesh)) return new int[0];
             return D.readable ? D.triangles(submesh) : read(new int[0], "triangles");
         }
-        public void GetTriangles(List<int> triangles, int submesh) { triangles.Clear(); triangles.AddRange(GetTriangles(submesh)); }
-        public int[] GetIndices(int submesh) { return checksub(submesh) ? read(D.subs[submesh].idx, "indices") : new int[0]; }
-        public void GetIndices(List<int> indices, int submesh) { indices.Clear(); indices.AddRange(GetIndices(submesh)); }
         public void SetTriangles(int[] triangles, int submesh) { SetIndices(triangles, MeshTopology.Triangles, submesh, true, 0); }
-        public void SetTriangles(int[] triangles, int submesh, bool calculateBounds) { SetIndices(triangles, MeshTopology.Triangles, submesh, calculateBounds, 0); }
-        public void SetTriangles(int[] triangles, int submesh, bool calculateBounds, int baseVertex) { SetIndices(triangles, MeshTopology.Triangles, submesh, calculateBounds, baseVertex); }
         public void SetTriangles(List<int> triangles, int submesh) { SetIndices(triangles?.ToArray(), MeshTopology.Triangles, submesh, true, 0); }
-        public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds) { SetIndices(triangles?.ToArray(), MeshTopology.Triangles, submesh, calculateBounds, 0); }
-        public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds, int baseVertex) { SetIndices(triangles?.ToArray(), MeshTopology.Triangles, submesh, calculateBounds, baseVertex); }
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh) { SetIndices(indices, topology, submesh, true, 0); }
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh, bool calculateBounds) { SetIndices(indices, topology, submesh, calculateBounds, 0); }
-        public void SetIndices(List<int> indices, MeshTopology topology, int submesh, bool calculateBounds = true, int baseVertex = 0)
-        {
-            SetIndices(indices?.ToArray(), topology, submesh, calculateBounds, baseVertex);
-        }
         public void SetIndices(int[] indices, MeshTopology topology, int submesh, bool calculateBounds, int baseVertex)
         {
             int[] a = indices ?? new int[0];
@@ -299,11 +251,6 @@ namespace UnityEngine
                 D.t[i] = new Vector4(tt.x, tt.y, tt.z, Vector3.Dot(Vector3.Cross(n, tt), bit[i]) < 0f ? -1f : 1f);
             }
         }
-        public void Optimize() { }
-        public void OptimizeIndexBuffers() { }
-        public void OptimizeReorderVertexBuffer() { }
-        public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { if (markNoLongerReadable) D.readable = false; }
 
         // Appends every instance's vertices (moved by its matrix when useMatrices) and the indices of its submesh: one
         // submesh in all when mergeSubMeshes, else one per instance. A channel that some instance has is filled for
@@ -405,8 +352,8 @@ namespace UnityEngine
         public Mesh mesh { get { return m_Mesh; } set { m_Mesh = value; } }
         public int subMeshIndex { get { return m_SubMeshIndex; } set { m_SubMeshIndex = value; } }
         public Matrix4x4 transform { get { return m_Transform; } set { m_Transform = value; } }
-        public Vector4 lightmapScaleOffset { get { return m_LightmapScaleOffset; } set { m_LightmapScaleOffset = value; } }
-        public Vector4 realtimeLightmapScaleOffset { get { return m_RealtimeLightmapScaleOffset; } set { m_RealtimeLightmapScaleOffset = value; } }
+        public Vector4 lightmapScaleOffset { get { return m_LightmapScaleOffset; } }
+        public Vector4 realtimeLightmapScaleOffset { get { return m_RealtimeLightmapScaleOffset; } }
     }
 
     // GameObject.CreatePrimitive: Unity's built-in meshes (shared by all primitives of a kind), the default material

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
@@ -17,21 +16,8 @@ namespace UnityEngine
         [NonSerialized] List<Material> owned = new List<Material>();
 
         public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-        public bool isVisible { get { return m_enabled && alive && gameObject.activeInHierarchy; } }
         public int lightmapIndex { get; set; } = -1;
         public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1, 1, 0, 0);
-        public int realtimeLightmapIndex { get; set; } = -1;
-        public Vector4 realtimeLightmapScaleOffset { get; set; } = new Vector4(1, 1, 0, 0);
-        public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        public bool receiveShadows { get; set; } = true;
-        public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
-        public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
-        public Transform probeAnchor { get; set; }
-        public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public Matrix4x4 localToWorldMatrix { get { return transform.localToWorldMatrix; } }
-        public Matrix4x4 worldToLocalMatrix { get { return transform.worldToLocalMatrix; } }
 
         public Material sharedMaterial
         {
@@ -63,8 +49,6 @@ namespace UnityEngine
             m_materials[i] = copy;
             return copy;
         }
-        public void GetSharedMaterials(List<Material> m) { m.Clear(); m.AddRange(m_materials); }
-        public void GetMaterials(List<Material> m) { m.Clear(); m.AddRange(materials); }
 
         // the mesh and local box the bounds come from
         internal virtual Bounds? localbox() { return null; }
@@ -125,15 +109,7 @@ namespace UnityEngine
         Bounds? m_local;
         public Mesh sharedMesh { get { return m_mesh; } set { m_mesh = value; } }
         public Transform[] bones { get { return (Transform[])m_bones.Clone(); } set { m_bones = value == null ? new Transform[0] : (Transform[])value.Clone(); } }
-        public Transform rootBone { get; set; }
-        public SkinQuality quality { get; set; }
-        public bool updateWhenOffscreen { get; set; }
-        public bool skinnedMotionVectors { get; set; } = true;
-        public Bounds localBounds
-        {
-            get { return m_local ?? (m_mesh != null ? m_mesh.bounds : new Bounds()); }
-            set { m_local = value; }
-        }
+        public Transform rootBone { get; }
         internal override Bounds? localbox() { return m_local ?? m_mesh?.bounds; }
         internal override Matrix4x4 boxmatrix() { return (m_local != null && rootBone != null ? rootBone : transform).localToWorldMatrix; }
 
@@ -192,14 +168,11 @@ namespace UnityEngine
         // kept as arrays, so that Instantiate points the renderers at the copies
         float[] m_heights = new float[0], m_fades = new float[0];
         Renderer[][] m_renderers = new Renderer[0][];
-        int m_forced = -1;
-        public bool enabled { get; set; } = true;
         public LODFadeMode fadeMode { get; set; }
         public bool animateCrossFading { get; set; }
         public Vector3 localReferencePoint { get; set; }
         public float size { get; set; } = 1f;
         public int lodCount { get { return m_heights.Length; } }
-        public static float crossFadeAnimationDuration { get; set; } = 0.5f;
 
         public LOD[] GetLODs()
         {
@@ -225,52 +198,25 @@ namespace UnityEngine
             float scale = Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
             size = Mathf.Max(b.size.x, Mathf.Max(b.size.y, b.size.z)) / (scale == 0 ? 1 : scale);
         }
-        public void ForceLOD(int index) { m_forced = index; }
     }
 
-    public sealed class LightmapData
-    {
-        public Texture2D lightmapColor { get; set; }
-        public Texture2D lightmapDir { get; set; }
-        public Texture2D shadowMask { get; set; }
-    }
+    public sealed class LightmapData { }
 
     public static class LightmapSettings
     {
-        static LightmapData[] m_lightmaps = new LightmapData[0];
-        public static LightmapData[] lightmaps { get { return (LightmapData[])m_lightmaps.Clone(); } set { m_lightmaps = value == null ? new LightmapData[0] : (LightmapData[])value.Clone(); } }
-        public static LightmapsMode lightmapsMode { get; set; } = LightmapsMode.CombinedDirectional;
+        public static LightmapData[] lightmaps { set { } }
     }
 
     public class TextMesh : Component
     {
         public string text { get; set; } = "";
         public Color color { get; set; } = Color.white;
-        public Font font { get; set; }
-        public int fontSize { get; set; }
-        public FontStyle fontStyle { get; set; }
-        public TextAnchor anchor { get; set; }
-        public float characterSize { get; set; } = 1f;
-        public float lineSpacing { get; set; } = 1f;
-        public float tabSize { get; set; } = 4f;
-        public float offsetZ { get; set; }
-        public bool richText { get; set; } = true;
     }
 
     // draws nothing
     public static class Gizmos
     {
-        public static Color color { get; set; } = Color.white;
-        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawRay(Vector3 from, Vector3 direction) { }
-        public static void DrawRay(Ray r) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Vector3 scale) { }
-        public static void DrawIcon(Vector3 center, string name) { }
     }
 
     static class RenderingInit

@@ -1,8 +1,7 @@
 // Stand-in for Unity's textures: Texture, Texture2D (pixels, PNG LoadImage/EncodeToPNG, PackTextures, ReadPixels),
-// RenderTexture, Sprite and Font (Unity is not available here). A renderer is not rebuilt: nothing is drawn on screen,
+// RenderTexture and Sprite (Unity is not available here). A renderer is not rebuilt: nothing is drawn on screen,
 // but textures hold real pixels, row 0 at the bottom as in Unity.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -14,15 +13,13 @@ namespace UnityEngine
     // Color32 pixels, float formats and render textures keep Color pixels.
     internal sealed class TextureState : ICloneable
     {
-        internal int w, h, mips = 1, aniso = 1, depth;
+        internal int w, h, mips = 1;
         internal TextureFormat format = TextureFormat.RGBA32;
         internal Color32[] p8;
         internal Color[] pf;
-        internal TextureWrapMode wrapU, wrapV, wrapW;
+        internal TextureWrapMode wrapU, wrapV;
         internal FilterMode filter = FilterMode.Bilinear;
-        internal float mipbias;
-        internal bool readable = true, linear, created;
-        internal RenderTextureFormat rtformat;
+        internal bool readable = true, linear;
         internal RenderTextureReadWrite rw;
 
         public object Clone()
@@ -95,21 +92,11 @@ namespace UnityEngine
 
         public virtual int width { get { return D.w; } }
         public virtual int height { get { return D.h; } }
-        public TextureWrapMode wrapMode { get { return D.wrapU; } set { D.wrapU = D.wrapV = D.wrapW = value; } }
-        public TextureWrapMode wrapModeU { get { return D.wrapU; } set { D.wrapU = value; } }
-        public TextureWrapMode wrapModeV { get { return D.wrapV; } set { D.wrapV = value; } }
-        public TextureWrapMode wrapModeW { get { return D.wrapW; } set { D.wrapW = value; } }
-        public FilterMode filterMode { get { return D.filter; } set { D.filter = value; } }
-        public int anisoLevel { get { return D.aniso; } set { D.aniso = value; } }
-        public float mipMapBias { get { return D.mipbias; } set { D.mipbias = value; } }
-        public int mipmapCount { get { return D.mips; } }
-        public virtual bool isReadable { get { return D.readable; } }
-        public Vector2 texelSize { get { return new Vector2(D.w == 0 ? 0 : 1f / D.w, D.h == 0 ? 0 : 1f / D.h); } }
     }
 
     public sealed class Texture2D : Texture
     {
-        static Texture2D white, black, red, gray, lineargray, normal;
+        static Texture2D red, gray, lineargray, normal;
         Texture2D() : this(1, 1) { }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
@@ -130,14 +117,10 @@ namespace UnityEngine
             if (t == null) { t = new Texture2D(4, 4) { name = n }; t.SetPixels(Enumerable.Repeat(c, 16).ToArray()); }
             return t;
         }
-        public static Texture2D whiteTexture { get { return builtin(ref white, "UnityWhite", Color.white); } }
-        public static Texture2D blackTexture { get { return builtin(ref black, "UnityBlack", new Color(0, 0, 0, 1)); } }
         public static Texture2D redTexture { get { return builtin(ref red, "UnityRed", Color.red); } }
         public static Texture2D grayTexture { get { return builtin(ref gray, "UnityGrey", new Color(0.5f, 0.5f, 0.5f, 0.5f)); } }
         public static Texture2D linearGrayTexture { get { return builtin(ref lineargray, "UnityLinearGrey", new Color(0.5f, 0.5f, 0.5f, 0.5f)); } }
         public static Texture2D normalTexture { get { return builtin(ref normal, "UnityNormalMap", new Color(0.5f, 0.5f, 1f, 0.5f)); } }
-
-        public TextureFormat format { get { return D.format; } }
 
         void readablecheck()
         {
@@ -162,12 +145,6 @@ namespace UnityEngine
             return r;
         }
         public Color32[] GetPixels32() { return GetPixels().Select(c => (Color32)c).ToArray(); }
-        public Color32[] GetPixels32(int miplevel) { return GetPixels32(); }
-        public void SetPixel(int x, int y, Color color)
-        {
-            readablecheck();
-            if (x >= 0 && y >= 0 && x < D.w && y < D.h) D.set(y * D.w + x, color);
-        }
         public void SetPixels(Color[] colors) { SetPixels(0, 0, D.w, D.h, colors); }
         public void SetPixels(Color[] colors, int miplevel) { if (miplevel == 0) SetPixels(colors); }
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
@@ -183,18 +160,8 @@ namespace UnityEngine
             for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) D.set((y + j) * D.w + x + i, colors[j * blockWidth + i]);
         }
         public void Apply() { Apply(true, false); }
-        public void Apply(bool updateMipmaps) { Apply(updateMipmaps, false); }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { if (makeNoLongerReadable) D.readable = false; }
 
-        public bool Reinitialize(int width, int height) { return Reinitialize(width, height, D.format, D.mips > 1); }
-        public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            D.alloc(width, height, format, Color.white);
-            D.mips = hasMipMap ? TextureState.mipcount(D.w, D.h) : 1;
-            return true;
-        }
-        public bool Resize(int width, int height) { return Reinitialize(width, height); }
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { return Reinitialize(width, height, format, hasMipMap); }
         // DXT1 without alpha, DXT5 with it; the pixels are kept as they are
         public void Compress(bool highQuality)
         {
@@ -223,7 +190,6 @@ namespace UnityEngine
 
         // Packs the textures into this texture, a square power-of-two atlas of at most maximumAtlasSize (the textures are
         // scaled down if they don't fit), copies their pixels and returns their rects in 0..1 (x, y from the bottom left).
-        public Rect[] PackTextures(Texture2D[] textures, int padding) { return PackTextures(textures, padding, 2048, false); }
         public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize) { return PackTextures(textures, padding, maximumAtlasSize, false); }
         public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize, bool makeNoLongerReadable)
         {
@@ -308,7 +274,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        static readonly List<RenderTexture> pool = new List<RenderTexture>();
         public static RenderTexture active { get; set; }
 
         RenderTexture() : this(1, 1, 0) { }
@@ -316,35 +281,17 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth, format, RenderTextureReadWrite.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
         {
-            state = new TextureState { w = Math.Max(1, width), h = Math.Max(1, height), depth = depth, rtformat = format, rw = readWrite, format = TextureFormat.RGBAFloat };
+            state = new TextureState { w = Math.Max(1, width), h = Math.Max(1, height), rw = readWrite, format = TextureFormat.RGBAFloat };
         }
 
-        public int depth { get { return D.depth; } set { D.depth = value; } }
-        public RenderTextureFormat format { get { return D.rtformat; } set { D.rtformat = value; } }
-        public bool Create() { D.created = true; D.ensure(); return true; }
-        public void Release() { D.created = false; D.pf = null; }
-        public bool IsCreated() { return D.created; }
-        public void DiscardContents() { }
+        public bool Create() { D.ensure(); return true; }
+        public void Release() { D.pf = null; }
 
-        public static RenderTexture GetTemporary(int width, int height) { return GetTemporary(width, height, 0, RenderTextureFormat.Default, RenderTextureReadWrite.Default); }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default, RenderTextureReadWrite.Default); }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) { return GetTemporary(width, height, depthBuffer, format, RenderTextureReadWrite.Default); }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite)
-        {
-            RenderTexture r = pool.FirstOrDefault(t => t != null && t.D.w == width && t.D.h == height && t.D.rtformat == format);
-            if (r != null) { pool.Remove(r); return r; }
-            return new RenderTexture(width, height, depthBuffer, format, readWrite) { name = "TempBuffer" };
-        }
-        public static void ReleaseTemporary(RenderTexture temp) { if (temp != null && !pool.Contains(temp)) pool.Add(temp); }
-        internal static void reset() { active = null; pool.Clear(); }
+        internal static void reset() { active = null; }
     }
 
     public sealed class Sprite : Object
     {
-        Texture2D m_texture;
-        Rect m_rect;
-        Vector2 m_pivot;
-        float m_ppu = 100f;
         Sprite() { }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
@@ -356,31 +303,8 @@ namespace UnityEngine
                 Debug.LogError("Could not create sprite (" + rect + ") from a " + texture.width + "x" + texture.height + " texture.");
                 return null;
             }
-            return new Sprite { m_texture = texture, m_rect = rect, m_pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), m_ppu = pixelsPerUnit, name = texture.name };
+            return new Sprite { name = texture.name };
         }
-        public Texture2D texture { get { return m_texture; } }
-        public Rect rect { get { return m_rect; } }
-        public Rect textureRect { get { return m_rect; } }
-        public Vector2 pivot { get { return m_pivot; } }
-        public float pixelsPerUnit { get { return m_ppu; } }
-        public Bounds bounds
-        {
-            get
-            {
-                Vector2 size = m_rect.size / m_ppu, c = (m_rect.size * 0.5f - m_pivot) / m_ppu;
-                return new Bounds(new Vector3(c.x, c.y, 0), new Vector3(size.x, size.y, 0));
-            }
-        }
-    }
-
-    public class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-        public static Font CreateDynamicFontFromOSFont(string fontname, int size) { return new Font(fontname); }
-        public bool dynamic { get { return true; } }
-        public int fontSize { get { return 0; } }
-        public int lineHeight { get { return 16; } }
     }
 
     // PNG reader (colour types 0, 2, 3, 4, 6; bit depths 1 to 16; no interlace) and writer (RGBA, 8 bits)

@@ -15,7 +15,7 @@ namespace UnityEngine.UI
         [SerializeField] string m_Text;
         [SerializeField] Sprite m_Image;
         public string text { get { return m_Text; } set { m_Text = value; } }
-        public Sprite image { get { return m_Image; } set { m_Image = value; } }
+        public Sprite image { get { return m_Image; } }
     }
 
     // Dropdown and TMP_Dropdown, which differ only in their caption and item text (Text or TMP_Text) and option data
@@ -26,7 +26,7 @@ namespace UnityEngine.UI
         public class OptionDataList
         {
             [SerializeField] List<TOption> m_Options = new List<TOption>();
-            public List<TOption> options { get { return m_Options; } set { m_Options = value; } }
+            public List<TOption> options { get { return m_Options; } }
         }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
@@ -42,11 +42,9 @@ namespace UnityEngine.UI
 
         public RectTransform template { get { return m_Template; } set { m_Template = value; } }
         public TText captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
-        public Image captionImage { get { return m_CaptionImage; } set { m_CaptionImage = value; RefreshShownValue(); } }
-        public TText itemText { get { return m_ItemText; } set { m_ItemText = value; } }
-        public Image itemImage { get { return m_ItemImage; } set { m_ItemImage = value; } }
-        public List<TOption> options { get { return m_Options.options; } set { m_Options.options = value; RefreshShownValue(); } }
-        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public TText itemText { set { m_ItemText = value; } }
+        public List<TOption> options { get { return m_Options.options; } }
+        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } }
         public int value { get { return m_Value; } set { Set(value, true); } }
         public void SetValueWithoutNotify(int input) { Set(input, false); }
         public bool IsExpanded { get { return m_Dropdown != null; } }
@@ -76,9 +74,7 @@ namespace UnityEngine.UI
             if (m_CaptionImage) { m_CaptionImage.sprite = data.image; m_CaptionImage.enabled = data.image != null; }
         }
 
-        public void AddOptions(List<TOption> options) { this.options.AddRange(options); RefreshShownValue(); }
         public void AddOptions(List<string> options) { foreach (string s in options) this.options.Add(new TOption { text = s }); RefreshShownValue(); }
-        public void AddOptions(List<Sprite> options) { foreach (Sprite s in options) this.options.Add(new TOption { image = s }); RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
 
         static string pathof(Transform root, Transform t)
@@ -128,8 +124,6 @@ namespace UnityEngine.UI
         }
 
         public virtual void OnPointerClick(PointerEventData eventData) { Show(); }
-        public virtual void OnSubmit(BaseEventData eventData) { Show(); }
-        public virtual void OnCancel(BaseEventData eventData) { Hide(); }
     }
 
     public class Dropdown : DropdownBase<Text, Dropdown.OptionData>
@@ -139,8 +133,6 @@ namespace UnityEngine.UI
         {
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
         }
         internal override void settext(Text t, string s) { t.text = s; }
     }

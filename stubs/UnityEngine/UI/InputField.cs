@@ -163,25 +163,15 @@ namespace UnityEngine.UI
         internal abstract TValidation validationof(ContentType c);
 
         public TText textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
-        public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; } }
-        public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; enforce(); UpdateLabel(); } }
-        public InputType inputType { get { return m_InputType; } set { m_InputType = value; m_ContentType = ContentType.Custom; UpdateLabel(); } }
-        public LineType lineType { get { return m_LineType; } set { m_LineType = value; if (m_ContentType != ContentType.Standard && m_ContentType != ContentType.Autocorrected) m_ContentType = ContentType.Custom; } }
-        public TValidation characterValidation { get { return m_CharacterValidation; } set { m_CharacterValidation = value; m_ContentType = ContentType.Custom; } }
-        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); SetText(m_Text, true); } }
-        public char asteriskChar { get { return m_AsteriskChar; } set { m_AsteriskChar = value; UpdateLabel(); } }
-        public bool readOnly { get { return m_ReadOnly; } set { m_ReadOnly = value; } }
+        public Graphic placeholder { set { m_Placeholder = value; } }
+        public ContentType contentType { set { m_ContentType = value; enforce(); UpdateLabel(); } }
+        public LineType lineType { set { m_LineType = value; if (m_ContentType != ContentType.Standard && m_ContentType != ContentType.Autocorrected) m_ContentType = ContentType.Custom; } }
+        public bool readOnly { set { m_ReadOnly = value; } }
         public bool multiLine { get { return m_LineType != LineType.SingleLine; } }
-        public bool shouldActivateOnSelect { get { return m_ShouldActivateOnSelect; } set { m_ShouldActivateOnSelect = value; } }
-        public OnValidateInput onValidateInput { get { return m_OnValidateInput; } set { m_OnValidateInput = value; } }
-        public SubmitEvent onSubmit { get { return m_OnSubmit; } set { m_OnSubmit = value; } }
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public bool isFocused { get { return m_AllowInput; } }
-        public bool wasCanceled { get { return m_WasCanceled; } }
+        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } }
+        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } }
 
         public string text { get { return m_Text; } set { SetText(value, true); } }
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
         public int caretPosition { get { return m_Caret; } set { m_Caret = m_Anchor = clamp(value); } }
         public int selectionAnchorPosition { get { return m_Anchor; } set { m_Anchor = clamp(value); } }
         public int selectionFocusPosition { get { return m_Caret; } set { m_Caret = clamp(value); } }
@@ -296,10 +286,6 @@ namespace UnityEngine.UI
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (eventData.button == PointerEventData.InputButton.Left) ActivateInputField();
-        }
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            if (IsActive() && IsInteractable() && !m_AllowInput) ActivateInputField();
         }
     }
 

@@ -33,27 +33,20 @@ namespace UnityEngine.UI
     {
         [Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
         public Mode mode;
-        public bool wrapAround;
-        public Selectable selectOnUp, selectOnDown, selectOnLeft, selectOnRight;
+        public Selectable selectOnDown;
         public static Navigation defaultNavigation { get { return new Navigation { mode = Mode.Automatic }; } }
     }
 
     public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler,
         IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
         [SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
-        [SerializeField] Transition m_Transition = Transition.ColorTint;
         [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         [SerializeField] Graphic m_TargetGraphic;
         [SerializeField] bool m_Interactable = true;
-        [NonSerialized] bool pointerinside, pointerdown, selected;
 
-        public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; } }
-        public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
+        public Navigation navigation { get { return m_Navigation; } }
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
-        public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
         public bool interactable
         {
             get { return m_Interactable; }
@@ -70,8 +63,6 @@ namespace UnityEngine.UI
         protected virtual void Awake() { if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>(); }
 
         public virtual bool IsInteractable() { return m_Interactable; }
-        protected bool IsPressed() { return IsActive() && pointerinside && pointerdown; }
-        protected bool IsHighlighted() { return IsActive() && pointerinside && !pointerdown && !selected; }
 
         public virtual void Select()
         {
@@ -114,23 +105,7 @@ namespace UnityEngine.UI
             if (m_Navigation.mode == Navigation.Mode.Explicit) return explicitone;
             return (m_Navigation.mode & axis) != 0 ? FindSelectable(transform.rotation * dir) : null;
         }
-        public virtual Selectable FindSelectableOnLeft() { return find(m_Navigation.selectOnLeft, Navigation.Mode.Horizontal, Vector3.left); }
-        public virtual Selectable FindSelectableOnRight() { return find(m_Navigation.selectOnRight, Navigation.Mode.Horizontal, Vector3.right); }
-        public virtual Selectable FindSelectableOnUp() { return find(m_Navigation.selectOnUp, Navigation.Mode.Vertical, Vector3.up); }
         public virtual Selectable FindSelectableOnDown() { return find(m_Navigation.selectOnDown, Navigation.Mode.Vertical, Vector3.down); }
-
-        public virtual void OnMove(AxisEventData eventData)
-        {
-            Selectable next = null;
-            switch (eventData.moveDir)
-            {
-                case MoveDirection.Left: next = FindSelectableOnLeft(); break;
-                case MoveDirection.Right: next = FindSelectableOnRight(); break;
-                case MoveDirection.Up: next = FindSelectableOnUp(); break;
-                case MoveDirection.Down: next = FindSelectableOnDown(); break;
-            }
-            if (next != null && next.IsActive()) { eventData.selectedObject = next.gameObject; eventData.Use(); }
-        }
 
         // a press selects the control, as Unity's input module does
         public virtual void OnPointerDown(PointerEventData eventData)
@@ -138,20 +113,19 @@ namespace UnityEngine.UI
             if (eventData.button != PointerEventData.InputButton.Left) return;
             if (IsInteractable() && m_Navigation.mode != Navigation.Mode.None && EventSystem.current != null)
                 EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-            pointerdown = true;
         }
-        public virtual void OnPointerUp(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) pointerdown = false; }
-        public virtual void OnPointerEnter(PointerEventData eventData) { pointerinside = true; }
-        public virtual void OnPointerExit(PointerEventData eventData) { pointerinside = false; }
-        public virtual void OnSelect(BaseEventData eventData) { selected = true; }
-        public virtual void OnDeselect(BaseEventData eventData) { selected = false; }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
+        public virtual void OnPointerEnter(PointerEventData eventData) { }
+        public virtual void OnPointerExit(PointerEventData eventData) { }
+        public virtual void OnSelect(BaseEventData eventData) { }
+        public virtual void OnDeselect(BaseEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+        public ButtonClickedEvent onClick { get { return m_OnClick; } }
 
         void Press()
         {
@@ -162,20 +136,15 @@ namespace UnityEngine.UI
         {
             if (eventData.button == PointerEventData.InputButton.Left) Press();
         }
-        public virtual void OnSubmit(BaseEventData eventData) { Press(); }
     }
 
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ToggleTransition { None, Fade }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
-        public Graphic graphic;
         [SerializeField] ToggleGroup m_Group;
         [SerializeField] bool m_IsOn;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        public ToggleGroup group { get { return m_Group; } set { SetToggleGroup(value, true); } }
         public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
         public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
 
@@ -215,14 +184,13 @@ namespace UnityEngine.UI
         {
             if (eventData.button == PointerEventData.InputButton.Left) InternalToggle();
         }
-        public virtual void OnSubmit(BaseEventData eventData) { InternalToggle(); }
     }
 
     public class ToggleGroup : UIBehaviour
     {
         [SerializeField] bool m_AllowSwitchOff;
         [NonSerialized] List<Toggle> m_Toggles = new List<Toggle>();
-        public bool allowSwitchOff { get { return m_AllowSwitchOff; } set { m_AllowSwitchOff = value; } }
+        public bool allowSwitchOff { get { return m_AllowSwitchOff; } }
 
         void Start() { EnsureValidState(); }
         void OnEnable() { EnsureValidState(); }
@@ -249,14 +217,6 @@ namespace UnityEngine.UI
         }
         public bool AnyTogglesOn() { return m_Toggles.Any(t => t.isOn); }
         public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.Where(t => t.isOn); }
-        public Toggle GetFirstActiveToggle() { return ActiveToggles().FirstOrDefault(); }
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (Toggle t in m_Toggles.ToArray()) if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-            m_AllowSwitchOff = old;
-        }
     }
 
     // the value a press or drag at a screen point gives along a control's rect (0..1), Unity's overlay canvas being
@@ -288,20 +248,13 @@ namespace UnityEngine.UI
         [SerializeField] protected float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public RectTransform fillRect { get { return m_FillRect; } set { m_FillRect = value; } }
-        public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; } }
-        public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, true); } }
+        public float minValue { set { m_MinValue = value; Set(m_Value, true); } }
+        public float maxValue { set { m_MaxValue = value; Set(m_Value, true); } }
         public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
         public float normalizedValue
         {
-            get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0 : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
             set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
         }
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
         float clamp(float input)
         {
@@ -330,31 +283,20 @@ namespace UnityEngine.UI
             base.OnPointerDown(eventData);
             drag(eventData);
         }
-        public virtual void OnDrag(PointerEventData eventData) { if (maydrag(eventData)) drag(eventData); }
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) { eventData.useDragThreshold = false; }
     }
 
     public class Scrollbar : Selectable, IBeginDragHandler, IDragHandler, IInitializePotentialDragHandler
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
-        [SerializeField] RectTransform m_HandleRect;
-        [SerializeField] Direction m_Direction;
-        [SerializeField] float m_Value, m_Size = 0.2f;
+        [SerializeField] float m_Value;
         [SerializeField] int m_NumberOfSteps;
         [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
 
-        public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; } }
-        public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
-        public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-        public int numberOfSteps { get { return m_NumberOfSteps; } set { m_NumberOfSteps = value; Set(m_Value, true); } }
         public float value
         {
             get { return m_NumberOfSteps > 1 ? Mathf.Round(m_Value * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1) : m_Value; }
             set { Set(value, true); }
         }
-        public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
         void Set(float input, bool sendCallback)
         {
@@ -363,17 +305,5 @@ namespace UnityEngine.UI
             if (old == value) return;
             if (sendCallback) m_OnValueChanged.Invoke(value);
         }
-
-        bool maydrag(PointerEventData e) { return IsActive() && IsInteractable() && e.button == PointerEventData.InputButton.Left; }
-        public virtual void OnBeginDrag(PointerEventData eventData) { }
-        public virtual void OnDrag(PointerEventData eventData)
-        {
-            if (!maydrag(eventData)) return;
-            RectTransform area = (m_HandleRect ? m_HandleRect.parent : transform) as RectTransform;
-            bool vertical = m_Direction == Direction.BottomToTop || m_Direction == Direction.TopToBottom;
-            if (DragValue.at(area, eventData.position, vertical, m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom, out float v))
-                value = v;
-        }
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) { eventData.useDragThreshold = false; }
     }
 }
