@@ -31,6 +31,7 @@ namespace UnityEngine
 		public float xMax { get { return m_Width + m_XMin; } }
 		public float yMax { get { return m_Height + m_YMin; } }
 
+		public bool Contains(Vector3 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
 		public bool Overlaps(Rect other) { return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax; }
 
 		public override bool Equals(object other) { return other is Rect && Equals((Rect)other); }
