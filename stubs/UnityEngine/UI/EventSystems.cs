@@ -119,8 +119,7 @@ namespace UnityEngine.EventSystems
         void Update()
         {
             if (current != this) return;
-            RectTransform selected = m_CurrentSelected ? m_CurrentSelected.transform as RectTransform : null;
-            if (Input.GetMouseButtonDown(0) && m_CurrentSelected && !(selected != null && selected.rect.Contains(selected.InverseTransformPoint(Input.mousePosition))))
+            if (Input.GetMouseButtonDown(0) && m_CurrentSelected && !(m_CurrentSelected.transform is RectTransform r && r.rect.Contains(r.InverseTransformPoint(Input.mousePosition))))
                 SetSelectedGameObject(null);
             if (!m_CurrentSelected) return;
             ExecuteEvents.Execute(m_CurrentSelected, new BaseEventData(this), ExecuteEvents.updateSelectedHandler);
