@@ -119,6 +119,16 @@ namespace Tests
         }
 
         [Fact]
+        public void S8_a_device_whose_panel_holds_nothing_gets_ready_and_runs()
+        {
+            Run run = new Run("simulation", "--robot", "device");
+            Transform p = Run.Find("Robot/Canvas/Panel").transform;
+            while (p.childCount > 0) Object.DestroyImmediate(p.GetChild(0).gameObject);
+            run.Do("frames 3", "click Canvas/Run", "frames 2");
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
         public void The_parts_panels_join_the_device_panel_controls_when_running_and_names_anytime()
         {
             Start();

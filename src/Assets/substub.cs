@@ -380,6 +380,7 @@ public class substub : MonoBehaviour, IFunction {
                         float pos = 200.0f;
                         GameObject wr = null;
                         GameObject everytime = null;
+                        bool linked = false;
 
 
                         if (this.M.ios.transform.childCount >= 1)
@@ -450,15 +451,15 @@ public class substub : MonoBehaviour, IFunction {
                                     }
 
                                 }
-                                if (whenrun.transform.childCount >= 1)
+                                if (whenrun && whenrun.transform.childCount >= 1)
                                 {
                                     this.manualimage = whenrun.transform.GetChild(0).gameObject;
                                 }
-                                if (whenrun.transform.childCount >= 2)
+                                if (whenrun && whenrun.transform.childCount >= 2)
                                 {
                                     this.autoimage = whenrun.transform.GetChild(1).gameObject;
                                 }
-                                if (this.autoimage)
+                                if (this.autoimage && !linked)
                                 {
                                     UnityEngine.EventSystems.EventTrigger ts = this.autoimage.GetComponent<UnityEngine.EventSystems.EventTrigger>();
                                     UnityEngine.EventSystems.EventTrigger.Entry te = new UnityEngine.EventSystems.EventTrigger.Entry();
@@ -466,7 +467,7 @@ public class substub : MonoBehaviour, IFunction {
                                     te.callback.AddListener((data) => { this.setmanual(); });
                                     ts.triggers.Add(te);
                                 }
-                                if (this.manualimage)
+                                if (this.manualimage && !linked)
                                 {
                                     UnityEngine.EventSystems.EventTrigger ts = this.manualimage.GetComponent<UnityEngine.EventSystems.EventTrigger>();
                                     UnityEngine.EventSystems.EventTrigger.Entry te = new UnityEngine.EventSystems.EventTrigger.Entry();
@@ -474,6 +475,7 @@ public class substub : MonoBehaviour, IFunction {
                                     te.callback.AddListener((data) => { this.setauto(); });
                                     ts.triggers.Add(te);
                                 }
+                                linked = true;
                                 pos -= deltav;
                             }
                         }
