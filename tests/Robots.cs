@@ -44,6 +44,19 @@ namespace Tests
         }
 
         [Fact]
+        public void S2_fractional_values_are_cut_to_whole_ones_and_a_word_is_refused_on_the_console()
+        {
+            Run run = Simulation.Start("import codey\nimport rocky\nrocky.drive(50.5, -30.2)\ncodey.led.show(255, 128.5, 0)\ncodey.setred(10.7)\n"
+                + "time.sleep(0.2)\nrocky.drive(\"fast\", 10)\n", "codey");
+            run.Do("click Canvas/Run", "frames 3");
+            Assert.Contains("motor: True 500 100", Show(run, "Codey/LeftWheel"));
+            Assert.Contains("motor: True -300 100", Show(run, "Codey/RightWheel"));
+            Assert.Contains("color: RGBA(10, 128, 0, 255)", Show(run, "Codey/Led"));
+            run.Do("frames 15");
+            Assert.StartsWith(" TypeError: rocky.drive expect 2 numeric arguments at line 7", Simulation.Console());
+        }
+
+        [Fact]
         public void S2_a_long_text_shown_through_lets_the_show_until_done_block_go_on()
         {
             Run run = Simulation.Start("import codey\ncodey.show(\"abc\")\n", "codey");

@@ -102,6 +102,7 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
     + "\n"
     + "\n";
     public object Apply(string name, MonoBehaviour MB, PythonSharp.Language.IContext context, IList<object> arguments, IDictionary<string, object> namedArguments) {
+        float f = 0;
         if (name == "rocky_color_ir_sensor_get_reflected_light") {
             if (_importloaded[1] == 0) throw new PythonSharp.Exceptions.TypeError("no rocky module imported");
             if ((arguments != null && arguments.Count != 0) || (namedArguments != null && namedArguments.Count != 0)) {
@@ -155,12 +156,14 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
             }
 
             int mg = 0;
-            int.TryParse(arguments[0].ToString(), out mg);
+            if (!float.TryParse(arguments[0].ToString(), out f)) throw new PythonSharp.Exceptions.TypeError("rocky.drive expect 2 numeric arguments");
+            mg = (int)f;
             if (mg < -100) mg = -100;
             if (mg > 100) mg = 100;
 
             int md = 0;
-            int.TryParse(arguments[1].ToString(), out md);
+            if (!float.TryParse(arguments[1].ToString(), out f)) throw new PythonSharp.Exceptions.TypeError("rocky.drive expect 2 numeric arguments");
+            md = (int)f;
             if (md < -100) md = -100;
             if (md > 100) md = 100;
 
@@ -175,19 +178,22 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
             }
 
             int r = 0;
-            int.TryParse(arguments[0].ToString(), out r);
+            if (!float.TryParse(arguments[0].ToString(), out f)) throw new PythonSharp.Exceptions.TypeError("codey.led.show expect 3 numeric arguments");
+            r = (int)f;
             if (r < 0) r = 0;
             if (r > 255) r = 255;
             ledr = r;
 
             int g = 0;
-            int.TryParse(arguments[1].ToString(), out g);
+            if (!float.TryParse(arguments[1].ToString(), out f)) throw new PythonSharp.Exceptions.TypeError("codey.led.show expect 3 numeric arguments");
+            g = (int)f;
             if (g < 0) g = 0;
             if (g > 255) g = 255;
             ledg = g;
 
             int b = 0;
-            int.TryParse(arguments[2].ToString(), out b);
+            if (!float.TryParse(arguments[2].ToString(), out f)) throw new PythonSharp.Exceptions.TypeError("codey.led.show expect 3 numeric arguments");
+            b = (int)f;
             if (b < 0) b = 0;
             if (b > 255) b = 255;
             ledb = b;
@@ -200,7 +206,8 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
             }
 
             int t = 0;
-            int.TryParse(arguments[0].ToString(), out t);
+            if (!float.TryParse(arguments[0].ToString(), out f)) throw new PythonSharp.Exceptions.TypeError("codey.setred expect 1 numeric argument");
+            t = (int)f;
             if (t < 0) t = 0;
             if (t > 255) t = 255;
             ledr = t;
@@ -213,7 +220,8 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
             }
 
             int t = 0;
-            int.TryParse(arguments[0].ToString(), out t);
+            if (!float.TryParse(arguments[0].ToString(), out f)) throw new PythonSharp.Exceptions.TypeError("codey.setgreen expect 1 numeric argument");
+            t = (int)f;
             if (t < 0) t = 0;
             if (t > 255) t = 255;
             ledg = t;
@@ -226,7 +234,8 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
             }
 
             int t = 0;
-            int.TryParse(arguments[0].ToString(), out t);
+            if (!float.TryParse(arguments[0].ToString(), out f)) throw new PythonSharp.Exceptions.TypeError("codey.setblue expect 1 numeric argument");
+            t = (int)f;
             if (t < 0) t = 0;
             if (t > 255) t = 255;
             ledb = t;
