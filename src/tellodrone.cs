@@ -323,7 +323,7 @@ public class tellodrone: MonoBehaviour, PythonSharp.Language.IFunction
 			  float z=(float)(INTER.computevalue(ref piS,(uint)count,5));
 			  int m=piS._iSis[count].pccvalues[7];
 			  
-	    					DM.navigatetomp(m,x/10f,y/10f,z/10f);
+	    					if(!manual) DM.navigatetomp(m,x/10f,y/10f,z/10f);
         if(next!=-1) tobeactivated=next;
                si=piS._iSis[count];
             
@@ -355,7 +355,7 @@ public class tellodrone: MonoBehaviour, PythonSharp.Language.IFunction
 
 			if(manual) break;
                     float f=0;
-                  float.TryParse(arguments[0].ToString(),out f);
+                  if(!float.TryParse(arguments[0].ToString(),out f)) throw new TypeError(@"tello.turncw expect 1 numeric argument");
                     DM.requestedrotation=DM.requestedrotation+f;
                     
                
@@ -377,7 +377,7 @@ public class tellodrone: MonoBehaviour, PythonSharp.Language.IFunction
 
 			if(manual) break;
                     float f=0;
-                  float.TryParse(arguments[0].ToString(),out f);
+                  if(!float.TryParse(arguments[0].ToString(),out f)) throw new TypeError(@"tello.turnacw expect 1 numeric argument");
                    DM.requestedrotation=DM.requestedrotation-f;
                
                     
@@ -402,7 +402,7 @@ public class tellodrone: MonoBehaviour, PythonSharp.Language.IFunction
 			if(manual) break;
 			
                     float f=0;
-                    float.TryParse(arguments[0].ToString(),out f);
+                    if(!float.TryParse(arguments[0].ToString(),out f)) throw new TypeError(@"tello.up expect 1 numeric argument");
                     DM.requestedflylevel=DM.requestedflylevel+(f/10f);
                
                     
@@ -423,7 +423,7 @@ public class tellodrone: MonoBehaviour, PythonSharp.Language.IFunction
 
 			if(manual) break;
                     float f=0;
-                  float.TryParse(arguments[0].ToString(),out f);
+                  if(!float.TryParse(arguments[0].ToString(),out f)) throw new TypeError(@"tello.down expect 1 numeric argument");
                     DM.requestedflylevel=DM.requestedflylevel-(f/10f);
                     
                
@@ -446,7 +446,7 @@ public class tellodrone: MonoBehaviour, PythonSharp.Language.IFunction
 			if(manual) break;
 			
                     float f=0;
-                 float.TryParse(arguments[0].ToString(),out f);
+                 if(!float.TryParse(arguments[0].ToString(),out f)) throw new TypeError(@"tello.left expect 1 numeric argument");
                   DM.rorl(-f/10f);
                
                     
@@ -470,7 +470,7 @@ public class tellodrone: MonoBehaviour, PythonSharp.Language.IFunction
  if(manual) break;
 			
                     float f=0;
-                  float.TryParse(arguments[0].ToString(),out f);
+                  if(!float.TryParse(arguments[0].ToString(),out f)) throw new TypeError(@"tello.right expect 1 numeric argument");
                  DM.rorl((f/10f));
                
                     
@@ -493,7 +493,7 @@ public class tellodrone: MonoBehaviour, PythonSharp.Language.IFunction
 			
  if(manual) break;
                     float f=0;
-                    float.TryParse(arguments[0].ToString(),out f);
+                    if(!float.TryParse(arguments[0].ToString(),out f)) throw new TypeError(@"tello.forward expect 1 numeric argument");
                     DM.forb((f/10f));
                
                     
@@ -515,7 +515,7 @@ public class tellodrone: MonoBehaviour, PythonSharp.Language.IFunction
  if(manual) break;
 			
                     float f=0;
-                    float.TryParse(arguments[0].ToString(),out f);
+                    if(!float.TryParse(arguments[0].ToString(),out f)) throw new TypeError(@"tello.backward expect 1 numeric argument");
                     DM.forb(-f/10f);
                
                     

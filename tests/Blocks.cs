@@ -286,6 +286,22 @@ namespace Tests
         }
 
         [Fact]
+        public void S7_the_tello_mission_pad_block_leaves_the_drone_alone_in_manual_mode()
+        {
+            Run run = Start(Stack((wait, "|0.1|"), (0xe00000b, "|50||50||50||m1")), "tello");
+            Transform t = Run.Find("Tello").transform;
+            dronemanage d = t.GetComponent<dronemanage>();
+            // over mission pad 1
+            t.position = new Vector3(-3, 0.3f, 7);
+            run.Do("click Canvas/Run", "frames 1");
+            t.GetComponent<tellodrone>().setmanual();
+            run.Do("frames 10");
+            Assert.Equal(1, d.mpd.mpdetected);
+            Assert.Equal("-3 7 10", $"{d.gflyx} {d.gflyz} {d.requestedflylevel}");
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
         public void S7_manager_blocks_run_show_and_count_the_systems_and_tell_the_challenge_steps()
         {
             // as S6's Python: wait 0.1 s, stop Robot*, start Robot1, hide Robot*, show Robot1, select Robot*, wait until one Robot*
