@@ -35,7 +35,7 @@ public class subbasicbody : MonoBehaviour
 						rawimage.texture = new Texture2D( 100, 100);
 						((Texture2D)rawimage.texture).LoadImage( bytes);
 						if ((((Texture2D)rawimage.texture).height!=100)||(((Texture2D)rawimage.texture).width!=100))
-							language.gettranslation("Impossible de charger la vignette");
+							Debug.LogError(language.gettranslation("Impossible de charger la vignette"));
 					}
 				}
 			}			

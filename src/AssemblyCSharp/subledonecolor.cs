@@ -145,7 +145,7 @@ public class subledonecolor : MonoBehaviour, PythonSharp.Language.IFunction
 			startprog += ".";
 		}
 		startprog += "turnlight";
-		startprog += "(<stat (true or false)>\n";
+		startprog += "(<stat (true or false)>)\n";
 	}
 	private void addpfunctions( ref Machine _machine, string devicename)
 	{

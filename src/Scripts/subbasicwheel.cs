@@ -387,7 +387,8 @@ public class subbasicwheel: MonoBehaviour, IFunction
 				throw new TypeError (fname + " expect 1 argument");
 			}
 			float x = 0;
-			float.TryParse (arguments [0].ToString (), out x);
+			if (!float.TryParse (arguments [0].ToString (), out x))
+				throw new TypeError (fname + " expect 1 numeric argument");
 			int a = (int)x;
 			if (a > 100)
 				a = 100;
@@ -454,7 +455,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 	void touis()
 	{
 		HingeJoint hj = GetComponent<HingeJoint>();
-		if (hj != null)
+		if (hj != null && maxspeed != 0)
 		{
 			tm.text = ((int)(100 * hj.motor.targetVelocity / maxspeed)).ToString() + "%";
 		}

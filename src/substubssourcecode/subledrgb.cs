@@ -202,12 +202,13 @@ public class subledrgb : MonoBehaviour , IFunction
         if (name == fname)
         {
             if (arguments == null || arguments.Count != 3 || (namedArguments != null && namedArguments.Count != 0)) throw new TypeError(fname + " expect 3 argument");
-            var a1 = 0;
-            var v = int.TryParse(arguments[0].ToString(), out a1);
-            var a2 = 0;
-            var h = int.TryParse(arguments[1].ToString(), out a2);
-            var a3 = 0;
-            var d = int.TryParse(arguments[2].ToString(), out a3);
+            var a1 = 0f;
+            var v = float.TryParse(arguments[0].ToString(), out a1);
+            var a2 = 0f;
+            var h = float.TryParse(arguments[1].ToString(), out a2);
+            var a3 = 0f;
+            var d = float.TryParse(arguments[2].ToString(), out a3);
+            if (!v || !h || !d) throw new TypeError(fname + " expect 3 numeric argument");
             if (a1 > 100) a1 = 100;
             if (a1 < 0) a1 = 0;
             if (a2 > 100) a2 = 100;

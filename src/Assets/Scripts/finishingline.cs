@@ -34,6 +34,8 @@ public class finishingline : MonoBehaviour {
 	}
 	// Use this for initialization
 	void Start () {
+		cardsposition=new Vector3[cards.Length];
+		cardsrotation=new Quaternion[cards.Length];
 		M=gameObject.GetComponent<msystem>();
 		if(M) {
 			M.externwarmupeevent += is_externwarmup;

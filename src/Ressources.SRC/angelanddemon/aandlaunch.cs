@@ -28,7 +28,7 @@ public class aandlaunch : MonoBehaviour {
 			
 			Quaternion r=((GameObject)this.gameObject.transform.parent.gameObject).transform.localRotation;		
 			Quaternion rr = new Quaternion();
-			rr.eulerAngles = new Vector3(r.x,r.y,90.0f-deltatime*angle);
+			rr.eulerAngles = new Vector3(r.eulerAngles.x,r.eulerAngles.y,90.0f-deltatime*angle);
 			((GameObject)this.gameObject.transform.parent.gameObject).transform.localRotation = rr;
 			if (deltatime >= timeforreturning) {
 				armisreturning = false;
@@ -45,7 +45,7 @@ public class aandlaunch : MonoBehaviour {
 			Quaternion r=((GameObject)this.gameObject.transform.parent.gameObject).transform.localRotation;		
 			Quaternion rr = new Quaternion();
 			float qqq = -90.0f + deltatime*angle;
-			rr.eulerAngles = new Vector3(r.x,r.y,qqq);
+			rr.eulerAngles = new Vector3(r.eulerAngles.x,r.eulerAngles.y,qqq);
 			if (qqq >=60.0f) {
 				if (projectile.activeSelf) {
 					GameObject go =GameObject.Instantiate (projectile, projectile.transform.position, projectile.transform.rotation) as GameObject;

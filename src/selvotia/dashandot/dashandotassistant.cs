@@ -242,7 +242,9 @@ public class dashanddot : MonoBehaviour, IFunction
 			case "dash_showeye":
 			if (arguments == null || arguments.Count != 1 || namedArguments != null && namedArguments.Count != 0)
 				throw new TypeError ("dash.showeye expect 1 arguments");
-			int.TryParse (arguments [0].ToString (), out ge);
+			float fe = 0;
+			float.TryParse (arguments [0].ToString (), out fe);
+			ge = (int)fe;
 			if (ge < 0)
 				ge = 0;
 			if (ge > 7)

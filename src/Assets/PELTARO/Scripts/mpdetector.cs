@@ -26,7 +26,7 @@ void OnTriggerExit(Collider other)
 	if(other.gameObject.name.Length>12 && other.gameObject.name.Substring(0,12)=="Mission Pad ") n=other.gameObject.name[12]-'0';
 	else return;
 	    if(n<0 || n>8) {
-			detectedmp.text="";
+			if(detectedmp!=null)detectedmp.text="";
 			n=-1;
 			return;
 		}

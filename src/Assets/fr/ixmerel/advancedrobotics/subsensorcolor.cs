@@ -480,7 +480,7 @@ public class subsensorcolor : MonoBehaviour , IFunction
         
         if (_importloaded[0] == 0)
         {
-            throw new TypeError("no module imported for " + fname);
+            throw new TypeError("no module imported for " + name);
         }
         if (name == fname[0])
         {
