@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using AdvancedMergerToolkit;
+using Example;
 using UnityEngine;
 using Xunit;
 
@@ -49,7 +50,7 @@ namespace Tests
         [Fact]
         public void M1_each_material_of_a_cell_is_one_mesh_in_place_split_at_the_vertex_limit()
         {
-            new Run("merger");
+            Run run = new Run("merger");
             Assert.False(merger.raw.gameObject.activeSelf);
             Assert.True(merger.combined.gameObject.activeSelf);
             MeshFilter[] cell0 = leaves(Main + "/Merger_0/Merger_0_0");
@@ -64,6 +65,14 @@ namespace Tests
             string[] all = { "Tile A", "Tile B", "House 1", "House 2", "Tower High", "Two Tone", "Lamp" };
             foreach (Material m in new[] { red, blue })
                 SameCloud(sources(m, all), merged(lod0.Where(f => f.GetComponent<MeshRenderer>().sharedMaterial == m)));
+
+            // a fresh Merger merging a mesh of vertices and triangles alone (no normals, no tangents)
+            run.Do("call \"New Merger\" Merger Setup");
+            GameObject bare = Build.Object("Bare", Run.Find("New Merger/Raw Collection").transform, typeof(MeshFilter), typeof(MeshRenderer));
+            bare.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up }, triangles = new[] { 0, 1, 2 } };
+            bare.GetComponent<MeshRenderer>().sharedMaterial = red;
+            run.Do("call \"New Merger\" Merger GenerateFinalObject false");
+            SameCloud(sources(null, "Bare"), merged(leaves("New Merger/Combined Collection/New Merger")));
         }
 
         [Fact]
@@ -90,6 +99,23 @@ namespace Tests
             Assert.Null(tree.GetComponent<LODGroup>());
             Assert.Equal(tree.GetComponentInChildren<Renderer>(), Assert.Single(lods[1].renderers, r => r != null));
             Near(raw("Tree").position, tree.position);
+
+            // a LOD added before the only one takes its distance; the old one goes halfway to the end
+            Merger added = mergerOf("New Merger");
+            added.lods[0].lodPercentage = 60;
+            run.Do("call \"New Merger\" Merger AddNewLODBeforeIndex 0");
+            Assert.Equal(new[] { 60f, 30f }, added.lods.Select(l => l.lodPercentage));
+
+            // "Atlas" with its atlas on a second LOD: the lawn, whose LODGroup has one level, is packed with its last one
+            Merger atlas = mergerOf("Atlas");
+            atlas.lods.Insert(0, new MergerLOD { lodPercentage = 50, mergerMaterial = new MergerMaterial() });
+            atlas.lods[1].lodPercentage = 10;
+            GameObject lawn = Run.Find("Atlas/Raw Collection/Lawn");
+            lawn.AddComponent<LODGroup>().SetLODs(new[] { new LOD(0.5f, new Renderer[] { lawn.GetComponent<MeshRenderer>() }) });
+            run.Do("call Atlas Merger GenerateFinalObject false", "frames 1");
+            MeshFilter leaf = Assert.Single(leaves("Atlas/Combined Collection/Atlas/Atlas_0_1"));
+            Assert.Equal("Merged", leaf.GetComponent<MeshRenderer>().sharedMaterial.name);
+            Assert.Equal(48, leaf.sharedMesh.vertexCount);
         }
 
         [Fact]
@@ -153,6 +179,11 @@ namespace Tests
             run.Do("call Merger Merger DestroyCombinedCollection", "call Merger Merger DestroyRawCollection", "frames 1");
             Assert.Equal(0, merger.combined.childCount);
             Assert.Equal(0, merger.raw.childCount);
+
+            // the character, deleting its raw meshes on start: its parts lose their renderers, the merged mesh keeps its own
+            mergerOf("Character").autoDeleteRawCollectionOnStart = true;
+            run.Do("call Character Merger Start", "frames 1");
+            Assert.Equal("mergerSM_Character_0_0_Skin_0_0_0", Assert.Single(Run.Find("Character").GetComponentsInChildren<Renderer>(true)).name);
         }
 
         [Fact]
@@ -235,7 +266,7 @@ namespace Tests
         [Fact]
         public void M2_the_textures_are_packed_into_an_atlas_per_setting_on_one_material_and_the_uvs_sample_them_there()
         {
-            new Run("merger");
+            Run run = new Run("merger");
             MeshFilter leaf = Assert.Single(leaves("Atlas/Combined Collection/Atlas"));
             Material merged = leaf.GetComponent<MeshRenderer>().sharedMaterial;
             Assert.Equal("Merged", merged.name);
@@ -259,6 +290,17 @@ namespace Tests
                     SameColor(bump == null ? new Color(0.5f, 0.5f, 1) : bump.GetPixelBilinear(su[i].x, su[i].y), normal.GetPixelBilinear(at.x, at.y));
                 }
             }
+
+            // with out-of-bounds uvs reckoned and a second LOD, the door's uvs tiled twice: each LOD merges each piece once
+            Merger atlas = mergerOf("Atlas");
+            atlas.calculateForOutOfBoundsUvs = true;
+            atlas.lods[0].lodPercentage = 50;
+            atlas.lods.Add(new MergerLOD { lodPercentage = 10, mergerMaterial = new MergerMaterial() });
+            Mesh door = Run.Find("Atlas/Raw Collection/Door").GetComponent<MeshFilter>().sharedMesh;
+            door.uv = door.uv.Select(u => u * 2).ToArray();
+            run.Do("call Atlas Merger GenerateFinalObject false", "frames 1");
+            for (int i = 0; i < 2; i++)
+                Assert.Equal(48, vertices("Atlas/Combined Collection/Atlas/Atlas_0_" + i));
         }
 
         [Fact]

@@ -215,7 +215,7 @@ namespace AdvancedMergerToolkit
                 SetGeneratedSkinnedMeshEnabled(showRawCollection);
                 return;
             }
-            if (IsCombinedValid())
+            if (IsRawValid() && IsCombinedValid())
             {
                 raw.gameObject.SetActive(showRawCollection);
                 combined.gameObject.SetActive(!showRawCollection);
@@ -291,7 +291,7 @@ namespace AdvancedMergerToolkit
                 else if (index == 0)
                 {
                     lod.lodPercentage = lods[index].lodPercentage;
-                    lods[index].lodPercentage = (lods[index].lodPercentage + lods[index + 1].lodPercentage) / 2f;
+                    lods[index].lodPercentage = (lods[index].lodPercentage + (index + 1 < lods.Count ? lods[index + 1].lodPercentage : 0f)) / 2f;
                 }
             }
 
@@ -540,7 +540,7 @@ namespace AdvancedMergerToolkit
             {
                 if (mergeSkinnedMeshes && !skinnedMeshesGenerateDuplicate)
                 {
-                    DestroyNonGeneratedSkinnedObjects(combined, true);
+                    DestroyNonGeneratedSkinnedObjects(skinnedTargetSkeletonTransform, true);
                     return;
                 }
                 if (IsRawValid() && IsCombinedValid() && combined.childCount > 0)

@@ -31,7 +31,7 @@ namespace AdvancedMergerToolkit
                 return false;
             }
 
-            if (textures == null)
+            if (textures == null || textures.Count == 0)
             {
                 MergerFunctions.DisplayErrorDialog(this, "Material Settings", "At least one MergerMaterialTextureSettings must be assigned to the Textures list of MergerMaterialSettings", "Ok", displayDialogue);
                 return false;
@@ -52,7 +52,7 @@ namespace AdvancedMergerToolkit
 
             if (shader == null)
             {
-                MergerFunctions.DisplayErrorDialog(this, "Material Settings", "Shader must be assigned", "Ok", true);
+                MergerFunctions.DisplayErrorDialog(this, "Material Settings", "Shader must be assigned", "Ok", displayDialogue);
                 return false;
             }
 
@@ -62,7 +62,7 @@ namespace AdvancedMergerToolkit
                 {
                     if (item == null)
                     {
-                        MergerFunctions.DisplayErrorDialog(this, "Material Settings", "All shaders must be assigned to Specific Shaders", "Ok", true);
+                        MergerFunctions.DisplayErrorDialog(this, "Material Settings", "All shaders must be assigned to Specific Shaders", "Ok", displayDialogue);
                         return false;
                     }
                 }
@@ -74,7 +74,7 @@ namespace AdvancedMergerToolkit
                 {
                     if (item == null)
                     {
-                        MergerFunctions.DisplayErrorDialog(this, "Material Settings", "All Materials must be assigned to Specific Materials", "Ok", true);
+                        MergerFunctions.DisplayErrorDialog(this, "Material Settings", "All Materials must be assigned to Specific Materials", "Ok", displayDialogue);
                         return false;
                     }
                 }
@@ -86,7 +86,7 @@ namespace AdvancedMergerToolkit
                 {
                     if (item == null)
                     {
-                        MergerFunctions.DisplayErrorDialog(this, "Material Settings", "All Materials must be assigned to Materials to Ignore", "Ok", true);
+                        MergerFunctions.DisplayErrorDialog(this, "Material Settings", "All Materials must be assigned to Materials to Ignore", "Ok", displayDialogue);
                         return false;
                     }
                 }
@@ -98,7 +98,7 @@ namespace AdvancedMergerToolkit
                 {
                     if (string.IsNullOrEmpty(item))
                     {
-                        MergerFunctions.DisplayErrorDialog(this, "Material Settings", "Shader Variant must not be empty", "Ok", true);
+                        MergerFunctions.DisplayErrorDialog(this, "Material Settings", "Shader Variant must not be empty", "Ok", displayDialogue);
                         return false;
                     }
                 }

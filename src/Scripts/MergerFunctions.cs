@@ -121,7 +121,7 @@ namespace AdvancedMergerToolkit
 
                 if (CanAddLodFromLodGroup(obj, lodGroup, minimumLodLevel))
                 {
-                    for (int i = minimumLodLevel; i < lodGroup.lodCount; i++)
+                    for (int i = Mathf.Min(minimumLodLevel, lodGroup.lodCount - 1); i < lodGroup.lodCount; i++)
                     {
                         AddNewObject_LodGroup(list, obj, lodGroup, matsToAvoid, minimumSize, i);
                     }
@@ -190,8 +190,8 @@ namespace AdvancedMergerToolkit
                 // Order From Biggest to Smallest, per Renderer
                 list.Sort(delegate (MergerObjectInfo x, MergerObjectInfo y)
                 {
-                    return GameObjectFunctions.GetSize_BoundsSurfaceArea(x.gameObject) >
-                    GameObjectFunctions.GetSize_BoundsSurfaceArea(y.gameObject) ? -1 : 1;
+                    return GameObjectFunctions.GetSize_BoundsSurfaceArea(y.gameObject).CompareTo(
+                    GameObjectFunctions.GetSize_BoundsSurfaceArea(x.gameObject));
                 });
             }
 

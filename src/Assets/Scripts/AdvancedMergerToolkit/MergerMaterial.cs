@@ -108,7 +108,7 @@ namespace AdvancedMergerToolkit {
 			List<MergerObjectInfo> finalMesheData;
 			if (calculateForOutOfBoundsUvs) {
 				List<MergerObjectInfo> leftoverObjects = new List<MergerObjectInfo> (objects.Count);
-				finalMergedMaterialsLink = mergedData.bakedMaterialsLink;//use the baked materials as a starting point
+				finalMergedMaterialsLink = new List<MergerMaterialObjectsLink> (mergedData.bakedMaterialsLink);//use the baked materials as a starting point
 				Dictionary<Material, MergerMaterialObjectsLink> materialLinkDictionary = new Dictionary<Material, MergerMaterialObjectsLink> ();
 				foreach (MergerMaterialObjectsLink bakedLink in finalMergedMaterialsLink) {
 					bakedLink.objects.Clear ();
@@ -327,6 +327,11 @@ namespace AdvancedMergerToolkit {
 			}
 			else {
 				GameObject.DestroyImmediate (atlasTexture);
+			}
+			for (int i = 0; i < textures.Count; i++) {
+				if (!textures [i].hasData) {
+					MergerFunctions.GetDestroyObjectFunction () (tempTexture [i]);
+				}
 			}
 
 			return rects;

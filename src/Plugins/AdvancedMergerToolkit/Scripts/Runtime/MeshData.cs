@@ -91,8 +91,11 @@ namespace AdvancedMergerToolkit
                 {
                     usedVertexTranslation.Add(oldIndex, newVertexIndex);
                     outVertices.Add(inVertices[oldIndex]);
-                    outNormals.Add(inNormals[oldIndex]);
-                    outTangents.Add(inTangents[oldIndex]);
+                    if (inNormals.Length > 0)
+                        outNormals.Add(inNormals[oldIndex]);
+
+                    if (inTangents.Length > 0)
+                        outTangents.Add(inTangents[oldIndex]);
 
                     if (inBoneWeights.Length > 0)
                         outBoneWeights.Add(inBoneWeights[oldIndex]);
