@@ -201,26 +201,32 @@ namespace Tests
             Assert.Empty(none._iSis);
         }
 
-        [Fact]
-        public void B6_options_saved_in_french_are_remapped_when_run_in_english()
+        [Theory]
+        [InlineData("en", pressed, "haut", "up", "up")]
+        // Catalan: each letter once, as in the other languages
+        [InlineData("cl", pressed, "i", "i", "i")]
+        [InlineData("cl", released, "e", "e", "e")]
+        public void B6_options_saved_in_french_are_remapped_when_run_in_another_language(string lang, uint hat, string option, string key, string value)
         {
             Prog p = new Prog();
-            p.B(open, p.B(pressed, -1, 0, "|haut|"), 1, "");
+            p.B(open, p.B(hat, -1, 0, "|" + option + "|"), 1, "");
             string saved = p.Save();
             Run run = new Run("simulation", "--robot", "mbot");
-            language.newlang = "en";
+            language.newlang = lang;
             GameObject mbot = Run.Find("Mbot");
             interpretor I = mbot.GetComponent<interpretor>();
             Assert.Equal(0, iseditor.iS_load(mbot, ref I.myiS, saved));
-            string shown = run.Do("click Canvas/Run", "key up down", "frames 3", "show Mbot/miniconsolepanel", "key up up", "frames 1");
+            string shown = run.Do("click Canvas/Run", $"key {key} down", "frames 3", $"key {key} up", "frames 3", "show Mbot/miniconsolepanel");
             language.newlang = "fr";
-            Assert.Equal("up", I.myiS._iSis[0].values[1]);
+            Assert.Equal(value, I.myiS._iSis[0].values[1]);
             Assert.Contains("active: True", shown);
             Assert.Empty(PlayerLoop.exceptions);
         }
 
-        [Fact]
-        public void S7_codey_rocky_blocks_light_its_led_turn_rocky_show_a_text_and_read_its_colour_sensor()
+        [Theory]
+        [InlineData("fr")]
+        [InlineData("cl")]   // its options loaded in Catalan: three colours
+        public void S7_codey_rocky_blocks_light_its_led_turn_rocky_show_a_text_and_read_its_colour_sensor(string lang)
         {
             Prog p = Stack((0xe000002, "|rouge||10"), (0xe000002, "|vert||20"), (0xe000002, "|bleu||30"),
                 (0xe000003, "Tourner à droite||50|"), (0xe000000, "|Hi|"), (print, "|"), (print, "|"));
@@ -228,6 +234,9 @@ namespace Tests
             p.V(0xe000008, 6, 1, "|verte|");
             p.V(0xe000006, 7, 1, "");
             Run run = Start(p, "codey");
+            language.newlang = lang;
+            GameObject codey = Run.Find("Codey");
+            Assert.Equal(0, iseditor.iS_load(codey, ref codey.GetComponent<interpretor>().myiS, p.Save()));
             string shown = run.Do("click Canvas/Run", "frames 5", "show Codey/Led", "show Codey/LeftWheel", "show Codey/RightWheel", "show Codey/Display");
             Assert.Contains("color: RGBA(10, 20, 30, 255)", shown);
             Assert.Contains("motor: True 500 100", shown);

@@ -101,6 +101,9 @@ namespace Tests
             Assert.Equal("Right mot. |100|% and Left. mot. |100|%|Right led R|100|% G|0|% B|0|%|Left led R|100|% G|0|% B|0|%|"
                 + "Right line sensor|Left line sensor|Us sensor distance in cm", string.Join("|", Drawn.Skip(6)));
             Assert.Empty(PlayerLoop.exceptions);
+            // in Chinese too, the right line sensor's block (mbot_rightlinesensor_id) says right, the left one's left
+            Palette(Open("cn"), "右侧边线传感器");
+            Assert.Equal(("右侧边线传感器", "左侧边线传感器"), (iscratch.iSis.Single(b => b.id == 0xe000001).name, iscratch.iSis.Single(b => b.id == 0xe000002).name));
         }
 
         [Fact]

@@ -13,6 +13,10 @@ namespace Tests
             string shown = run.Do("select Canvas/Language 1", "frames 2", "show Canvas/Title", "show Canvas/Start/Text");
             Assert.Contains("text: For fun, learning and much more...", shown);
             Assert.Contains("text: Click or touch the screen", shown);
+            // from Catalan back to English: an empty label stays empty (Catalan lacks some entries' texts)
+            Example.Build.Text("Empty", Run.Find("Canvas").transform, "");
+            Assert.Contains("text: For fun, learning and much more...", run.Do("select Canvas/Language 4", "frames 1", "select Canvas/Language 1", "frames 1", "show Canvas/Title"));
+            Assert.Equal("", Run.Find("Canvas/Empty").GetComponent<UnityEngine.UI.Text>().text);
             // the FPS overlay drew its label each frame without error
             Assert.Contains(GUI.labels, l => l.EndsWith(" fps)"));
             Assert.Empty(PlayerLoop.exceptions);

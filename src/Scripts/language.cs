@@ -107,8 +107,8 @@ public class language : MonoBehaviour {
 			for (int b = 0; b < allTexts.Length; ++b) {
 				string shown = knownlang(oldlang) ? allTexts[b].text : "";
 				for (int d = 0; d < langitems.Length; ++d) {
-					if (shown == getfield(langitems[d], oldlang)) {
-						allTexts[b].text = getfield(langitems[d], newlang);
+					if (!string.IsNullOrEmpty(shown) && shown == getfield(langitems[d], oldlang)) {
+						allTexts[b].text = string.IsNullOrEmpty(getfield(langitems[d], newlang)) ? langitems[d].en : getfield(langitems[d], newlang);
 						break;
 					}
 				}
@@ -120,8 +120,8 @@ public class language : MonoBehaviour {
 			for (int b = 0; b < allTexts2.Length; ++b) {
 				string shown = knownlang(oldlang) ? allTexts2[b].text : "";
 				for (int d = 0; d < langitems.Length; ++d) {
-					if (shown == getfield(langitems[d], oldlang)) {
-						allTexts2[b].text = getfield(langitems[d], newlang);
+					if (!string.IsNullOrEmpty(shown) && shown == getfield(langitems[d], oldlang)) {
+						allTexts2[b].text = string.IsNullOrEmpty(getfield(langitems[d], newlang)) ? langitems[d].en : getfield(langitems[d], newlang);
 						break;
 					}
 				}
@@ -938,7 +938,7 @@ public class language : MonoBehaviour {
 		new langitem(){ _i = 147, fr = "Défini la couleur", en = "Set color" , sp = "establecer color" , cn = "设置颜色" , cl = "establir color"},
 		new langitem(){ _i = 148, fr = "pour", en = "for" , sp = "para", cn = "for" , cl = "per"},
 		new langitem(){ _i = 149, fr = "Rouge {V:100}%, Vert {V:100}%, Bleu {V:100}%", en = "Red {V:100}%, Green {V:100}%, Blue {V:100}%" , sp = "Rojo {V: 100}%, Verde {V: 100}%, Azul {V: 100}%", cn = "红 {V:100}%, 绿 {V:100}%, 蓝 {V:100}%", cl = "Vermell {V: 100}%, Verd {V: 100}%, Blau {V: 100}%"},
-		new langitem(){ _i = 150, fr = "Composante rouge", en = "Red component", cn = "红色元件", cl = "sensor de distància"},
+		new langitem(){ _i = 150, fr = "Composante rouge", en = "Red component", cn = "红色元件", cl = ""},
 		new langitem(){ _i = 151, fr = "Composante verte", en = "Green component", cn = "绿色元件", cl = ""},
 		new langitem(){ _i = 152, fr = "Composante bleue", en = "Blue component", cn = "蓝色元件", cl = ""},
 		new langitem(){ _i = 153, fr = "Capteur de distance", en = "Distance sensor" , sp = "sensor de distancia", cn = "距离传感器", cl = ""},
@@ -1082,8 +1082,8 @@ public class language : MonoBehaviour {
 			"regular#200#fff0002#cerrar consola#404040#808080\r\n" +
 			"regular#200#fff0003#Imprimir {V}#404040#808080",
 			cl = "starter#6#6000001#A l'iniciar#006080#00bfff\r\n" +
-			"starter#6#6000002#Al pressionar tecla {V[espai;fletxa amunt;fletxa avall;fletxa dreta;fletxa esquerra;a;b;c;d;e;f;g;h;i;j;k;l;m;n;o;p;q;r;s;t;u;v;w;x;i;z;0;1;2;3;4;5;6;7;8;9]:Espai}#006080#00bfff\r\n" +
-			"starter#6#6000003#A l'alliberar la tecla {V[espai;fletxa amunt;fletxa avall;fletxa dreta;fletxa esquerra; a;b;c;d;i;f;g;h;i;j;k;l;m;n;o;p;q;r;s;t;u;v;w;x;i;z;0;1;2;3;4;5;6;7;8;9]:Espai}#006080#00bfff\r\n" +
+			"starter#6#6000002#Al pressionar tecla {V[espai;fletxa amunt;fletxa avall;fletxa dreta;fletxa esquerra;a;b;c;d;e;f;g;h;i;j;k;l;m;n;o;p;q;r;s;t;u;v;w;x;y;z;0;1;2;3;4;5;6;7;8;9]:Espai}#006080#00bfff\r\n" +
+			"starter#6#6000003#A l'alliberar la tecla {V[espai;fletxa amunt;fletxa avall;fletxa dreta;fletxa esquerra;a;b;c;d;e;f;g;h;i;j;k;l;m;n;o;p;q;r;s;t;u;v;w;x;y;z;0;1;2;3;4;5;6;7;8;9]:Espai}#006080#00bfff\r\n" +
 			"forever#7#7000002#Per sempre {2:^}#105080#19abff\r\n" +
 			"if#7#7000003#Si {B} llavors#105080#19abff\r\n" +
 			"ifelse#7#7000004#Si {B} llavors{2: si no}#105080#19abff\r\n" +
@@ -1122,8 +1122,8 @@ public class language : MonoBehaviour {
 			cn = "regular#2#e000008#右侧电机. {V:100}% & 左侧电机. {V:100}%#f06080#f0bfff\r\n" +
 			"regular#2#e000009#右侧指示灯 红{V:100}% 绿{V:0}% 蓝{V:0}%#f06080#f0bfff\r\n" +
 			"regular#2#e00000a#左侧指示灯 红{V:100}% 绿{V:0}% 蓝{V:0}%#f06080#f0bfff\r\n" +
-			"bvalue#2#e000001#左侧边线传感器#706025#e6bf4c\r\n" +
-			"bvalue#2#e000002#右侧边线传感器#706025#e6bf4c\r\n" +
+			"bvalue#2#e000001#右侧边线传感器#706025#e6bf4c\r\n" +
+			"bvalue#2#e000002#左侧边线传感器#706025#e6bf4c\r\n" +
 			"value#2#e000000#距离传感器（检测单位为厘米）#706025#e6bf4c" ,
 			sp = "regular#2#e000008#motor derecha {V: 100}% y motor izquierda{V: 100}%#f06080#f0bfff\r\n" +
 			"regular#2#e000009#Led derecha R {V: 100}% G {V: 0}% B {V: 0}%#f06080#f0bfff\r\n" +
@@ -1256,13 +1256,13 @@ public class language : MonoBehaviour {
 			"value#2#e000008#Valor de color {V[rojo;verde;azul]:rojo} detectado#706025#e6bf4c",
 			cl = "regular#2#e000000#Mostra {V: hola} fins que acabi#803350#ff6699\r\n" +
 			"regular#2#e000001#Esborrar pantalla#803350#ff6699\r\n" +
-			"regular#2#e000002#Configureu l'indicador {V[vermell;verd,blau]:vermell} amb valor de color {V:255}#803350#ff6699\r\n" +
+			"regular#2#e000002#Configureu l'indicador {V[vermell;verd;blau]:vermell} amb valor de color {V:255}#803350#ff6699\r\n" +
 			"regular#2#e000003#{V[Avançar;Retrocedir;Girar a la dreta;Gira a l'esquerra]:Avançar} a la potència {V: 50}%#805020#ff974c\r\n" +
 			"regular#2#e000004#Aturar el moviment#805020#ff974c\r\n" +
 			"regular#2#e000005#Potència roda esquerra {V: 50}% i potència roda dreta {V: 50}%#805020#ff974c\r\n" +
 			"value#2#e000006#Intensitat de llum reflectida#706025#e6bf4c\r\n" +
 			"value#2#e000007#Intensitat de llum infraroja reflectida#706025#e6bf4c\r\n" +
-			"value#2#e000008#Valor de color {V[vermell;verd,blau]:vermell} detectat#706025#e6bf4c"
+			"value#2#e000008#Valor de color {V[vermell;verd;blau]:vermell} detectat#706025#e6bf4c"
 		},
 		new langitem(){ _i = 10010, fr = "Manager#2#ffffff", en = "Manager#2#ffffff", cn = "管理#2#ffffff", sp = "Gestor#2#ffffff", cl = "Gestor#2#ffffff"},
 		new langitem(){ _i = 10011, fr = "value#2#e000000#Nombre de systèmes démarrés dans {V[$syslist$]}#202020#c0c0c0\r\n" +
