@@ -37,6 +37,20 @@ namespace Tests
                 .Where(r => r.Length > 0).ToArray();
         }
 
+        // the list request of BODY meeting no server (a closed port): no rows, and the loading overlay goes
+        static void NoServer(Run run, params string[] body)
+        {
+            string server = Environment.GetEnvironmentVariable("PROGRAM_SERVER");
+            System.Net.Sockets.TcpListener closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            closed.Start();
+            closed.Stop();
+            Environment.SetEnvironmentVariable("PROGRAM_SERVER", "http://127.0.0.1:" + ((System.Net.IPEndPoint)closed.LocalEndpoint).Port);
+            try { run.Do(body); Filled(run); }
+            finally { Environment.SetEnvironmentVariable("PROGRAM_SERVER", server); }
+            Assert.Equal(0, Run.Find("Canvas/Rows").transform.childCount);
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
         [Fact]
         public void N3_the_menu_shows_the_licence_line_and_keeps_the_device_editor_for_Premium()
         {
@@ -102,7 +116,7 @@ namespace Tests
             Assert.Equal(1, (int)FileBrowser.current.mode);
             string shown = run.Do("choose Maze one", "answer Envoyer par email");
             Assert.Contains("box: Code de partage : " + Code("7") + " [Envoyer par email | Cancel]", shown);
-            Assert.Equal("mailto:?subject=talsaro sharing code (Maze one)&body=" + Code("7"), Application.openedurls.Last());
+            Assert.Equal("mailto:?subject=talsaro%20sharing%20code%20%28Maze%20one%29&body=" + Code("7"), Application.openedurls.Last());
         }
 
         [Theory]
@@ -129,6 +143,7 @@ namespace Tests
             run.Do("type Canvas/Filter bo", "click Canvas/Refresh");
             Filled(run);
             Assert.Equal(new[] { "bob | pw2" }, Rows());
+            NoServer(run, "click Canvas/Refresh");
         }
 
         [Fact]
@@ -211,6 +226,7 @@ namespace Tests
             Filled(run, true);
             Assert.Equal(new[] { "3*1*grp*maze*0*0", "5*9*other*x*0*0" }, StandIn.Read("groups"));
             Assert.Equal(new[] { "grp | maze | off | off" }, Rows());
+            NoServer(run, "answer OK", "click Canvas/Refresh");
         }
 
         [Fact]
@@ -218,14 +234,15 @@ namespace Tests
         {
             StandIn.Write("groups", "3*1*grp*maze*1*0");
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
-            File.WriteAllLines(file, new[] { "grpb;maze two", "\"grpc\",maze" });
+            File.WriteAllLines(file, new[] { "grpb;maze two", "\"grpc\",maze", "grpd" });
             Run run = new Run("groups");
             Filled(run);
             run.Do("click Canvas/Import", "choose " + file, "frames 1");
             Filled(run);
             File.Delete(file);
-            Assert.Equal(new[] { "3*1*grp*maze*1*0", "4*1*grpb*maze two*0*0", "5*1*grpc*maze*0*0" }, StandIn.Read("groups"));
-            Assert.Equal(new[] { "grp | maze | on | off", "grpb | maze two | off | off", "grpc | maze | off | off" }, Rows());
+            // a line of a name alone: a group with no scene
+            Assert.Equal(new[] { "3*1*grp*maze*1*0", "4*1*grpb*maze two*0*0", "5*1*grpc*maze*0*0", "6*1*grpd**0*0" }, StandIn.Read("groups"));
+            Assert.Equal(new[] { "grp | maze | on | off", "grpb | maze two | off | off", "grpc | maze | off | off", "grpd |  | off | off" }, Rows());
         }
     }
 }

@@ -352,7 +352,7 @@ public class mainscript : MonoBehaviour
         if (pleasefill > 0) {
             pleasefill--;
             if (pleasefill == 0) { 
-                string[] lines = answer1000.Substring(5).Split('§');
+                string[] lines = GOS == null ? new string[0] : answer1000.Substring(5).Split('§');
                 for (i = 0; i < lines.Length; i++)
                 {
                     if (GOS[i, 0] && GOS[i, 0].transform.parent.GetComponent<HorizontalLayoutGroup>()) {
@@ -514,7 +514,7 @@ public class mainscript : MonoBehaviour
         {
             this.reset();
             phase1000 = 0;
-            string erreur = answer1000.Substring(0,4);
+            string erreur = answer1000.Length >= 4 ? answer1000.Substring(0,4) : "";
             this.pleasefill = 10;
             if (erreur == "*OKI")
             {
@@ -1026,6 +1026,10 @@ public class mainscript : MonoBehaviour
 
     public int updatesubuser(string id,string name, string password)
     {
+        // Supprime les accents avant CryptString(), comme addsubuser
+        name = RemoveDiacritics(name);
+        password = RemoveDiacritics(password);
+
         this.loading.SetActive(true);
         phase1002 = 0;
         string s0 = "Q*" + id +"*"+name + "*" + password;
@@ -1262,7 +1266,7 @@ public class mainscript : MonoBehaviour
     public static void doexport(string path) {
         int i;
         List<string> lines = new List<string>();
-        for (i = 0; i < mainscript.GOS.GetLength(0) - 1; i++) {
+        for (i = 0; mainscript.GOS != null && i < mainscript.GOS.GetLength(0) - 1; i++) {
             if (mainscript.GOS[i, 0] != null && mainscript.GOS[i, 0].GetComponent<InputField>() != null && mainscript.GOS[i, 1] != null && mainscript.GOS[i, 1].GetComponent<InputField>() != null)
             {
                 string name = mainscript.GOS[i, 0].GetComponent<InputField>().text;

@@ -259,7 +259,7 @@ public class mainscriptgrps : MonoBehaviour
             pleasefill--;
             if (pleasefill == 0)
             {
-                string[] lst0 = answer1004.Substring(5).Split('§');
+                string[] lst0 = GOS == null ? new string[0] : answer1004.Substring(5).Split('§');
                 for (int i = 0; i < lst0.Length; i++)
                 {
                     if (GOS[i, 0] != null && GOS[i, 0].transform.parent.GetComponent<HorizontalLayoutGroup>() != null)
@@ -892,10 +892,6 @@ public class mainscriptgrps : MonoBehaviour
                 spassword = ligne[1];
                 if (scode.Length > 0)
                 {
-                    if (spassword.Length == 0)
-                    {
-                        spassword = randomstring();
-                    }
                     addids.Add(scode);
                     addpasswords.Add(spassword);
                 }
