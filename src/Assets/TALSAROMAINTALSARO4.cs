@@ -114,7 +114,7 @@ public class misystems: MonoBehaviour {
 
 				if ( tt) {
 					misystems.prefabs[misystems.prefabs.Length-1].PreviewTexture = tt;
-					misystems.prefabs[misystems.prefabs.Length-1].PreviewSprite = Sprite.Create(tt,new Rect(0.0f, 0.0f, tt.width, tt.height),new Vector2(tt.width,tt.height));
+					misystems.prefabs[misystems.prefabs.Length-1].PreviewSprite = Sprite.Create(tt,new Rect(0.0f, 0.0f, tt.width, tt.height),new Vector2(0.5f,0.5f));
 				}
 				misystems.prefabs[misystems.prefabs.Length-1].UnityPrefab = new GameObject(param[0]);
 				if ( misystems.prefabs[misystems.prefabs.Length-1].UnityPrefab) {

@@ -83,7 +83,7 @@ public class setup : MonoBehaviour
 				    button1:language.gettranslation("Envoyer par email"),
 				    callback1: new UnityEngine.Events.UnityAction(()=>
 				    {
-					    Application.OpenURL("mailto:?subject=talsaro sharing code ("+path+")&body=" + code);
+					    Application.OpenURL("mailto:?subject=" + System.Uri.EscapeDataString("talsaro sharing code ("+path+")") + "&body=" + code);
 				    }),
 				    button2:"Cancel",
 				    callback2: new UnityEngine.Events.UnityAction(()=>
