@@ -74,7 +74,10 @@ public class lands : MonoBehaviour
 			typeof(Vector2),
 			typeof(UnityEngine.MaterialGlobalIlluminationFlags),
 			typeof(UnityEngine.MeshCollider),
-			typeof(UnityEngine.FixedJoint)
+			typeof(UnityEngine.FixedJoint),
+			typeof(UnityEngine.JointMotor),
+			typeof(UnityEngine.Texture),
+			typeof(subledonecolor)
 		};
 
 	static private string[] sclass = new string[] // creating a table to convert class name to class type, because backward looking of class types does not work with the compiler i have
@@ -107,7 +110,10 @@ public class lands : MonoBehaviour
 			"UnityEngine.Vector2",
 			"UnityEngine.MaterialGlobalIlluminationFlags",
 			"UnityEngine.MeshCollider",
-			"UnityEngine.FixedJoint"
+			"UnityEngine.FixedJoint",
+			"UnityEngine.JointMotor",
+			"UnityEngine.Texture",
+			"subledonecolor"
 		};
 
 	static private System.Type typefromstring(string s)
@@ -123,6 +129,7 @@ public class lands : MonoBehaviour
 		}
 
 		System.Type T = System.Type.GetType(s);
+		if (Array.IndexOf(tclass, T) < 0) T = null; // a file names only the types of the table
 		if (T==null) Debug.LogError("typefromstring error "+s);
 		return T;
 	}
@@ -445,6 +452,7 @@ public class lands : MonoBehaviour
 	public static unsafe int toint32(byte[] numRef, ref int startIndex)
 	{
 		startIndex += 4;
+		if (startIndex > numRef.Length) throw new IndexOutOfRangeException("the number runs past the end of the data");
 		fixed (byte* p = &numRef[startIndex - 4])
 		{
 			return *(int*)p;
@@ -455,6 +463,7 @@ public class lands : MonoBehaviour
 	public static unsafe float tosingle(byte[] numRef, ref int startIndex)
 	{
 		startIndex += 4;
+		if (startIndex > numRef.Length) throw new IndexOutOfRangeException("the number runs past the end of the data");
 		fixed (byte* p = &numRef[startIndex - 4])
 		{
 			return *(float*)p;
@@ -500,6 +509,7 @@ public class lands : MonoBehaviour
 	public static unsafe void fromint32s(ref byte[] numRef, ref int startIndex, int[] vals)
 	{
 		int n = vals.Length;
+		if (n == 0) return; // an empty array has no element 0 to pin
 		fixed (byte* p = &numRef[startIndex])
 		{
 			fixed (int* v = &vals[0])
@@ -513,6 +523,8 @@ public class lands : MonoBehaviour
 	public static unsafe void toint32s(ref byte[] numRef, ref int startIndex, int[] vals)
 	{
 		int n = vals.Length;
+		if (n == 0) return; // an empty array has no element 0 to pin
+		if (startIndex + 4L * n > numRef.Length) throw new IndexOutOfRangeException("the array runs past the end of the data");
 		fixed (byte* p = &numRef[startIndex])
 		{
 			fixed (int* v = &vals[0])
@@ -526,6 +538,8 @@ public class lands : MonoBehaviour
 	public static unsafe void tocolor32s(ref byte[] numRef, ref int startIndex, Color32[] vals)
 	{
 		int n = vals.Length;
+		if (n == 0) return; // an empty array has no element 0 to pin
+		if (startIndex + 4L * n > numRef.Length) throw new IndexOutOfRangeException("the array runs past the end of the data");
 		fixed (byte* p = &numRef[startIndex])
 		{
 			fixed (Color32* v = &vals[0])
@@ -539,6 +553,8 @@ public class lands : MonoBehaviour
 	public static unsafe void tosingles(ref byte[] numRef, ref int startIndex, float[] vals)
 	{
 		int n = vals.Length;
+		if (n == 0) return; // an empty array has no element 0 to pin
+		if (startIndex + 4L * n > numRef.Length) throw new IndexOutOfRangeException("the array runs past the end of the data");
 		fixed (byte* p = &numRef[startIndex])
 		{
 			fixed (float* v = &vals[0])
@@ -553,6 +569,7 @@ public class lands : MonoBehaviour
 	public static unsafe void fromsingles(ref byte[] numRef, ref int startIndex, float[] vals)
 	{
 		int n = vals.Length;
+		if (n == 0) return; // an empty array has no element 0 to pin
 		fixed (byte* p = &numRef[startIndex])
 		{
 			fixed (float* v = &vals[0])
@@ -566,6 +583,7 @@ public class lands : MonoBehaviour
 	public static unsafe void fromcolor32s(ref byte[] numRef, ref int startIndex, Color32[] vals)
 	{
 		int n = vals.Length;
+		if (n == 0) return; // an empty array has no element 0 to pin
 		fixed (byte* p = &numRef[startIndex])
 		{
 			fixed (Color32* v = &vals[0])
@@ -783,10 +801,12 @@ public class lands : MonoBehaviour
 			{
 				case 0x80: // string[]
 					int n = ((Array)O).Length;
+					resizebuff(4);
 					fromint32(ref BUFF, ref wpos, n);
 					for (int i = 0; i < n; i++)
 					{
 						int stringlength = ((string[])O)[i].Length;
+						resizebuff(4);
 						fromint32(ref BUFF, ref wpos, stringlength);
 						resizebuff(stringlength * 2);
 						for (int j = 0; j < stringlength; j++)
@@ -840,6 +860,7 @@ public class lands : MonoBehaviour
 		{
 			case 0:
 				int length = ((string)(O)).Length;
+				resizebuff(4);
 				fromint32(ref BUFF, ref wpos, length);
 				resizebuff(length * 2);
 				for (int i = 0; i < length; i++)
@@ -1405,7 +1426,8 @@ public class lands : MonoBehaviour
 			int numberofcomponents = (int)deserialize();
 			for (int j = 0; j < numberofcomponents; j++)
 			{
-				Component COMP = O.GetComponent(CompT);
+				Component[] COMPS = O.GetComponents(CompT);
+				Component COMP = (j < COMPS.Length) ? COMPS[j] : null; // the j-th of its type, added when missing
 				if (COMP == null)
 				{
 					COMP = O.AddComponent(CompT);
@@ -1413,6 +1435,7 @@ public class lands : MonoBehaviour
 				}
 				bytestoonecomponent(ref COMP);
 			}
+			i += numberofcomponents - 1; // total counts the components, in groups per type
 		}
 
 

@@ -131,6 +131,8 @@ namespace Tests
             shell.GetComponent<Renderer>().sharedMaterial.color = Color.red;
             robot.GetComponent<Rigidbody>().mass = 2.5f;
             Run.Find("Robot/Right").GetComponent<HingeJoint>().useMotor = false;
+            // a wheel with a second hinge of its own
+            Run.Find("Robot/Left").AddComponent<HingeJoint>().motor = new JointMotor { targetVelocity = 90, force = 2 };
             PlayerLoop.Frame();
 
             List<GameObject> back = lands.bytestoobjects(lands.objectstobytes(new List<GameObject> { robot }));
@@ -150,8 +152,15 @@ namespace Tests
             Assert.Equal(2.5f, back[0].GetComponent<Rigidbody>().mass);
             HingeJoint left = back[0].transform.Find("Left").GetComponent<HingeJoint>(), right = back[0].transform.Find("Right").GetComponent<HingeJoint>();
             Assert.Equal((true, 360f, false), (left.useMotor, left.motor.targetVelocity, right.useMotor));
+            Assert.Equal(new[] { 360f, 90f }, back[0].transform.Find("Left").GetComponents<HingeJoint>().Select(h => h.motor.targetVelocity));
             Assert.Equal(Color.red, back[0].transform.Find("Shell").GetComponent<Renderer>().sharedMaterial.color);
             Assert.Equal(new Color32(0, 255, 0, 255), back[0].transform.Find("Led").GetComponent<subledonecolor>().ledcolor);
+            // names of every length: each string's length goes into the bytes, however full they are
+            for (int k = 0; k < 60; k++)
+            {
+                robot.GetComponent<midevice>().devicename = new string('a', k);
+                lands.objectstobytes(new List<GameObject> { robot });
+            }
         }
     
 
