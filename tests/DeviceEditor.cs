@@ -97,6 +97,9 @@ namespace Tests
         public void D2_the_wheel_shows_its_properties_per_component_and_takes_edits()
         {
             Run run = Editor();
+            // Tab with nothing inspected goes nowhere
+            run.Do("key Tab down", "frames 1", "key Tab up");
+            Assert.Empty(PlayerLoop.exceptions);
             run.Do("spawn Body", "frames 3", "pick Body(Clone)", "spawn Wheel", "frames 3", "spawn Led", "frames 3",
                 "pick Body(Clone)/Wheel(Clone)", "frames 3");
             Transform wheel = Run.Find("Body(Clone)/Wheel(Clone)").transform;
@@ -108,6 +111,12 @@ namespace Tests
             Assert.Equal(0.5f, wheel.localPosition.x, 4);
             Assert.Equal(1.2f, wheel.localScale.x, 4);
             Assert.Contains("motor: False 180 1\n", run.Do("show Body(Clone)/Wheel(Clone)"));
+            // the scale typed key by key keeps its text while its linked size follows
+            string size = run.Do("show " + Row("Size (m)") + "/X");
+            run.Do("type " + Row("Scale") + "/X 1.5");
+            Assert.Equal(1.5f, wheel.localScale.x, 4);
+            Assert.Contains("input: 1.5\n", run.Do("show " + Row("Scale") + "/X"));
+            Assert.NotEqual(size, run.Do("show " + Row("Size (m)") + "/X"));
             // a size of 0 is refused: the field turns red, the wheel keeps its size
             run.Do("type " + Row("Size (m)") + "/Y 0");
             Assert.Equal(Color.red, Run.Find(Row("Size (m)") + "/Y/Text").GetComponent<Text>().color);
@@ -119,6 +128,16 @@ namespace Tests
             run.Do("pick Body(Clone)/Led(Clone)", "frames 3");
             run.Do("click " + Row("Color") + "/Swatch", "color 0 0 255");
             Assert.Contains("color: RGBA(0, 0, 255, 255)", run.Do("show Body(Clone)/Led(Clone)"));
+            // a body without a renderer: it keeps its rotation, the rows after its size show, a size typed keeps its parts
+            Transform body = Run.Find("Body(Clone)").transform;
+            Object.DestroyImmediate(body.GetComponent<MeshRenderer>());
+            body.rotation = Quaternion.Euler(0, 30, 0);
+            run.Do("pick Body(Clone)", "frames 3");
+            Assert.Equal(30f, body.eulerAngles.y, 3);
+            Assert.Contains("input: 1.0000\n", run.Do("show " + Row("Mass (Kg)") + "/Value"));
+            run.Do("type " + Row("Size (m)") + "/X 0.2");
+            Assert.Equal(body, wheel.parent);
+            Assert.Empty(PlayerLoop.exceptions);
         }
 
         [Fact]

@@ -146,8 +146,8 @@ public class props : MonoBehaviour
                                 Renderer r = currentprops[i].go.GetComponent<Renderer>();
                                 if (r == null)
                                 {
-                                    inrefresh--;
-                                    return;
+                                    currentprops[i].go.transform.rotation = savq; // no size to show: the next props refresh
+                                    break;
                                 }
                                 v = r.bounds.size;
                                 currentprops[i].go.transform.rotation = savq;
@@ -230,8 +230,8 @@ public class props : MonoBehaviour
                                     Renderer r = currentprops[i].go.GetComponent<Renderer>();
                                     if (r == null)
                                     {
-                                        inrefresh--;
-                                        return;
+                                        currentprops[i].go.transform.rotation = savq; // no size to show: the next props refresh
+                                        break;
                                     }
                                     v = r.bounds.size;
                                     currentprops[i].go.transform.rotation = savq;
@@ -594,6 +594,8 @@ public class props : MonoBehaviour
 
                                     break;
                                 case "Vector3":
+                                    if (usedrenderer && (ren == null)) // no renderer to size: the children go back below
+                                        break;
 
 
                                     Vector3 v;
@@ -691,7 +693,12 @@ public class props : MonoBehaviour
                                     {
                                         pinfo[i].SetValue(c, v);
                                         if (currentprops[propnum].linkedpropindex != -1)
+                                        {
+                                            freezerefresh = true; // the linked rows show the new value; the field being typed in keeps its text
                                             refresh();
+                                            input.text = inputv;
+                                            freezerefresh = false;
+                                        }
                                     }
                                     break;
                                     
@@ -777,6 +784,8 @@ public class props : MonoBehaviour
 
                                         break;
                                     case "Vector3":
+                                        if (usedrenderer && (ren == null)) // no renderer to size: the children go back below
+                                            break;
 
 
                                         Vector3 v;
@@ -869,7 +878,12 @@ public class props : MonoBehaviour
                                         {
                                             finfo[i].SetValue(c, v);
                                             if (currentprops[propnum].linkedpropindex != -1)
+                                            {
+                                                freezerefresh = true; // the linked rows show the new value; the field being typed in keeps its text
                                                 refresh();
+                                                input.text = inputv;
+                                                freezerefresh = false;
+                                            }
                                         }
                                         break;
 
@@ -1035,7 +1049,7 @@ public class props : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Tab))
+        if (Input.GetKeyDown(KeyCode.Tab) && (currentprops != null)) // nothing inspected, no field to go to
         {
             GameObject event_o = system.currentSelectedGameObject;
             for (int i = 0; i < currentprops.Length; i++)
