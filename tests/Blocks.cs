@@ -146,6 +146,28 @@ namespace Tests
         }
 
         [Fact]
+        public void S7_a_program_counts_one_cycle_a_frame_and_runs_again_with_the_values_changed_since()
+        {
+            // a = 5, run; then, as the editor leaves it, the block sets b to "hi" and the program runs again
+            Prog p = new Prog();
+            foreach (string n in new[] { "a", "b" }) p.iS._iVis.Add(new iscratch._iVi { name = n });
+            p.B(setvar, p.B(start, -1, 0, ""), 1, "|a||5", "Mettre {V[a;b]:a} à {V:0}");
+            Run run = Start(p);
+            iscratch._iS iS() => Run.Find("Mbot").GetComponent<interpretor>().myiS;
+            run.Do("click Canvas/Run", "frames 3");
+            uint cycles = iS().cycles;
+            run.Do("frames 4");
+            Assert.Equal(cycles + 4, iS().cycles);
+            Assert.Equal(5, iS()._iVis[0].value);
+            run.Do("click Canvas/Stop", "frames 1");
+            iS()._iSis[1].values[1] = "b";
+            iS()._iSis[1].values[3] = "hi";
+            run.Do("click Canvas/Run", "frames 3");
+            Assert.Equal((0.0, 1, "hi", 0), (iS()._iVis[0].value, iS()._iVis[0].isnum, iS()._iVis[1].svalue, iS()._iVis[1].isnum));
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+
+        [Fact]
         public void S7_key_hats_waits_and_the_mini_console()
         {
             // space pressed: open the console, wait 0.1 s, print; a released: wait until nothing is ahead, close it

@@ -33,6 +33,8 @@ public class interpretor : MonoBehaviour
             iscratch._iSi iSi = piS._iSis[i];
             iSi.pcvalues = new List<double>();
             iSi.pccvalues = new List<int>();
+            iSi.isnum = new List<int>();
+            iSi.varindex = new List<int>();
             piS._iSis[i]= iSi;
         }
         return 0;
@@ -436,15 +438,15 @@ public class interpretor : MonoBehaviour
                     }
                 }
             }
-            piS.step=0;
-            if (first==0) {
-                double pfct=tc-lastpfc;pfct/=1000;
-                piS.cycletime=pfct;
-            }
-            else first=0;
-            lastpfc=tc;
-            piS.cycles++;
         }
+        piS.step=0;
+        if (first==0) {
+            double pfct=tc-lastpfc;pfct/=1000;
+            piS.cycletime=pfct;
+        }
+        else first=0;
+        lastpfc=tc;
+        piS.cycles++;
         for (int k=0;k<41;k++) lastkeystat[k]=keystats.keystat[k];
         
     }
