@@ -468,8 +468,8 @@ public class iseditor : MonoBehaviour
 		string value="";
 		if(editable==((int) (1)))
 		{
-			editable=((int) (0));
-			return;
+			value=iscratch.iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)];
+			editsavevalue=value;
 		}
 
 		if(editable==((int) (2)))
@@ -593,7 +593,7 @@ public class iseditor : MonoBehaviour
 		inputfield.text=value;
 		inputfield.ActivateInputField();
 		editing=((int) (1));
-		pleaseupdateedit=((int) (2));
+		pleaseupdateedit=editable;
 		pleaseupdateeditcount=3;
 	}
 

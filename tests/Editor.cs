@@ -176,6 +176,14 @@ namespace Tests
             Assert.Equal("When a key is pressed\nWait 7.5 seconds", Script);
             // the palette's key blocks keep their own option
             Assert.Equal(2, Drawn.Count(t => t == "space"));
+            // a palette block's slot opens its field too, and the block taken from the palette carries the value
+            iscratch._iSu slot = Palette(run, "Wait {V:1}").iSus[1];
+            Click(run, slot.editx + (int)slot.editcx / 2, slot.edity + (int)slot.editcy / 2);
+            Assert.True(field.activeSelf);
+            Assert.Equal("1", field.GetComponent<InputField>().text);
+            run.Do("type Canvas/Editor/UserInput/Value 4", "frames 1");
+            Add(run, "Wait {V:1}", Below(0));
+            Assert.Equal("When a key is pressed\nWait 7.5 seconds\nWait 4 seconds", Script);
             Assert.Empty(PlayerLoop.exceptions);
         }
 
