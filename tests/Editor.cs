@@ -96,8 +96,11 @@ namespace Tests
             Assert.Equal(cats, string.Join(" ", iscratch._iScs.Select(c => c.name)));
             Assert.Equal(cats, string.Join(" ", Drawn.Take(6)));
             Assert.Equal("When starts up|When |space| key is pressed|When |space| key is released", string.Join("|", Drawn.Skip(6)));
+            int top = iseditor.piPis[0].y;
             Palette(run, "Right line sensor");
             Assert.Equal(5, iseditor.curcat);
+            // a category's blocks start at the top, whatever the categories before hold
+            Assert.Equal(top, iseditor.piPis.Min(p => p.y));
             Assert.Equal("Right mot. |100|% and Left. mot. |100|%|Right led R|100|% G|0|% B|0|%|Left led R|100|% G|0|% B|0|%|"
                 + "Right line sensor|Left line sensor|Us sensor distance in cm", string.Join("|", Drawn.Skip(6)));
             Assert.Empty(PlayerLoop.exceptions);
@@ -209,6 +212,7 @@ namespace Tests
                 Assert.False(add.activeSelf);
             }
             Assert.Equal("speed count", string.Join(" ", Run.Find("Mbot").GetComponent<interpretor>().myiS._iVis.Select(v => v.name)));
+            Assert.Equal(plus.y + (int)plus.cy + 10, iseditor.piPis.Min(p => p.y));
             Add(run, "speed", Into(1, 1));
             Add(run, "Set", Below(1));
             Add(run, "count", (600, 600));

@@ -1095,6 +1095,8 @@ public class iscratch : MonoBehaviour
 
 		n = iSis.Count;
 		int curdy = (int)(-offsetscrollpalettey/scale);
+		if(cat==_iScs.Count && _iScs.Count>0 && _iScs[cat-1].id==0x1000)
+			y += (int)K.CATHEIGHT+10;	// les variables sous le bouton "+"
 
 		piUis.Clear();
 		for(i=0;i<n;i++)
@@ -1130,9 +1132,9 @@ public class iscratch : MonoBehaviour
 					ui.cy = K.CATHEIGHT;
 					piUis.Add(ui);
 				}
-			}
 
-			y += (int)cy1+10;
+				y += (int)cy1+10;
+			}
 		}
 
 		maxcy = (uint)y;
