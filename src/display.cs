@@ -1220,7 +1220,7 @@ public class display : MonoBehaviour
 				}
 				else
 				{
-					item.beforearea = 2;
+					item.beforearea = 3;
 					var item2 = INTER.myiS._iSis[iseditor.possiblelandingbeforeitem];
 					item2.after3 = insertposition;
 					INTER.myiS._iSis[iseditor.possiblelandingbeforeitem] = item2;

@@ -1273,8 +1273,8 @@ public class iseditor : MonoBehaviour
 						{
 							editablecx=((int) (((float) (iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].editcx))*progscale));
 							RectTransform rect=uservalinput.GetComponent<RectTransform>();
-							int ex=editablecx-((int) (6));
-							int ey=editablecy-((int) (10));
+							int ex=editablecx-((int) (10));
+							int ey=editablecy-((int) (6));
 							if(ex<((int) (50)))
 							{
 								ex=((int) (50));

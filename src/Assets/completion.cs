@@ -170,7 +170,8 @@ public class completion : MonoBehaviour
 				int mylenc=curkeyw.Length;
 				if(prog.text.Length-i>=mylenc)
 				{
-					if(curkeyw==prog.text.Substring(i,mylenc))
+					if(curkeyw==prog.text.Substring(i,mylenc) && (i==0 || "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ_".IndexOf(prog.text[i-1])<0)
+						&& (i+mylenc==prog.text.Length || "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ_".IndexOf(prog.text[i+mylenc])<0))
 					{
 						if(!instring && !incom)
 						{

@@ -108,15 +108,20 @@ public class ipython : MonoBehaviour
 		string r="";
 		int i;
 		bool inquote=false;
+		bool insquote=false;
 		bool incom=false;
 
 		for(i=0;i<s.Length;i++)
 		{
-			if(s[i]=='\"')
+			if(s[i]=='\"' && !incom && !insquote)
 			{
 				inquote=!inquote;
 			}
-			if(!inquote)
+			if(s[i]=='\'' && !incom && !inquote)
+			{
+				insquote=!insquote;
+			}
+			if(!inquote && !insquote)
 			{
 				if(s[i]=='#')
 				{
@@ -215,7 +220,7 @@ public class ipython : MonoBehaviour
 						cout(prem.Substring(pos1+1,pos2-pos1-1));
 					}else
 					{
-						cout(prog2);
+						cout(prem);
 					}
 				}
 			}

@@ -481,7 +481,7 @@ public class iscratch : MonoBehaviour
 				numfield++;
 			}
 
-			if(numfield<4)
+			if(numfield<6)
 			{
 				return -4;
 			}
@@ -985,7 +985,7 @@ public class iscratch : MonoBehaviour
 	{
 		uint nbombrecy = (uint)((float)cy*(float)cy / (float)maxcy);
 		uint posyombre = (uint)((float)offset/(float)maxcy *(float)cy) ;
- 		display.fill((int)(x+(float)cx-15),(int)((float)posyombre/scale),10,(uint)((float)nbombrecy/scale),0x80FFFFFF);
+ 		display.fill((int)(x+(float)cx-15),(int)(y+(uint)((float)posyombre/scale)),10,(uint)((float)nbombrecy/scale),0x80FFFFFF);
 	}
 
 	public static void iS_drawhorizontalscrollbar(int handle,int x,int y,uint cx,uint cy,float scale,

@@ -32,6 +32,7 @@ public class talsarodeviceeditor : MonoBehaviour
     private int validatesessiontime;
     private GameObject pleaseshowmsg;
     private float pleaseshowmsgduration;
+    private string pleaseshowmsginfos;
     public GameObject[] msgs;
     private GameObject msg;
     private int msgtime;
@@ -272,6 +273,7 @@ public class talsarodeviceeditor : MonoBehaviour
         {
             pleaseshowmsg = themsg;
             pleaseshowmsgduration = duration;
+            pleaseshowmsginfos = infos;
             return;
         }
 
@@ -514,7 +516,7 @@ public class talsarodeviceeditor : MonoBehaviour
             }
         }
 
-        if (MonoSingleton<RTObjectSelection>.Get.SelectedObjects.Count == 1)
+        if (MonoSingleton<RTObjectSelection>.Get.SelectedObjects.Count == 1 && !interactdisabled)
         {
             toolbox2.SetActive(true);
         }
@@ -1022,6 +1024,11 @@ public class talsarodeviceeditor : MonoBehaviour
                                 msg = pleaseshowmsg;
                                 msgtime = Environment.TickCount + (int)(pleaseshowmsgduration * 1000);
                                 pleaseshowmsg = null;
+                                UnityEngine.UI.Text t = msg.GetComponentInChildren<UnityEngine.UI.Text>();
+                                if (t)
+                                {
+                                    t.text = pleaseshowmsginfos;
+                                }
                             }
                         }
                     }
