@@ -468,8 +468,8 @@ public class iseditor : MonoBehaviour
 		string value="";
 		if(editable==((int) (1)))
 		{
-			editable=((int) (0));
-			return;
+			value=iscratch.iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)];
+			editsavevalue=value;
 		}
 
 		if(editable==((int) (2)))
@@ -593,7 +593,7 @@ public class iseditor : MonoBehaviour
 		inputfield.text=value;
 		inputfield.ActivateInputField();
 		editing=((int) (1));
-		pleaseupdateedit=((int) (2));
+		pleaseupdateedit=editable;
 		pleaseupdateeditcount=3;
 	}
 
@@ -1273,8 +1273,8 @@ public class iseditor : MonoBehaviour
 						{
 							editablecx=((int) (((float) (iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].editcx))*progscale));
 							RectTransform rect=uservalinput.GetComponent<RectTransform>();
-							int ex=editablecx-((int) (6));
-							int ey=editablecy-((int) (10));
+							int ex=editablecx-((int) (10));
+							int ey=editablecy-((int) (6));
 							if(ex<((int) (50)))
 							{
 								ex=((int) (50));

@@ -481,7 +481,7 @@ public class iscratch : MonoBehaviour
 				numfield++;
 			}
 
-			if(numfield<4)
+			if(numfield<6)
 			{
 				return -4;
 			}
@@ -985,7 +985,7 @@ public class iscratch : MonoBehaviour
 	{
 		uint nbombrecy = (uint)((float)cy*(float)cy / (float)maxcy);
 		uint posyombre = (uint)((float)offset/(float)maxcy *(float)cy) ;
- 		display.fill((int)(x+(float)cx-15),(int)((float)posyombre/scale),10,(uint)((float)nbombrecy/scale),0x80FFFFFF);
+ 		display.fill((int)(x+(float)cx-15),(int)(y+(uint)((float)posyombre/scale)),10,(uint)((float)nbombrecy/scale),0x80FFFFFF);
 	}
 
 	public static void iS_drawhorizontalscrollbar(int handle,int x,int y,uint cx,uint cy,float scale,
@@ -1095,6 +1095,8 @@ public class iscratch : MonoBehaviour
 
 		n = iSis.Count;
 		int curdy = (int)(-offsetscrollpalettey/scale);
+		if(cat==_iScs.Count && _iScs.Count>0 && _iScs[cat-1].id==0x1000)
+			y += (int)K.CATHEIGHT+10;	// les variables sous le bouton "+"
 
 		piUis.Clear();
 		for(i=0;i<n;i++)
@@ -1130,9 +1132,9 @@ public class iscratch : MonoBehaviour
 					ui.cy = K.CATHEIGHT;
 					piUis.Add(ui);
 				}
-			}
 
-			y += (int)cy1+10;
+				y += (int)cy1+10;
+			}
 		}
 
 		maxcy = (uint)y;
