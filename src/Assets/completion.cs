@@ -168,10 +168,11 @@ public class completion : MonoBehaviour
 					curkeyw+=words[2*wordsbylength[j]][m];
 				}
 				int mylenc=curkeyw.Length;
+				string identchars="0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ_";	// a keyword counts only as a whole identifier
 				if(prog.text.Length-i>=mylenc)
 				{
-					if(curkeyw==prog.text.Substring(i,mylenc) && (i==0 || "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ_".IndexOf(prog.text[i-1])<0)
-						&& (i+mylenc==prog.text.Length || "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ_".IndexOf(prog.text[i+mylenc])<0))
+					if(curkeyw==prog.text.Substring(i,mylenc) && (i==0 || identchars.IndexOf(prog.text[i-1])<0)
+						&& (i+mylenc==prog.text.Length || identchars.IndexOf(prog.text[i+mylenc])<0))
 					{
 						if(!instring && !incom)
 						{
