@@ -124,14 +124,14 @@ namespace TalsaroStandIn
             return Answer.Text("*OKI*" + a[0] + "*" + a[1] + "*" + a[3] + "*" + a[4] + "*" + a[5]);
         }
 
-        // O*OWNERID*PUPILNAME*PASSWORD (ALVETIA4.cs:128) -> *OKI*PUPILID.
+        // O*OWNERID*PUPILNAME*PASSWORD (talsaromainmenu.cs:128) -> *OKI*PUPILID.
         Answer PupilSignIn(string[] f)
         {
             string[] p = Open("pupils").Find(r => r[1] == At(f, 1) && r[2] == At(f, 2) && r[3] == At(f, 3));
             return Answer.Text(p == null ? Fail : "*OKI*" + p[0]);
         }
 
-        // 3*OWNERID*GROUPNAME (ALVETIA4.cs:170) -> *OKI$SCENES$SCENEEDITOR$DEVICEEDITOR.
+        // 3*OWNERID*GROUPNAME (talsaromainmenu.cs:170) -> *OKI$SCENES$SCENEEDITOR$DEVICEEDITOR.
         Answer GroupRights(string[] f)
         {
             string[] g = Open("groups").Find(r => r[1] == At(f, 1) && r[2] == At(f, 2));
