@@ -917,7 +917,7 @@ public class lands : MonoBehaviour
 		if (b == typeof(Array)) // array serialization
 		{
 			Array A = (Array)(VAL);
-			serialize((object)(A.Length));
+			serialize(A.Length);
 			if (A.Length > 0)
 			{
 				System.Type E = C.GetElementType();
@@ -1055,7 +1055,7 @@ public class lands : MonoBehaviour
 				else if (pis[i].CanRead && pis[i].CanWrite && canbeserializedw(pis[i].PropertyType, pis[i].Name) && (t != typeof(Texture2D))) count += 1;
 			}
 		}
-		serialize((object)(count));
+		serialize(count);
 
 
 		for (int i = 0; i < fields.Length; i++)
@@ -1086,9 +1086,9 @@ public class lands : MonoBehaviour
 						int x = ((Texture)(VAL)).width;
 						int y = ((Texture)(VAL)).height;
 						serialize(pis[i].Name); // member name
-						serialize((object)x);
-						serialize((object)y);
-						serialize(((Texture2D)((Texture)(VAL))).GetPixels32());
+						serialize(x);
+						serialize(y);
+						serialize(((Texture2D)VAL).GetPixels32());
 					}
 				}
 				else if ((tb == typeof(Array)) && (tels == typeof(int)) && (t == typeof(Mesh))) // only specifield class
@@ -1099,7 +1099,7 @@ public class lands : MonoBehaviour
 						for (int ii = 0; ii < submeshcount; ii++)
 						{
 							int[] a = ((Mesh)(VAL)).GetTriangles(ii);
-							serialize((object)(a.Length));
+							serialize(a.Length);
 							if (a.Length != 0) serialize(a);
 						}
 					}
@@ -1150,7 +1150,7 @@ public class lands : MonoBehaviour
 			}
 		}
 
-		serialize((object)count); // total number of serialized members
+		serialize(count); // total number of serialized members
 
 		for (int i = 0; i < pis.Length; i++)
 		{
@@ -1167,7 +1167,7 @@ public class lands : MonoBehaviour
 				{
 					if ((canbeserializedw(pis[i].PropertyType, pis[i].Name)))
 					{
-						serialize((object)(j));
+						serialize(j);
 						varserialize(val, pis[i].PropertyType);
 					}
 				}
@@ -1189,7 +1189,7 @@ public class lands : MonoBehaviour
 				{
 					if (canbeserializedw(fields[i].FieldType, fields[i].Name))
 					{
-						serialize((object)(j));
+						serialize(j);
 						varserialize(val, fields[i].FieldType);
 					}
 				}
@@ -1203,7 +1203,7 @@ public class lands : MonoBehaviour
 		
 		msubsystem ms = o.GetComponent<msubsystem>();
 
-		serialize((object)(parent));
+		serialize(parent);
 		string internalname = "";
 		if (ms) internalname = ms.internalname;
 		serialize(internalname);
@@ -1226,7 +1226,7 @@ public class lands : MonoBehaviour
 				}
 			}
 		}
-		serialize((object)(count));
+		serialize(count);
 
 
 		for (int i = 0; i < pis.Length; i++)
@@ -1245,7 +1245,7 @@ public class lands : MonoBehaviour
 				{
 					if (canbeserializedw(pis[i].PropertyType, pis[i].Name))
 					{
-						serialize((object)(j));
+						serialize(j);
 						varserialize(val, pis[i].PropertyType);
 					}
 				}
@@ -1263,14 +1263,14 @@ public class lands : MonoBehaviour
 			Component[] comps = o.GetComponents(_componentstobesaved[i]);
 			total += comps.Length;
 		}
-		serialize((object)(total));
+		serialize(total);
 		for (int i = 0; i < _componentstobesaved.Length; i++)
 		{
 			Component[] comps = o.GetComponents(_componentstobesaved[i]);
 			if (comps.Length != 0)
 			{
-				serialize((object)(_componentstobesaved[i].ToString()));
-				serialize((object)(comps.Length));
+				serialize(_componentstobesaved[i].ToString());
+				serialize(comps.Length);
 				for (int j = 0; j < comps.Length; j++)
 				{
 					onecomponenttobytes(comps[j], _fieldstobesaved);
@@ -1281,7 +1281,7 @@ public class lands : MonoBehaviour
 		parentint = osavepos;
 		osavepos = osavepos + 1;
 		childcount = o.transform.childCount;
-		serialize((object)(childcount));
+		serialize(childcount);
 		for (int i = 0; i < childcount; i++)
 		{
 			GameObject o2 = o.transform.GetChild(i).gameObject;
@@ -1474,7 +1474,7 @@ public class lands : MonoBehaviour
 		}
 
 		RBUFF = null; // release ref
-		Debug.Log("Load: " + rpos.ToString() + " bytes read in " + ((int)(Environment.TickCount - n)).ToString() + " ms");
+		Debug.Log("Load: " + rpos.ToString() + " bytes read in " + (Environment.TickCount - n).ToString() + " ms");
 		// clean up asset miniconsole prefabs
 		if (objs.Count > 0)
 		{
@@ -1501,8 +1501,8 @@ public class lands : MonoBehaviour
 		BUFF = new byte[8192]; // global because recursive
 		osavepos = 0;
 		serialize("*Quatato"); // header
-		serialize((object)(fileversion));
-		serialize((object)(objs.Count));
+		serialize(fileversion);
+		serialize(objs.Count);
 		for (int j = 0; j < objs.Count; j++)
 		{
 			landsdef ld = objs[j].GetComponent<landsdef>();
@@ -1510,7 +1510,7 @@ public class lands : MonoBehaviour
 		}
 		Array.Resize<byte>(ref BUFF, wpos);
 
-		Debug.Log("Save: " + wpos.ToString() + " bytes generated in " + ((int)(Environment.TickCount - prevtick)).ToString() + " ms");
+		Debug.Log("Save: " + wpos.ToString() + " bytes generated in " + (Environment.TickCount - prevtick).ToString() + " ms");
 
 		return (BUFF);
 	}
