@@ -1443,8 +1443,7 @@ public class lands : MonoBehaviour
 
 
 		int childcount;
-		object NC = deserialize();
-		childcount = (int)NC;
+		childcount = (int)deserialize();
 		// childs
 		for (int i = 0; i < childcount; i++)
 		{
@@ -1458,7 +1457,7 @@ public class lands : MonoBehaviour
 
 	static public List<GameObject> bytestoobjects(byte[] B, talsaromain MM = null)
 	{
-		int n = Environment.TickCount;
+		int prevtick = Environment.TickCount;
 		lobjs = new List<GameObject>();
 		oloadpos = 0;
 		List<GameObject> objs = new List<GameObject>();
@@ -1474,7 +1473,7 @@ public class lands : MonoBehaviour
 		}
 
 		RBUFF = null; // release ref
-		Debug.Log("Load: " + rpos.ToString() + " bytes read in " + (Environment.TickCount - n).ToString() + " ms");
+		Debug.Log("Load: " + rpos.ToString() + " bytes read in " + (Environment.TickCount - prevtick).ToString() + " ms");
 		// clean up asset miniconsole prefabs
 		if (objs.Count > 0)
 		{
