@@ -667,10 +667,10 @@ public class props : MonoBehaviour
                                     }
                                     if (usedrenderer)
                                     {
-                                        Quaternion toebkr = currentprops[propnum].go.transform.rotation;
+                                        Quaternion savq = currentprops[propnum].go.transform.rotation;
                                         currentprops[propnum].go.transform.rotation = new Quaternion();
                                         Vector3 bounds_vs = ren.bounds.size;
-                                        currentprops[propnum].go.transform.rotation = toebkr;
+                                        currentprops[propnum].go.transform.rotation = savq;
                                         Vector3 newapply = new Vector3(currentprops[propnum].go.transform.localScale.x, currentprops[propnum].go.transform.localScale.y, currentprops[propnum].go.transform.localScale.z);
 
                                         if (bounds_vs.x!=0.0f)
@@ -851,10 +851,10 @@ public class props : MonoBehaviour
                                         }
                                         if (usedrenderer)
                                         {
-                                            Quaternion toebkr = currentprops[propnum].go.transform.rotation;
+                                            Quaternion savq = currentprops[propnum].go.transform.rotation;
                                             currentprops[propnum].go.transform.rotation = new Quaternion();
                                             Vector3 bounds_vs = ren.bounds.size;
-                                            currentprops[propnum].go.transform.rotation = toebkr;
+                                            currentprops[propnum].go.transform.rotation = savq;
                                             Vector3 newapply = new Vector3(currentprops[propnum].go.transform.localScale.x, currentprops[propnum].go.transform.localScale.y, currentprops[propnum].go.transform.localScale.z);
 
                                             if (bounds_vs.x != 0.0f)
