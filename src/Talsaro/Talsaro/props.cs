@@ -541,7 +541,7 @@ public class props : MonoBehaviour
                             if (!p)
                                 break;
 
-                            List<GameObject> uiscanlist = new List<GameObject>();
+                            List<GameObject> children = new List<GameObject>();
                             p.title.text = language.newlang == "fr" ? currentprops[propnum].name_fr : currentprops[propnum].name_en;
                             bool equallocked = ((currentprops[propnum].special & (uint)1) != (uint)0);
                             bool usedrenderer = ((currentprops[propnum].special & (uint)2) != (uint)0);
@@ -555,9 +555,9 @@ public class props : MonoBehaviour
 
                                 for (ic = 0; ic < currentprops[propnum].go.transform.childCount; ic++)
                                 {
-                                    uiscanlist.Add(to.GetChild(ic).gameObject);
+                                    children.Add(to.GetChild(ic).gameObject);
                                 }
-                                for (ic = uiscanlist.Count - 1; ic >= 0; ic--)
+                                for (ic = children.Count - 1; ic >= 0; ic--)
                                 {
                                     currentprops[propnum].go.transform.GetChild(ic).SetParent(null);
                                 }
@@ -623,7 +623,7 @@ public class props : MonoBehaviour
                                                 Text text = input.GetComponentInChildren<Text>();
                                                 if (text)
                                                     text.color = Color.red;
-                                                foreach (GameObject child in uiscanlist)
+                                                foreach (GameObject child in children)
                                                     child.transform.SetParent(currentprops[propnum].go.transform);
                                                 return;
                                             }
@@ -641,7 +641,7 @@ public class props : MonoBehaviour
                                                 Text text = input.GetComponentInChildren<Text>();
                                                 if (text)
                                                     text.color = Color.red;
-                                                foreach (GameObject child in uiscanlist)
+                                                foreach (GameObject child in children)
                                                     child.transform.SetParent(currentprops[propnum].go.transform);
                                                 return;
                                             }
@@ -658,7 +658,7 @@ public class props : MonoBehaviour
                                                 Text text = input.GetComponentInChildren<Text>();
                                                 if (text)
                                                     text.color = Color.red;
-                                                foreach (GameObject child in uiscanlist)
+                                                foreach (GameObject child in children)
                                                     child.transform.SetParent(currentprops[propnum].go.transform);
                                                 return;
                                             }
@@ -705,9 +705,9 @@ public class props : MonoBehaviour
                             }
                             if (equallocked)
                             {
-                                for (int ic=0;ic<uiscanlist.Count;ic++)
+                                for (int ic=0;ic<children.Count;ic++)
                                 {
-                                    uiscanlist[ic].transform.SetParent(currentprops[propnum].go.transform);
+                                    children[ic].transform.SetParent(currentprops[propnum].go.transform);
                                 }
                             }
                             break;
@@ -729,7 +729,7 @@ public class props : MonoBehaviour
                                 if (!p)
                                     break;
 
-                                List<GameObject> uiscanlist = new List<GameObject>();
+                                List<GameObject> children = new List<GameObject>();
                                 p.title.text = language.newlang == "fr" ? currentprops[propnum].name_fr : currentprops[propnum].name_en;
 
                                 bool equallocked = ((currentprops[propnum].special & (uint)1) != (uint)0);
@@ -744,9 +744,9 @@ public class props : MonoBehaviour
 
                                     for (ic = 0; ic < currentprops[propnum].go.transform.childCount; ic++)
                                     {
-                                        uiscanlist.Add(to.GetChild(ic).gameObject);
+                                        children.Add(to.GetChild(ic).gameObject);
                                     }
-                                    for (ic = uiscanlist.Count - 1; ic >= 0; ic--)
+                                    for (ic = children.Count - 1; ic >= 0; ic--)
                                     {
                                         currentprops[propnum].go.transform.GetChild(ic).SetParent(null);
                                     }
@@ -811,7 +811,7 @@ public class props : MonoBehaviour
                                                     Text text = input.GetComponentInChildren<Text>();
                                                     if (text)
                                                         text.color = Color.red;
-                                                    foreach (GameObject child in uiscanlist)
+                                                    foreach (GameObject child in children)
                                                         child.transform.SetParent(currentprops[propnum].go.transform);
                                                     return;
                                                 }
@@ -827,7 +827,7 @@ public class props : MonoBehaviour
                                                     Text text = input.GetComponentInChildren<Text>();
                                                     if (text)
                                                         text.color = Color.red;
-                                                    foreach (GameObject child in uiscanlist)
+                                                    foreach (GameObject child in children)
                                                         child.transform.SetParent(currentprops[propnum].go.transform);
                                                     return;
                                                 }
@@ -842,7 +842,7 @@ public class props : MonoBehaviour
                                                     Text text = input.GetComponentInChildren<Text>();
                                                     if (text)
                                                         text.color = Color.red;
-                                                    foreach (GameObject child in uiscanlist)
+                                                    foreach (GameObject child in children)
                                                         child.transform.SetParent(currentprops[propnum].go.transform);
                                                     return;
                                                 }
@@ -890,9 +890,9 @@ public class props : MonoBehaviour
                                 }
                                 if (equallocked)
                                 {
-                                    for (int ic = 0; ic < uiscanlist.Count; ic++)
+                                    for (int ic = 0; ic < children.Count; ic++)
                                     {
-                                        uiscanlist[ic].transform.SetParent(currentprops[propnum].go.transform);
+                                        children[ic].transform.SetParent(currentprops[propnum].go.transform);
                                     }
                                 }
                                 break;
