@@ -345,8 +345,7 @@ public class props : MonoBehaviour
 
                             p.title.text = language.newlang == "fr" ? currentprops[propnum].name_fr : currentprops[propnum].name_en;
 
-                            string propname = pinfo[i].PropertyType.Name;
-                            switch (propname)
+                            switch (pinfo[i].PropertyType.Name)
                             {
                                 case "Boolean":
                                     if (pinfo[i].GetValue(c) != (object)newv) // sinon pas besoin d'affecter
@@ -374,9 +373,7 @@ public class props : MonoBehaviour
 
                                 p.title.text = language.newlang == "fr" ? currentprops[propnum].name_fr : currentprops[propnum].name_en;
 
-                                string propname = finfo[i].FieldType.Name;
-
-                                switch (propname)
+                                switch (finfo[i].FieldType.Name)
                                 {
                                     case "Boolean":
                                         if (finfo[i].GetValue(c) != (object)newv) // sinon pas besoin d'affecter
@@ -439,8 +436,7 @@ public class props : MonoBehaviour
 
                         p.title.text = language.newlang == "fr" ? currentprops[propnum].name_fr : currentprops[propnum].name_en;
 
-                        string propname = pinfo[i].PropertyType.Name;
-                        switch (propname)
+                        switch (pinfo[i].PropertyType.Name)
                         {
                             case "Color32":
                                 if (pinfo[i].GetValue(c) != (object)oldcol) // sinon pas besoin d'affecter
@@ -470,8 +466,7 @@ public class props : MonoBehaviour
 
                             p.title.text = language.newlang == "fr" ? currentprops[propnum].name_fr : currentprops[propnum].name_en;
 
-                            string propname = finfo[i].FieldType.Name;
-                            switch (propname)
+                            switch (finfo[i].FieldType.Name)
                             {
                                 case "Color32":
                                     if (finfo[i].GetValue(c) != (object)oldcol) // sinon pas besoin d'affecter
@@ -563,8 +558,7 @@ public class props : MonoBehaviour
                                 }
                             }
 
-                            string propname = pinfo[i].PropertyType.Name;
-                            switch (propname)
+                            switch (pinfo[i].PropertyType.Name)
                             {
 
                                 case "Quaternion":
@@ -752,9 +746,7 @@ public class props : MonoBehaviour
                                     }
                                 }
 
-                                string propname = finfo[i].FieldType.Name;
-
-                                switch (propname)
+                                switch (finfo[i].FieldType.Name)
                                 {
 
                                     case "Quaternion":
