@@ -316,10 +316,10 @@ public class props : MonoBehaviour
         GameObject event_o = EventSystem.current.currentSelectedGameObject;
         if (event_o)
         {
-            Toggle ug = event_o.GetComponent<Toggle>();
-            if (ug)
+            Toggle toggle = event_o.GetComponent<Toggle>();
+            if (toggle)
             {
-                bool newv = ug.isOn;
+                bool newv = toggle.isOn;
                 subprop subp = event_o.GetComponent<subprop>();
                 if (subp)
                 {
