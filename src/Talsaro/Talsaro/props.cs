@@ -316,10 +316,10 @@ public class props : MonoBehaviour
         GameObject event_o = EventSystem.current.currentSelectedGameObject;
         if (event_o)
         {
-            Toggle ug = event_o.GetComponent<Toggle>();
-            if (ug)
+            Toggle toggle = event_o.GetComponent<Toggle>();
+            if (toggle)
             {
-                bool newv = ug.isOn;
+                bool newv = toggle.isOn;
                 subprop subp = event_o.GetComponent<subprop>();
                 if (subp)
                 {
@@ -345,8 +345,7 @@ public class props : MonoBehaviour
 
                             p.title.text = language.newlang == "fr" ? currentprops[propnum].name_fr : currentprops[propnum].name_en;
 
-                            string propname = pinfo[i].PropertyType.Name;
-                            switch (propname)
+                            switch (pinfo[i].PropertyType.Name)
                             {
                                 case "Boolean":
                                     if (pinfo[i].GetValue(c) != (object)newv) // sinon pas besoin d'affecter
@@ -374,9 +373,7 @@ public class props : MonoBehaviour
 
                                 p.title.text = language.newlang == "fr" ? currentprops[propnum].name_fr : currentprops[propnum].name_en;
 
-                                string propname = finfo[i].FieldType.Name;
-
-                                switch (propname)
+                                switch (finfo[i].FieldType.Name)
                                 {
                                     case "Boolean":
                                         if (finfo[i].GetValue(c) != (object)newv) // sinon pas besoin d'affecter
@@ -439,8 +436,7 @@ public class props : MonoBehaviour
 
                         p.title.text = language.newlang == "fr" ? currentprops[propnum].name_fr : currentprops[propnum].name_en;
 
-                        string propname = pinfo[i].PropertyType.Name;
-                        switch (propname)
+                        switch (pinfo[i].PropertyType.Name)
                         {
                             case "Color32":
                                 if (pinfo[i].GetValue(c) != (object)oldcol) // sinon pas besoin d'affecter
@@ -470,8 +466,7 @@ public class props : MonoBehaviour
 
                             p.title.text = language.newlang == "fr" ? currentprops[propnum].name_fr : currentprops[propnum].name_en;
 
-                            string propname = finfo[i].FieldType.Name;
-                            switch (propname)
+                            switch (finfo[i].FieldType.Name)
                             {
                                 case "Color32":
                                     if (finfo[i].GetValue(c) != (object)oldcol) // sinon pas besoin d'affecter
@@ -541,7 +536,7 @@ public class props : MonoBehaviour
                             if (!p)
                                 break;
 
-                            List<GameObject> uiscanlist = new List<GameObject>();
+                            List<GameObject> children = new List<GameObject>();
                             p.title.text = language.newlang == "fr" ? currentprops[propnum].name_fr : currentprops[propnum].name_en;
                             bool equallocked = ((currentprops[propnum].special & (uint)1) != (uint)0);
                             bool usedrenderer = ((currentprops[propnum].special & (uint)2) != (uint)0);
@@ -555,16 +550,15 @@ public class props : MonoBehaviour
 
                                 for (ic = 0; ic < currentprops[propnum].go.transform.childCount; ic++)
                                 {
-                                    uiscanlist.Add(to.GetChild(ic).gameObject);
+                                    children.Add(to.GetChild(ic).gameObject);
                                 }
-                                for (ic = uiscanlist.Count - 1; ic >= 0; ic--)
+                                for (ic = children.Count - 1; ic >= 0; ic--)
                                 {
                                     currentprops[propnum].go.transform.GetChild(ic).SetParent(null);
                                 }
                             }
 
-                            string propname = pinfo[i].PropertyType.Name;
-                            switch (propname)
+                            switch (pinfo[i].PropertyType.Name)
                             {
 
                                 case "Quaternion":
@@ -623,7 +617,7 @@ public class props : MonoBehaviour
                                                 Text text = input.GetComponentInChildren<Text>();
                                                 if (text)
                                                     text.color = Color.red;
-                                                foreach (GameObject child in uiscanlist)
+                                                foreach (GameObject child in children)
                                                     child.transform.SetParent(currentprops[propnum].go.transform);
                                                 return;
                                             }
@@ -641,7 +635,7 @@ public class props : MonoBehaviour
                                                 Text text = input.GetComponentInChildren<Text>();
                                                 if (text)
                                                     text.color = Color.red;
-                                                foreach (GameObject child in uiscanlist)
+                                                foreach (GameObject child in children)
                                                     child.transform.SetParent(currentprops[propnum].go.transform);
                                                 return;
                                             }
@@ -658,7 +652,7 @@ public class props : MonoBehaviour
                                                 Text text = input.GetComponentInChildren<Text>();
                                                 if (text)
                                                     text.color = Color.red;
-                                                foreach (GameObject child in uiscanlist)
+                                                foreach (GameObject child in children)
                                                     child.transform.SetParent(currentprops[propnum].go.transform);
                                                 return;
                                             }
@@ -667,10 +661,10 @@ public class props : MonoBehaviour
                                     }
                                     if (usedrenderer)
                                     {
-                                        Quaternion toebkr = currentprops[propnum].go.transform.rotation;
+                                        Quaternion savq = currentprops[propnum].go.transform.rotation;
                                         currentprops[propnum].go.transform.rotation = new Quaternion();
                                         Vector3 bounds_vs = ren.bounds.size;
-                                        currentprops[propnum].go.transform.rotation = toebkr;
+                                        currentprops[propnum].go.transform.rotation = savq;
                                         Vector3 newapply = new Vector3(currentprops[propnum].go.transform.localScale.x, currentprops[propnum].go.transform.localScale.y, currentprops[propnum].go.transform.localScale.z);
 
                                         if (bounds_vs.x!=0.0f)
@@ -705,9 +699,9 @@ public class props : MonoBehaviour
                             }
                             if (equallocked)
                             {
-                                for (int ic=0;ic<uiscanlist.Count;ic++)
+                                for (int ic=0;ic<children.Count;ic++)
                                 {
-                                    uiscanlist[ic].transform.SetParent(currentprops[propnum].go.transform);
+                                    children[ic].transform.SetParent(currentprops[propnum].go.transform);
                                 }
                             }
                             break;
@@ -729,7 +723,7 @@ public class props : MonoBehaviour
                                 if (!p)
                                     break;
 
-                                List<GameObject> uiscanlist = new List<GameObject>();
+                                List<GameObject> children = new List<GameObject>();
                                 p.title.text = language.newlang == "fr" ? currentprops[propnum].name_fr : currentprops[propnum].name_en;
 
                                 bool equallocked = ((currentprops[propnum].special & (uint)1) != (uint)0);
@@ -744,17 +738,15 @@ public class props : MonoBehaviour
 
                                     for (ic = 0; ic < currentprops[propnum].go.transform.childCount; ic++)
                                     {
-                                        uiscanlist.Add(to.GetChild(ic).gameObject);
+                                        children.Add(to.GetChild(ic).gameObject);
                                     }
-                                    for (ic = uiscanlist.Count - 1; ic >= 0; ic--)
+                                    for (ic = children.Count - 1; ic >= 0; ic--)
                                     {
                                         currentprops[propnum].go.transform.GetChild(ic).SetParent(null);
                                     }
                                 }
 
-                                string propname = finfo[i].FieldType.Name;
-
-                                switch (propname)
+                                switch (finfo[i].FieldType.Name)
                                 {
 
                                     case "Quaternion":
@@ -811,7 +803,7 @@ public class props : MonoBehaviour
                                                     Text text = input.GetComponentInChildren<Text>();
                                                     if (text)
                                                         text.color = Color.red;
-                                                    foreach (GameObject child in uiscanlist)
+                                                    foreach (GameObject child in children)
                                                         child.transform.SetParent(currentprops[propnum].go.transform);
                                                     return;
                                                 }
@@ -827,7 +819,7 @@ public class props : MonoBehaviour
                                                     Text text = input.GetComponentInChildren<Text>();
                                                     if (text)
                                                         text.color = Color.red;
-                                                    foreach (GameObject child in uiscanlist)
+                                                    foreach (GameObject child in children)
                                                         child.transform.SetParent(currentprops[propnum].go.transform);
                                                     return;
                                                 }
@@ -842,7 +834,7 @@ public class props : MonoBehaviour
                                                     Text text = input.GetComponentInChildren<Text>();
                                                     if (text)
                                                         text.color = Color.red;
-                                                    foreach (GameObject child in uiscanlist)
+                                                    foreach (GameObject child in children)
                                                         child.transform.SetParent(currentprops[propnum].go.transform);
                                                     return;
                                                 }
@@ -851,10 +843,10 @@ public class props : MonoBehaviour
                                         }
                                         if (usedrenderer)
                                         {
-                                            Quaternion toebkr = currentprops[propnum].go.transform.rotation;
+                                            Quaternion savq = currentprops[propnum].go.transform.rotation;
                                             currentprops[propnum].go.transform.rotation = new Quaternion();
                                             Vector3 bounds_vs = ren.bounds.size;
-                                            currentprops[propnum].go.transform.rotation = toebkr;
+                                            currentprops[propnum].go.transform.rotation = savq;
                                             Vector3 newapply = new Vector3(currentprops[propnum].go.transform.localScale.x, currentprops[propnum].go.transform.localScale.y, currentprops[propnum].go.transform.localScale.z);
 
                                             if (bounds_vs.x != 0.0f)
@@ -890,9 +882,9 @@ public class props : MonoBehaviour
                                 }
                                 if (equallocked)
                                 {
-                                    for (int ic = 0; ic < uiscanlist.Count; ic++)
+                                    for (int ic = 0; ic < children.Count; ic++)
                                     {
-                                        uiscanlist[ic].transform.SetParent(currentprops[propnum].go.transform);
+                                        children[ic].transform.SetParent(currentprops[propnum].go.transform);
                                     }
                                 }
                                 break;
