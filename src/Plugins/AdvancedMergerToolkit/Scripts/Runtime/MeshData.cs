@@ -264,7 +264,7 @@ namespace AdvancedMergerToolkit
             return false;
         }
 
-        public void ApplyScaledUVs(Rect rect, bool applyToUV2)
+        public void ApplyScaledUVs(Rect rect, bool skipUV2)
         {
             var minUcoord = rect.xMin;
             var minVcoord = rect.yMin;
@@ -278,7 +278,7 @@ namespace AdvancedMergerToolkit
 
                 for (int j = 0; j < uvs.Count; j++)
                 {
-                    if (j == 1 && applyToUV2)
+                    if (j == 1 && skipUV2)
                         continue;
 
                     var uvList = uvs[j];
@@ -297,7 +297,7 @@ namespace AdvancedMergerToolkit
 
             for (int j = 0; j < uvs.Count; j++)
             {
-                if (j == 1 && applyToUV2)
+                if (j == 1 && skipUV2)
                     continue;
 
                 var uvList = uvs[j];
