@@ -173,15 +173,15 @@ namespace AdvancedMergerToolkit
 
             if (meshUV2 != null && meshUV2.Count > 0)
             {
-                var uvs = new Vector2[meshUV2.Count];
+                var scaledUV2 = new Vector2[meshUV2.Count];
 
                 for (var j = 0; j < meshUV2.Count; j++)
                 {
-                    uvs[j].x = meshUV2[j].x * scaleX + offsetX;
-                    uvs[j].y = meshUV2[j].y * scaleY + offsetY;
+                    scaledUV2[j].x = meshUV2[j].x * scaleX + offsetX;
+                    scaledUV2[j].y = meshUV2[j].y * scaleY + offsetY;
                 }
 
-                mesh.uv2 = uvs;
+                mesh.uv2 = scaledUV2;
             }
 
             return mesh;
