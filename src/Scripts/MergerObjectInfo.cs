@@ -18,7 +18,7 @@ namespace AdvancedMergerToolkit
         public Rect lightmapUvRect;
 
         public int bakedLightmapIndex;
-        public Vector4 bakedLightmapUvOffsetAndScale;
+        public Vector4 bakedLightmapScaleOffset;
 
         public MergerObjectInfo(GameObject gameObject, Renderer renderer, MeshData mesh, Material material)
         {
@@ -32,7 +32,7 @@ namespace AdvancedMergerToolkit
             if (renderer != null)
             {
                 bakedLightmapIndex = renderer.lightmapIndex;
-                bakedLightmapUvOffsetAndScale = renderer.lightmapScaleOffset;
+                bakedLightmapScaleOffset = renderer.lightmapScaleOffset;
             }
         }
 

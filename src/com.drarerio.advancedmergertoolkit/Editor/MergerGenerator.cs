@@ -561,7 +561,7 @@ namespace AdvancedMergerToolkit
                 if (useSeparateLightmapUvForEachObject)
                     p[i].mesh = objects[i].mesh.GenerateMesh(objects[i].lightmapUvRect);
                 else if (useSeparateLightmapFlag)
-                    p[i].mesh = objects[i].mesh.GenerateMesh(objects[i].bakedLightmapUvOffsetAndScale);
+                    p[i].mesh = objects[i].mesh.GenerateMesh(objects[i].bakedLightmapScaleOffset);
                 else
                     p[i].mesh = objects[i].mesh.GenerateMesh();
 
@@ -648,7 +648,7 @@ namespace AdvancedMergerToolkit
                 if (useSeparateLightmapUvForEachObject)
                     combineInstances[i].mesh = objects[i].mesh.GenerateMesh(objects[i].lightmapUvRect);
                 else if (useSeparateLightmapFlag)
-                    combineInstances[i].mesh = objects[i].mesh.GenerateMesh(objects[i].bakedLightmapUvOffsetAndScale);
+                    combineInstances[i].mesh = objects[i].mesh.GenerateMesh(objects[i].bakedLightmapScaleOffset);
                 else
                     combineInstances[i].mesh = objects[i].mesh.GenerateMesh();
 

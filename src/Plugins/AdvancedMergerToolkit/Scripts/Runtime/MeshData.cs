@@ -156,9 +156,9 @@ namespace AdvancedMergerToolkit
             return mesh;
         }
 
-        public Mesh GenerateMesh(Vector4 uv2NoOverlapOffsetScale)
+        public Mesh GenerateMesh(Vector4 lightmapScaleOffset)
         {
-            return GenerateMesh(new Rect(uv2NoOverlapOffsetScale.z, uv2NoOverlapOffsetScale.w, uv2NoOverlapOffsetScale.x, uv2NoOverlapOffsetScale.y));
+            return GenerateMesh(new Rect(lightmapScaleOffset.z, lightmapScaleOffset.w, lightmapScaleOffset.x, lightmapScaleOffset.y));
         }
 
         public Mesh GenerateMesh(Rect uv2NoOverlapOffsetScale)
