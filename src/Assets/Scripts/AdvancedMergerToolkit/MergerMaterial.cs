@@ -231,7 +231,7 @@ namespace AdvancedMergerToolkit {
 					}
 					Vector2 offset = m.GetTextureOffset(targetOffsetTextureProperty);
 					Vector2 scale = m.GetTextureScale(targetOffsetTextureProperty);
-					data.SetOffsetAndPadding(offset, scale);
+					data.SetOffsetAndScale(offset, scale);
 					if (calculateForOutOfBoundsUvs) {
 						Vector4 outOfBoundExtends = CalculateOutOfBoundsUvsExtents (materialLink [i]);
 						data.hasOutOfBoundsUvs = true;

@@ -73,7 +73,7 @@ namespace AdvancedMergerToolkit
             this.color = color;
         }
 
-        public void SetOffsetAndPadding(Vector2 offset, Vector2 scale)
+        public void SetOffsetAndScale(Vector2 offset, Vector2 scale)
         {
             hasOffsetOrScale = true;
             this.offset = offset;
