@@ -345,9 +345,9 @@ namespace AdvancedMergerToolkit {
 			Material mat = new Material (Shader.Find("Hidden/AdvancedMergerToolkit/CopyTexture"));
 			Material matNormalPlay = new Material (Shader.Find("Hidden/AdvancedMergerToolkit/CopyTextureNormal_IsPlaying"));
 			Material matNormalNotPlay = new Material(Shader.Find("Hidden/AdvancedMergerToolkit/CopyTextureNormal_NotPlaying"));
-			Texture2D outlineColorTexture = new Texture2D(1, 1);
+			Texture2D whiteTexture = new Texture2D(1, 1);
 
-			bool oSRBWriteEnabled = GL.sRGBWrite;
+			bool previousSRGBWrite = GL.sRGBWrite;
 			RenderTexture.active = tempRend;
 			GL.PushMatrix ();
             GL.sRGBWrite = true;
@@ -356,7 +356,7 @@ namespace AdvancedMergerToolkit {
 				TextureData texture = textures [i];
 				if (!textureSetting.isNormalMap) {//no need for Gamma correct colours on normals
 					if (texture.isSingleColor) {
-						texture.CopySingleColorToRect_GL (tempRend, rects [i], mat, outlineColorTexture);
+						texture.CopySingleColorToRect_GL (tempRend, rects [i], mat, whiteTexture);
 					}
 					else {
 						texture.CopyTextureToRect_GL (tempRend, rects [i], mat);
@@ -365,7 +365,7 @@ namespace AdvancedMergerToolkit {
 				} else {
 					if (texture.isSingleColor) {
 						GL.sRGBWrite = true;
-						texture.CopySingleColorToRect_GL (tempRend, rects [i], mat, outlineColorTexture);
+						texture.CopySingleColorToRect_GL (tempRend, rects [i], mat, whiteTexture);
 					}
 					else {
 						if (texture.isSubstanceTexture) {
@@ -385,7 +385,7 @@ namespace AdvancedMergerToolkit {
 				}
 			}
 			GL.PopMatrix ();
-			GL.sRGBWrite = oSRBWriteEnabled;
+			GL.sRGBWrite = previousSRGBWrite;
 
 			Texture2D tempTex = new Texture2D (atlasSize, atlasSize, textureSetting.textureFormat, false);
 			tempTex.name = string.Format ("{0}_{1}", materialSettings.targetName, textureSetting.targetName);
@@ -405,14 +405,14 @@ namespace AdvancedMergerToolkit {
 				GameObject.Destroy (mat);
 				GameObject.Destroy (matNormalPlay);
 				GameObject.Destroy (matNormalNotPlay);
-				GameObject.Destroy (outlineColorTexture);
+				GameObject.Destroy (whiteTexture);
 			}
 			else {
 				GameObject.DestroyImmediate (tempRend);
 				GameObject.DestroyImmediate (mat);
 				GameObject.DestroyImmediate (matNormalPlay);
 				GameObject.DestroyImmediate (matNormalNotPlay);
-				GameObject.DestroyImmediate (outlineColorTexture);
+				GameObject.DestroyImmediate (whiteTexture);
 			}
 			return savedTex;
 		}
