@@ -80,9 +80,9 @@ namespace AdvancedMergerToolkit {
 			if (genericMaterial.materialsToIgnore == null) {
 				genericMaterial.materialsToIgnore = new List<Material> ();
 			}
-			HashSet<Material> ignoreDict = new HashSet<Material> (genericMaterial.materialsToIgnore);
+			HashSet<Material> ignoredMaterials = new HashSet<Material> (genericMaterial.materialsToIgnore);
 			foreach (MergerMaterialObjectsLink link in materialLinkList) {
-				if (!ignoreDict.Contains (link.originalMaterial) && !usedMats.Contains(link.originalMaterial)) {
+				if (!ignoredMaterials.Contains (link.originalMaterial) && !usedMats.Contains(link.originalMaterial)) {
 					materialLinksToAddForGeneric.Add (link);
 				}
 			}
