@@ -34,19 +34,19 @@ namespace AdvancedMergerToolkit {
 				this.objects = new List<GameObject> ();
 			}
 
-			List<GameObject> objects = new List<GameObject> ();
+			List<GameObject> allChildObjects = new List<GameObject> ();
 			for (int i = 0; i < this.objects.Count; i++) {
 				if (this.objects [i] == null) {
 					continue;
 				}
 				List<GameObject> childObjects = GameObjectFunctions.GetAllChildGameObjectsWithMeshesOrLodGroups (this.objects [i].transform);
                 if (childObjects != null && childObjects.Count > 0) {
-					objects.AddRange (childObjects);
+					allChildObjects.AddRange (childObjects);
 				}
 			}
             
             
-			List<MergerObjectInfo> objectInfo = MergerFunctions.GetAllMergerObjectsLodAndUp(objects, materialsToIgnore, 0, 0);
+			List<MergerObjectInfo> objectInfo = MergerFunctions.GetAllMergerObjectsLodAndUp(allChildObjects, materialsToIgnore, 0, 0);
 			for (int i = 0; i < materials.Count; i++) {
 				if (materials [i] != null) {
 					objectInfo.Add (new MergerObjectInfo (null, null, null, materials[i]));
