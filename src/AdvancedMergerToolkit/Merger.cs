@@ -224,7 +224,7 @@ namespace AdvancedMergerToolkit
 
         private void SetGeneratedSkinnedMeshEnabled(bool showRaw)
         {
-            HashSet<Transform> hash = new HashSet<Transform>(skinnedMeshesExcludeGameObjects);
+            HashSet<Transform> excluded = new HashSet<Transform>(skinnedMeshesExcludeGameObjects);
             Queue<Transform> q = new Queue<Transform>();
             q.Enqueue(skinnedTargetSkeletonTransform);
             while (q.Count > 0)
@@ -238,7 +238,7 @@ namespace AdvancedMergerToolkit
                 for (int i = 0; i < child.childCount; i++)
                 {
                     var ch = child.GetChild(i);
-                    if (!hash.Contains(ch))
+                    if (!excluded.Contains(ch))
                     {
                         q.Enqueue(ch);
                     }
@@ -415,7 +415,7 @@ namespace AdvancedMergerToolkit
 
         public void DestroyGeneratedSkinnedObjects(Transform targetParent)
         {
-            HashSet<Transform> hash = new HashSet<Transform>(skinnedMeshesExcludeGameObjects);
+            HashSet<Transform> excluded = new HashSet<Transform>(skinnedMeshesExcludeGameObjects);
             List<Transform> found = new List<Transform>(targetParent.childCount);
             Queue<Transform> q = new Queue<Transform>();
             q.Enqueue(targetParent);
@@ -431,7 +431,7 @@ namespace AdvancedMergerToolkit
                     for (int i = 0; i < child.childCount; i++)
                     {
                         var ch = child.GetChild(i);
-                        if (!hash.Contains(ch))
+                        if (!excluded.Contains(ch))
                         {
                             q.Enqueue(ch);
                         }
@@ -446,7 +446,7 @@ namespace AdvancedMergerToolkit
         }
         public void DestroyNonGeneratedSkinnedObjects(Transform targetParent, bool destroyOnlyComponents)
         {
-            HashSet<Transform> hash = new HashSet<Transform>(skinnedMeshesExcludeGameObjects);
+            HashSet<Transform> excluded = new HashSet<Transform>(skinnedMeshesExcludeGameObjects);
             List<Transform> found = new List<Transform>(targetParent.childCount);
             Queue<Transform> q = new Queue<Transform>();
             q.Enqueue(targetParent);
@@ -463,7 +463,7 @@ namespace AdvancedMergerToolkit
                 for (int i = 0; i < child.childCount; i++)
                 {
                     var ch = child.GetChild(i);
-                    if (!hash.Contains(ch))
+                    if (!excluded.Contains(ch))
                     {
                         q.Enqueue(ch);
                     }
