@@ -36,11 +36,11 @@ namespace AdvancedMergerToolkit
                 main.SetOriginalObjectsEnabled(true);
                 Cleanup(main);
 
-                List<Vector3> gridPositions = new List<Vector3>();
-                List<Vector3> gridSizes = new List<Vector3>();
+                List<Vector3> globalPositions = new List<Vector3>();
+                List<Vector3> localPositions = new List<Vector3>();
                 List<GameObject> availableObjects;
                 if (main.mergerGrid.gridType != EGridType.None)
-                    availableObjects = main.mergerGrid.GetAvailableObjects(main, out gridPositions, out gridSizes);
+                    availableObjects = main.mergerGrid.GetAvailableObjects(main, out globalPositions, out localPositions);
                 else
                     availableObjects = main.GetAvailableObjects();
                 NamingData namingData = new NamingData();
@@ -54,7 +54,7 @@ namespace AdvancedMergerToolkit
 
                 if (main.mergerGrid.gridType != EGridType.None)
                 {
-                    List<List<GameObject>> gridObjects = main.mergerGrid.SplitIntoGrid_ByType(availableObjects, gridPositions, gridSizes);
+                    List<List<GameObject>> gridObjects = main.mergerGrid.SplitIntoGrid_ByType(availableObjects, globalPositions, localPositions);
 
                     for (int i = 0; i < gridObjects.Count; i++)
                     {
@@ -87,8 +87,8 @@ namespace AdvancedMergerToolkit
             {
             MergerFunctions.DisplayProgressBar(showProgressBar, "LOD Generation", "Preparing Skinned Generation", 0f);
             main.SetOriginalObjectsEnabled(true);
-            List<Vector3> gridPositions = new List<Vector3>();
-            List<Vector3> gridSizes = new List<Vector3>();
+            List<Vector3> globalPositions = new List<Vector3>();
+            List<Vector3> localPositions = new List<Vector3>();
 
             Cleanup(main);
             List<GameObject> availableObjects = main.GetAvailableObjects();
