@@ -428,21 +428,21 @@ namespace AdvancedMergerToolkit
             Dictionary<Material, List<MergerObjectInfo>> mergerObjectsDictionaryPerMaterial = MergerObjectInfo.SplitListPerMaterial(mergerObjs);
 
             int materialIteration = 0;
-            foreach (KeyValuePair<Material, List<MergerObjectInfo>> iterator in mergerObjectsDictionaryPerMaterial)
+            foreach (KeyValuePair<Material, List<MergerObjectInfo>> materialObjects in mergerObjectsDictionaryPerMaterial)
             {
                 //if we keep the lightmap reference, create different combined object separating per lightmap reference (can be lots of calls)
                 if (main.KeepLightmapReference == true)
                 {
-                    Dictionary<int, List<MergerObjectInfo>> splittedObjectsPerLightmap = MergerObjectInfo.SplitObjectsByBakedLightmapIndex(iterator.Value);
+                    Dictionary<int, List<MergerObjectInfo>> splittedObjectsPerLightmap = MergerObjectInfo.SplitObjectsByBakedLightmapIndex(materialObjects.Value);
                     int currentBakedLightmap = 0;
-                    foreach (KeyValuePair<int, List<MergerObjectInfo>> iterator2 in splittedObjectsPerLightmap)
+                    foreach (KeyValuePair<int, List<MergerObjectInfo>> lightmapObjects in splittedObjectsPerLightmap)
                     {
-                        GenerateCombinedObjectForMaterial(main, iterator.Key, iterator2.Value, go.transform, namingData, materialIteration, currentBakedLightmap, iterator2.Key);
+                        GenerateCombinedObjectForMaterial(main, materialObjects.Key, lightmapObjects.Value, go.transform, namingData, materialIteration, currentBakedLightmap, lightmapObjects.Key);
                         currentBakedLightmap++;
                     }
                 }
                 else
-                    GenerateCombinedObjectForMaterial(main, iterator.Key, iterator.Value, go.transform, namingData, materialIteration, 0);
+                    GenerateCombinedObjectForMaterial(main, materialObjects.Key, materialObjects.Value, go.transform, namingData, materialIteration, 0);
                 materialIteration++;
             }
 
