@@ -535,7 +535,7 @@ namespace AdvancedMergerToolkit
             bool useSeparateLightmapFlag = bakedLightmapIndex != -1;
             bool useSeparateLightmapUvForEachObject = !useSeparateLightmapFlag && main.NoLightmapUvOverlap == true && objects.Count > 1;
 
-            CombineInstance[] p = new CombineInstance[objects.Count];
+            CombineInstance[] combineInstances = new CombineInstance[objects.Count];
             GameObject go = new GameObject(namingData.nameMesh);
             MeshRenderer renderer = go.AddComponent<MeshRenderer>();
             renderer.sharedMaterial = material;
@@ -559,14 +559,14 @@ namespace AdvancedMergerToolkit
                 matrix = matrix * matrix2;
 
                 if (useSeparateLightmapUvForEachObject)
-                    p[i].mesh = objects[i].mesh.GenerateMesh(objects[i].lightmapUvRect);
+                    combineInstances[i].mesh = objects[i].mesh.GenerateMesh(objects[i].lightmapUvRect);
                 else if (useSeparateLightmapFlag)
-                    p[i].mesh = objects[i].mesh.GenerateMesh(objects[i].bakedLightmapScaleOffset);
+                    combineInstances[i].mesh = objects[i].mesh.GenerateMesh(objects[i].bakedLightmapScaleOffset);
                 else
-                    p[i].mesh = objects[i].mesh.GenerateMesh();
+                    combineInstances[i].mesh = objects[i].mesh.GenerateMesh();
 
-                totalVertexCount += p[i].mesh.vertexCount;
-                p[i].transform = matrix;
+                totalVertexCount += combineInstances[i].mesh.vertexCount;
+                combineInstances[i].transform = matrix;
             }
 
             Mesh mesh = new Mesh();
@@ -578,7 +578,7 @@ namespace AdvancedMergerToolkit
             if (totalVertexCount >= VERTICES_LIMIT || main.LimitVerticesPerMesh)
                 filter.sharedMesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
 
-            mesh.CombineMeshes(p, mergeSubMeshes: true);
+            mesh.CombineMeshes(combineInstances, mergeSubMeshes: true);
 
             go.transform.SetParent(parentObject);
             go.transform.position = parentObject.position;
