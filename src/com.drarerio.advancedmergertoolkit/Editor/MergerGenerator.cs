@@ -555,8 +555,7 @@ namespace AdvancedMergerToolkit
             for (int i = 0; i < objects.Count; i++)
             {
                 Matrix4x4 matrix = parentObject.transform.worldToLocalMatrix;
-                Matrix4x4 matrix2 = objects[i].gameObject.transform.localToWorldMatrix;
-                matrix = matrix * matrix2;
+                matrix = matrix * objects[i].gameObject.transform.localToWorldMatrix;
 
                 if (useSeparateLightmapUvForEachObject)
                     combineInstances[i].mesh = objects[i].mesh.GenerateMesh(objects[i].lightmapUvRect);
