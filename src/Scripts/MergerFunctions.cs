@@ -195,7 +195,7 @@ namespace AdvancedMergerToolkit
                 });
             }
 
-            int len = (int)((float)list.Count * percentageOfMeshes / 100f);
+            int len = (int)(list.Count * percentageOfMeshes / 100f);
 
             if (clampToPercentage && percentageOfMeshes < 100f)
             {
