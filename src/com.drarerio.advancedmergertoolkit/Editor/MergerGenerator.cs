@@ -36,11 +36,11 @@ namespace AdvancedMergerToolkit
                 main.SetOriginalObjectsEnabled(true);
                 Cleanup(main);
 
-                List<Vector3> gridPositions = new List<Vector3>();
-                List<Vector3> gridSizes = new List<Vector3>();
+                List<Vector3> globalPositions = new List<Vector3>();
+                List<Vector3> localPositions = new List<Vector3>();
                 List<GameObject> availableObjects;
                 if (main.mergerGrid.gridType != EGridType.None)
-                    availableObjects = main.mergerGrid.GetAvailableObjects(main, out gridPositions, out gridSizes);
+                    availableObjects = main.mergerGrid.GetAvailableObjects(main, out globalPositions, out localPositions);
                 else
                     availableObjects = main.GetAvailableObjects();
                 NamingData namingData = new NamingData();
@@ -54,7 +54,7 @@ namespace AdvancedMergerToolkit
 
                 if (main.mergerGrid.gridType != EGridType.None)
                 {
-                    List<List<GameObject>> gridObjects = main.mergerGrid.SplitIntoGrid_ByType(availableObjects, gridPositions, gridSizes);
+                    List<List<GameObject>> gridObjects = main.mergerGrid.SplitIntoGrid_ByType(availableObjects, globalPositions, localPositions);
 
                     for (int i = 0; i < gridObjects.Count; i++)
                     {
@@ -87,8 +87,8 @@ namespace AdvancedMergerToolkit
             {
             MergerFunctions.DisplayProgressBar(showProgressBar, "LOD Generation", "Preparing Skinned Generation", 0f);
             main.SetOriginalObjectsEnabled(true);
-            List<Vector3> gridPositions = new List<Vector3>();
-            List<Vector3> gridSizes = new List<Vector3>();
+            List<Vector3> globalPositions = new List<Vector3>();
+            List<Vector3> localPositions = new List<Vector3>();
 
             Cleanup(main);
             List<GameObject> availableObjects = main.GetAvailableObjects();
@@ -428,21 +428,21 @@ namespace AdvancedMergerToolkit
             Dictionary<Material, List<MergerObjectInfo>> mergerObjectsDictionaryPerMaterial = MergerObjectInfo.SplitListPerMaterial(mergerObjs);
 
             int materialIteration = 0;
-            foreach (KeyValuePair<Material, List<MergerObjectInfo>> iterator in mergerObjectsDictionaryPerMaterial)
+            foreach (KeyValuePair<Material, List<MergerObjectInfo>> materialObjects in mergerObjectsDictionaryPerMaterial)
             {
                 //if we keep the lightmap reference, create different combined object separating per lightmap reference (can be lots of calls)
                 if (main.KeepLightmapReference == true)
                 {
-                    Dictionary<int, List<MergerObjectInfo>> splittedObjectsPerLightmap = MergerObjectInfo.SplitObjectsByBakedLightmapIndex(iterator.Value);
+                    Dictionary<int, List<MergerObjectInfo>> splittedObjectsPerLightmap = MergerObjectInfo.SplitObjectsByBakedLightmapIndex(materialObjects.Value);
                     int currentBakedLightmap = 0;
-                    foreach (KeyValuePair<int, List<MergerObjectInfo>> iterator2 in splittedObjectsPerLightmap)
+                    foreach (KeyValuePair<int, List<MergerObjectInfo>> lightmapObjects in splittedObjectsPerLightmap)
                     {
-                        GenerateCombinedObjectForMaterial(main, iterator.Key, iterator2.Value, go.transform, namingData, materialIteration, currentBakedLightmap, iterator2.Key);
+                        GenerateCombinedObjectForMaterial(main, materialObjects.Key, lightmapObjects.Value, go.transform, namingData, materialIteration, currentBakedLightmap, lightmapObjects.Key);
                         currentBakedLightmap++;
                     }
                 }
                 else
-                    GenerateCombinedObjectForMaterial(main, iterator.Key, iterator.Value, go.transform, namingData, materialIteration, 0);
+                    GenerateCombinedObjectForMaterial(main, materialObjects.Key, materialObjects.Value, go.transform, namingData, materialIteration, 0);
                 materialIteration++;
             }
 
@@ -535,7 +535,7 @@ namespace AdvancedMergerToolkit
             bool useSeparateLightmapFlag = bakedLightmapIndex != -1;
             bool useSeparateLightmapUvForEachObject = !useSeparateLightmapFlag && main.NoLightmapUvOverlap == true && objects.Count > 1;
 
-            CombineInstance[] p = new CombineInstance[objects.Count];
+            CombineInstance[] combineInstances = new CombineInstance[objects.Count];
             GameObject go = new GameObject(namingData.nameMesh);
             MeshRenderer renderer = go.AddComponent<MeshRenderer>();
             renderer.sharedMaterial = material;
@@ -555,18 +555,17 @@ namespace AdvancedMergerToolkit
             for (int i = 0; i < objects.Count; i++)
             {
                 Matrix4x4 matrix = parentObject.transform.worldToLocalMatrix;
-                Matrix4x4 matrix2 = objects[i].gameObject.transform.localToWorldMatrix;
-                matrix = matrix * matrix2;
+                matrix = matrix * objects[i].gameObject.transform.localToWorldMatrix;
 
                 if (useSeparateLightmapUvForEachObject)
-                    p[i].mesh = objects[i].mesh.GenerateMesh(objects[i].lightmapUvRect);
+                    combineInstances[i].mesh = objects[i].mesh.GenerateMesh(objects[i].lightmapUvRect);
                 else if (useSeparateLightmapFlag)
-                    p[i].mesh = objects[i].mesh.GenerateMesh(objects[i].bakedLightmapUvOffsetAndScale);
+                    combineInstances[i].mesh = objects[i].mesh.GenerateMesh(objects[i].bakedLightmapScaleOffset);
                 else
-                    p[i].mesh = objects[i].mesh.GenerateMesh();
+                    combineInstances[i].mesh = objects[i].mesh.GenerateMesh();
 
-                totalVertexCount += p[i].mesh.vertexCount;
-                p[i].transform = matrix;
+                totalVertexCount += combineInstances[i].mesh.vertexCount;
+                combineInstances[i].transform = matrix;
             }
 
             Mesh mesh = new Mesh();
@@ -578,7 +577,7 @@ namespace AdvancedMergerToolkit
             if (totalVertexCount >= VERTICES_LIMIT || main.LimitVerticesPerMesh)
                 filter.sharedMesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
 
-            mesh.CombineMeshes(p, mergeSubMeshes: true);
+            mesh.CombineMeshes(combineInstances, mergeSubMeshes: true);
 
             go.transform.SetParent(parentObject);
             go.transform.position = parentObject.position;
@@ -648,7 +647,7 @@ namespace AdvancedMergerToolkit
                 if (useSeparateLightmapUvForEachObject)
                     combineInstances[i].mesh = objects[i].mesh.GenerateMesh(objects[i].lightmapUvRect);
                 else if (useSeparateLightmapFlag)
-                    combineInstances[i].mesh = objects[i].mesh.GenerateMesh(objects[i].bakedLightmapUvOffsetAndScale);
+                    combineInstances[i].mesh = objects[i].mesh.GenerateMesh(objects[i].bakedLightmapScaleOffset);
                 else
                     combineInstances[i].mesh = objects[i].mesh.GenerateMesh();
 

@@ -156,9 +156,9 @@ namespace AdvancedMergerToolkit
             return mesh;
         }
 
-        public Mesh GenerateMesh(Vector4 uv2NoOverlapOffsetScale)
+        public Mesh GenerateMesh(Vector4 lightmapScaleOffset)
         {
-            return GenerateMesh(new Rect(uv2NoOverlapOffsetScale.z, uv2NoOverlapOffsetScale.w, uv2NoOverlapOffsetScale.x, uv2NoOverlapOffsetScale.y));
+            return GenerateMesh(new Rect(lightmapScaleOffset.z, lightmapScaleOffset.w, lightmapScaleOffset.x, lightmapScaleOffset.y));
         }
 
         public Mesh GenerateMesh(Rect uv2NoOverlapOffsetScale)
@@ -173,15 +173,15 @@ namespace AdvancedMergerToolkit
 
             if (meshUV2 != null && meshUV2.Count > 0)
             {
-                var uvs = new Vector2[meshUV2.Count];
+                var scaledUV2 = new Vector2[meshUV2.Count];
 
                 for (var j = 0; j < meshUV2.Count; j++)
                 {
-                    uvs[j].x = meshUV2[j].x * scaleX + offsetX;
-                    uvs[j].y = meshUV2[j].y * scaleY + offsetY;
+                    scaledUV2[j].x = meshUV2[j].x * scaleX + offsetX;
+                    scaledUV2[j].y = meshUV2[j].y * scaleY + offsetY;
                 }
 
-                mesh.uv2 = uvs;
+                mesh.uv2 = scaledUV2;
             }
 
             return mesh;
@@ -264,7 +264,7 @@ namespace AdvancedMergerToolkit
             return false;
         }
 
-        public void ApplyScaledUVs(Rect rect, bool applyToUV2)
+        public void ApplyScaledUVs(Rect rect, bool skipUV2)
         {
             var minUcoord = rect.xMin;
             var minVcoord = rect.yMin;
@@ -278,7 +278,7 @@ namespace AdvancedMergerToolkit
 
                 for (int j = 0; j < uvs.Count; j++)
                 {
-                    if (j == 1 && applyToUV2)
+                    if (j == 1 && skipUV2)
                         continue;
 
                     var uvList = uvs[j];
@@ -297,7 +297,7 @@ namespace AdvancedMergerToolkit
 
             for (int j = 0; j < uvs.Count; j++)
             {
-                if (j == 1 && applyToUV2)
+                if (j == 1 && skipUV2)
                     continue;
 
                 var uvList = uvs[j];
