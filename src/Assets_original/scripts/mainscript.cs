@@ -352,7 +352,7 @@ public class mainscript : MonoBehaviour
         if (pleasefill > 0) {
             pleasefill--;
             if (pleasefill == 0) { 
-                string[] lines = GOS == null ? new string[0] : answer1000.Substring(5).Split('§');
+                string[] lines = GOS == null ? new string[0] : listanswer.Substring(5).Split('§');
                 for (i = 0; i < lines.Length; i++)
                 {
                     if (GOS[i, 0] && GOS[i, 0].transform.parent.GetComponent<HorizontalLayoutGroup>()) {
@@ -399,12 +399,12 @@ public class mainscript : MonoBehaviour
                 this.updatecoltitlepos();
             }
         }
-        if (phase1001 == 3)
+        if (addphase == 3)
         {
-            phase1001 = 0;
+            addphase = 0;
             string erreur="";
-            if (answer1001.Length >= 4) {
-                erreur = answer1001.Substring(0, 4);
+            if (addanswer.Length >= 4) {
+                erreur = addanswer.Substring(0, 4);
             }
             if (erreur == "*OKI")
             {
@@ -418,7 +418,7 @@ public class mainscript : MonoBehaviour
             }
             else
             {
-                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + answer1001, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null,
+                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + addanswer, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null,
                                         Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                 this.refresh();
                 if (mainscript.addids != null && mainscript.addids.Count > 0)
@@ -443,12 +443,12 @@ public class mainscript : MonoBehaviour
         }
 
 
-        if (phase1002 == 3)
+        if (updatephase == 3)
         {
-            phase1002 = 0;
+            updatephase = 0;
             string erreur = "";
-            if (answer1002.Length >= 4) {
-                erreur = answer1002.Substring(0, 4);
+            if (updateanswer.Length >= 4) {
+                erreur = updateanswer.Substring(0, 4);
             }
             if (erreur == "*OKI")
             {
@@ -458,18 +458,18 @@ public class mainscript : MonoBehaviour
             }
             else
             {
-                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + answer1002, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null,
+                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + updateanswer, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null,
                                         Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                 this.refresh();
             }
         }
 
-        if (phase1004 == 3)
+        if (deleteallphase == 3)
         {
-            phase1004 = 0;
+            deleteallphase = 0;
             string erreur = "";
-            if (answer1004.Length >= 4) {
-                erreur = answer1004.Substring(0, 4);
+            if (deleteallanswer.Length >= 4) {
+                erreur = deleteallanswer.Substring(0, 4);
             }
             if (erreur == "*OKI")
             {
@@ -479,7 +479,7 @@ public class mainscript : MonoBehaviour
             }
             else
             {
-                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + answer1004, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null,
+                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + deleteallanswer, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null,
                                         Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                 this.refresh();
             }
@@ -488,12 +488,12 @@ public class mainscript : MonoBehaviour
 
 
 
-        if (phase1003 == 3)
+        if (deletephase == 3)
         {
-            phase1003 = 0;
+            deletephase = 0;
             string erreur = "";
-            if (answer1003.Length >= 4) {
-                erreur = answer1003.Substring(0, 4);
+            if (deleteanswer.Length >= 4) {
+                erreur = deleteanswer.Substring(0, 4);
             }
             if (erreur == "*OKI")
             {
@@ -503,22 +503,22 @@ public class mainscript : MonoBehaviour
             }
             else
             {
-                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + answer1003, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null,
+                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + deleteanswer, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null,
                                         Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                 this.refresh();
             }
         }
 
 
-        if (phase1000 == 3)
+        if (listphase == 3)
         {
             this.reset();
-            phase1000 = 0;
-            string erreur = answer1000.Length >= 4 ? answer1000.Substring(0,4) : "";
+            listphase = 0;
+            string erreur = listanswer.Length >= 4 ? listanswer.Substring(0,4) : "";
             this.pleasefill = 10;
             if (erreur == "*OKI")
             {
-                string[] lines = answer1000.Substring(5).Split('§');
+                string[] lines = listanswer.Substring(5).Split('§');
                 RectTransform r = this.content.GetComponent<RectTransform>();
                 r.sizeDelta = new Vector2(r.sizeDelta.x, (lines.Length)*32);
                 mainscript.GOS = new GameObject[lines.Length+1, 7];
@@ -960,13 +960,13 @@ public class mainscript : MonoBehaviour
     public int getsubuserlist(string userid)
     {
         this.loading.SetActive(true);
-        phase1000 = 0;
+        listphase = 0;
         string s0 = "T*" + userid;
         string s = "";
         CryptString(s0, ref s);
 
-        this.answer1000 = "";
-        StartCoroutine(GetRequest1000(xyz.endpoint+"?r=" + s));
+        this.listanswer = "";
+        StartCoroutine(GetRequestList(xyz.endpoint+"?r=" + s));
         return 0;
     }
 
@@ -976,13 +976,13 @@ public class mainscript : MonoBehaviour
     public int getfiltereduserlist(string userid, string filter)
     {
         this.loading.SetActive(true);
-        phase1000 = 0;
+        listphase = 0;
         string s0 = "5*" + userid + "*"+filter;
         string s = "";
         CryptString(s0, ref s);
 
-        this.answer1000 = "";
-        StartCoroutine(GetRequest1000(xyz.endpoint + "?r=" + s));
+        this.listanswer = "";
+        StartCoroutine(GetRequestList(xyz.endpoint + "?r=" + s));
         return 0;
     }
 
@@ -1013,13 +1013,13 @@ public class mainscript : MonoBehaviour
 
 
         this.loading.SetActive(true);
-        phase1001 = 0;
+        addphase = 0;
         string s0 = "t*" + login.talsarouserid + "*" + name + "*" + password;
         string s = "";
         CryptString(s0, ref s);
 
-        this.answer1001 = "";
-        StartCoroutine(GetRequest1001(xyz.endpoint + "?r=" + s));
+        this.addanswer = "";
+        StartCoroutine(GetRequestAdd(xyz.endpoint + "?r=" + s));
         return 0;
     }
 
@@ -1031,13 +1031,13 @@ public class mainscript : MonoBehaviour
         password = RemoveDiacritics(password);
 
         this.loading.SetActive(true);
-        phase1002 = 0;
+        updatephase = 0;
         string s0 = "Q*" + id +"*"+name + "*" + password;
         string s = "";
         CryptString(s0, ref s);
 
-        this.answer1002 = "";
-        StartCoroutine(GetRequest1002(xyz.endpoint + "?r=" + s));
+        this.updateanswer = "";
+        StartCoroutine(GetRequestUpdate(xyz.endpoint + "?r=" + s));
         return 0;
     }
 
@@ -1046,13 +1046,13 @@ public class mainscript : MonoBehaviour
     {
         this.loading.SetActive(true);
 
-        phase1003 = 0;
+        deletephase = 0;
         string s0 = "q*" + id;
         string s = "";
         CryptString(s0, ref s);
 
-        this.answer1003 = "";
-        StartCoroutine(GetRequest1003(xyz.endpoint + "?r=" + s));
+        this.deleteanswer = "";
+        StartCoroutine(GetRequestDelete(xyz.endpoint + "?r=" + s));
         return 0;
     }
 
@@ -1061,19 +1061,19 @@ public class mainscript : MonoBehaviour
     {
         this.loading.SetActive(true);
 
-        phase1004 = 0;
+        deleteallphase = 0;
         string s0 = "4*" + userid;
         string s = "";
         CryptString(s0, ref s);
 
-        this.answer1004 = "";
-        StartCoroutine(GetRequest1004(xyz.endpoint + "?r=" + s));
+        this.deleteallanswer = "";
+        StartCoroutine(GetRequestDeleteAll(xyz.endpoint + "?r=" + s));
         return 0;
     }
 
-    private int phase1000 = 0;
-    private string answer1000;
-    IEnumerator GetRequest1000(string uri)
+    private int listphase = 0;
+    private string listanswer;
+    IEnumerator GetRequestList(string uri)
     {
         using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
         {
@@ -1084,7 +1084,7 @@ public class mainscript : MonoBehaviour
 
             if (webRequest.isNetworkError)
             {
-                answer1000 = "err";
+                listanswer = "err";
             }
             else
             {
@@ -1093,19 +1093,19 @@ public class mainscript : MonoBehaviour
                 char c2 = '\x00';
                 if (l > 0) { c1 = webRequest.downloadHandler.text[0]; }
                 if (l > 1) { c2 = webRequest.downloadHandler.text[l - 1]; }
-                answer1000 = "err";
+                listanswer = "err";
                 if (l > 2 && c1 == '!' && c2 == '?') 
                 {
-                    this.DecryptString2(webRequest.downloadHandler.text.Substring(1, webRequest.downloadHandler.text.Length - 2), ref answer1000);
+                    this.DecryptString2(webRequest.downloadHandler.text.Substring(1, webRequest.downloadHandler.text.Length - 2), ref listanswer);
                 }
             }
-            phase1000 = 3;
+            listphase = 3;
         }
     }
 
-    private int phase1001 = 0;
-    private string answer1001;
-    IEnumerator GetRequest1001(string uri)
+    private int addphase = 0;
+    private string addanswer;
+    IEnumerator GetRequestAdd(string uri)
     {
         using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
         {
@@ -1116,7 +1116,7 @@ public class mainscript : MonoBehaviour
 
             if (webRequest.isNetworkError)
             {
-                answer1001 = "err";
+                addanswer = "err";
             }
             else
             {
@@ -1125,22 +1125,22 @@ public class mainscript : MonoBehaviour
                 char c2 = '\x00';
                 if (l > 0) { c1 = webRequest.downloadHandler.text[0]; }
                 if (l > 1) { c2 = webRequest.downloadHandler.text[l - 1]; }
-                answer1001 = "err";
+                addanswer = "err";
                 if (l > 2 && c1 == '!' && c2 == '?')
                 {
-                    this.DecryptString2(webRequest.downloadHandler.text.Substring(1, webRequest.downloadHandler.text.Length - 2), ref answer1001);
+                    this.DecryptString2(webRequest.downloadHandler.text.Substring(1, webRequest.downloadHandler.text.Length - 2), ref addanswer);
                 }
             }
-            phase1001 = 3;
+            addphase = 3;
         }
     }
 
 
 
 
-    private int phase1002 = 0;
-    private string answer1002;
-    IEnumerator GetRequest1002(string uri)
+    private int updatephase = 0;
+    private string updateanswer;
+    IEnumerator GetRequestUpdate(string uri)
     {
         using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
         {
@@ -1151,7 +1151,7 @@ public class mainscript : MonoBehaviour
 
             if (webRequest.isNetworkError)
             {
-                answer1002 = "err";
+                updateanswer = "err";
             }
             else
             {
@@ -1160,19 +1160,19 @@ public class mainscript : MonoBehaviour
                 char c2 = '\x00';
                 if (l > 0) { c1 = webRequest.downloadHandler.text[0]; }
                 if (l > 1) { c2 = webRequest.downloadHandler.text[l - 1]; }
-                answer1002 = "err";
+                updateanswer = "err";
                 if (l > 2 && c1 == '!' && c2 == '?')
                 {
-                    this.DecryptString2(webRequest.downloadHandler.text.Substring(1, webRequest.downloadHandler.text.Length - 2), ref answer1002);
+                    this.DecryptString2(webRequest.downloadHandler.text.Substring(1, webRequest.downloadHandler.text.Length - 2), ref updateanswer);
                 }
             }
-            phase1002 = 3;
+            updatephase = 3;
         }
     }
 
-    private int phase1003 = 0;
-    private string answer1003;
-    IEnumerator GetRequest1003(string uri)
+    private int deletephase = 0;
+    private string deleteanswer;
+    IEnumerator GetRequestDelete(string uri)
     {
         using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
         {
@@ -1183,7 +1183,7 @@ public class mainscript : MonoBehaviour
 
             if (webRequest.isNetworkError)
             {
-                answer1003 = "err";
+                deleteanswer = "err";
             }
             else
             {
@@ -1192,20 +1192,20 @@ public class mainscript : MonoBehaviour
                 char c2 = '\x00';
                 if (l > 0) { c1 = webRequest.downloadHandler.text[0]; }
                 if (l > 1) { c2 = webRequest.downloadHandler.text[l - 1]; }
-                answer1003 = "err";
+                deleteanswer = "err";
                 if (l > 2 && c1 == '!' && c2 == '?')
                 {
-                    this.DecryptString2(webRequest.downloadHandler.text.Substring(1, webRequest.downloadHandler.text.Length - 2), ref answer1003);
+                    this.DecryptString2(webRequest.downloadHandler.text.Substring(1, webRequest.downloadHandler.text.Length - 2), ref deleteanswer);
                 }
             }
-            phase1003 = 3;
+            deletephase = 3;
         }
     }
 
 
-    private int phase1004 = 0;
-    private string answer1004;
-    IEnumerator GetRequest1004(string uri)
+    private int deleteallphase = 0;
+    private string deleteallanswer;
+    IEnumerator GetRequestDeleteAll(string uri)
     {
         using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
         {
@@ -1216,7 +1216,7 @@ public class mainscript : MonoBehaviour
 
             if (webRequest.isNetworkError)
             {
-                answer1004 = "err";
+                deleteallanswer = "err";
             }
             else
             {
@@ -1225,13 +1225,13 @@ public class mainscript : MonoBehaviour
                 char c2 = '\x00';
                 if (l > 0) { c1 = webRequest.downloadHandler.text[0]; }
                 if (l > 1) { c2 = webRequest.downloadHandler.text[l - 1]; }
-                answer1004 = "err";
+                deleteallanswer = "err";
                 if (l > 2 && c1 == '!' && c2 == '?')
                 {
-                    this.DecryptString2(webRequest.downloadHandler.text.Substring(1, webRequest.downloadHandler.text.Length - 2), ref answer1004);
+                    this.DecryptString2(webRequest.downloadHandler.text.Substring(1, webRequest.downloadHandler.text.Length - 2), ref deleteallanswer);
                 }
             }
-            phase1004 = 3;
+            deleteallphase = 3;
         }
     }
 
