@@ -259,7 +259,7 @@ public class mainscriptgrps : MonoBehaviour
             pleasefill--;
             if (pleasefill == 0)
             {
-                string[] lst0 = GOS == null ? new string[0] : answer1004.Substring(5).Split('§');
+                string[] lst0 = GOS == null ? new string[0] : listanswer.Substring(5).Split('§');
                 for (int i = 0; i < lst0.Length; i++)
                 {
                     if (GOS[i, 0] != null && GOS[i, 0].transform.parent.GetComponent<HorizontalLayoutGroup>() != null)
@@ -289,13 +289,13 @@ public class mainscriptgrps : MonoBehaviour
                 updatecoltitlepos();
             }
         }
-        if (phase1005 == 3)
+        if (addphase == 3)
         {
-            phase1005 = 0;
+            addphase = 0;
             string result = "";
             try
             {
-                result = answer1005.Substring(0, 4);
+                result = addanswer.Substring(0, 4);
             }
             catch (Exception ex)
             {
@@ -311,7 +311,7 @@ public class mainscriptgrps : MonoBehaviour
             }
             else
             {
-                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + answer1005, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + addanswer, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                 refresh();
                 if (addids != null && addids.Count > 0)
                 {
@@ -333,13 +333,13 @@ public class mainscriptgrps : MonoBehaviour
                 addinprogress = 0;
             }
         }
-        if (phase1006 == 3)
+        if (updatephase == 3)
         {
-            phase1006 = 0;
+            updatephase = 0;
             string result = "";
             try
             {
-                result = answer1006.Substring(0, 4);
+                result = updateanswer.Substring(0, 4);
             }
             catch (Exception ex)
             {
@@ -352,17 +352,17 @@ public class mainscriptgrps : MonoBehaviour
             }
             else
             {
-                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + answer1006, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + updateanswer, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                 refresh();
             }
         }
-        if (phase1007 == 3)
+        if (deletephase == 3)
         {
-            phase1007 = 0;
+            deletephase = 0;
             string result = "";
             try
             {
-                result = answer1007.Substring(0, 4);
+                result = deleteanswer.Substring(0, 4);
             }
             catch (Exception ex)
             {
@@ -375,18 +375,18 @@ public class mainscriptgrps : MonoBehaviour
             }
             else
             {
-                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + answer1007, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + deleteanswer, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                 refresh();
             }
         }
-        if (phase1004 == 3)
+        if (listphase == 3)
         {
             reset();
-            phase1004 = 0;
+            listphase = 0;
             string result = "";
             try
             {
-                result = answer1004.Substring(0, 4);
+                result = listanswer.Substring(0, 4);
             }
             catch(Exception ex)
             {
@@ -395,7 +395,7 @@ public class mainscriptgrps : MonoBehaviour
             pleasefill = 10;            
             if (result == "*OKI")
             {
-                string[] lst0 = answer1004.Substring(5).Split('§');
+                string[] lst0 = listanswer.Substring(5).Split('§');
                 RectTransform rt = content.GetComponent<RectTransform>();
                 rt.sizeDelta = new Vector2(rt.sizeDelta.x, 32 * lst0.Length);
                 GOS = new GameObject[lst0.Length + 1, 7];
@@ -709,12 +709,12 @@ public class mainscriptgrps : MonoBehaviour
     public int getgrplist(string userid)
     {
         loading.SetActive(true);
-        phase1004 = 0;
+        listphase = 0;
         string mem = "6*" + userid;
         string crypted = "";
         CryptString(mem, ref crypted);
-        answer1004 = "";
-        StartCoroutine(GetRequest1004(xyz.endpoint + "?r=" + crypted));
+        listanswer = "";
+        StartCoroutine(GetRequestList(xyz.endpoint + "?r=" + crypted));
         return 0;
     }
     static string RemoveDiacritics(string text)
@@ -736,107 +736,107 @@ public class mainscriptgrps : MonoBehaviour
     public int addgrp(string name, string scenelist, bool usesceneeditor, bool usedeviceeditor)
     {
         name = RemoveDiacritics(name);
-        phase1005 = 0;
+        addphase = 0;
         string mem = "7*" + login.talsarouserid + "*" + name + "*" + scenelist+ "*"+ (usesceneeditor ? "1" : "0")+"*"+ (usedeviceeditor ? "1" : "0");
         string crypted = "";
         CryptString(mem, ref crypted);
-        answer1005 = "";
-        StartCoroutine(GetRequest1005(xyz.endpoint + "?r=" + crypted));
+        addanswer = "";
+        StartCoroutine(GetRequestAdd(xyz.endpoint + "?r=" + crypted));
         return 0;
     }
     public int updategrp(string id, string name, string scenelist, bool usesceneeditor, bool usedeviceeditor)
     {
         name = RemoveDiacritics(name);
-        phase1006 = 0;
+        updatephase = 0;
         string mem = "8*" +id+
             "*" + name + "*" + scenelist+ "*" + (usesceneeditor ? "1" : "0")+"*"+ (usedeviceeditor ? "1" : "0");
         string crypted = "";
         CryptString(mem, ref crypted);
-        answer1006 = "";
-        StartCoroutine(GetRequest1006(xyz.endpoint + "?r=" + crypted));
+        updateanswer = "";
+        StartCoroutine(GetRequestUpdate(xyz.endpoint + "?r=" + crypted));
         return 0;
     }
     public int deletegrp(string id)
     {
         loading.SetActive(true);
-        phase1007 = 0;
+        deletephase = 0;
         string mem = "9*" + id;
         string crypted = "";
         CryptString(mem, ref crypted);
-        answer1007 = "";
-        StartCoroutine(GetRequest1007(xyz.endpoint + "?r=" + crypted));
+        deleteanswer = "";
+        StartCoroutine(GetRequestDelete(xyz.endpoint + "?r=" + crypted));
         return 0;
     }
-    string answer1004;
-    int phase1004;
-    string answer1005;
-    int phase1005;
-    string answer1006;
-    int phase1006;
-    string answer1007;
-    int phase1007;
-    IEnumerator GetRequest1004(string uri)
+    string listanswer;
+    int listphase;
+    string addanswer;
+    int addphase;
+    string updateanswer;
+    int updatephase;
+    string deleteanswer;
+    int deletephase;
+    IEnumerator GetRequestList(string uri)
     {
         using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
         {
             // Request and wait for the desired page.
             yield return webRequest.SendWebRequest();
 
-            answer1004 = "err";
+            listanswer = "err";
             int l2 = webRequest.downloadHandler.text.Length;
             string mem = webRequest.downloadHandler.text;
             if (l2 > 2)
                 if (mem[0] == '!' && mem[l2 - 1] == '?')
-                    DecryptString2(mem.Substring(1, mem.Length - 2), ref answer1004);
-            phase1004 = 3;
+                    DecryptString2(mem.Substring(1, mem.Length - 2), ref listanswer);
+            listphase = 3;
         }
     }
-    IEnumerator GetRequest1005(string uri)
+    IEnumerator GetRequestAdd(string uri)
     {
         using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
         {
             // Request and wait for the desired page.
             yield return webRequest.SendWebRequest();
 
-            answer1005 = "err";
+            addanswer = "err";
             int l2 = webRequest.downloadHandler.text.Length;
             string mem = webRequest.downloadHandler.text;
             if (l2 > 2)
                 if (mem[0] == '!' && mem[l2 - 1] == '?')
-                    DecryptString2(mem.Substring(1, mem.Length - 2), ref answer1005);
-            phase1005 = 3;
+                    DecryptString2(mem.Substring(1, mem.Length - 2), ref addanswer);
+            addphase = 3;
         }
     }
-    IEnumerator GetRequest1006(string uri)
+    IEnumerator GetRequestUpdate(string uri)
     {
         using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
         {
             // Request and wait for the desired page.
             yield return webRequest.SendWebRequest();
 
-            answer1006 = "err";
+            updateanswer = "err";
             int l2 = webRequest.downloadHandler.text.Length;
             string mem = webRequest.downloadHandler.text;
             if (l2 > 2)
                 if (mem[0] == '!' && mem[l2 - 1] == '?')
-                    DecryptString2(mem.Substring(1, mem.Length - 2), ref answer1006);
-            phase1006 = 3;
+                    DecryptString2(mem.Substring(1, mem.Length - 2), ref updateanswer);
+            updatephase = 3;
         }
     }
-    IEnumerator GetRequest1007(string uri)
+    IEnumerator GetRequestDelete(string uri)
     {
         using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
         {
             // Request and wait for the desired page.
             yield return webRequest.SendWebRequest();
 
-            answer1007 = "err";
+            deleteanswer = "err";
             int l2 = webRequest.downloadHandler.text.Length;
             string mem = webRequest.downloadHandler.text;
             if (l2 > 2)
                 if (mem[0] == '!' && mem[l2 - 1] == '?')
-                    DecryptString2(mem.Substring(1, mem.Length - 2), ref answer1007);
-            phase1007 = 3;
+                    DecryptString2(mem.Substring(1, mem.Length - 2), ref deleteanswer);
+            deletephase = 3;
         }
     }
     public void quit()
