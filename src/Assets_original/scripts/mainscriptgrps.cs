@@ -155,11 +155,11 @@ public class mainscriptgrps : MonoBehaviour
             dataref dr = s1.transform.parent.GetComponent<dataref>();
             if (dr)
             {
-                string p1 = GOS[dr.line, 0].GetComponent<InputField>().text;
-                string p2 = GOS[dr.line, 1].GetComponent<InputField>().text;
-                bool p3 = GOS[dr.line, 2].GetComponent<Toggle>().isOn;
-                bool p4 = GOS[dr.line, 3].GetComponent<Toggle>().isOn;
-                if (p1.Length < 1)
+                string grpname = GOS[dr.line, 0].GetComponent<InputField>().text;
+                string scenelist = GOS[dr.line, 1].GetComponent<InputField>().text;
+                bool usesceneeditor = GOS[dr.line, 2].GetComponent<Toggle>().isOn;
+                bool usedeviceeditor = GOS[dr.line, 3].GetComponent<Toggle>().isOn;
+                if (grpname.Length < 1)
                 {
                     EasyMessageBox.Show(language.gettranslation("La zone Nom ne peut pas être vide"), null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                     return;
@@ -168,7 +168,7 @@ public class mainscriptgrps : MonoBehaviour
                     if (j != dr.line)
                     {
                         if (GOS[j, 0] != null && GOS[j, 0].GetComponent<InputField>() != null)
-                            if (GOS[j, 0].GetComponent<InputField>().text == p1)
+                            if (GOS[j, 0].GetComponent<InputField>().text == grpname)
                             {
                                 EasyMessageBox.Show(language.gettranslation("Ce nom existe déjà"), null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                                 return;
@@ -176,11 +176,11 @@ public class mainscriptgrps : MonoBehaviour
                     }
                 if (dr.line == GOS.GetLength(0) - 1)//ajout
                 {
-                    addgrp(p1, p2, p3, p4);
+                    addgrp(grpname, scenelist, usesceneeditor, usedeviceeditor);
                 }
                 else
                 {
-                    updategrp(ids[dr.line], p1, p2, p3, p4);
+                    updategrp(ids[dr.line], grpname, scenelist, usesceneeditor, usedeviceeditor);
                 }
             }
         }
