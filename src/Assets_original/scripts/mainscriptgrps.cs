@@ -96,10 +96,10 @@ public class mainscriptgrps : MonoBehaviour
     }
     void TGonValueChanged(bool val)
     {
-        GameObject s1 = EventSystem.current.currentSelectedGameObject;
-        if (s1)
+        GameObject selected = EventSystem.current.currentSelectedGameObject;
+        if (selected)
         {
-            dataref dr = s1.GetComponent<dataref>();
+            dataref dr = selected.GetComponent<dataref>();
             if (dr)
             {
                 buts b = (GOS != null && GOS[dr.line, 4] != null) ? GOS[dr.line, 4].GetComponent<buts>() : null;
@@ -112,10 +112,10 @@ public class mainscriptgrps : MonoBehaviour
     }
     void IFonValueChanged(string s)
     {
-        GameObject s1 = EventSystem.current.currentSelectedGameObject;
-        if (s1)
+        GameObject selected = EventSystem.current.currentSelectedGameObject;
+        if (selected)
         {
-            dataref dr = s1.GetComponent<dataref>();
+            dataref dr = selected.GetComponent<dataref>();
             if (dr)
             {
                 buts b = (GOS != null && GOS[dr.line, 4] != null) ? GOS[dr.line, 4].GetComponent<buts>() : null;
@@ -128,10 +128,10 @@ public class mainscriptgrps : MonoBehaviour
     }
     void DDChanged(int v)
     {
-        GameObject s1 = EventSystem.current.currentSelectedGameObject;
-        if (s1)
+        GameObject selected = EventSystem.current.currentSelectedGameObject;
+        if (selected)
         {
-            dataref dr = s1.transform.parent.parent.parent.parent.gameObject.GetComponent<dataref>();
+            dataref dr = selected.transform.parent.parent.parent.parent.gameObject.GetComponent<dataref>();
             if (dr)
             {
                 buts b = (GOS != null && GOS[dr.line, 4] != null) ? GOS[dr.line, 4].GetComponent<buts>() : null;
@@ -149,10 +149,10 @@ public class mainscriptgrps : MonoBehaviour
     }
     void onvalclick()
     {
-        GameObject s1 = EventSystem.current.currentSelectedGameObject;
-        if (s1)
+        GameObject selected = EventSystem.current.currentSelectedGameObject;
+        if (selected)
         {
-            dataref dr = s1.transform.parent.GetComponent<dataref>();
+            dataref dr = selected.transform.parent.GetComponent<dataref>();
             if (dr)
             {
                 string grpname = GOS[dr.line, 0].GetComponent<InputField>().text;
@@ -187,10 +187,10 @@ public class mainscriptgrps : MonoBehaviour
     }
     void ondelclick()
     {
-        GameObject s1 = EventSystem.current.currentSelectedGameObject;
-        if (s1)
+        GameObject selected = EventSystem.current.currentSelectedGameObject;
+        if (selected)
         {
-            dataref dr = s1.transform.parent.GetComponent<dataref>();
+            dataref dr = selected.transform.parent.GetComponent<dataref>();
             if (dr)
             {
                 string conn = GOS[dr.line, 0].GetComponent<InputField>().text;
