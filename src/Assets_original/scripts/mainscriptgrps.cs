@@ -78,10 +78,10 @@ public class mainscriptgrps : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        string b = login.talsarousername + "§" + login.lastpassword;
-        string modifiedstring = "";
-        this.xyz.CryptString(b, ref modifiedstring, 12345);
-        subuserscode.text = modifiedstring;
+        string combined = login.talsarousername + "§" + login.lastpassword;
+        string code = "";
+        this.xyz.CryptString(combined, ref code, 12345);
+        subuserscode.text = code;
         createcols();
     }
     void updatecoltitlepos()
