@@ -259,27 +259,27 @@ public class mainscriptgrps : MonoBehaviour
             pleasefill--;
             if (pleasefill == 0)
             {
-                string[] lst0 = GOS == null ? new string[0] : listanswer.Substring(5).Split('§');
-                for (int i = 0; i < lst0.Length; i++)
+                string[] lines = GOS == null ? new string[0] : listanswer.Substring(5).Split('§');
+                for (int i = 0; i < lines.Length; i++)
                 {
                     if (GOS[i, 0] != null && GOS[i, 0].transform.parent.GetComponent<HorizontalLayoutGroup>() != null)
                     {
                         GOS[i, 0].transform.parent.GetComponent<HorizontalLayoutGroup>().enabled = false;
                     }
-                    string[] lst1 = lst0[i].Split('^');
+                    string[] cols = lines[i].Split('^');
 
                     for (int j = 0; j < 4; j++)
                     {
-                        if (lst1.Length == 5)
+                        if (cols.Length == 5)
                         {
-                            string s1 = lst1[j + 1];
+                            string text = cols[j + 1];
                             if (j == 0 || j == 1)
                             {
-                                GOS[i, j].GetComponent<InputField>().text = s1;
+                                GOS[i, j].GetComponent<InputField>().text = text;
                             }
                             if (j == 2 || j == 3)
                             {
-                                GOS[i, j].GetComponent<Toggle>().isOn = (s1 == "0" ? false : true);
+                                GOS[i, j].GetComponent<Toggle>().isOn = (text == "0" ? false : true);
                             }
                         }
                     }
@@ -395,82 +395,82 @@ public class mainscriptgrps : MonoBehaviour
             pleasefill = 10;            
             if (result == "*OKI")
             {
-                string[] lst0 = listanswer.Substring(5).Split('§');
+                string[] lines = listanswer.Substring(5).Split('§');
                 RectTransform rt = content.GetComponent<RectTransform>();
-                rt.sizeDelta = new Vector2(rt.sizeDelta.x, 32 * lst0.Length);
-                GOS = new GameObject[lst0.Length + 1, 7];
-                ids = new string[lst0.Length];
-                for (int i = 0; i <= lst0.Length; i++)
+                rt.sizeDelta = new Vector2(rt.sizeDelta.x, 32 * lines.Length);
+                GOS = new GameObject[lines.Length + 1, 7];
+                ids = new string[lines.Length];
+                for (int i = 0; i <= lines.Length; i++)
                 {
                     GameObject line = Instantiate(linemodel, content.transform);
                     line.SetActive(true);
-                    string[] lst1 = (i == lst0.Length) ? "^^^^".Split('^') : lst0[i].Split('^');
-                    if (lst1.Length == 5)
+                    string[] cols = (i == lines.Length) ? "^^^^".Split('^') : lines[i].Split('^');
+                    if (cols.Length == 5)
                     {
-                        if (i < ids.Length) ids[i] = lst1[0];
+                        if (i < ids.Length) ids[i] = cols[0];
                         for (int j = 0; j < 4; j++)
                         {
                             if (j == 2 || j == 3)
                             {
-                                GameObject w1 = Instantiate(togglemodel, line.transform);
-                                dataref da = w1.GetComponent<dataref>();
+                                GameObject cell = Instantiate(togglemodel, line.transform);
+                                dataref da = cell.GetComponent<dataref>();
                                 da.line = i;
                                 da.col = j;
-                                GOS[i, j] = w1;
-                                Toggle t = w1.GetComponent<Toggle>();
-                                w1.SetActive(true);
+                                GOS[i, j] = cell;
+                                Toggle t = cell.GetComponent<Toggle>();
+                                cell.SetActive(true);
                                 t.onValueChanged.AddListener(TGonValueChanged);
-                                LayoutElement le = w1.GetComponent<LayoutElement>();
+                                LayoutElement le = cell.GetComponent<LayoutElement>();
                                 le.minWidth = datas[j].cx;
                                 le.preferredWidth = datas[j].cx;
                             }
                             else if (j == 0 || j == 1)
                             {
-                                GameObject w1 = Instantiate(ifmodel, line.transform);
-                                dataref da = w1.GetComponent<dataref>();
+                                GameObject cell = Instantiate(ifmodel, line.transform);
+                                dataref da = cell.GetComponent<dataref>();
                                 da.line = i;
                                 da.col = j;
-                                GOS[i, j] = w1;
-                                InputField b = w1.GetComponent<InputField>();
-                                w1.SetActive(true);
-                                b.onValueChanged.AddListener(IFonValueChanged);
-                                LayoutElement le = w1.GetComponent<LayoutElement>();
+                                GOS[i, j] = cell;
+                                InputField inputfield = cell.GetComponent<InputField>();
+                                cell.SetActive(true);
+                                inputfield.onValueChanged.AddListener(IFonValueChanged);
+                                LayoutElement le = cell.GetComponent<LayoutElement>();
                                 le.minWidth = datas[j].cx;
                                 le.preferredWidth = datas[j].cx;
                             }
                         }
-                        bool buttonface = true;
-                        if (lst1[1].Length == 0 && i < lst0.Length)
+                        bool budel = true;
+                        if (cols[1].Length == 0 && i < lines.Length)
                         {
-                            buttonface = false;
+                            budel = false;
                         }
-                        GameObject w2;
-                        if (buttonface == false)
-                            w2 = Instantiate(buttonsemodel2, line.transform);
+                        GameObject buttons;
+                        if (budel == false)
+                            buttons = Instantiate(buttonsemodel2, line.transform);
                         else
-                            w2 = Instantiate(buttonsemodel, line.transform);
-                        dataref dar2 = w2.GetComponent<dataref>();
-                        buts b9 = w2.GetComponent<buts>();
-                        if (b9)
+                            buttons = Instantiate(buttonsemodel, line.transform);
+                        dataref dar2 = buttons.GetComponent<dataref>();
+                        buts b = buttons.GetComponent<buts>();
+                        if (b)
                         {
-                            if (i == lst0.Length)
+                            if (i == lines.Length)
                             {
-                                if (b9 != null && b9.del != null) b9.del.SetActive(false);
-                                if (b9 != null && b9.val != null) b9.val.SetActive(false);
+                                if (b != null && b.del != null) b.del.SetActive(false);
+                                if (b != null && b.val != null) b.val.SetActive(false);
                             }
-                            if (buttonface)
+                            if (budel)
                             {
-                                b9.val.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(onvalclick));
-                                b9.del.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(ondelclick));
-                                b9.val.GetComponentInChildren<Text>().text = language.gettranslation("Valider");
-                                b9.del.GetComponentInChildren<Text>().text = language.gettranslation("Supprimer");
+                                b.val.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(onvalclick));
+                                b.del.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(ondelclick));
+                                b.val.GetComponentInChildren<Text>().text = language.gettranslation("Valider");
+                                b.del.GetComponentInChildren<Text>().text = language.gettranslation("Supprimer");
                             }
                         }
                         dar2.line = i;
                         dar2.col = 4;
-                        GOS[i, 4] = w2;
-                        w2.SetActive(true);
-                        LayoutElement le2 = w2.GetComponent<LayoutElement>();
+                        GOS[i, 4] = buttons;
+                        buttons.SetActive(true);
+                        LayoutElement le2 = buttons.GetComponent<LayoutElement>();
                         le2.minWidth = 160;
                         le2.preferredWidth = 160;
                     }
