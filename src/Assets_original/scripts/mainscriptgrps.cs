@@ -247,12 +247,12 @@ public class mainscriptgrps : MonoBehaviour
             refresh();
             return;
         }
-        if (addids != null && addids.Count > 0 && addpasswords.Count > 0 && addinprogress == 0)
+        if (addnames != null && addnames.Count > 0 && addscenelists.Count > 0 && addinprogress == 0)
         {
             addinprogress = 1;
             Immporting.gameObject.SetActive(true);
-            Immporting.text = addids[0];
-            addgrp(addids[0], addpasswords[0], false, false);
+            Immporting.text = addnames[0];
+            addgrp(addnames[0], addscenelists[0], false, false);
         }
         if (pleasefill > 0)
         {
@@ -313,19 +313,19 @@ public class mainscriptgrps : MonoBehaviour
             {
                 EasyMessageBox.Show(language.gettranslation("Echec :") + " " + addanswer, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                 refresh();
-                if (addids != null && addids.Count > 0)
+                if (addnames != null && addnames.Count > 0)
                 {
                     addinprogress = 0;
-                    addids = new List<string>();
-                    addpasswords = new List<string>();
+                    addnames = new List<string>();
+                    addscenelists = new List<string>();
                     Immporting.gameObject.SetActive(false);
                 }
             }
-            if (addids != null && addids.Count > 0)
+            if (addnames != null && addnames.Count > 0)
             {
-                addids.RemoveAt(0);
-                addpasswords.RemoveAt(0);
-                if (addids.Count == 0)
+                addnames.RemoveAt(0);
+                addscenelists.RemoveAt(0);
+                if (addnames.Count == 0)
                 {
                     Immporting.gameObject.SetActive(false);
                     refresh();
@@ -859,8 +859,8 @@ public class mainscriptgrps : MonoBehaviour
     public static void doimport(string path)
     {
         addinprogress = 0;
-        addids = new List<string>();
-        addpasswords = new List<string>();
+        addnames = new List<string>();
+        addscenelists = new List<string>();
         try
         {
             string[] lignes = File.ReadAllLines(path);
@@ -887,20 +887,20 @@ public class mainscriptgrps : MonoBehaviour
                     ligne[1] = "";
                 }
                 if (ligne[1].Length >= 2 && ligne[1][0] == '"' && ligne[1][ligne[1].Length - 1] == '"') ligne[1] = ligne[1].Substring(1, ligne[1].Length - 2);
-                string scode, spassword;
-                scode = ligne[0];
-                spassword = ligne[1];
-                if (scode.Length > 0)
+                string grpname, scenelist;
+                grpname = ligne[0];
+                scenelist = ligne[1];
+                if (grpname.Length > 0)
                 {
-                    addids.Add(scode);
-                    addpasswords.Add(spassword);
+                    addnames.Add(grpname);
+                    addscenelists.Add(scenelist);
                 }
             }
         }
         catch (Exception e)
         {
-            addids = new List<string>();
-            addpasswords = new List<string>();
+            addnames = new List<string>();
+            addscenelists = new List<string>();
             EasyMessageBox.Show(e.Message, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
         }
     }
@@ -915,6 +915,6 @@ public class mainscriptgrps : MonoBehaviour
         SimpleFileBrowser.FileBrowser.SetFilters(false, exts);
         SimpleFileBrowser.FileBrowser.ShowLoadDialog(doimport, null, false, null, language.gettranslation("Chargement d'un fichier texte"), language.gettranslation("Sélectionner"));
     }
-    static List<string> addids;
-    static List<string> addpasswords;
+    static List<string> addnames;
+    static List<string> addscenelists;
 }
