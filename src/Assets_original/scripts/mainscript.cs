@@ -23,7 +23,7 @@ public class mainscript : MonoBehaviour
 
     private static int addinprogress = 0;
 
-    private static List<string> addids;
+    private static List<string> addnames;
     private static List<string> addpasswords;
 
     public GameObject loading;
@@ -341,11 +341,11 @@ public class mainscript : MonoBehaviour
             return;
         }
 
-        if (mainscript.addids != null && mainscript.addids.Count > 0 && mainscript.addpasswords.Count > 0 && mainscript.addinprogress == 0) {
+        if (mainscript.addnames != null && mainscript.addnames.Count > 0 && mainscript.addpasswords.Count > 0 && mainscript.addinprogress == 0) {
             mainscript.addinprogress = 1;
             this.Immporting.gameObject.SetActive(true);
-            this.Immporting.text = mainscript.addids[0];
-            this.addsubuser(mainscript.addids[0], mainscript.addpasswords[0]);
+            this.Immporting.text = mainscript.addnames[0];
+            this.addsubuser(mainscript.addnames[0], mainscript.addpasswords[0]);
         }
 
 
@@ -421,18 +421,18 @@ public class mainscript : MonoBehaviour
                 EasyMessageBox.Show(language.gettranslation("Echec :") + " " + addanswer, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null,
                                         Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                 this.refresh();
-                if (mainscript.addids != null && mainscript.addids.Count > 0)
+                if (mainscript.addnames != null && mainscript.addnames.Count > 0)
                 {
                     mainscript.addinprogress = 0;
-                    mainscript.addids = new List<string>();
+                    mainscript.addnames = new List<string>();
                     mainscript.addpasswords = new List<string>();
                     this.Immporting.gameObject.SetActive(false);
                 }
             }
-            if (mainscript.addids != null && mainscript.addids.Count > 0) {
-                mainscript.addids.RemoveAt(0);
+            if (mainscript.addnames != null && mainscript.addnames.Count > 0) {
+                mainscript.addnames.RemoveAt(0);
                 mainscript.addpasswords.RemoveAt(0);
-                if (mainscript.addids.Count == 0)
+                if (mainscript.addnames.Count == 0)
                 {
                     this.Immporting.gameObject.SetActive(false);
                     this.refresh();
@@ -1286,7 +1286,7 @@ public class mainscript : MonoBehaviour
 
     public static void doimport(string path) {
         mainscript.addinprogress = 0;
-        mainscript.addids = new List<string>();
+        mainscript.addnames = new List<string>();
         mainscript.addpasswords = new List<string>();
         try
         {
@@ -1326,7 +1326,7 @@ public class mainscript : MonoBehaviour
                     if (password.Length == 0) {
                         password = mainscript.randomstring();
                     }
-                    mainscript.addids.Add(name);
+                    mainscript.addnames.Add(name);
                     mainscript.addpasswords.Add(password);
                 }
             }
@@ -1334,7 +1334,7 @@ public class mainscript : MonoBehaviour
         }
         catch (Exception ex)
         {
-            mainscript.addids = new List<string>();
+            mainscript.addnames = new List<string>();
             mainscript.addpasswords = new List<string>();
             EasyMessageBox.Show(ex.Message, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null,
                                         Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
