@@ -514,24 +514,24 @@ public class mainscriptgrps : MonoBehaviour
         uint iBit = 0;
         uint TabBit;
         string StrO = "";
-        string Rnd = "";
-        string stripper;
+        string key = "";
+        string crc;
         //Init;
         UnityEngine.Random.InitState(Environment.TickCount);
-        Rnd += "A";
-        Rnd += "A";
+        key += "A";
+        key += "A";
         uint qToCrypt = (uint)ToCrypt.Length;
         //Masquage;
         string SChars = "";
         for (uint i = 0; i < qToCrypt; i++)
         {
-            SChars += ((char)((int)ToCrypt[(int)i] ^ ((int)Rnd[(int)i & 1] & 63))).ToString();
+            SChars += ((char)((int)ToCrypt[(int)i] ^ ((int)key[(int)i & 1] & 63))).ToString();
         }
         ToCrypt = SChars;
-        ToCrypt += Rnd;
+        ToCrypt += key;
         //CrC;
-        stripper = _crc16(ToCrypt, (uint)ToCrypt.Length).ToString("x4");
-        ToCrypt += stripper;
+        crc = _crc16(ToCrypt, (uint)ToCrypt.Length).ToString("x4");
+        ToCrypt += crc;
         //Cryptage;
         while (iToCrypt < ToCrypt.Length)
         {
@@ -611,7 +611,7 @@ public class mainscriptgrps : MonoBehaviour
 
     bool DecryptString(string Crypted, ref string DeCrypted)
     {
-        string DeCrypted2 = "";
+        string key = "";
         string StrO = new string('\0', Crypted.Length);
         uint iCrypted = 0;
         uint iBit = 0;
@@ -688,19 +688,19 @@ public class mainscriptgrps : MonoBehaviour
         }
         ++iStrO;
         if (iStrO < 5) return false;
-        ushort stripper = Convert.ToUInt16(StrO.Substring((int)iStrO - 5, 4), 16);
+        ushort crc = Convert.ToUInt16(StrO.Substring((int)iStrO - 5, 4), 16);
         StrO = StrO.Substring(0, (int)iStrO - 5);
         ushort test = _crc16(StrO, (uint)(iStrO - 5));
-        if (test != stripper) return false;
-        DeCrypted2 += StrO[(int)iStrO - 7];
-        DeCrypted2 += StrO[(int)iStrO - 6];
+        if (test != crc) return false;
+        key += StrO[(int)iStrO - 7];
+        key += StrO[(int)iStrO - 6];
         StrO = StrO.Substring(0, (int)iStrO - 7);
         uint qToCrypt = (uint)StrO.Length;
         string SChars = "";
         for (uint i = 0; i < qToCrypt; i++)
         {
             byte Sttmp = (byte)StrO[(int)i];
-            Sttmp ^= (byte)((int)DeCrypted2[(int)i & 1] & 63);
+            Sttmp ^= (byte)((int)key[(int)i & 1] & 63);
             SChars += ((char)Sttmp).ToString();
         }
         DeCrypted = SChars;
