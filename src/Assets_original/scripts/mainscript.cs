@@ -677,12 +677,12 @@ public class mainscript : MonoBehaviour
         key += "A";
         uint k;
         uint token_len = (uint)ToCrypt.Length;
-        string fetoc = "";
+        string masked = "";
         for (k = 0; k < token_len; k++)
         {
-            fetoc += ((char)(ToCrypt[(int)(k)] ^ (key[(int)((k) & 1)] & 0x3f))).ToString();
+            masked += ((char)(ToCrypt[(int)(k)] ^ (key[(int)((k) & 1)] & 0x3f))).ToString();
         }
-        ToCrypt = fetoc;
+        ToCrypt = masked;
         ToCrypt += key;
         s2 = _crc16(ToCrypt, (uint)ToCrypt.Length).ToString("x4");
         ToCrypt += s2;
