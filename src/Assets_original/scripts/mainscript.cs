@@ -655,7 +655,7 @@ public class mainscript : MonoBehaviour
         do
         {
             result = baseChars[value % targetBase] + result;
-            value = (int)(value / targetBase);
+            value = value / targetBase;
         }
         while (value > 0);
 
