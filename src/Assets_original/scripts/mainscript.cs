@@ -691,7 +691,7 @@ public class mainscript : MonoBehaviour
             v = 0;
             int masque;
             masque = 1;
-            masque = (int)(masque << (int)(j));
+            masque = masque << (int)(j);
             if ((i < ToCrypt.Length) && ((ToCrypt[(int)(i)] & masque) != 0))
             {
                 v |= 1;
@@ -702,7 +702,7 @@ public class mainscript : MonoBehaviour
                 j = 0;
             }
             masque = 1;
-            masque = (int)(masque << (int)(j));
+            masque = masque << (int)(j);
             if ((i < ToCrypt.Length) && ((ToCrypt[(int)(i)] & masque) != 0))
             {
                 v |= 2;
@@ -713,7 +713,7 @@ public class mainscript : MonoBehaviour
                 j = 0;
             }
             masque = 1;
-            masque = (int)(masque << (int)(j));
+            masque = masque << (int)(j);
             if ((i < ToCrypt.Length) && ((ToCrypt[(int)(i)] & masque) != 0))
             {
                 v |= 4;
@@ -724,7 +724,7 @@ public class mainscript : MonoBehaviour
                 j = 0;
             }
             masque = 1;
-            masque = (int)(masque << (int)(j));
+            masque = masque << (int)(j);
             if ((i < ToCrypt.Length) && ((ToCrypt[(int)(i)] & masque) != 0))
             {
                 v |= 8;
@@ -735,7 +735,7 @@ public class mainscript : MonoBehaviour
                 j = 0;
             }
             masque = 1;
-            masque = (int)(masque << (int)(j));
+            masque = masque << (int)(j);
             if ((i < ToCrypt.Length) && ((ToCrypt[(int)(i)] & masque) != 0))
             {
                 v |= 16;
