@@ -56,9 +56,9 @@ public class setup : MonoBehaviour
 		    button1:"OK",
 		    inputplaceholder: "Code",
 		    button2:"Annuler",
-		    callback3:new UnityEngine.Events.UnityAction<string,string>((x1,x2)=> {string txt = "";
-	    if (!xyz.DecryptString(x1,ref txt)) return; 
-	    xyz.importsharedscene(login.talsarouserid,txt);
+		    callback3:new UnityEngine.Events.UnityAction<string,string>((sharecode,x2)=> {string sceneid = "";
+	    if (!xyz.DecryptString(sharecode,ref sceneid)) return; 
+	    xyz.importsharedscene(login.talsarouserid,sceneid);
 		    }));
     }
     
