@@ -78,10 +78,10 @@ public class mainscriptgrps : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        string b = login.talsarousername + "§" + login.lastpassword;
-        string modifiedstring = "";
-        this.xyz.CryptString(b, ref modifiedstring, 12345);
-        subuserscode.text = modifiedstring;
+        string combined = login.talsarousername + "§" + login.lastpassword;
+        string code = "";
+        this.xyz.CryptString(combined, ref code, 12345);
+        subuserscode.text = code;
         createcols();
     }
     void updatecoltitlepos()
@@ -96,10 +96,10 @@ public class mainscriptgrps : MonoBehaviour
     }
     void TGonValueChanged(bool val)
     {
-        GameObject s1 = EventSystem.current.currentSelectedGameObject;
-        if (s1)
+        GameObject selected = EventSystem.current.currentSelectedGameObject;
+        if (selected)
         {
-            dataref dr = s1.GetComponent<dataref>();
+            dataref dr = selected.GetComponent<dataref>();
             if (dr)
             {
                 buts b = (GOS != null && GOS[dr.line, 4] != null) ? GOS[dr.line, 4].GetComponent<buts>() : null;
@@ -112,10 +112,10 @@ public class mainscriptgrps : MonoBehaviour
     }
     void IFonValueChanged(string s)
     {
-        GameObject s1 = EventSystem.current.currentSelectedGameObject;
-        if (s1)
+        GameObject selected = EventSystem.current.currentSelectedGameObject;
+        if (selected)
         {
-            dataref dr = s1.GetComponent<dataref>();
+            dataref dr = selected.GetComponent<dataref>();
             if (dr)
             {
                 buts b = (GOS != null && GOS[dr.line, 4] != null) ? GOS[dr.line, 4].GetComponent<buts>() : null;
@@ -128,10 +128,10 @@ public class mainscriptgrps : MonoBehaviour
     }
     void DDChanged(int v)
     {
-        GameObject s1 = EventSystem.current.currentSelectedGameObject;
-        if (s1)
+        GameObject selected = EventSystem.current.currentSelectedGameObject;
+        if (selected)
         {
-            dataref dr = s1.transform.parent.parent.parent.parent.gameObject.GetComponent<dataref>();
+            dataref dr = selected.transform.parent.parent.parent.parent.gameObject.GetComponent<dataref>();
             if (dr)
             {
                 buts b = (GOS != null && GOS[dr.line, 4] != null) ? GOS[dr.line, 4].GetComponent<buts>() : null;
@@ -149,17 +149,17 @@ public class mainscriptgrps : MonoBehaviour
     }
     void onvalclick()
     {
-        GameObject s1 = EventSystem.current.currentSelectedGameObject;
-        if (s1)
+        GameObject selected = EventSystem.current.currentSelectedGameObject;
+        if (selected)
         {
-            dataref dr = s1.transform.parent.GetComponent<dataref>();
+            dataref dr = selected.transform.parent.GetComponent<dataref>();
             if (dr)
             {
-                string p1 = GOS[dr.line, 0].GetComponent<InputField>().text;
-                string p2 = GOS[dr.line, 1].GetComponent<InputField>().text;
-                bool p3 = GOS[dr.line, 2].GetComponent<Toggle>().isOn;
-                bool p4 = GOS[dr.line, 3].GetComponent<Toggle>().isOn;
-                if (p1.Length < 1)
+                string grpname = GOS[dr.line, 0].GetComponent<InputField>().text;
+                string scenelist = GOS[dr.line, 1].GetComponent<InputField>().text;
+                bool usesceneeditor = GOS[dr.line, 2].GetComponent<Toggle>().isOn;
+                bool usedeviceeditor = GOS[dr.line, 3].GetComponent<Toggle>().isOn;
+                if (grpname.Length < 1)
                 {
                     EasyMessageBox.Show(language.gettranslation("La zone Nom ne peut pas être vide"), null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                     return;
@@ -168,7 +168,7 @@ public class mainscriptgrps : MonoBehaviour
                     if (j != dr.line)
                     {
                         if (GOS[j, 0] != null && GOS[j, 0].GetComponent<InputField>() != null)
-                            if (GOS[j, 0].GetComponent<InputField>().text == p1)
+                            if (GOS[j, 0].GetComponent<InputField>().text == grpname)
                             {
                                 EasyMessageBox.Show(language.gettranslation("Ce nom existe déjà"), null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                                 return;
@@ -176,21 +176,21 @@ public class mainscriptgrps : MonoBehaviour
                     }
                 if (dr.line == GOS.GetLength(0) - 1)//ajout
                 {
-                    addgrp(p1, p2, p3, p4);
+                    addgrp(grpname, scenelist, usesceneeditor, usedeviceeditor);
                 }
                 else
                 {
-                    updategrp(ids[dr.line], p1, p2, p3, p4);
+                    updategrp(ids[dr.line], grpname, scenelist, usesceneeditor, usedeviceeditor);
                 }
             }
         }
     }
     void ondelclick()
     {
-        GameObject s1 = EventSystem.current.currentSelectedGameObject;
-        if (s1)
+        GameObject selected = EventSystem.current.currentSelectedGameObject;
+        if (selected)
         {
-            dataref dr = s1.transform.parent.GetComponent<dataref>();
+            dataref dr = selected.transform.parent.GetComponent<dataref>();
             if (dr)
             {
                 string conn = GOS[dr.line, 0].GetComponent<InputField>().text;
@@ -247,39 +247,39 @@ public class mainscriptgrps : MonoBehaviour
             refresh();
             return;
         }
-        if (addids != null && addids.Count > 0 && addpasswords.Count > 0 && addinprogress == 0)
+        if (addnames != null && addnames.Count > 0 && addscenelists.Count > 0 && addinprogress == 0)
         {
             addinprogress = 1;
             Immporting.gameObject.SetActive(true);
-            Immporting.text = addids[0];
-            addgrp(addids[0], addpasswords[0], false, false);
+            Immporting.text = addnames[0];
+            addgrp(addnames[0], addscenelists[0], false, false);
         }
         if (pleasefill > 0)
         {
             pleasefill--;
             if (pleasefill == 0)
             {
-                string[] lst0 = GOS == null ? new string[0] : answer1004.Substring(5).Split('§');
-                for (int i = 0; i < lst0.Length; i++)
+                string[] lines = GOS == null ? new string[0] : listanswer.Substring(5).Split('§');
+                for (int i = 0; i < lines.Length; i++)
                 {
                     if (GOS[i, 0] != null && GOS[i, 0].transform.parent.GetComponent<HorizontalLayoutGroup>() != null)
                     {
                         GOS[i, 0].transform.parent.GetComponent<HorizontalLayoutGroup>().enabled = false;
                     }
-                    string[] lst1 = lst0[i].Split('^');
+                    string[] cols = lines[i].Split('^');
 
                     for (int j = 0; j < 4; j++)
                     {
-                        if (lst1.Length == 5)
+                        if (cols.Length == 5)
                         {
-                            string s1 = lst1[j + 1];
+                            string text = cols[j + 1];
                             if (j == 0 || j == 1)
                             {
-                                GOS[i, j].GetComponent<InputField>().text = s1;
+                                GOS[i, j].GetComponent<InputField>().text = text;
                             }
                             if (j == 2 || j == 3)
                             {
-                                GOS[i, j].GetComponent<Toggle>().isOn = (s1 == "0" ? false : true);
+                                GOS[i, j].GetComponent<Toggle>().isOn = (text == "0" ? false : true);
                             }
                         }
                     }
@@ -289,13 +289,13 @@ public class mainscriptgrps : MonoBehaviour
                 updatecoltitlepos();
             }
         }
-        if (phase1005 == 3)
+        if (addphase == 3)
         {
-            phase1005 = 0;
+            addphase = 0;
             string result = "";
             try
             {
-                result = answer1005.Substring(0, 4);
+                result = addanswer.Substring(0, 4);
             }
             catch (Exception ex)
             {
@@ -311,21 +311,21 @@ public class mainscriptgrps : MonoBehaviour
             }
             else
             {
-                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + answer1005, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + addanswer, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                 refresh();
-                if (addids != null && addids.Count > 0)
+                if (addnames != null && addnames.Count > 0)
                 {
                     addinprogress = 0;
-                    addids = new List<string>();
-                    addpasswords = new List<string>();
+                    addnames = new List<string>();
+                    addscenelists = new List<string>();
                     Immporting.gameObject.SetActive(false);
                 }
             }
-            if (addids != null && addids.Count > 0)
+            if (addnames != null && addnames.Count > 0)
             {
-                addids.RemoveAt(0);
-                addpasswords.RemoveAt(0);
-                if (addids.Count == 0)
+                addnames.RemoveAt(0);
+                addscenelists.RemoveAt(0);
+                if (addnames.Count == 0)
                 {
                     Immporting.gameObject.SetActive(false);
                     refresh();
@@ -333,13 +333,13 @@ public class mainscriptgrps : MonoBehaviour
                 addinprogress = 0;
             }
         }
-        if (phase1006 == 3)
+        if (updatephase == 3)
         {
-            phase1006 = 0;
+            updatephase = 0;
             string result = "";
             try
             {
-                result = answer1006.Substring(0, 4);
+                result = updateanswer.Substring(0, 4);
             }
             catch (Exception ex)
             {
@@ -352,17 +352,17 @@ public class mainscriptgrps : MonoBehaviour
             }
             else
             {
-                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + answer1006, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + updateanswer, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                 refresh();
             }
         }
-        if (phase1007 == 3)
+        if (deletephase == 3)
         {
-            phase1007 = 0;
+            deletephase = 0;
             string result = "";
             try
             {
-                result = answer1007.Substring(0, 4);
+                result = deleteanswer.Substring(0, 4);
             }
             catch (Exception ex)
             {
@@ -375,18 +375,18 @@ public class mainscriptgrps : MonoBehaviour
             }
             else
             {
-                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + answer1007, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
+                EasyMessageBox.Show(language.gettranslation("Echec :") + " " + deleteanswer, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
                 refresh();
             }
         }
-        if (phase1004 == 3)
+        if (listphase == 3)
         {
             reset();
-            phase1004 = 0;
+            listphase = 0;
             string result = "";
             try
             {
-                result = answer1004.Substring(0, 4);
+                result = listanswer.Substring(0, 4);
             }
             catch(Exception ex)
             {
@@ -395,82 +395,82 @@ public class mainscriptgrps : MonoBehaviour
             pleasefill = 10;            
             if (result == "*OKI")
             {
-                string[] lst0 = answer1004.Substring(5).Split('§');
+                string[] lines = listanswer.Substring(5).Split('§');
                 RectTransform rt = content.GetComponent<RectTransform>();
-                rt.sizeDelta = new Vector2(rt.sizeDelta.x, 32 * lst0.Length);
-                GOS = new GameObject[lst0.Length + 1, 7];
-                ids = new string[lst0.Length];
-                for (int i = 0; i <= lst0.Length; i++)
+                rt.sizeDelta = new Vector2(rt.sizeDelta.x, 32 * lines.Length);
+                GOS = new GameObject[lines.Length + 1, 7];
+                ids = new string[lines.Length];
+                for (int i = 0; i <= lines.Length; i++)
                 {
                     GameObject line = Instantiate(linemodel, content.transform);
                     line.SetActive(true);
-                    string[] lst1 = (i == lst0.Length) ? "^^^^".Split('^') : lst0[i].Split('^');
-                    if (lst1.Length == 5)
+                    string[] cols = (i == lines.Length) ? "^^^^".Split('^') : lines[i].Split('^');
+                    if (cols.Length == 5)
                     {
-                        if (i < ids.Length) ids[i] = lst1[0];
+                        if (i < ids.Length) ids[i] = cols[0];
                         for (int j = 0; j < 4; j++)
                         {
                             if (j == 2 || j == 3)
                             {
-                                GameObject w1 = Instantiate(togglemodel, line.transform);
-                                dataref da = w1.GetComponent<dataref>();
+                                GameObject cell = Instantiate(togglemodel, line.transform);
+                                dataref da = cell.GetComponent<dataref>();
                                 da.line = i;
                                 da.col = j;
-                                GOS[i, j] = w1;
-                                Toggle t = w1.GetComponent<Toggle>();
-                                w1.SetActive(true);
+                                GOS[i, j] = cell;
+                                Toggle t = cell.GetComponent<Toggle>();
+                                cell.SetActive(true);
                                 t.onValueChanged.AddListener(TGonValueChanged);
-                                LayoutElement le = w1.GetComponent<LayoutElement>();
+                                LayoutElement le = cell.GetComponent<LayoutElement>();
                                 le.minWidth = datas[j].cx;
                                 le.preferredWidth = datas[j].cx;
                             }
                             else if (j == 0 || j == 1)
                             {
-                                GameObject w1 = Instantiate(ifmodel, line.transform);
-                                dataref da = w1.GetComponent<dataref>();
+                                GameObject cell = Instantiate(ifmodel, line.transform);
+                                dataref da = cell.GetComponent<dataref>();
                                 da.line = i;
                                 da.col = j;
-                                GOS[i, j] = w1;
-                                InputField b = w1.GetComponent<InputField>();
-                                w1.SetActive(true);
-                                b.onValueChanged.AddListener(IFonValueChanged);
-                                LayoutElement le = w1.GetComponent<LayoutElement>();
+                                GOS[i, j] = cell;
+                                InputField inputfield = cell.GetComponent<InputField>();
+                                cell.SetActive(true);
+                                inputfield.onValueChanged.AddListener(IFonValueChanged);
+                                LayoutElement le = cell.GetComponent<LayoutElement>();
                                 le.minWidth = datas[j].cx;
                                 le.preferredWidth = datas[j].cx;
                             }
                         }
-                        bool buttonface = true;
-                        if (lst1[1].Length == 0 && i < lst0.Length)
+                        bool budel = true;
+                        if (cols[1].Length == 0 && i < lines.Length)
                         {
-                            buttonface = false;
+                            budel = false;
                         }
-                        GameObject w2;
-                        if (buttonface == false)
-                            w2 = Instantiate(buttonsemodel2, line.transform);
+                        GameObject buttons;
+                        if (budel == false)
+                            buttons = Instantiate(buttonsemodel2, line.transform);
                         else
-                            w2 = Instantiate(buttonsemodel, line.transform);
-                        dataref dar2 = w2.GetComponent<dataref>();
-                        buts b9 = w2.GetComponent<buts>();
-                        if (b9)
+                            buttons = Instantiate(buttonsemodel, line.transform);
+                        dataref dar2 = buttons.GetComponent<dataref>();
+                        buts b = buttons.GetComponent<buts>();
+                        if (b)
                         {
-                            if (i == lst0.Length)
+                            if (i == lines.Length)
                             {
-                                if (b9 != null && b9.del != null) b9.del.SetActive(false);
-                                if (b9 != null && b9.val != null) b9.val.SetActive(false);
+                                if (b != null && b.del != null) b.del.SetActive(false);
+                                if (b != null && b.val != null) b.val.SetActive(false);
                             }
-                            if (buttonface)
+                            if (budel)
                             {
-                                b9.val.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(onvalclick));
-                                b9.del.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(ondelclick));
-                                b9.val.GetComponentInChildren<Text>().text = language.gettranslation("Valider");
-                                b9.del.GetComponentInChildren<Text>().text = language.gettranslation("Supprimer");
+                                b.val.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(onvalclick));
+                                b.del.GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(ondelclick));
+                                b.val.GetComponentInChildren<Text>().text = language.gettranslation("Valider");
+                                b.del.GetComponentInChildren<Text>().text = language.gettranslation("Supprimer");
                             }
                         }
                         dar2.line = i;
                         dar2.col = 4;
-                        GOS[i, 4] = w2;
-                        w2.SetActive(true);
-                        LayoutElement le2 = w2.GetComponent<LayoutElement>();
+                        GOS[i, 4] = buttons;
+                        buttons.SetActive(true);
+                        LayoutElement le2 = buttons.GetComponent<LayoutElement>();
                         le2.minWidth = 160;
                         le2.preferredWidth = 160;
                     }
@@ -514,24 +514,24 @@ public class mainscriptgrps : MonoBehaviour
         uint iBit = 0;
         uint TabBit;
         string StrO = "";
-        string Rnd = "";
-        string stripper;
+        string key = "";
+        string crc;
         //Init;
         UnityEngine.Random.InitState(Environment.TickCount);
-        Rnd += "A";
-        Rnd += "A";
+        key += "A";
+        key += "A";
         uint qToCrypt = (uint)ToCrypt.Length;
         //Masquage;
         string SChars = "";
         for (uint i = 0; i < qToCrypt; i++)
         {
-            SChars += ((char)((int)ToCrypt[(int)i] ^ ((int)Rnd[(int)i & 1] & 63))).ToString();
+            SChars += ((char)((int)ToCrypt[(int)i] ^ ((int)key[(int)i & 1] & 63))).ToString();
         }
         ToCrypt = SChars;
-        ToCrypt += Rnd;
+        ToCrypt += key;
         //CrC;
-        stripper = _crc16(ToCrypt, (uint)ToCrypt.Length).ToString("x4");
-        ToCrypt += stripper;
+        crc = _crc16(ToCrypt, (uint)ToCrypt.Length).ToString("x4");
+        ToCrypt += crc;
         //Cryptage;
         while (iToCrypt < ToCrypt.Length)
         {
@@ -611,7 +611,7 @@ public class mainscriptgrps : MonoBehaviour
 
     bool DecryptString(string Crypted, ref string DeCrypted)
     {
-        string DeCrypted2 = "";
+        string key = "";
         string StrO = new string('\0', Crypted.Length);
         uint iCrypted = 0;
         uint iBit = 0;
@@ -688,19 +688,19 @@ public class mainscriptgrps : MonoBehaviour
         }
         ++iStrO;
         if (iStrO < 5) return false;
-        ushort stripper = Convert.ToUInt16(StrO.Substring((int)iStrO - 5, 4), 16);
+        ushort crc = Convert.ToUInt16(StrO.Substring((int)iStrO - 5, 4), 16);
         StrO = StrO.Substring(0, (int)iStrO - 5);
         ushort test = _crc16(StrO, (uint)(iStrO - 5));
-        if (test != stripper) return false;
-        DeCrypted2 += StrO[(int)iStrO - 7];
-        DeCrypted2 += StrO[(int)iStrO - 6];
+        if (test != crc) return false;
+        key += StrO[(int)iStrO - 7];
+        key += StrO[(int)iStrO - 6];
         StrO = StrO.Substring(0, (int)iStrO - 7);
         uint qToCrypt = (uint)StrO.Length;
         string SChars = "";
         for (uint i = 0; i < qToCrypt; i++)
         {
             byte Sttmp = (byte)StrO[(int)i];
-            Sttmp ^= (byte)((int)DeCrypted2[(int)i & 1] & 63);
+            Sttmp ^= (byte)((int)key[(int)i & 1] & 63);
             SChars += ((char)Sttmp).ToString();
         }
         DeCrypted = SChars;
@@ -709,12 +709,12 @@ public class mainscriptgrps : MonoBehaviour
     public int getgrplist(string userid)
     {
         loading.SetActive(true);
-        phase1004 = 0;
+        listphase = 0;
         string mem = "6*" + userid;
         string crypted = "";
         CryptString(mem, ref crypted);
-        answer1004 = "";
-        StartCoroutine(GetRequest1004(xyz.endpoint + "?r=" + crypted));
+        listanswer = "";
+        StartCoroutine(GetRequestList(xyz.endpoint + "?r=" + crypted));
         return 0;
     }
     static string RemoveDiacritics(string text)
@@ -736,107 +736,107 @@ public class mainscriptgrps : MonoBehaviour
     public int addgrp(string name, string scenelist, bool usesceneeditor, bool usedeviceeditor)
     {
         name = RemoveDiacritics(name);
-        phase1005 = 0;
+        addphase = 0;
         string mem = "7*" + login.talsarouserid + "*" + name + "*" + scenelist+ "*"+ (usesceneeditor ? "1" : "0")+"*"+ (usedeviceeditor ? "1" : "0");
         string crypted = "";
         CryptString(mem, ref crypted);
-        answer1005 = "";
-        StartCoroutine(GetRequest1005(xyz.endpoint + "?r=" + crypted));
+        addanswer = "";
+        StartCoroutine(GetRequestAdd(xyz.endpoint + "?r=" + crypted));
         return 0;
     }
     public int updategrp(string id, string name, string scenelist, bool usesceneeditor, bool usedeviceeditor)
     {
         name = RemoveDiacritics(name);
-        phase1006 = 0;
+        updatephase = 0;
         string mem = "8*" +id+
             "*" + name + "*" + scenelist+ "*" + (usesceneeditor ? "1" : "0")+"*"+ (usedeviceeditor ? "1" : "0");
         string crypted = "";
         CryptString(mem, ref crypted);
-        answer1006 = "";
-        StartCoroutine(GetRequest1006(xyz.endpoint + "?r=" + crypted));
+        updateanswer = "";
+        StartCoroutine(GetRequestUpdate(xyz.endpoint + "?r=" + crypted));
         return 0;
     }
     public int deletegrp(string id)
     {
         loading.SetActive(true);
-        phase1007 = 0;
+        deletephase = 0;
         string mem = "9*" + id;
         string crypted = "";
         CryptString(mem, ref crypted);
-        answer1007 = "";
-        StartCoroutine(GetRequest1007(xyz.endpoint + "?r=" + crypted));
+        deleteanswer = "";
+        StartCoroutine(GetRequestDelete(xyz.endpoint + "?r=" + crypted));
         return 0;
     }
-    string answer1004;
-    int phase1004;
-    string answer1005;
-    int phase1005;
-    string answer1006;
-    int phase1006;
-    string answer1007;
-    int phase1007;
-    IEnumerator GetRequest1004(string uri)
+    string listanswer;
+    int listphase;
+    string addanswer;
+    int addphase;
+    string updateanswer;
+    int updatephase;
+    string deleteanswer;
+    int deletephase;
+    IEnumerator GetRequestList(string uri)
     {
         using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
         {
             // Request and wait for the desired page.
             yield return webRequest.SendWebRequest();
 
-            answer1004 = "err";
+            listanswer = "err";
             int l2 = webRequest.downloadHandler.text.Length;
             string mem = webRequest.downloadHandler.text;
             if (l2 > 2)
                 if (mem[0] == '!' && mem[l2 - 1] == '?')
-                    DecryptString2(mem.Substring(1, mem.Length - 2), ref answer1004);
-            phase1004 = 3;
+                    DecryptString2(mem.Substring(1, mem.Length - 2), ref listanswer);
+            listphase = 3;
         }
     }
-    IEnumerator GetRequest1005(string uri)
+    IEnumerator GetRequestAdd(string uri)
     {
         using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
         {
             // Request and wait for the desired page.
             yield return webRequest.SendWebRequest();
 
-            answer1005 = "err";
+            addanswer = "err";
             int l2 = webRequest.downloadHandler.text.Length;
             string mem = webRequest.downloadHandler.text;
             if (l2 > 2)
                 if (mem[0] == '!' && mem[l2 - 1] == '?')
-                    DecryptString2(mem.Substring(1, mem.Length - 2), ref answer1005);
-            phase1005 = 3;
+                    DecryptString2(mem.Substring(1, mem.Length - 2), ref addanswer);
+            addphase = 3;
         }
     }
-    IEnumerator GetRequest1006(string uri)
+    IEnumerator GetRequestUpdate(string uri)
     {
         using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
         {
             // Request and wait for the desired page.
             yield return webRequest.SendWebRequest();
 
-            answer1006 = "err";
+            updateanswer = "err";
             int l2 = webRequest.downloadHandler.text.Length;
             string mem = webRequest.downloadHandler.text;
             if (l2 > 2)
                 if (mem[0] == '!' && mem[l2 - 1] == '?')
-                    DecryptString2(mem.Substring(1, mem.Length - 2), ref answer1006);
-            phase1006 = 3;
+                    DecryptString2(mem.Substring(1, mem.Length - 2), ref updateanswer);
+            updatephase = 3;
         }
     }
-    IEnumerator GetRequest1007(string uri)
+    IEnumerator GetRequestDelete(string uri)
     {
         using (UnityWebRequest webRequest = UnityWebRequest.Get(uri))
         {
             // Request and wait for the desired page.
             yield return webRequest.SendWebRequest();
 
-            answer1007 = "err";
+            deleteanswer = "err";
             int l2 = webRequest.downloadHandler.text.Length;
             string mem = webRequest.downloadHandler.text;
             if (l2 > 2)
                 if (mem[0] == '!' && mem[l2 - 1] == '?')
-                    DecryptString2(mem.Substring(1, mem.Length - 2), ref answer1007);
-            phase1007 = 3;
+                    DecryptString2(mem.Substring(1, mem.Length - 2), ref deleteanswer);
+            deletephase = 3;
         }
     }
     public void quit()
@@ -859,8 +859,8 @@ public class mainscriptgrps : MonoBehaviour
     public static void doimport(string path)
     {
         addinprogress = 0;
-        addids = new List<string>();
-        addpasswords = new List<string>();
+        addnames = new List<string>();
+        addscenelists = new List<string>();
         try
         {
             string[] lignes = File.ReadAllLines(path);
@@ -887,20 +887,20 @@ public class mainscriptgrps : MonoBehaviour
                     ligne[1] = "";
                 }
                 if (ligne[1].Length >= 2 && ligne[1][0] == '"' && ligne[1][ligne[1].Length - 1] == '"') ligne[1] = ligne[1].Substring(1, ligne[1].Length - 2);
-                string scode, spassword;
-                scode = ligne[0];
-                spassword = ligne[1];
-                if (scode.Length > 0)
+                string grpname, scenelist;
+                grpname = ligne[0];
+                scenelist = ligne[1];
+                if (grpname.Length > 0)
                 {
-                    addids.Add(scode);
-                    addpasswords.Add(spassword);
+                    addnames.Add(grpname);
+                    addscenelists.Add(scenelist);
                 }
             }
         }
         catch (Exception e)
         {
-            addids = new List<string>();
-            addpasswords = new List<string>();
+            addnames = new List<string>();
+            addscenelists = new List<string>();
             EasyMessageBox.Show(e.Message, null, null, null, false, null, "OK", null, null, null, null, null, null, null, null, null, false, null, null, null, Buttons.Button1, InAnimationTypes.Popup, null, null, OutAnimationTypes.None, null, MessageLayout.Horizontal, MultipleCallBehaviours.ShowNewInstance, DragTypes.TitleOnly, 0);
         }
     }
@@ -915,6 +915,6 @@ public class mainscriptgrps : MonoBehaviour
         SimpleFileBrowser.FileBrowser.SetFilters(false, exts);
         SimpleFileBrowser.FileBrowser.ShowLoadDialog(doimport, null, false, null, language.gettranslation("Chargement d'un fichier texte"), language.gettranslation("Sélectionner"));
     }
-    static List<string> addids;
-    static List<string> addpasswords;
+    static List<string> addnames;
+    static List<string> addscenelists;
 }
