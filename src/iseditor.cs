@@ -1023,14 +1023,14 @@ public class iseditor : MonoBehaviour
 		for(i=((int) (0));i<n;i++)
 		{
 			uint id=iS._iSis[(int) (i)].id;
-			if((id==((uint) (1024*1024*256))))	// block "variable" 256x1024x1024
+			if((id==iscratch.VAR))	// block "variable" 256x1024x1024
 			{
 				if(iS._iSis[(int) (i)].values[(int) (1)]==oldname)
 				{
 					iS._iSis[(int) (i)].values[(int) (1)]=newname;
 				}
 			}
-			if(id>((uint) (1024*1024*256)))	// block defined by user
+			if(id>iscratch.VAR)	// block defined by user
 			{
 				if(iS._iSis[(int) (i)].name==oldname)
 				{
@@ -1062,7 +1062,7 @@ public class iseditor : MonoBehaviour
 		}
 		for(int k=((int) (0));k<iS._iSis.Count;k++)	// the later variables' blocks follow their variable's index
 		{
-			if(iS._iSis[(int) (k)].id>(uint) (1024*1024*256+i+1))
+			if(iS._iSis[(int) (k)].id>(uint) (iscratch.VAR+i+1))
 			{
 				iscratch._iSi _iSi=iS._iSis[(int) (k)];
 				_iSi.id--;
@@ -1076,14 +1076,14 @@ public class iseditor : MonoBehaviour
 		for(i=((int) (0));i<n;i++)
 		{
 			uint id=iS._iSis[(int) (i)].id;
-			if((id==((uint) (1024*1024*256))))	// block "variable" 256x1024x1024
+			if((id==iscratch.VAR))	// block "variable" 256x1024x1024
 			{
 				if(iS._iSis[(int) (i)].values[(int) (1)]==name)
 				{
 					redotd.Add((uint) (i));
 				}
 			}
-			if(id>((uint) (1024*1024*256)))	// block defined by user
+			if(id>iscratch.VAR)	// block defined by user
 			{
 				if(iS._iSis[(int) (i)].name==name)
 				{
@@ -2445,7 +2445,7 @@ public class iseditor : MonoBehaviour
 			}
 			if(FILEVERSION>=((int) (102)))
 			{
-				if(iS._iSis[(int) (i)].id>=((int) (256*1024*1024)))
+				if(iS._iSis[(int) (i)].id>=iscratch.VAR)
 				{
 					if(writestring(ref b,iS._iSis[(int) (i)].name)<((int) (0)))
 					{
@@ -2723,7 +2723,7 @@ public class iseditor : MonoBehaviour
 			int isuser=((int) (1));
 			if(v>=((int) (102)))
 			{
-				if(s.id>=((int) (256*1024*1024)))
+				if(s.id>=iscratch.VAR)
 				{
 					isuser=((int) (0));
 					if(readstring(b,ref r,ref s.name)<((int) (0)))

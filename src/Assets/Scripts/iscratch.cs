@@ -985,7 +985,7 @@ public class iscratch : MonoBehaviour
 	{
 		uint nbombrecy = (uint)((float)cy*(float)cy / (float)maxcy);
 		uint posyombre = (uint)((float)offset/(float)maxcy *(float)cy) ;
- 		display.fill((int)(x+(float)cx-15),(int)(y+(uint)((float)posyombre/scale)),10,(uint)((float)nbombrecy/scale),0x80FFFFFF);
+ 		display.fill((int)(x+(float)cx-15),(int)(y+(uint)((float)posyombre/scale)),10,(uint)((float)nbombrecy/scale),K.SCROLLBARCOLOR);
 	}
 
 	public static void iS_drawhorizontalscrollbar(int handle,int x,int y,uint cx,uint cy,float scale,
@@ -993,7 +993,7 @@ public class iscratch : MonoBehaviour
 	{
 		uint nbombrecx = (uint)((float)cx*(float)cx / (float)maxcx);
 		uint posxombre = (uint)((float)offset/(float)maxcx *(float)cx) ;
- 		display.fill((int)(x+(uint)((float)posxombre/scale)),(int)(y+(float)cy-15),(uint)((float)nbombrecx/scale),10,0x80FFFFFF);
+ 		display.fill((int)(x+(uint)((float)posxombre/scale)),(int)(y+(float)cy-15),(uint)((float)nbombrecx/scale),10,K.SCROLLBARCOLOR);
 	}
 
 	private static int lastcat = 0;
@@ -1118,13 +1118,13 @@ public class iscratch : MonoBehaviour
 					laberror = 1;
 
 				// Detection des blocs variables qui dev&enneont muter
-				if(iSis[i].id>0x10000000)
+				if(iSis[i].id>VAR)
 				{
 					int x_2dot = (int)(cx - cx / 3);
 					display.drawbutton(x+x_2dot*9/10,y+10+curdy,(uint)x_2dot/10,K.CATHEIGHT,"...");
 
 					_iUi ui;
-					ui.id = 0x1000+(int)iSis[i].id-0x10000000;
+					ui.id = 0x1000+(int)iSis[i].id-(int)VAR;
 					ui.type = 1;	// bouton virtuel
 					ui.x = x + x_2dot*9/10;
 					ui.y = y+10+curdy;
@@ -1218,7 +1218,7 @@ public class iscratch : MonoBehaviour
 				 	iSi_blockdef.extradata = 0;
 				 	iSi_blockdef.extrastatus = 0;
 
-					iSi_blockdef.id = (uint)(0x10000000+i+1);
+					iSi_blockdef.id = (uint)(VAR+i+1);
 					iSi_blockdef.lastdebuginfos = "";
 					iSis.Add(iSi_blockdef);
 				}
@@ -1275,7 +1275,7 @@ public class iscratch : MonoBehaviour
 				 	iSi_blockdef.extradata = 0;
 				 	iSi_blockdef.extrastatus = 0;
 
-					iSi_blockdef.id = 0x10000000;
+					iSi_blockdef.id = VAR;
 					iSi_blockdef.type = bt.regular;
 					iSi_blockdef.lastdebuginfos = "";
 					iSis.Add(iSi_blockdef);
@@ -1283,7 +1283,7 @@ public class iscratch : MonoBehaviour
 					n = piS._iSis.Count;
 					for(i=0;i<n;i++)
 					{
-						if(piS._iSis[i].id == 0x10000000)		// Setvariable
+						if(piS._iSis[i].id == VAR)		// Setvariable
 						{
 							_iSi si = piS._iSis[i];
 							si.name = iSi_blockdef.name;
