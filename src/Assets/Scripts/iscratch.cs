@@ -387,11 +387,11 @@ public class iscratch : MonoBehaviour
 
 			// Find fields
 			uint numfield = 0;
-			string f0 = "";
-			string f1 = "";
-			string f2 = "";
-			string f3 = "";
-			string f6 = "";
+			string stype = "";
+			string scat = "";
+			string spcolor = "";
+			string sfcolor = "";
+			string sid = "";
 
 			iSi_blockdef.id = 0;
 			iSi_blockdef.name = "";
@@ -449,17 +449,17 @@ public class iscratch : MonoBehaviour
 					if(numfield==0)
 					{
 						// Type
-						f0 = f0 + def[p].ToString();
+						stype = stype + def[p].ToString();
 					}
 					else if(numfield==1)
 					{
 						// Categorie
-						f1 = f1 + def[p].ToString();
+						scat = scat + def[p].ToString();
 					}
 					else if(numfield == 2)
 					{
 						// Id
-						f6 = f6 + def[p].ToString();
+						sid = sid + def[p].ToString();
 					}
 					else if(numfield == 3)
 					{
@@ -469,12 +469,12 @@ public class iscratch : MonoBehaviour
 					else if(numfield == 4)
 					{
 						// Pencolor
-						f2 = f2 + def[p].ToString();
+						spcolor = spcolor + def[p].ToString();
 					}
 					else if(numfield == 5)
 					{
 						// Fillcolor
-						f3 = f3+def[p].ToString();
+						sfcolor = sfcolor+def[p].ToString();
 					}
 				}
 				p++;
@@ -487,14 +487,14 @@ public class iscratch : MonoBehaviour
 			}
 
 			// Type of block
-			if(f0=="starter")				iSi_blockdef.type = bt.starter;
-			else if(f0=="regular")			iSi_blockdef.type = bt.regular;
-			else if(f0=="value")			iSi_blockdef.type = bt.value;
-			else if(f0=="bvalue")			iSi_blockdef.type = bt.bvalue;
-			else if(f0=="if")				iSi_blockdef.type = bt.If;
-			else if(f0=="ifelse")			iSi_blockdef.type = bt.ifelse;
-			else if(f0=="forever")			iSi_blockdef.type = bt.forever;
-			else if(f0=="loop")				iSi_blockdef.type = bt.loop;
+			if(stype=="starter")				iSi_blockdef.type = bt.starter;
+			else if(stype=="regular")			iSi_blockdef.type = bt.regular;
+			else if(stype=="value")			iSi_blockdef.type = bt.value;
+			else if(stype=="bvalue")			iSi_blockdef.type = bt.bvalue;
+			else if(stype=="if")				iSi_blockdef.type = bt.If;
+			else if(stype=="ifelse")			iSi_blockdef.type = bt.ifelse;
+			else if(stype=="forever")			iSi_blockdef.type = bt.forever;
+			else if(stype=="loop")				iSi_blockdef.type = bt.loop;
 			else
 			{
 				return -3;
@@ -504,7 +504,7 @@ public class iscratch : MonoBehaviour
 
 			// Search palette index from name
 			int id = 0;
-			id = Convert.ToInt32(f1,16);
+			id = Convert.ToInt32(scat,16);
 
 			int l;
 
@@ -524,13 +524,13 @@ public class iscratch : MonoBehaviour
 
 
 			// Pen color
-			iSi_blockdef.pcolor = Convert.ToUInt32(f2,16);
+			iSi_blockdef.pcolor = Convert.ToUInt32(spcolor,16);
 
 			// Fill color
-			iSi_blockdef.fcolor = Convert.ToUInt32(f3,16);
+			iSi_blockdef.fcolor = Convert.ToUInt32(sfcolor,16);
 
 			// Unique Id of block
-			iSi_blockdef.id = Convert.ToUInt32(f6,16);
+			iSi_blockdef.id = Convert.ToUInt32(sid,16);
 
 			iSi_blockdef.lastdebuginfos = "";
 
@@ -575,8 +575,8 @@ public class iscratch : MonoBehaviour
 			// Find fields
 			uint numfield = 0;
 
-			string f1 = "";
-			string f2 = "";
+			string sid = "";
+			string scolor = "";
 
 
 			_iSc categorie = new _iSc();
@@ -613,12 +613,12 @@ public class iscratch : MonoBehaviour
 					else if(numfield==1)
 					{
 						// Id
-						f1 = f1 + def[p].ToString();
+						sid = sid + def[p].ToString();
 					}
 					else if(numfield == 2)
 					{
 						// Fillcolor
-						f2 = f2 + def[p].ToString();
+						scolor = scolor + def[p].ToString();
 					}
 				}
 				p++;
@@ -630,8 +630,8 @@ public class iscratch : MonoBehaviour
 				return -4;
 			}
 
-			categorie.color = Convert.ToUInt32(f2,16);
-			categorie.id = Convert.ToUInt32(f1,16);
+			categorie.color = Convert.ToUInt32(scolor,16);
+			categorie.id = Convert.ToUInt32(sid,16);
 
 			uint i,n;
 
