@@ -1444,6 +1444,6 @@ public class display : MonoBehaviour
 
 		}
 		indraw = false;
-        iscratch.BD = 0;
+        iscratch.beforedrawcount = 0;
     }
 }

@@ -177,7 +177,7 @@ public class iscratch : MonoBehaviour
 	public static int drawruncount = 0;
 	public static float globalscale = 1;
 	public static Matrix initialmat;
-	public static int BD;
+	public static int beforedrawcount;
 
 	public static void iS_parseblockname(string name, ref List<iscratch._iSu> iSus)
 	{
@@ -964,13 +964,13 @@ public class iscratch : MonoBehaviour
 
 	private static void beforedraw(float scale)
 	{
-		BD++;
+		beforedrawcount++;
 		globalscale = scale;
 		#if UNITY_EDITOR
 		// 1:1 OK
 		#else
  		Matrix m = new Matrix();
-		if(BD==1)
+		if(beforedrawcount==1)
 		{
 		 	initialmat = display.ge.Graphics.Transform;
 		 	m.Scale(scale,scale);
