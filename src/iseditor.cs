@@ -844,10 +844,10 @@ public class iseditor : MonoBehaviour
 			int type=iSus[(int) (i)].type;
 			switch(type)
 			{
-			case 1:
+			case iscratch.su.String:
 				cur+=iSus[(int) (i)].str;
 				break;
-			case 3:
+			case iscratch.su.Value:
 			{
 				int v=INTER.myiS._iSis[(int) (blk)].valuesblock[(int) (i)];
 				if(v==-1)
@@ -859,7 +859,7 @@ public class iseditor : MonoBehaviour
 					cur+=blocktotext(v);
 				}
 			}	break;
-			case 4:
+			case iscratch.su.Bvalue:
 			{
 				int v=INTER.myiS._iSis[(int) (blk)].valuesblock[(int) (i)];
 				if(v!=-1)

@@ -563,7 +563,7 @@ public class interpretor : MonoBehaviour
         for (int i=0,j=piS._iSis.Count;i<j;i++) {
             int type=piS._iSis[i].type;
 
-            if (type==1) { // events
+            if (type==iscratch.bt.starter) { // events
                 switch (piS._iSis[i].id) {
                     case iscratch.BEHAVIOR:
                     iscratch._iSi aicb=piS._iSis[i];
@@ -580,7 +580,7 @@ public class interpretor : MonoBehaviour
         for (int i=0,j=piS._iSis.Count;i<j;i++) {
             int type=piS._iSis[i].type;
             
-            if (type==7) {// if
+            if (type==iscratch.bt.forever) {
                         iscratch._iSi ais=piS._iSis[i];
                         int after2=ais.after2;
                         if (after2==-1) {
@@ -596,7 +596,7 @@ public class interpretor : MonoBehaviour
                             piS._iSis[i]=ais;
                         }
             }
-            if (type==8) {// while
+            if (type==iscratch.bt.loop) {
                         iscratch._iSi ais=piS._iSis[i];
                         int after2=ais.after2;
                         if (after2==-1) {
@@ -626,10 +626,10 @@ ais.extradata=0;
             
             int type=piS._iSis[i].type;
 
-            if (type<5) continue;
+            if (type<iscratch.bt.If) continue;
 
             switch (type) {
-                case 5: // repeat
+                case iscratch.bt.If:
                 if (piS._iSis[i].after2!=-1) {
                     int tid=piS._iSis[i].after2;
                     int lastid;
@@ -643,7 +643,7 @@ ais.extradata=0;
                     piS._iSis[lastid]= aic;
                 }
                 break;
-                case 6: // if
+                case iscratch.bt.ifelse:
                 if (piS._iSis[i].after2!=-1) {
                     int tid=piS._iSis[i].after2;
                     int lastid;
@@ -678,7 +678,7 @@ ais.extradata=0;
         for (int i=0,j=piS._iSis.Count;i<j;i++) {
             int type=piS._iSis[i].type;
             
-            if (type==7) {// if
+            if (type==iscratch.bt.forever) {
                iscratch._iSi sais=piS._iSis[i];sais.next=piS._iSis[i].after2;piS._iSis[i]=sais;
             }
 
