@@ -299,7 +299,7 @@ public class talsarodeviceeditor : MonoBehaviour
     public void dodeletefile()
     {
         this.showmsg(this.msgs[MSG_DELETING], 120, "");
-        this.xyz.deletedevice(this.lddoptions6[this.ldd.value]);
+        this.xyz.deletedevice(this.lddids[this.ldd.value]);
     }
 
     private void deletethisobject(GameObject o)
@@ -322,17 +322,17 @@ public class talsarodeviceeditor : MonoBehaviour
         if (dd == ldd)
         {
             lddoptions = new List<string>();
-            lddoptions2 = new List<string>();
-            lddoptions3 = new List<string>();
-            lddoptions4 = new List<string>();
-            lddoptions5 = new List<string>();
-            lddoptions6 = new List<string>();
+            ldddates = new List<string>();
+            lddowners = new List<string>();
+            lddcats = new List<string>();
+            lddicons = new List<string>();
+            lddids = new List<string>();
         }
         else
         {
             sddoptions = new List<string>();
-            sddoptions2 = new List<string>();
-            sddoptions3 = new List<string>();
+            sdddates = new List<string>();
+            sddowners = new List<string>();
         }
 
         dd.ClearOptions();
@@ -353,17 +353,17 @@ public class talsarodeviceeditor : MonoBehaviour
                 if (dd == ldd)
                 {
                     lddoptions.Add(a);
-                    lddoptions2.Add(b);
-                    lddoptions3.Add(c);
-                    lddoptions4.Add(e);
-                    lddoptions5.Add(icon2.ToString());
-                    lddoptions6.Add(d);
+                    ldddates.Add(b);
+                    lddowners.Add(c);
+                    lddcats.Add(e);
+                    lddicons.Add(icon2.ToString());
+                    lddids.Add(d);
                 }
                 else
                 {
                     sddoptions.Add(a);
-                    sddoptions2.Add(b);
-                    sddoptions3.Add(c);
+                    sdddates.Add(b);
+                    sddowners.Add(c);
                 }
 
                 a = "";
@@ -410,11 +410,11 @@ public class talsarodeviceeditor : MonoBehaviour
             if (a.Length > 0)
             {
                 lddoptions.Add(a);
-                lddoptions2.Add(b);
-                lddoptions3.Add(c);
-                lddoptions4.Add(e);
-                lddoptions5.Add(icon2.ToString());
-                lddoptions6.Add(d);
+                ldddates.Add(b);
+                lddowners.Add(c);
+                lddcats.Add(e);
+                lddicons.Add(icon2.ToString());
+                lddids.Add(d);
             }
 
             dd.AddOptions(lddoptions);
@@ -426,8 +426,8 @@ public class talsarodeviceeditor : MonoBehaviour
             if (a.Length > 0)
             {
                 sddoptions.Add(a);
-                sddoptions2.Add(b);
-                sddoptions3.Add(c);
+                sdddates.Add(b);
+                sddowners.Add(c);
             }
 
             dd.AddOptions(sddoptions);
@@ -467,11 +467,11 @@ public class talsarodeviceeditor : MonoBehaviour
             ddd = ddd.Substring(0, idx);
         }
         filename.text = ddd;
-        icon = lddoptions5[ldd.value];
+        icon = lddicons[ldd.value];
         loadfilenamechange();
         pleaseopendd = ldd;
 
-        if (lddoptions3[ldd.value] == login.talsarouserid)
+        if (lddowners[ldd.value] == login.talsarouserid)
         {
             if ((login.talsarouserstatus.Substring(0, 1) == "5") || (login.talsarouserstatus.Substring(0, 1) == "6"))
             {
@@ -490,13 +490,13 @@ public class talsarodeviceeditor : MonoBehaviour
 
     private List<string> lddoptions = new List<string>();
     private List<string> sddoptions = new List<string>();
-    private List<string> lddoptions2 = new List<string>();
-    private List<string> sddoptions2 = new List<string>();
-    private List<string> lddoptions3 = new List<string>();
-    private List<string> sddoptions3 = new List<string>();
-    private List<string> lddoptions4 = new List<string>();
-    private List<string> lddoptions5 = new List<string>();
-    private List<string> lddoptions6 = new List<string>();
+    private List<string> ldddates = new List<string>();
+    private List<string> sdddates = new List<string>();
+    private List<string> lddowners = new List<string>();
+    private List<string> sddowners = new List<string>();
+    private List<string> lddcats = new List<string>();
+    private List<string> lddicons = new List<string>();
+    private List<string> lddids = new List<string>();
 
     string lastsavedevicefilename = "";
 
@@ -614,11 +614,11 @@ public class talsarodeviceeditor : MonoBehaviour
                                         TMP_Text richTextQuestTMP = richTextQuestText.GetComponent<TMP_Text>();
                                         if (richTextQuestTMP)
                                         {
-                                            if ((pleaseopendd == ldd) && (lddoptions2.Count > ii))
+                                            if ((pleaseopendd == ldd) && (ldddates.Count > ii))
                                             {
                                                 richTextQuestTMP.text = talsaromain.tolanguagespecific(lddoptions[ii]);
                                             }
-                                            if ((pleaseopendd == sdd) && (sddoptions2.Count > ii))
+                                            if ((pleaseopendd == sdd) && (sdddates.Count > ii))
                                             {
                                                 richTextQuestTMP.text = talsaromain.tolanguagespecific(sddoptions[ii]);
                                             }
@@ -631,13 +631,13 @@ public class talsarodeviceeditor : MonoBehaviour
                                         TMP_Text richTextQuestTMP = richTextQuestText2.GetComponent<TMP_Text>();
                                         if (richTextQuestTMP)
                                         {
-                                            if ((pleaseopendd == ldd) && (lddoptions2.Count > ii))
+                                            if ((pleaseopendd == ldd) && (ldddates.Count > ii))
                                             {
-                                                richTextQuestTMP.text = lddoptions2[ii];
+                                                richTextQuestTMP.text = ldddates[ii];
                                             }
-                                            if ((pleaseopendd == sdd) && (sddoptions2.Count > ii))
+                                            if ((pleaseopendd == sdd) && (sdddates.Count > ii))
                                             {
-                                                richTextQuestTMP.text = sddoptions2[ii];
+                                                richTextQuestTMP.text = sdddates[ii];
                                             }
                                         }
                                     }
