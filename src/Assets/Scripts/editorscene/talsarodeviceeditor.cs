@@ -336,11 +336,11 @@ public class talsarodeviceeditor : MonoBehaviour
         }
 
         dd.ClearOptions();
-        string a = "";
-        string b = "";
-        string c = "";
-        string d = "";
-        string e = "";
+        string devname = "";
+        string date = "";
+        string owner = "";
+        string id = "";
+        string cat = "";
         StringBuilder icon2 = new StringBuilder(100000);
         int i;
         int f = 0;
@@ -352,25 +352,25 @@ public class talsarodeviceeditor : MonoBehaviour
                 f2++;
                 if (dd == ldd)
                 {
-                    lddoptions.Add(a);
-                    ldddates.Add(b);
-                    lddowners.Add(c);
-                    lddcats.Add(e);
+                    lddoptions.Add(devname);
+                    ldddates.Add(date);
+                    lddowners.Add(owner);
+                    lddcats.Add(cat);
                     lddicons.Add(icon2.ToString());
-                    lddids.Add(d);
+                    lddids.Add(id);
                 }
                 else
                 {
-                    sddoptions.Add(a);
-                    sdddates.Add(b);
-                    sddowners.Add(c);
+                    sddoptions.Add(devname);
+                    sdddates.Add(date);
+                    sddowners.Add(owner);
                 }
 
-                a = "";
-                b = "";
-                c = "";
-                d = "";
-                e = "";
+                devname = "";
+                date = "";
+                owner = "";
+                id = "";
+                cat = "";
                 icon2 = new StringBuilder(100000);
                 f = 0;
             }
@@ -383,19 +383,19 @@ public class talsarodeviceeditor : MonoBehaviour
                 switch (f)
                 {
                     case 0:
-                        a += s[i];
+                        devname += s[i];
                         break;
                     case 1:
-                        b += s[i];
+                        date += s[i];
                         break;
                     case 2:
-                        c += s[i];
+                        owner += s[i];
                         break;
                     case 3:
-                        d += s[i];
+                        id += s[i];
                         break;
                     case 4:
-                        e += s[i];
+                        cat += s[i];
                         break;
                     case 5:
                         icon2.Append(s[i]);
@@ -407,14 +407,14 @@ public class talsarodeviceeditor : MonoBehaviour
         if (dd == ldd)
         {
 
-            if (a.Length > 0)
+            if (devname.Length > 0)
             {
-                lddoptions.Add(a);
-                ldddates.Add(b);
-                lddowners.Add(c);
-                lddcats.Add(e);
+                lddoptions.Add(devname);
+                ldddates.Add(date);
+                lddowners.Add(owner);
+                lddcats.Add(cat);
                 lddicons.Add(icon2.ToString());
-                lddids.Add(d);
+                lddids.Add(id);
             }
 
             dd.AddOptions(lddoptions);
@@ -423,11 +423,11 @@ public class talsarodeviceeditor : MonoBehaviour
 
         else
         {
-            if (a.Length > 0)
+            if (devname.Length > 0)
             {
-                sddoptions.Add(a);
-                sdddates.Add(b);
-                sddowners.Add(c);
+                sddoptions.Add(devname);
+                sdddates.Add(date);
+                sddowners.Add(owner);
             }
 
             dd.AddOptions(sddoptions);
