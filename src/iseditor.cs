@@ -120,7 +120,7 @@ public class iseditor : MonoBehaviour
 
 	public static int postloadprocessrequired=((int) (0));
 
-	private int caretpos=((int) (0)), ap=((int) (0)), fp=((int) (0));
+	private int caretpos=((int) (0)), anchorpos=((int) (0)), focuspos=((int) (0));
 	private int pleaseset=((int) (0));
 	private string pleaseaddstring;
 	private int over=((int) (0));
@@ -791,8 +791,8 @@ public class iseditor : MonoBehaviour
 		if(pleaseset>((int) (0)) && inputfield)
 		{
 			inputfield.caretPosition=caretpos;
-			inputfield.selectionAnchorPosition=ap;
-			inputfield.selectionFocusPosition=fp;
+			inputfield.selectionAnchorPosition=anchorpos;
+			inputfield.selectionFocusPosition=focuspos;
 			pleaseset--;
 			if(pleaseset==((int) (0)))
 			{
@@ -821,11 +821,11 @@ public class iseditor : MonoBehaviour
 			clicked=((int) (0));
 			if(inputfield)
 			{
-				if(caretpos!=inputfield.caretPosition || ap!=inputfield.selectionAnchorPosition || fp!=inputfield.selectionFocusPosition)
+				if(caretpos!=inputfield.caretPosition || anchorpos!=inputfield.selectionAnchorPosition || focuspos!=inputfield.selectionFocusPosition)
 				{
 					caretpos=inputfield.caretPosition;
-					ap=inputfield.selectionAnchorPosition;
-					fp=inputfield.selectionFocusPosition;
+					anchorpos=inputfield.selectionAnchorPosition;
+					focuspos=inputfield.selectionFocusPosition;
 				}
 			}
 		}
@@ -1070,7 +1070,7 @@ public class iseditor : MonoBehaviour
 			}
 		}
 
-		List<uint> redotd=new List<uint>();
+		List<uint> todelete=new List<uint>();
 
 		n=iS._iSis.Count;
 		for(i=((int) (0));i<n;i++)
@@ -1080,21 +1080,21 @@ public class iseditor : MonoBehaviour
 			{
 				if(iS._iSis[(int) (i)].values[(int) (1)]==name)
 				{
-					redotd.Add((uint) (i));
+					todelete.Add((uint) (i));
 				}
 			}
 			if(id>iscratch.VAR)	// block defined by user
 			{
 				if(iS._iSis[(int) (i)].name==name)
 				{
-					redotd.Add((uint) (i));
+					todelete.Add((uint) (i));
 				}
 			}
 		}
-		n=redotd.Count;
+		n=todelete.Count;
 		for(i=n;i>((int) (0));i--)
 		{
-			iscratch.is_deleteblock(ref iS, (int) redotd[(int) (i-1)]);
+			iscratch.is_deleteblock(ref iS, (int) todelete[(int) (i-1)]);
 		}
 	}
 
@@ -2584,9 +2584,9 @@ public class iseditor : MonoBehaviour
 									language.newlang="fr";
 								}
 								talsaromain.initblockandcats(o);
-								string useids=iscratch.iSis[(int) (j)].name;
+								string othername=iscratch.iSis[(int) (j)].name;
 								List<iscratch._iSu> iSu1=new List<iscratch._iSu>();
-								iscratch.iS_parseblockname(useids,ref iSu1);
+								iscratch.iS_parseblockname(othername,ref iSu1);
 								List<iscratch._iSu> iSu2=new List<iscratch._iSu>();
 								iscratch.iS_parseblockname(svsname,ref iSu2);
 
@@ -2594,13 +2594,13 @@ public class iseditor : MonoBehaviour
 								{
 									if(iSu1[(int) (k)].options!=null && iSu1[(int) (k)].options.Length>((int) (0)))
 									{
-										string[] english=iSu1[(int) (k)].options.Split(';');
-										string[] french=iSu2[(int) (k)].options.Split(';');
-										for(int l=((int) (0));l<english.Length;l++)
+										string[] otheroptions=iSu1[(int) (k)].options.Split(';');
+										string[] svoptions=iSu2[(int) (k)].options.Split(';');
+										for(int l=((int) (0));l<otheroptions.Length;l++)
 										{
-											if(english[(int) (l)]==iS._iSis[(int) (i)].values[(int) (k)])
+											if(otheroptions[(int) (l)]==iS._iSis[(int) (i)].values[(int) (k)])
 											{
-												iS._iSis[(int) (i)].values[(int) (k)]=french[(int) (l)];
+												iS._iSis[(int) (i)].values[(int) (k)]=svoptions[(int) (l)];
 											}
 										}
 									}
@@ -2841,11 +2841,11 @@ public class iseditor : MonoBehaviour
 		return((int) (0));
 	}
 
-	public void OnB(string T)
+	public void OnB(string key)
 	{
 		InputField i=uservalinput.GetComponentInChildren<InputField>();
 		i.ActivateInputField();
-		pleaseaddstring=T;
+		pleaseaddstring=key;
 		pleaseset=((int) (2));
 		clicked=((int) (1));
 	}
