@@ -2626,8 +2626,7 @@ public class iseditor : MonoBehaviour
 		List<byte> b=new List<byte>();
 		for(int i = 0; i < sin.Length / 2; i++)
 		{
-			byte toto=Convert.ToByte(sin.Substring(i * 2, 2), 16);
-			b.Add(toto);
+			b.Add(Convert.ToByte(sin.Substring(i * 2, 2), 16));
 		}
 		string sw="";
 		if(fread(ref sw,((int) (16)),((int) (1)),b,ref r)!=((int) (1)))

@@ -160,7 +160,6 @@ public class completion : MonoBehaviour
 			{
 				string curkeyw="";
 				int m;
-				int max=words.Length;
 				int mylen=words[2*wordsbylength[j]].Length;
 				for(m=0;m<mylen;m++)
 				{

@@ -159,10 +159,7 @@ public class talsarodeviceeditor : MonoBehaviour
                 md.parent = i;
                 GameObject parent = l[0];
 
-                Vector3 ss11 = spawnedObject.transform.lossyScale;
                 spawnedObject.transform.SetParent(parent.transform);
-
-                Vector3 ss21 = spawnedObject.transform.lossyScale;
             }
         }
         md.o = spawnedObject;
