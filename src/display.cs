@@ -1167,10 +1167,10 @@ public class display : MonoBehaviour
             {
                 pleaseinvalidate++;
             }
-		var plante = 0;
+		var previewadded = 0;
 
-		iscratch._iS dumpb;
-		dumpb = default(iscratch._iS);
+		iscratch._iS savedprog;
+		savedprog = default(iscratch._iS);
 		if (runing == 0 && iseditor.dragingitem != -1)
 		{
 			int insertposition = INTER.myiS._iSis.Count;
@@ -1179,7 +1179,7 @@ public class display : MonoBehaviour
 				uint smaxx, smaxy;
 				smaxx = smaxy = 0;
 				iscratch.iS_render(0, 1, INTER.myiS, palw(clip.Right), 0, (uint)(clip.Right - palw(clip.Right)), (uint)clip.Bottom, iseditor.progscale, 0, ref iseditor.piPis, iseditor.curselectedprogitem, runing, INTER.myiS._iVis, ref smaxx, ref smaxy, (uint)iseditor.offsetscrollprogx, (uint)iseditor.offsetscrollprogy);
-				dumpb = duplicate(INTER.myiS);
+				savedprog = duplicate(INTER.myiS);
 
 
 				INTER.myiS._iSis.Add(iscratch.iSis[iseditor.dragingitem]);
@@ -1191,14 +1191,14 @@ public class display : MonoBehaviour
 				INTER.myiS._iSis[insertposition] = item;
 				INTER.myiS._iSis[iseditor.possiblelandingvalueitem].valuesblock[iseditor.possiblelandingvaluepositem] = insertposition;
 
-				plante = 1;
+				previewadded = 1;
 			}
 			else if (iseditor.possiblelandingitem != -1 && iseditor.possiblelandingitemarea >= 1 && iseditor.possiblelandingitemarea <= 3)
 			{
 				uint smaxx, smaxy;
 				smaxx = smaxy = 0;
 				iscratch.iS_render(0, 1, INTER.myiS, palw(clip.Right), 0, (uint)(clip.Right - palw(clip.Right)), (uint)clip.Bottom, iseditor.progscale, 0, ref iseditor.piPis, iseditor.curselectedprogitem, runing, INTER.myiS._iVis, ref smaxx, ref smaxy, (uint)iseditor.offsetscrollprogx, (uint)iseditor.offsetscrollprogy);
-				dumpb = duplicate(INTER.myiS);
+				savedprog = duplicate(INTER.myiS);
 
 				INTER.myiS._iSis.Add(iscratch.iSis[iseditor.dragingitem]);
 				propagetepreview(insertposition);
@@ -1227,7 +1227,7 @@ public class display : MonoBehaviour
 				}
 				INTER.myiS._iSis[insertposition] = item;
 
-				plante = 1;
+				previewadded = 1;
 			}
 		}
 
@@ -1239,7 +1239,7 @@ public class display : MonoBehaviour
 				uint smaxx, smaxy;
 				smaxx = smaxy = 0;
 				iscratch.iS_render(0, 1, INTER.myiS, palw(clip.Right), 0, (uint)(clip.Right - palw(clip.Right)), (uint)clip.Bottom, iseditor.progscale, 0, ref iseditor.piPis, iseditor.curselectedprogitem, runing, INTER.myiS._iVis, ref smaxx, ref smaxy, (uint)iseditor.offsetscrollprogx, (uint)iseditor.offsetscrollprogy);
-				dumpb = duplicate(INTER.myiS);
+				savedprog = duplicate(INTER.myiS);
 
 				propagetepreview((int)insertposition);
 
@@ -1257,14 +1257,14 @@ public class display : MonoBehaviour
 				item2.valuesblock[iseditor.possiblelandingvaluepositem] = (int)insertposition;
 				INTER.myiS._iSis[iseditor.possiblelandingvalueprogitem] = item2;
 
-				plante = 1;
+				previewadded = 1;
 			}
 			else if (iseditor.possiblelandingitemprog != -1 && iseditor.possiblelandingitemarea >= 1 && iseditor.possiblelandingitemarea <= 3)
 			{
 				uint smaxx, smaxy;
 				smaxx = smaxy = 0;
 				iscratch.iS_render(0, 1, INTER.myiS, palw(clip.Right), 0, (uint)(clip.Right - palw(clip.Right)), (uint)clip.Bottom, iseditor.progscale, 0, ref iseditor.piPis, iseditor.curselectedprogitem, runing, INTER.myiS._iVis, ref smaxx, ref smaxy, (uint)iseditor.offsetscrollprogx, (uint)iseditor.offsetscrollprogy);
-				dumpb = duplicate(INTER.myiS);
+				savedprog = duplicate(INTER.myiS);
 
 				propagetepreview((int)insertposition);
 
@@ -1301,7 +1301,7 @@ public class display : MonoBehaviour
 					item.beforearea = 3;
 				}
 				INTER.myiS._iSis[(int)insertposition] = item;
-				plante = 1;
+				previewadded = 1;
 			}
 		}
 
@@ -1309,7 +1309,7 @@ public class display : MonoBehaviour
 		maxx = 0; maxy = 0;
 		__maxx = 0; __maxy = 0;
 		List<iscratch._iPi> iPisP;
-		if (plante != 0)
+		if (previewadded != 0)
 		{
 			iPisP = new List<iscratch._iPi>();
 		}
@@ -1333,9 +1333,9 @@ public class display : MonoBehaviour
                 pleaseinvalidate++;
             }
 
-		if (runing == 0 && plante != 0)
+		if (runing == 0 && previewadded != 0)
 		{
-			INTER.myiS = duplicate(dumpb);
+			INTER.myiS = duplicate(savedprog);
 		}
 
 		if (runing == 0 && iseditor.dragingitem != -1)
@@ -1381,16 +1381,16 @@ public class display : MonoBehaviour
 
 			var ox = iseditor.offsetscrollprogx;
 			maxx = (uint)((float)(maxx * iseditor.progscale));
-			var bbb = (uint)(clip.Right - palw(clip.Right));
-			if ((int)maxx > bbb)
+			var progcx = (uint)(clip.Right - palw(clip.Right));
+			if ((int)maxx > progcx)
 			{
 				iseditor.canscrollprogx = 1;
 				iseditor.maxprogx = (int)((float)maxx);
-				if (iseditor.offsetscrollprogx + bbb > (int)maxx)
+				if (iseditor.offsetscrollprogx + progcx > (int)maxx)
 				{
-					iseditor.offsetscrollprogx = (int)(maxx - bbb);
+					iseditor.offsetscrollprogx = (int)(maxx - progcx);
 				}
-				iscratch.iS_drawhorizontalscrollbar(0, palw(clip.Right), 0, bbb, (uint)(clip.Bottom / iseditor.progscale), iseditor.progscale, maxx, (uint)iseditor.offsetscrollprogx);
+				iscratch.iS_drawhorizontalscrollbar(0, palw(clip.Right), 0, progcx, (uint)(clip.Bottom / iseditor.progscale), iseditor.progscale, maxx, (uint)iseditor.offsetscrollprogx);
 			}
 			else
 			{
