@@ -12,8 +12,8 @@ using Color = UnityEngine.Color;
 public class iseditor : MonoBehaviour
 {
 	public static int curcat=1;
-	public static float palettescale=((float) (0.5)), progscale=((float) (0.5));
-	public static int changed=((int) (0));
+	public static float palettescale=0.5f, progscale=0.5f;
+	public static int changed=0;
 
 	public interpretor INTER;
 	public Button blockandscript;
@@ -23,93 +23,93 @@ public class iseditor : MonoBehaviour
 	private static Button sblockandscript, sblocks, sscript;
 	private static GameObject sblockbutton, sblockandscriptbutton;
 
-	public static int donteraseprog=((int) (0));
-	public static int overpalette=((int) (0));
-	public static int curselectedpaletteitem=((int) (-1));
-	public static int curselectedprogitem=((int) (-1));
+	public static int donteraseprog=0;
+	public static int overpalette=0;
+	public static int curselectedpaletteitem=-1;
+	public static int curselectedprogitem=-1;
 	public static List<iscratch._iPi> piPis=new List<iscratch._iPi>();
 	public static List<iscratch._iPi> iPis=new List<iscratch._iPi>();
 	public static List<iscratch._iPi> iPisP=new List<iscratch._iPi>();
 	public static List<iscratch._iUi> iUis=new List<iscratch._iUi>();
-	public static int disablescriptwarning=((int) (0));
-	public static bool scriptwarningdisplayed=((bool) (false));
+	public static int disablescriptwarning=0;
+	public static bool scriptwarningdisplayed=false;
 
-	public static int dragingitem=((int) (-1));
-	public static int curselectedui=((int) (-1));
-	public static int curselectedpalettecat=((int) (-1));
-	public static int movingitem=((int) (-1));
-	public static int forcepaletteupdate=((int) (0));
-	public static bool purescript=((bool) (false));
+	public static int dragingitem=-1;
+	public static int curselectedui=-1;
+	public static int curselectedpalettecat=-1;
+	public static int movingitem=-1;
+	public static int forcepaletteupdate=0;
+	public static bool purescript=false;
 	public GameObject blockbutton, blockandscriptbutton;
 
-	public static int canscrollpalettey=((int) (0));
-	public static int offsetscrollpalettey=((int) (0));
-	public static int maxpalettey=((int) (0));
-	public static int scrollingpalette=((int) (0));
-	public static int scrolly=((int) (0));
-	public static int canscrollprogx=((int) (0));
-	public static int canscrollprogy=((int) (0));
-	public static int offsetscrollprogx=((int) (0));
-	public static int maxprogx=((int) (0));
-	public static int offsetscrollprogy=((int) (0));
-	public static int maxprogy=((int) (0));
-	public static int scrollingprogx=((int) (0));
-	public static int scrollingprogy=((int) (0));
-	public static int scrollprogx=((int) (0));
-	public static int scrollprogy=((int) (0));
-	public static int dragxstart=((int) (0));
-	public static int dragystart=((int) (0));
-	public static int dragx=((int) (0));
-	public static int dragy=((int) (0));
-	public static int dragmousex=((int) (0));
-	public static int dragmousey=((int) (0));
-	public static int movexstart=((int) (0));
-	public static int moveystart=((int) (0));
-	public static int movex=((int) (0));
-	public static int movey=((int) (0));
-	public static int movemousex=((int) (0));
-	public static int movemousey=((int) (0));
-	public static int possiblelandingbeforeitem=((int) (-1));
-	public static int possiblelandingitemarea=((int) (0));
-	public static int possiblelandingx=((int) (0));
-	public static int possiblelandingy=((int) (0));
-	public static int possiblelandingbeforeitemprog=((int) (-1));
-	public static int possiblelandingxprog=((int) (0));
-	public static int possiblelandingyprog=((int) (0));
-	public static int possiblelandingvalueitem=((int) (-1));
-	public static int possiblelandingvaluepositem=((int) (-1));
-	public static int possiblelandingitem=((int) (-1));
-	public static int possiblelandingitemprog=((int) (-1));
-	public static int possiblelandingvalueprogitem=((int) (-1));
+	public static int canscrollpalettey=0;
+	public static int offsetscrollpalettey=0;
+	public static int maxpalettey=0;
+	public static int scrollingpalette=0;
+	public static int scrolly=0;
+	public static int canscrollprogx=0;
+	public static int canscrollprogy=0;
+	public static int offsetscrollprogx=0;
+	public static int maxprogx=0;
+	public static int offsetscrollprogy=0;
+	public static int maxprogy=0;
+	public static int scrollingprogx=0;
+	public static int scrollingprogy=0;
+	public static int scrollprogx=0;
+	public static int scrollprogy=0;
+	public static int dragxstart=0;
+	public static int dragystart=0;
+	public static int dragx=0;
+	public static int dragy=0;
+	public static int dragmousex=0;
+	public static int dragmousey=0;
+	public static int movexstart=0;
+	public static int moveystart=0;
+	public static int movex=0;
+	public static int movey=0;
+	public static int movemousex=0;
+	public static int movemousey=0;
+	public static int possiblelandingbeforeitem=-1;
+	public static int possiblelandingitemarea=0;
+	public static int possiblelandingx=0;
+	public static int possiblelandingy=0;
+	public static int possiblelandingbeforeitemprog=-1;
+	public static int possiblelandingxprog=0;
+	public static int possiblelandingyprog=0;
+	public static int possiblelandingvalueitem=-1;
+	public static int possiblelandingvaluepositem=-1;
+	public static int possiblelandingitem=-1;
+	public static int possiblelandingitemprog=-1;
+	public static int possiblelandingvalueprogitem=-1;
 
-	private int lbuttondown=((int) (0));
-	private int editing=((int) (0));
-	private int lastoverpalette=((int) (0));
-	public static int editable=((int) (0));
-	public static int editablex=((int) (0));
-	public static int editabley=((int) (0));
-	public static int editablecx=((int) (0));
-	public static int editablecy=((int) (0));
-	public static int editableitem=((int) (0));
-	public static int editableitemvaluepos=((int) (0));
+	private int lbuttondown=0;
+	private int editing=0;
+	private int lastoverpalette=0;
+	public static int editable=0;
+	public static int editablex=0;
+	public static int editabley=0;
+	public static int editablecx=0;
+	public static int editablecy=0;
+	public static int editableitem=0;
+	public static int editableitemvaluepos=0;
 	public static string editsavevalue;
 
 	public GameObject uservalinput, userdropdown;
 
-	public static int pleaseupdateedit=((int) (0));
-	public static int pleaseupdateeditcount=((int) (0));
-	public static int pleaseupdatedropdown=((int) (0));
-	public static int pleaseupdatedropdowncount=((int) (0));
+	public static int pleaseupdateedit=0;
+	public static int pleaseupdateeditcount=0;
+	public static int pleaseupdatedropdown=0;
+	public static int pleaseupdatedropdowncount=0;
 
 	public GameObject keys, helpaddblock, helpzoom, helpmoveblock;
 
-	public static int progmode=((int) (1));
+	public static int progmode=1;
 	private int G;
 
 	public TMP_InputField pythonprog;
 	private string lastprog;
 	public GameObject running, notrunning, progrunning, prognotrunning;
-	public static bool disable=((bool) (false));
+	public static bool disable=false;
 
 	public GameObject addavariable, addavariableokbutton;
 	public InputField variablename;
@@ -118,16 +118,16 @@ public class iseditor : MonoBehaviour
 	public InputField editvariablename;
 	public Text oldvariablename;
 
-	public static int postloadprocessrequired=((int) (0));
+	public static int postloadprocessrequired=0;
 
-	private int caretpos=((int) (0)), anchorpos=((int) (0)), focuspos=((int) (0));
-	private int pleaseset=((int) (0));
+	private int caretpos=0, anchorpos=0, focuspos=0;
+	private int pleaseset=0;
 	private string pleaseaddstring;
-	private int over=((int) (0));
-	private int clicked=((int) (0));
+	private int over=0;
+	private int clicked=0;
 	public TMP_InputField console;
 	private static TMP_InputField sconsole;
-	private int onpeditor=((int) (0));
+	private int onpeditor=0;
 
 	private void updatedeeplevel(int item)
 	{
@@ -2396,7 +2396,7 @@ public class iseditor : MonoBehaviour
 		return len2;
 	}
 
-	private static uint FILEVERSION=((uint) (102));
+	private static uint FILEVERSION=102;
 
 	public static int iS_save(ref iscratch._iS iS, ref string sout)
 	{
@@ -2857,7 +2857,7 @@ public class iseditor : MonoBehaviour
 		over=((int) (0));
 	}
 
-	private static int maxline=((int) (4));
+	private static int maxline=4;
 
 	private static int howmanylines(string s)
 	{
