@@ -2401,139 +2401,139 @@ public class iseditor : MonoBehaviour
 	public static int iS_save(ref iscratch._iS iS, ref string sout)
 	{
 		List<byte> b=new List<byte>();
-		if(fwrite("ISCRATCH",((int) (16)),((int) (1)),ref b)!=((int) (1)))
+		if(fwrite("ISCRATCH",16,1,ref b)!=1)
 		{
-			return((int) (-2));
+			return -2;
 		}
-		if(fwrite(FILEVERSION,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+		if(fwrite(FILEVERSION,4,1,ref b)!=1)
 		{
-			return((int) (-3));
+			return -3;
 		}
-		int nv=(iS._iVis==null)? ((int) (0)) : iS._iVis.Count;
-		int ns=(iS._iSis==null)? ((int) (0)) : iS._iSis.Count;
-		if(fwrite(nv,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+		int nv=(iS._iVis==null)? 0 : iS._iVis.Count;
+		int ns=(iS._iSis==null)? 0 : iS._iSis.Count;
+		if(fwrite(nv,4,1,ref b)!=1)
 		{
-			return((int) (-4));
+			return -4;
 		}
-		if(fwrite(ns,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+		if(fwrite(ns,4,1,ref b)!=1)
 		{
-			return((int) (-5));
+			return -5;
 		}
-		for(int i=((int) (0));i<nv;i++)
+		for(int i=0;i<nv;i++)
 		{
-			if(writestring(ref b,iS._iVis[(int) (i)].name)<((int) (0)))
+			if(writestring(ref b,iS._iVis[i].name)<0)
 			{
-				return((int) (-6));
+				return -6;
 			}
 		}
 
-		for(int i=((int) (0));i<ns;i++)
+		for(int i=0;i<ns;i++)
 		{
 			List<iscratch._iSu> iSus=new List<iscratch._iSu>();
-			iscratch.iS_parseblockname(iS._iSis[(int) (i)].name,ref iSus);
+			iscratch.iS_parseblockname(iS._iSis[i].name,ref iSus);
 			int isuser=1;
-			if(FILEVERSION<((int) (101)))
+			if(FILEVERSION<101)
 			{
-				if(writestring(ref b,iS._iSis[(int) (i)].name)<((int) (0)))
+				if(writestring(ref b,iS._iSis[i].name)<0)
 				{
-					return((int) (-7));
+					return -7;
 				}
 			}
-			if(fwrite(iS._iSis[(int) (i)].id,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].id,4,1,ref b)!=1)
 			{
-				return((int) (-8));
+				return -8;
 			}
-			if(FILEVERSION>=((int) (102)))
+			if(FILEVERSION>=102)
 			{
-				if(iS._iSis[(int) (i)].id>=iscratch.VAR)
+				if(iS._iSis[i].id>=iscratch.VAR)
 				{
-					if(writestring(ref b,iS._iSis[(int) (i)].name)<((int) (0)))
+					if(writestring(ref b,iS._iSis[i].name)<0)
 					{
-						return((int) (-108));
+						return -108;
 					}
 					isuser=0;
 				}
 			}
-			if((FILEVERSION<((int) (101))) || (isuser==((int) (0))))
+			if((FILEVERSION<101) || (isuser==0))
 			{
                                 // color is computed and no need to be saved in file version 101 and later
-				if(fwrite(iS._iSis[(int) (i)].pcolor,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				if(fwrite(iS._iSis[i].pcolor,4,1,ref b)!=1)
 				{
-					return((int) (-9));
+					return -9;
 				}
-				if(fwrite(iS._iSis[(int) (i)].fcolor,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				if(fwrite(iS._iSis[i].fcolor,4,1,ref b)!=1)
 				{
-					return((int) (-10));
+					return -10;
 				}
-				if(fwrite(iS._iSis[(int) (i)].type,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				if(fwrite(iS._iSis[i].type,4,1,ref b)!=1)
 				{
-					return((int) (-11));
+					return -11;
 				}
-				if(fwrite(iS._iSis[(int) (i)].cat,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				if(fwrite(iS._iSis[i].cat,4,1,ref b)!=1)
 				{
-					return((int) (-12));
+					return -12;
 				}
 			}
-			if(fwrite(iS._iSis[(int) (i)].before,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].before,4,1,ref b)!=1)
 			{
-				return((int) (-13));
+				return -13;
 			}
-			if(fwrite(iS._iSis[(int) (i)].beforearea,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].beforearea,4,1,ref b)!=1)
 			{
-				return((int) (-14));
+				return -14;
 			}
-			if(fwrite(iS._iSis[(int) (i)].after,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].after,4,1,ref b)!=1)
 			{
-				return((int) (-15));
+				return -15;
 			}
-			if(fwrite(iS._iSis[(int) (i)].after2,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].after2,4,1,ref b)!=1)
 			{
-				return((int) (-16));
+				return -16;
 			}
-			if(fwrite(iS._iSis[(int) (i)].after3,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].after3,4,1,ref b)!=1)
 			{
-				return((int) (-17));
+				return -17;
 			}
-			if(fwrite(iS._iSis[(int) (i)].valueof,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].valueof,4,1,ref b)!=1)
 			{
-				return((int) (-18));
+				return -18;
 			}
-			if(fwrite(iS._iSis[(int) (i)].posvalueof,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].posvalueof,4,1,ref b)!=1)
 			{
-				return((int) (-19));
+				return -19;
 			}
-			if(fwrite(iS._iSis[(int) (i)].x,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].x,4,1,ref b)!=1)
 			{
-				return((int) (-20));
+				return -20;
 			}
-			if(fwrite(iS._iSis[(int) (i)].y,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].y,4,1,ref b)!=1)
 			{
-				return((int) (-21));
+				return -21;
 			}
-			int nj=iS._iSis[(int) (i)].values.Count;
-			if(fwrite(nj,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			int nj=iS._iSis[i].values.Count;
+			if(fwrite(nj,4,1,ref b)!=1)
 			{
-				return((int) (-22));
+				return -22;
 			}
-			for(int j=((int) (0));j<nj;j++)
+			for(int j=0;j<nj;j++)
 			{
-				string s=iS._iSis[(int) (i)].values[(int) (j)];
-				if(writestring(ref b,s)<((int) (0)))
+				string s=iS._iSis[i].values[j];
+				if(writestring(ref b,s)<0)
 				{
-					return((int) (-23));
+					return -23;
 				}
-				if(fwrite(iS._iSis[(int) (i)].valuesblock[(int) (j)],((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				if(fwrite(iS._iSis[i].valuesblock[j],4,1,ref b)!=1)
 				{
-					return((int) (-24));
+					return -24;
 				}
 			}
 		}
 		sout="";
-		for(int i=((int) (0));i<b.Count;i++)
+		for(int i=0;i<b.Count;i++)
 		{
-			sout+=b[(int) (i)].ToString("x2");
+			sout+=b[i].ToString("x2");
 		}
-		return((int) (0));
+		return 0;
 	}
 
 	public static void iS_fixoptions(ref iscratch._iS iS, GameObject o)
@@ -2629,206 +2629,206 @@ public class iseditor : MonoBehaviour
 			b.Add(Convert.ToByte(sin.Substring(i * 2, 2), 16));
 		}
 		string sw="";
-		if(fread(ref sw,((int) (16)),((int) (1)),b,ref r)!=((int) (1)))
+		if(fread(ref sw,16,1,b,ref r)!=1)
 		{
-			return((int) (-2));
+			return -2;
 		}
 		if(sw!="ISCRATCH")
 		{
-			return((int) (-3));
+			return -3;
 		}
-		uint v=((uint) (0));
-		if(fread(ref v,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+		uint v=0;
+		if(fread(ref v,4,1,b,ref r)!=1)
 		{
-			return((int) (-4));
+			return -4;
 		}
-		uint nv=((uint) (0));
-		uint ns=((uint) (0));
-		if(fread(ref nv,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+		uint nv=0;
+		uint ns=0;
+		if(fread(ref nv,4,1,b,ref r)!=1)
 		{
-			return((int) (-5));
+			return -5;
 		}
-		if(fread(ref ns,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+		if(fread(ref ns,4,1,b,ref r)!=1)
 		{
-			return((int) (-6));
+			return -6;
 		}
-		for(int i=((int) (0));i<nv;i++)
+		for(int i=0;i<nv;i++)
 		{
 			iscratch._iVi _iVi=new iscratch._iVi();
 			_iVi.name="";
-			if(readstring(b,ref r,ref _iVi.name)<((int) (0)))
+			if(readstring(b,ref r,ref _iVi.name)<0)
 			{
-				return((int) (-7));
+				return -7;
 			}
 			_iVi.svalue="";
-			_iVi.isnum=((int) (1));
-			_iVi.value=((double) (0));
+			_iVi.isnum=1;
+			_iVi.value=0;
 			iS._iVis.Add(_iVi);
 		}
-		for(uint i=((uint) (0));i<ns;i++)
+		for(uint i=0;i<ns;i++)
 		{
 			iscratch._iSi s=new iscratch._iSi();
-			s.id=((uint) (0));
+			s.id=0;
 			s.name="";
-			s.pcolor=((uint) (0));
-			s.fcolor=((uint) (0));
-			s.type=((int) (0));
-			s.cat=((int) (-1));
-			s.before=((int) (-1));
-			s.beforearea=((int) (0));
-			s.after=((int) (-1));
-			s.after2=((int) (-1));
-			s.after3=((int) (-1));
-			s.valueof=((int) (-1));
-			s.posvalueof=((int) (-1));
-			s.x=((int) (0));
-			s.y=((int) (0));
+			s.pcolor=0;
+			s.fcolor=0;
+			s.type=0;
+			s.cat=-1;
+			s.before=-1;
+			s.beforearea=0;
+			s.after=-1;
+			s.after2=-1;
+			s.after3=-1;
+			s.valueof=-1;
+			s.posvalueof=-1;
+			s.x=0;
+			s.y=0;
 			s.values=new List<string>();
 			s.valuesblock=new List<int>();
-			s.valueoflevel=((int) (-1));
-			s.enclosedlevel=((int) (-1));
-			s.cx=((uint) (0));
-			s.cy=((uint) (0));
-			s.area2x=((int) (0));
-			s.area2y=((int) (0));
-			s.area3x=((int) (0));
-			s.area3y=((int) (0));
-			s.dontdraw=((int) (0));
-			s.preview=((int) (0));
-			s.stat=((int) (0));
-			s.next=((int) (0));
-			s.time=((double) (0));
-			s.curtime=((double) (0));
+			s.valueoflevel=-1;
+			s.enclosedlevel=-1;
+			s.cx=0;
+			s.cy=0;
+			s.area2x=0;
+			s.area2y=0;
+			s.area3x=0;
+			s.area3y=0;
+			s.dontdraw=0;
+			s.preview=0;
+			s.stat=0;
+			s.next=0;
+			s.time=0;
+			s.curtime=0;
 			s.pcvalues=new List<double>();
 			s.isnum=new List<int>();
 			s.pccvalues=new List<int>();
 			s.varindex=new List<int>();
 			s.obj=null;
-			s.cat=((int) (-1));
-			s.pcolor=((uint) (0));
-			s.fcolor=((uint) (0));
-			s.id=((uint) (0));
-			s.extradata=((int) (0));
-			s.extrastatus=((int) (0));
-			if(v<((int) (101)) && readstring(b,ref r,ref s.name)<((int) (0)))
+			s.cat=-1;
+			s.pcolor=0;
+			s.fcolor=0;
+			s.id=0;
+			s.extradata=0;
+			s.extrastatus=0;
+			if(v<101 && readstring(b,ref r,ref s.name)<0)
 			{
-				return((int) (-8));
+				return -8;
 			}
-			if(fread(ref s.id,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.id,4,1,b,ref r)!=1)
 			{
-				return((int) (-9));
+				return -9;
 			}
 
-			int isuser=((int) (1));
-			if(v>=((int) (102)))
+			int isuser=1;
+			if(v>=102)
 			{
 				if(s.id>=iscratch.VAR)
 				{
-					isuser=((int) (0));
-					if(readstring(b,ref r,ref s.name)<((int) (0)))
+					isuser=0;
+					if(readstring(b,ref r,ref s.name)<0)
 					{
-						return((int) (-108));
+						return -108;
 					}
 				}
 			}
 
-			if(v>=((int) (101)) && isuser==((int) (1)))
+			if(v>=101 && isuser==1)
 			{
 				// get from internal list
 				int n=iscratch.iSis.Count;
 				int j;
-				for(j=((int) (0));j<n;j++)
+				for(j=0;j<n;j++)
 				{
-					if(iscratch.iSis[(int) (j)].id==s.id)
+					if(iscratch.iSis[j].id==s.id)
 					{
 						break;
 					}
 				}
 				if(j<n)
 				{
-					s.name=iscratch.iSis[(int) (j)].name;
-					s.pcolor=iscratch.iSis[(int) (j)].pcolor;
-					s.fcolor=iscratch.iSis[(int) (j)].fcolor;
-					s.type=iscratch.iSis[(int) (j)].type;
-					s.cat=iscratch.iSis[(int) (j)].cat;
+					s.name=iscratch.iSis[j].name;
+					s.pcolor=iscratch.iSis[j].pcolor;
+					s.fcolor=iscratch.iSis[j].fcolor;
+					s.type=iscratch.iSis[j].type;
+					s.cat=iscratch.iSis[j].cat;
 				}
 				else
 				{
-					postloadprocessrequired=((int) (10));
+					postloadprocessrequired=10;
 				}
 			}
 			else
 			{
-				if(fread(ref s.pcolor,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				if(fread(ref s.pcolor,4,1,b,ref r)!=1)
 				{
-					return((int) (-10));
+					return -10;
 				}
-				if(fread(ref s.fcolor,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				if(fread(ref s.fcolor,4,1,b,ref r)!=1)
 				{
-					return((int) (-11));
+					return -11;
 				}
-				if(fread(ref s.type,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				if(fread(ref s.type,4,1,b,ref r)!=1)
 				{
-					return((int) (-12));
+					return -12;
 				}
-				if(fread(ref s.cat,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				if(fread(ref s.cat,4,1,b,ref r)!=1)
 				{
-					return((int) (-13));
+					return -13;
 				}
 			}
-			if(fread(ref s.before,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.before,4,1,b,ref r)!=1)
 			{
-				return((int) (-14));
+				return -14;
 			}
-			if(fread(ref s.beforearea,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.beforearea,4,1,b,ref r)!=1)
 			{
-				return((int) (-15));
+				return -15;
 			}
-			if(fread(ref s.after,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.after,4,1,b,ref r)!=1)
 			{
-				return((int) (-16));
+				return -16;
 			}
-			if(fread(ref s.after2,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.after2,4,1,b,ref r)!=1)
 			{
-				return((int) (-17));
+				return -17;
 			}
-			if(fread(ref s.after3,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.after3,4,1,b,ref r)!=1)
 			{
-				return((int) (-18));
+				return -18;
 			}
-			if(fread(ref s.valueof,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.valueof,4,1,b,ref r)!=1)
 			{
-				return((int) (-19));
+				return -19;
 			}
-			if(fread(ref s.posvalueof,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.posvalueof,4,1,b,ref r)!=1)
 			{
-				return((int) (-20));
+				return -20;
 			}
-			if(fread(ref s.x,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.x,4,1,b,ref r)!=1)
 			{
-				return((int) (-21));
+				return -21;
 			}
-			if(fread(ref s.y,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.y,4,1,b,ref r)!=1)
 			{
-				return((int) (-22));
+				return -22;
 			}
-			int nj=((int) (0));
-			if(fread(ref nj,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			int nj=0;
+			if(fread(ref nj,4,1,b,ref r)!=1)
 			{
-				return((int) (-23));
+				return -23;
 			}
-			for(int j=((int) (0));j<nj;j++)
+			for(int j=0;j<nj;j++)
 			{
 				string val="";
-				if(readstring(b,ref r,ref val)<((int) (0)))
+				if(readstring(b,ref r,ref val)<0)
 				{
-					return((int) (-24));
+					return -24;
 				}
 				s.values.Add(val);
-				int valueblock=((int) (0));
-				if(fread(ref valueblock,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				int valueblock=0;
+				if(fread(ref valueblock,4,1,b,ref r)!=1)
 				{
-					return((int) (-25));
+					return -25;
 				}
 				s.valuesblock.Add(valueblock);
 			}
@@ -2837,7 +2837,7 @@ public class iseditor : MonoBehaviour
 
 			iS._iSis.Add(s);
 		}
-		return((int) (0));
+		return 0;
 	}
 
 	public void OnB(string key)
