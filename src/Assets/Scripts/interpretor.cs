@@ -312,13 +312,13 @@ public class interpretor : MonoBehaviour
                         }
                             break;
                     case iscratch.TIMER: //sec
-                        double st2=piS._iSis[i].time;
-                        double ct=tc/1000.0;
-                        double tmv=computevalue (ref piS,(uint)i,1);
-                        double c1=ct-st2;
+                        double starttime=piS._iSis[i].time;
+                        double now=tc/1000.0;
+                        double duration=computevalue (ref piS,(uint)i,1);
+                        double elapsed=now-starttime;
                         iscratch._iSi aic=piS._iSis[i];
-                        aic.curtime=c1;
-                        if (c1>tmv) {
+                        aic.curtime=elapsed;
+                        if (elapsed>duration) {
                             aic.curtime=0;
                             if (next!=-1) tobeactivated=next;
                             setstat (ref aic.stat,0);
@@ -363,8 +363,8 @@ public class interpretor : MonoBehaviour
                         }
                         else
                         { // warunek ok
-                            int after4=piS._iSis[i].next;
-                            if (after4!=-1) tobeactivated=after4;
+                            int nextblock=piS._iSis[i].next;
+                            if (nextblock!=-1) tobeactivated=nextblock;
                         }
                         iscratch._iSi aiun=piS._iSis[i];setstat (ref aiun.stat,0);piS._iSis[i]=aiun;
                         break;
@@ -380,8 +380,8 @@ public class interpretor : MonoBehaviour
                         else
                         { // warunek false
                             aic2.extradata=0;
-                            int after4=piS._iSis[i].next;
-                            if (after4!=-1) tobeactivated=after4;
+                            int nextblock=piS._iSis[i].next;
+                            if (nextblock!=-1) tobeactivated=nextblock;
                         }
                         setstat (ref aic2.stat,0);
                         piS._iSis[i]=aic2;
