@@ -366,12 +366,12 @@ public class completion : MonoBehaviour
 		lastprog=prog.text;
 		lastcaretpos=prog.caretPosition;
 		lastrecttransform=prog.textComponent.GetComponent<RectTransform>();
-		int i2,j2;
-		cptopos(prog.caretPosition,out i2,out j2);
-		posystartkeyword=j2;
-		for(int j=i2-1;j>=0;j--)
+		int caretx,carety;
+		cptopos(prog.caretPosition,out caretx,out carety);
+		posystartkeyword=carety;
+		for(int j=caretx-1;j>=0;j--)
 		{
-			char refc=getcharat(j,j2);
+			char refc=getcharat(j,carety);
 			if("ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz.".IndexOf(refc)>=0)
 			{
 
@@ -383,7 +383,7 @@ public class completion : MonoBehaviour
 			}
 		}
 
-		if(dontshowforthispos==postocp(posxstartkeyword,j2))
+		if(dontshowforthispos==postocp(posxstartkeyword,carety))
 		{
 			return;
 		}
@@ -395,7 +395,7 @@ public class completion : MonoBehaviour
 			int i;
 			int max=words.Length/2;
 			int len=keyw.Length;
-			int pas=0;
+			int nfound=0;
 			string brutlist="";
 
 			for(i=0;i<max;i++)
@@ -407,22 +407,22 @@ public class completion : MonoBehaviour
 						complistison=false;
 						return;
 					}
-					if(compos==pas){
+					if(compos==nfound){
 						if(help)help.text=words[2*i+1];
 						list+="<color=#00c000ff>";
 					}
 					list+=words[2*i];
 					brutlist+=words[2*i];
 					curkeywords.Add(words[2*i]);
-					if(compos==pas){
+					if(compos==nfound){
 						list+="</color>";
 					}
 					brutlist+="\n";
 					list+="\n";
-					pas++;
+					nfound++;
 				}
 			}
-			nkw=pas;
+			nkw=nfound;
 			if(list.Length>0)
 			{
 				complist.text=list;
@@ -439,7 +439,7 @@ public class completion : MonoBehaviour
 		{
 			if(!complistison)
 			{
-				int cp=postocp(posxstartkeyword,j2);
+				int cp=postocp(posxstartkeyword,carety);
 				if(cp<0)return;
 				
 				float cpx=prog.textComponent.textInfo.characterInfo[cp].bottomLeft.x;
