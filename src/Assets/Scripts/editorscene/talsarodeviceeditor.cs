@@ -457,13 +457,13 @@ public class talsarodeviceeditor : MonoBehaviour
             return;
         }
 
-        string ddd = lddoptions[ldd.value];
-        int idx = ddd.IndexOf("\t");
+        string entryname = lddoptions[ldd.value];
+        int idx = entryname.IndexOf("\t");
         if (idx >= 0)
         {
-            ddd = ddd.Substring(0, idx);
+            entryname = entryname.Substring(0, idx);
         }
-        filename.text = ddd;
+        filename.text = entryname;
         icon = lddicons[ldd.value];
         loadfilenamechange();
         pleaseopendd = ldd;
@@ -807,14 +807,14 @@ public class talsarodeviceeditor : MonoBehaviour
 
                     if ((icon != null) && (icon.Length > 0))
                     {
-                        string sss = StringCompressor.DecompressString(icon);
-                        int ll = sss.Length;
+                        string iconhex = StringCompressor.DecompressString(icon);
+                        int ll = iconhex.Length;
                         Color32[] px = new Color32[ll / 6];
                         for (int i = 0; i < ll; i += 6)
                         {
-                            byte r = Convert.ToByte(sss.Substring(i, 2), 16);
-                            byte g = Convert.ToByte(sss.Substring(i + 2, 2), 16);
-                            byte b = Convert.ToByte(sss.Substring(i + 4, 2), 16);
+                            byte r = Convert.ToByte(iconhex.Substring(i, 2), 16);
+                            byte g = Convert.ToByte(iconhex.Substring(i + 2, 2), 16);
+                            byte b = Convert.ToByte(iconhex.Substring(i + 4, 2), 16);
                             px[i / 6] = new Color32(r, g, b, 255);
                         }
                         subbasicbody.vignette = new Texture2D(100, 100);
@@ -1195,23 +1195,23 @@ public class talsarodeviceeditor : MonoBehaviour
             return;
         }
 
-        string ddd = sddoptions[sdd.value];
-        int idx = ddd.IndexOf("\t");
+        string entryname = sddoptions[sdd.value];
+        int idx = entryname.IndexOf("\t");
         if (idx >= 0)
         {
-            ddd = ddd.Substring(0, idx);
+            entryname = entryname.Substring(0, idx);
         }
 
-        filename2.text = ddd;
+        filename2.text = entryname;
         savefilenamechange();
         pleaseopendd = sdd;
     }
 
     public void savefilenamechange()
     {
-        char[] ccc = { '*', '{', '}', '\'', '"', ';' };
+        char[] forbidden = { '*', '{', '}', '\'', '"', ';' };
 
-        if (filename2.text.IndexOfAny(ccc) >= 0)
+        if (filename2.text.IndexOfAny(forbidden) >= 0)
         {
             this.filesaveok.SetActive(false);
             return;
@@ -1269,9 +1269,9 @@ public class talsarodeviceeditor : MonoBehaviour
                 {
                     if (mdevices[i].o == MonoSingleton<RTObjectSelection>.Get.SelectedObjects[0])
                     {
-                        GameObject ooo = (GameObject)GameObject.Instantiate(MonoSingleton<RTObjectSelection>.Get.SelectedObjects[0], MonoSingleton<RTObjectSelection>.Get.SelectedObjects[0].transform.parent);
+                        GameObject copy = (GameObject)GameObject.Instantiate(MonoSingleton<RTObjectSelection>.Get.SelectedObjects[0], MonoSingleton<RTObjectSelection>.Get.SelectedObjects[0].transform.parent);
                         mdevice newd = mdevices[i];
-                        newd.o = ooo;
+                        newd.o = copy;
                         mdevices.Add(newd);
                         refreshtree();
                         break;
