@@ -589,52 +589,52 @@ public class talsarodeviceeditor : MonoBehaviour
             if (!pleaseopendd.IsExpanded)
             {
                 pleaseopendd.Show();
-                UnityEngine.Transform questListRoot = pleaseopendd.gameObject.transform.Find("Dropdown List");
-                if (questListRoot)
+                UnityEngine.Transform listroot = pleaseopendd.gameObject.transform.Find("Dropdown List");
+                if (listroot)
                 {
-                    UnityEngine.Transform tr1 = questListRoot.Find("Viewport");
-                    if (tr1)
+                    UnityEngine.Transform viewport = listroot.Find("Viewport");
+                    if (viewport)
                     {
-                        UnityEngine.Transform tr2 = tr1.Find("Content");
-                        if (tr2)
+                        UnityEngine.Transform content = viewport.Find("Content");
+                        if (content)
                         {
                             int ii;
                             for (ii = 0; ii < pleaseopendd.options.Count; ii++)
                             {
-                                UnityEngine.Transform questObjectBtn = tr2.GetChild(1 + ii);
+                                UnityEngine.Transform item = content.GetChild(1 + ii);
 
-                                if (questObjectBtn)
+                                if (item)
                                 {
-                                    UnityEngine.Transform richTextQuestText = questObjectBtn.Find("filename");
-                                    if (richTextQuestText)
+                                    UnityEngine.Transform filenametr = item.Find("filename");
+                                    if (filenametr)
                                     {
-                                        TMP_Text richTextQuestTMP = richTextQuestText.GetComponent<TMP_Text>();
-                                        if (richTextQuestTMP)
+                                        TMP_Text label = filenametr.GetComponent<TMP_Text>();
+                                        if (label)
                                         {
                                             if ((pleaseopendd == ldd) && (ldddates.Count > ii))
                                             {
-                                                richTextQuestTMP.text = talsaromain.tolanguagespecific(lddoptions[ii]);
+                                                label.text = talsaromain.tolanguagespecific(lddoptions[ii]);
                                             }
                                             if ((pleaseopendd == sdd) && (sdddates.Count > ii))
                                             {
-                                                richTextQuestTMP.text = talsaromain.tolanguagespecific(sddoptions[ii]);
+                                                label.text = talsaromain.tolanguagespecific(sddoptions[ii]);
                                             }
                                         }
                                     }
 
-                                    UnityEngine.Transform richTextQuestText2 = questObjectBtn.Find("date");
-                                    if (richTextQuestText2)
+                                    UnityEngine.Transform datetr = item.Find("date");
+                                    if (datetr)
                                     {
-                                        TMP_Text richTextQuestTMP = richTextQuestText2.GetComponent<TMP_Text>();
-                                        if (richTextQuestTMP)
+                                        TMP_Text label = datetr.GetComponent<TMP_Text>();
+                                        if (label)
                                         {
                                             if ((pleaseopendd == ldd) && (ldddates.Count > ii))
                                             {
-                                                richTextQuestTMP.text = ldddates[ii];
+                                                label.text = ldddates[ii];
                                             }
                                             if ((pleaseopendd == sdd) && (sdddates.Count > ii))
                                             {
-                                                richTextQuestTMP.text = sdddates[ii];
+                                                label.text = sdddates[ii];
                                             }
                                         }
                                     }
