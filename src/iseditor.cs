@@ -2845,42 +2845,42 @@ public class iseditor : MonoBehaviour
 		InputField i=uservalinput.GetComponentInChildren<InputField>();
 		i.ActivateInputField();
 		pleaseaddstring=key;
-		pleaseset=((int) (2));
-		clicked=((int) (1));
+		pleaseset=2;
+		clicked=1;
 	}
 	public void OnOver()
 	{
-		over=((int) (1));
+		over=1;
 	}
 	public void OnEndOver()
 	{
-		over=((int) (0));
+		over=0;
 	}
 
 	private static int maxline=4;
 
 	private static int howmanylines(string s)
 	{
-		int l=((int) (1));
+		int l=1;
 		int i;
 		do
 		{
 			i=s.IndexOf('\n');
-			if(i>=((int) (0)))
+			if(i>=0)
 			{
 				l++;
-				s=s.Substring(i+((int) (1)));
+				s=s.Substring(i+1);
 			}
-		} while(i>=((int) (0)));
+		} while(i>=0);
 		return l;
 	}
 
 	private static void supfirstline(ref string s)
 	{
 		int i=s.IndexOf('\n');
-		if(i>=((int) (0)))
+		if(i>=0)
 		{
-			s=s.Substring(i+((int) (1)));
+			s=s.Substring(i+1);
 		}
 	}
 
@@ -2905,11 +2905,11 @@ public class iseditor : MonoBehaviour
 
 	public void ondownpeditor()
 	{
-		onpeditor=((int) (1));
+		onpeditor=1;
 	}
 
 	public void onuppeditor()
 	{
-		onpeditor=((int) (0));
+		onpeditor=0;
 	}
 }
