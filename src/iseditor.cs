@@ -12,8 +12,8 @@ using Color = UnityEngine.Color;
 public class iseditor : MonoBehaviour
 {
 	public static int curcat=1;
-	public static float palettescale=((float) (0.5)), progscale=((float) (0.5));
-	public static int changed=((int) (0));
+	public static float palettescale=0.5f, progscale=0.5f;
+	public static int changed=0;
 
 	public interpretor INTER;
 	public Button blockandscript;
@@ -23,93 +23,93 @@ public class iseditor : MonoBehaviour
 	private static Button sblockandscript, sblocks, sscript;
 	private static GameObject sblockbutton, sblockandscriptbutton;
 
-	public static int donteraseprog=((int) (0));
-	public static int overpalette=((int) (0));
-	public static int curselectedpaletteitem=((int) (-1));
-	public static int curselectedprogitem=((int) (-1));
+	public static int donteraseprog=0;
+	public static int overpalette=0;
+	public static int curselectedpaletteitem=-1;
+	public static int curselectedprogitem=-1;
 	public static List<iscratch._iPi> piPis=new List<iscratch._iPi>();
 	public static List<iscratch._iPi> iPis=new List<iscratch._iPi>();
 	public static List<iscratch._iPi> iPisP=new List<iscratch._iPi>();
 	public static List<iscratch._iUi> iUis=new List<iscratch._iUi>();
-	public static int disablescriptwarning=((int) (0));
-	public static bool scriptwarningdisplayed=((bool) (false));
+	public static int disablescriptwarning=0;
+	public static bool scriptwarningdisplayed=false;
 
-	public static int dragingitem=((int) (-1));
-	public static int curselectedui=((int) (-1));
-	public static int curselectedpalettecat=((int) (-1));
-	public static int movingitem=((int) (-1));
-	public static int forcepaletteupdate=((int) (0));
-	public static bool purescript=((bool) (false));
+	public static int dragingitem=-1;
+	public static int curselectedui=-1;
+	public static int curselectedpalettecat=-1;
+	public static int movingitem=-1;
+	public static int forcepaletteupdate=0;
+	public static bool purescript=false;
 	public GameObject blockbutton, blockandscriptbutton;
 
-	public static int canscrollpalettey=((int) (0));
-	public static int offsetscrollpalettey=((int) (0));
-	public static int maxpalettey=((int) (0));
-	public static int scrollingpalette=((int) (0));
-	public static int scrolly=((int) (0));
-	public static int canscrollprogx=((int) (0));
-	public static int canscrollprogy=((int) (0));
-	public static int offsetscrollprogx=((int) (0));
-	public static int maxprogx=((int) (0));
-	public static int offsetscrollprogy=((int) (0));
-	public static int maxprogy=((int) (0));
-	public static int scrollingprogx=((int) (0));
-	public static int scrollingprogy=((int) (0));
-	public static int scrollprogx=((int) (0));
-	public static int scrollprogy=((int) (0));
-	public static int dragxstart=((int) (0));
-	public static int dragystart=((int) (0));
-	public static int dragx=((int) (0));
-	public static int dragy=((int) (0));
-	public static int dragmousex=((int) (0));
-	public static int dragmousey=((int) (0));
-	public static int movexstart=((int) (0));
-	public static int moveystart=((int) (0));
-	public static int movex=((int) (0));
-	public static int movey=((int) (0));
-	public static int movemousex=((int) (0));
-	public static int movemousey=((int) (0));
-	public static int possiblelandingbeforeitem=((int) (-1));
-	public static int possiblelandingitemarea=((int) (0));
-	public static int possiblelandingx=((int) (0));
-	public static int possiblelandingy=((int) (0));
-	public static int possiblelandingbeforeitemprog=((int) (-1));
-	public static int possiblelandingxprog=((int) (0));
-	public static int possiblelandingyprog=((int) (0));
-	public static int possiblelandingvalueitem=((int) (-1));
-	public static int possiblelandingvaluepositem=((int) (-1));
-	public static int possiblelandingitem=((int) (-1));
-	public static int possiblelandingitemprog=((int) (-1));
-	public static int possiblelandingvalueprogitem=((int) (-1));
+	public static int canscrollpalettey=0;
+	public static int offsetscrollpalettey=0;
+	public static int maxpalettey=0;
+	public static int scrollingpalette=0;
+	public static int scrolly=0;
+	public static int canscrollprogx=0;
+	public static int canscrollprogy=0;
+	public static int offsetscrollprogx=0;
+	public static int maxprogx=0;
+	public static int offsetscrollprogy=0;
+	public static int maxprogy=0;
+	public static int scrollingprogx=0;
+	public static int scrollingprogy=0;
+	public static int scrollprogx=0;
+	public static int scrollprogy=0;
+	public static int dragxstart=0;
+	public static int dragystart=0;
+	public static int dragx=0;
+	public static int dragy=0;
+	public static int dragmousex=0;
+	public static int dragmousey=0;
+	public static int movexstart=0;
+	public static int moveystart=0;
+	public static int movex=0;
+	public static int movey=0;
+	public static int movemousex=0;
+	public static int movemousey=0;
+	public static int possiblelandingbeforeitem=-1;
+	public static int possiblelandingitemarea=0;
+	public static int possiblelandingx=0;
+	public static int possiblelandingy=0;
+	public static int possiblelandingbeforeitemprog=-1;
+	public static int possiblelandingxprog=0;
+	public static int possiblelandingyprog=0;
+	public static int possiblelandingvalueitem=-1;
+	public static int possiblelandingvaluepositem=-1;
+	public static int possiblelandingitem=-1;
+	public static int possiblelandingitemprog=-1;
+	public static int possiblelandingvalueprogitem=-1;
 
-	private int lbuttondown=((int) (0));
-	private int editing=((int) (0));
-	private int lastoverpalette=((int) (0));
-	public static int editable=((int) (0));
-	public static int editablex=((int) (0));
-	public static int editabley=((int) (0));
-	public static int editablecx=((int) (0));
-	public static int editablecy=((int) (0));
-	public static int editableitem=((int) (0));
-	public static int editableitemvaluepos=((int) (0));
+	private int lbuttondown=0;
+	private int editing=0;
+	private int lastoverpalette=0;
+	public static int editable=0;
+	public static int editablex=0;
+	public static int editabley=0;
+	public static int editablecx=0;
+	public static int editablecy=0;
+	public static int editableitem=0;
+	public static int editableitemvaluepos=0;
 	public static string editsavevalue;
 
 	public GameObject uservalinput, userdropdown;
 
-	public static int pleaseupdateedit=((int) (0));
-	public static int pleaseupdateeditcount=((int) (0));
-	public static int pleaseupdatedropdown=((int) (0));
-	public static int pleaseupdatedropdowncount=((int) (0));
+	public static int pleaseupdateedit=0;
+	public static int pleaseupdateeditcount=0;
+	public static int pleaseupdatedropdown=0;
+	public static int pleaseupdatedropdowncount=0;
 
 	public GameObject keys, helpaddblock, helpzoom, helpmoveblock;
 
-	public static int progmode=((int) (1));
+	public static int progmode=1;
 	private int G;
 
 	public TMP_InputField pythonprog;
 	private string lastprog;
 	public GameObject running, notrunning, progrunning, prognotrunning;
-	public static bool disable=((bool) (false));
+	public static bool disable=false;
 
 	public GameObject addavariable, addavariableokbutton;
 	public InputField variablename;
@@ -118,16 +118,16 @@ public class iseditor : MonoBehaviour
 	public InputField editvariablename;
 	public Text oldvariablename;
 
-	public static int postloadprocessrequired=((int) (0));
+	public static int postloadprocessrequired=0;
 
-	private int caretpos=((int) (0)), ap=((int) (0)), fp=((int) (0));
-	private int pleaseset=((int) (0));
+	private int caretpos=0, anchorpos=0, focuspos=0;
+	private int pleaseset=0;
 	private string pleaseaddstring;
-	private int over=((int) (0));
-	private int clicked=((int) (0));
+	private int over=0;
+	private int clicked=0;
 	public TMP_InputField console;
 	private static TMP_InputField sconsole;
-	private int onpeditor=((int) (0));
+	private int onpeditor=0;
 
 	private void updatedeeplevel(int item)
 	{
@@ -791,8 +791,8 @@ public class iseditor : MonoBehaviour
 		if(pleaseset>((int) (0)) && inputfield)
 		{
 			inputfield.caretPosition=caretpos;
-			inputfield.selectionAnchorPosition=ap;
-			inputfield.selectionFocusPosition=fp;
+			inputfield.selectionAnchorPosition=anchorpos;
+			inputfield.selectionFocusPosition=focuspos;
 			pleaseset--;
 			if(pleaseset==((int) (0)))
 			{
@@ -821,11 +821,11 @@ public class iseditor : MonoBehaviour
 			clicked=((int) (0));
 			if(inputfield)
 			{
-				if(caretpos!=inputfield.caretPosition || ap!=inputfield.selectionAnchorPosition || fp!=inputfield.selectionFocusPosition)
+				if(caretpos!=inputfield.caretPosition || anchorpos!=inputfield.selectionAnchorPosition || focuspos!=inputfield.selectionFocusPosition)
 				{
 					caretpos=inputfield.caretPosition;
-					ap=inputfield.selectionAnchorPosition;
-					fp=inputfield.selectionFocusPosition;
+					anchorpos=inputfield.selectionAnchorPosition;
+					focuspos=inputfield.selectionFocusPosition;
 				}
 			}
 		}
@@ -844,10 +844,10 @@ public class iseditor : MonoBehaviour
 			int type=iSus[(int) (i)].type;
 			switch(type)
 			{
-			case 1:
+			case iscratch.su.String:
 				cur+=iSus[(int) (i)].str;
 				break;
-			case 3:
+			case iscratch.su.Value:
 			{
 				int v=INTER.myiS._iSis[(int) (blk)].valuesblock[(int) (i)];
 				if(v==-1)
@@ -859,7 +859,7 @@ public class iseditor : MonoBehaviour
 					cur+=blocktotext(v);
 				}
 			}	break;
-			case 4:
+			case iscratch.su.Bvalue:
 			{
 				int v=INTER.myiS._iSis[(int) (blk)].valuesblock[(int) (i)];
 				if(v!=-1)
@@ -1023,14 +1023,14 @@ public class iseditor : MonoBehaviour
 		for(i=((int) (0));i<n;i++)
 		{
 			uint id=iS._iSis[(int) (i)].id;
-			if((id==((uint) (1024*1024*256))))	// block "variable" 256x1024x1024
+			if((id==iscratch.VAR))	// block "variable" 256x1024x1024
 			{
 				if(iS._iSis[(int) (i)].values[(int) (1)]==oldname)
 				{
 					iS._iSis[(int) (i)].values[(int) (1)]=newname;
 				}
 			}
-			if(id>((uint) (1024*1024*256)))	// block defined by user
+			if(id>iscratch.VAR)	// block defined by user
 			{
 				if(iS._iSis[(int) (i)].name==oldname)
 				{
@@ -1062,7 +1062,7 @@ public class iseditor : MonoBehaviour
 		}
 		for(int k=((int) (0));k<iS._iSis.Count;k++)	// the later variables' blocks follow their variable's index
 		{
-			if(iS._iSis[(int) (k)].id>(uint) (1024*1024*256+i+1))
+			if(iS._iSis[(int) (k)].id>(uint) (iscratch.VAR+i+1))
 			{
 				iscratch._iSi _iSi=iS._iSis[(int) (k)];
 				_iSi.id--;
@@ -1070,31 +1070,31 @@ public class iseditor : MonoBehaviour
 			}
 		}
 
-		List<uint> redotd=new List<uint>();
+		List<uint> todelete=new List<uint>();
 
 		n=iS._iSis.Count;
 		for(i=((int) (0));i<n;i++)
 		{
 			uint id=iS._iSis[(int) (i)].id;
-			if((id==((uint) (1024*1024*256))))	// block "variable" 256x1024x1024
+			if((id==iscratch.VAR))	// block "variable" 256x1024x1024
 			{
 				if(iS._iSis[(int) (i)].values[(int) (1)]==name)
 				{
-					redotd.Add((uint) (i));
+					todelete.Add((uint) (i));
 				}
 			}
-			if(id>((uint) (1024*1024*256)))	// block defined by user
+			if(id>iscratch.VAR)	// block defined by user
 			{
 				if(iS._iSis[(int) (i)].name==name)
 				{
-					redotd.Add((uint) (i));
+					todelete.Add((uint) (i));
 				}
 			}
 		}
-		n=redotd.Count;
+		n=todelete.Count;
 		for(i=n;i>((int) (0));i--)
 		{
-			iscratch.is_deleteblock(ref iS, (int) redotd[(int) (i-1)]);
+			iscratch.is_deleteblock(ref iS, (int) todelete[(int) (i-1)]);
 		}
 	}
 
@@ -2396,144 +2396,144 @@ public class iseditor : MonoBehaviour
 		return len2;
 	}
 
-	private static uint FILEVERSION=((uint) (102));
+	private static uint FILEVERSION=102;
 
 	public static int iS_save(ref iscratch._iS iS, ref string sout)
 	{
 		List<byte> b=new List<byte>();
-		if(fwrite("ISCRATCH",((int) (16)),((int) (1)),ref b)!=((int) (1)))
+		if(fwrite("ISCRATCH",16,1,ref b)!=1)
 		{
-			return((int) (-2));
+			return -2;
 		}
-		if(fwrite(FILEVERSION,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+		if(fwrite(FILEVERSION,4,1,ref b)!=1)
 		{
-			return((int) (-3));
+			return -3;
 		}
-		int nv=(iS._iVis==null)? ((int) (0)) : iS._iVis.Count;
-		int ns=(iS._iSis==null)? ((int) (0)) : iS._iSis.Count;
-		if(fwrite(nv,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+		int nv=(iS._iVis==null)? 0 : iS._iVis.Count;
+		int ns=(iS._iSis==null)? 0 : iS._iSis.Count;
+		if(fwrite(nv,4,1,ref b)!=1)
 		{
-			return((int) (-4));
+			return -4;
 		}
-		if(fwrite(ns,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+		if(fwrite(ns,4,1,ref b)!=1)
 		{
-			return((int) (-5));
+			return -5;
 		}
-		for(int i=((int) (0));i<nv;i++)
+		for(int i=0;i<nv;i++)
 		{
-			if(writestring(ref b,iS._iVis[(int) (i)].name)<((int) (0)))
+			if(writestring(ref b,iS._iVis[i].name)<0)
 			{
-				return((int) (-6));
+				return -6;
 			}
 		}
 
-		for(int i=((int) (0));i<ns;i++)
+		for(int i=0;i<ns;i++)
 		{
 			List<iscratch._iSu> iSus=new List<iscratch._iSu>();
-			iscratch.iS_parseblockname(iS._iSis[(int) (i)].name,ref iSus);
+			iscratch.iS_parseblockname(iS._iSis[i].name,ref iSus);
 			int isuser=1;
-			if(FILEVERSION<((int) (101)))
+			if(FILEVERSION<101)
 			{
-				if(writestring(ref b,iS._iSis[(int) (i)].name)<((int) (0)))
+				if(writestring(ref b,iS._iSis[i].name)<0)
 				{
-					return((int) (-7));
+					return -7;
 				}
 			}
-			if(fwrite(iS._iSis[(int) (i)].id,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].id,4,1,ref b)!=1)
 			{
-				return((int) (-8));
+				return -8;
 			}
-			if(FILEVERSION>=((int) (102)))
+			if(FILEVERSION>=102)
 			{
-				if(iS._iSis[(int) (i)].id>=((int) (256*1024*1024)))
+				if(iS._iSis[i].id>=iscratch.VAR)
 				{
-					if(writestring(ref b,iS._iSis[(int) (i)].name)<((int) (0)))
+					if(writestring(ref b,iS._iSis[i].name)<0)
 					{
-						return((int) (-108));
+						return -108;
 					}
 					isuser=0;
 				}
 			}
-			if((FILEVERSION<((int) (101))) || (isuser==((int) (0))))
+			if((FILEVERSION<101) || (isuser==0))
 			{
                                 // color is computed and no need to be saved in file version 101 and later
-				if(fwrite(iS._iSis[(int) (i)].pcolor,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				if(fwrite(iS._iSis[i].pcolor,4,1,ref b)!=1)
 				{
-					return((int) (-9));
+					return -9;
 				}
-				if(fwrite(iS._iSis[(int) (i)].fcolor,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				if(fwrite(iS._iSis[i].fcolor,4,1,ref b)!=1)
 				{
-					return((int) (-10));
+					return -10;
 				}
-				if(fwrite(iS._iSis[(int) (i)].type,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				if(fwrite(iS._iSis[i].type,4,1,ref b)!=1)
 				{
-					return((int) (-11));
+					return -11;
 				}
-				if(fwrite(iS._iSis[(int) (i)].cat,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				if(fwrite(iS._iSis[i].cat,4,1,ref b)!=1)
 				{
-					return((int) (-12));
+					return -12;
 				}
 			}
-			if(fwrite(iS._iSis[(int) (i)].before,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].before,4,1,ref b)!=1)
 			{
-				return((int) (-13));
+				return -13;
 			}
-			if(fwrite(iS._iSis[(int) (i)].beforearea,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].beforearea,4,1,ref b)!=1)
 			{
-				return((int) (-14));
+				return -14;
 			}
-			if(fwrite(iS._iSis[(int) (i)].after,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].after,4,1,ref b)!=1)
 			{
-				return((int) (-15));
+				return -15;
 			}
-			if(fwrite(iS._iSis[(int) (i)].after2,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].after2,4,1,ref b)!=1)
 			{
-				return((int) (-16));
+				return -16;
 			}
-			if(fwrite(iS._iSis[(int) (i)].after3,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].after3,4,1,ref b)!=1)
 			{
-				return((int) (-17));
+				return -17;
 			}
-			if(fwrite(iS._iSis[(int) (i)].valueof,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].valueof,4,1,ref b)!=1)
 			{
-				return((int) (-18));
+				return -18;
 			}
-			if(fwrite(iS._iSis[(int) (i)].posvalueof,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].posvalueof,4,1,ref b)!=1)
 			{
-				return((int) (-19));
+				return -19;
 			}
-			if(fwrite(iS._iSis[(int) (i)].x,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].x,4,1,ref b)!=1)
 			{
-				return((int) (-20));
+				return -20;
 			}
-			if(fwrite(iS._iSis[(int) (i)].y,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			if(fwrite(iS._iSis[i].y,4,1,ref b)!=1)
 			{
-				return((int) (-21));
+				return -21;
 			}
-			int nj=iS._iSis[(int) (i)].values.Count;
-			if(fwrite(nj,((int) (4)),((int) (1)),ref b)!=((int) (1)))
+			int nj=iS._iSis[i].values.Count;
+			if(fwrite(nj,4,1,ref b)!=1)
 			{
-				return((int) (-22));
+				return -22;
 			}
-			for(int j=((int) (0));j<nj;j++)
+			for(int j=0;j<nj;j++)
 			{
-				string s=iS._iSis[(int) (i)].values[(int) (j)];
-				if(writestring(ref b,s)<((int) (0)))
+				string s=iS._iSis[i].values[j];
+				if(writestring(ref b,s)<0)
 				{
-					return((int) (-23));
+					return -23;
 				}
-				if(fwrite(iS._iSis[(int) (i)].valuesblock[(int) (j)],((int) (4)),((int) (1)),ref b)!=((int) (1)))
+				if(fwrite(iS._iSis[i].valuesblock[j],4,1,ref b)!=1)
 				{
-					return((int) (-24));
+					return -24;
 				}
 			}
 		}
 		sout="";
-		for(int i=((int) (0));i<b.Count;i++)
+		for(int i=0;i<b.Count;i++)
 		{
-			sout+=b[(int) (i)].ToString("x2");
+			sout+=b[i].ToString("x2");
 		}
-		return((int) (0));
+		return 0;
 	}
 
 	public static void iS_fixoptions(ref iscratch._iS iS, GameObject o)
@@ -2584,9 +2584,9 @@ public class iseditor : MonoBehaviour
 									language.newlang="fr";
 								}
 								talsaromain.initblockandcats(o);
-								string useids=iscratch.iSis[(int) (j)].name;
+								string othername=iscratch.iSis[(int) (j)].name;
 								List<iscratch._iSu> iSu1=new List<iscratch._iSu>();
-								iscratch.iS_parseblockname(useids,ref iSu1);
+								iscratch.iS_parseblockname(othername,ref iSu1);
 								List<iscratch._iSu> iSu2=new List<iscratch._iSu>();
 								iscratch.iS_parseblockname(svsname,ref iSu2);
 
@@ -2594,13 +2594,13 @@ public class iseditor : MonoBehaviour
 								{
 									if(iSu1[(int) (k)].options!=null && iSu1[(int) (k)].options.Length>((int) (0)))
 									{
-										string[] english=iSu1[(int) (k)].options.Split(';');
-										string[] french=iSu2[(int) (k)].options.Split(';');
-										for(int l=((int) (0));l<english.Length;l++)
+										string[] otheroptions=iSu1[(int) (k)].options.Split(';');
+										string[] svoptions=iSu2[(int) (k)].options.Split(';');
+										for(int l=((int) (0));l<otheroptions.Length;l++)
 										{
-											if(english[(int) (l)]==iS._iSis[(int) (i)].values[(int) (k)])
+											if(otheroptions[(int) (l)]==iS._iSis[(int) (i)].values[(int) (k)])
 											{
-												iS._iSis[(int) (i)].values[(int) (k)]=french[(int) (l)];
+												iS._iSis[(int) (i)].values[(int) (k)]=svoptions[(int) (l)];
 											}
 										}
 									}
@@ -2626,210 +2626,209 @@ public class iseditor : MonoBehaviour
 		List<byte> b=new List<byte>();
 		for(int i = 0; i < sin.Length / 2; i++)
 		{
-			byte toto=Convert.ToByte(sin.Substring(i * 2, 2), 16);
-			b.Add(toto);
+			b.Add(Convert.ToByte(sin.Substring(i * 2, 2), 16));
 		}
 		string sw="";
-		if(fread(ref sw,((int) (16)),((int) (1)),b,ref r)!=((int) (1)))
+		if(fread(ref sw,16,1,b,ref r)!=1)
 		{
-			return((int) (-2));
+			return -2;
 		}
 		if(sw!="ISCRATCH")
 		{
-			return((int) (-3));
+			return -3;
 		}
-		uint v=((uint) (0));
-		if(fread(ref v,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+		uint v=0;
+		if(fread(ref v,4,1,b,ref r)!=1)
 		{
-			return((int) (-4));
+			return -4;
 		}
-		uint nv=((uint) (0));
-		uint ns=((uint) (0));
-		if(fread(ref nv,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+		uint nv=0;
+		uint ns=0;
+		if(fread(ref nv,4,1,b,ref r)!=1)
 		{
-			return((int) (-5));
+			return -5;
 		}
-		if(fread(ref ns,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+		if(fread(ref ns,4,1,b,ref r)!=1)
 		{
-			return((int) (-6));
+			return -6;
 		}
-		for(int i=((int) (0));i<nv;i++)
+		for(int i=0;i<nv;i++)
 		{
 			iscratch._iVi _iVi=new iscratch._iVi();
 			_iVi.name="";
-			if(readstring(b,ref r,ref _iVi.name)<((int) (0)))
+			if(readstring(b,ref r,ref _iVi.name)<0)
 			{
-				return((int) (-7));
+				return -7;
 			}
 			_iVi.svalue="";
-			_iVi.isnum=((int) (1));
-			_iVi.value=((double) (0));
+			_iVi.isnum=1;
+			_iVi.value=0;
 			iS._iVis.Add(_iVi);
 		}
-		for(uint i=((uint) (0));i<ns;i++)
+		for(uint i=0;i<ns;i++)
 		{
 			iscratch._iSi s=new iscratch._iSi();
-			s.id=((uint) (0));
+			s.id=0;
 			s.name="";
-			s.pcolor=((uint) (0));
-			s.fcolor=((uint) (0));
-			s.type=((int) (0));
-			s.cat=((int) (-1));
-			s.before=((int) (-1));
-			s.beforearea=((int) (0));
-			s.after=((int) (-1));
-			s.after2=((int) (-1));
-			s.after3=((int) (-1));
-			s.valueof=((int) (-1));
-			s.posvalueof=((int) (-1));
-			s.x=((int) (0));
-			s.y=((int) (0));
+			s.pcolor=0;
+			s.fcolor=0;
+			s.type=0;
+			s.cat=-1;
+			s.before=-1;
+			s.beforearea=0;
+			s.after=-1;
+			s.after2=-1;
+			s.after3=-1;
+			s.valueof=-1;
+			s.posvalueof=-1;
+			s.x=0;
+			s.y=0;
 			s.values=new List<string>();
 			s.valuesblock=new List<int>();
-			s.valueoflevel=((int) (-1));
-			s.enclosedlevel=((int) (-1));
-			s.cx=((uint) (0));
-			s.cy=((uint) (0));
-			s.area2x=((int) (0));
-			s.area2y=((int) (0));
-			s.area3x=((int) (0));
-			s.area3y=((int) (0));
-			s.dontdraw=((int) (0));
-			s.preview=((int) (0));
-			s.stat=((int) (0));
-			s.next=((int) (0));
-			s.time=((double) (0));
-			s.curtime=((double) (0));
+			s.valueoflevel=-1;
+			s.enclosedlevel=-1;
+			s.cx=0;
+			s.cy=0;
+			s.area2x=0;
+			s.area2y=0;
+			s.area3x=0;
+			s.area3y=0;
+			s.dontdraw=0;
+			s.preview=0;
+			s.stat=0;
+			s.next=0;
+			s.time=0;
+			s.curtime=0;
 			s.pcvalues=new List<double>();
 			s.isnum=new List<int>();
 			s.pccvalues=new List<int>();
 			s.varindex=new List<int>();
 			s.obj=null;
-			s.cat=((int) (-1));
-			s.pcolor=((uint) (0));
-			s.fcolor=((uint) (0));
-			s.id=((uint) (0));
-			s.extradata=((int) (0));
-			s.extrastatus=((int) (0));
-			if(v<((int) (101)) && readstring(b,ref r,ref s.name)<((int) (0)))
+			s.cat=-1;
+			s.pcolor=0;
+			s.fcolor=0;
+			s.id=0;
+			s.extradata=0;
+			s.extrastatus=0;
+			if(v<101 && readstring(b,ref r,ref s.name)<0)
 			{
-				return((int) (-8));
+				return -8;
 			}
-			if(fread(ref s.id,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.id,4,1,b,ref r)!=1)
 			{
-				return((int) (-9));
+				return -9;
 			}
 
-			int isuser=((int) (1));
-			if(v>=((int) (102)))
+			int isuser=1;
+			if(v>=102)
 			{
-				if(s.id>=((int) (256*1024*1024)))
+				if(s.id>=iscratch.VAR)
 				{
-					isuser=((int) (0));
-					if(readstring(b,ref r,ref s.name)<((int) (0)))
+					isuser=0;
+					if(readstring(b,ref r,ref s.name)<0)
 					{
-						return((int) (-108));
+						return -108;
 					}
 				}
 			}
 
-			if(v>=((int) (101)) && isuser==((int) (1)))
+			if(v>=101 && isuser==1)
 			{
 				// get from internal list
 				int n=iscratch.iSis.Count;
 				int j;
-				for(j=((int) (0));j<n;j++)
+				for(j=0;j<n;j++)
 				{
-					if(iscratch.iSis[(int) (j)].id==s.id)
+					if(iscratch.iSis[j].id==s.id)
 					{
 						break;
 					}
 				}
 				if(j<n)
 				{
-					s.name=iscratch.iSis[(int) (j)].name;
-					s.pcolor=iscratch.iSis[(int) (j)].pcolor;
-					s.fcolor=iscratch.iSis[(int) (j)].fcolor;
-					s.type=iscratch.iSis[(int) (j)].type;
-					s.cat=iscratch.iSis[(int) (j)].cat;
+					s.name=iscratch.iSis[j].name;
+					s.pcolor=iscratch.iSis[j].pcolor;
+					s.fcolor=iscratch.iSis[j].fcolor;
+					s.type=iscratch.iSis[j].type;
+					s.cat=iscratch.iSis[j].cat;
 				}
 				else
 				{
-					postloadprocessrequired=((int) (10));
+					postloadprocessrequired=10;
 				}
 			}
 			else
 			{
-				if(fread(ref s.pcolor,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				if(fread(ref s.pcolor,4,1,b,ref r)!=1)
 				{
-					return((int) (-10));
+					return -10;
 				}
-				if(fread(ref s.fcolor,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				if(fread(ref s.fcolor,4,1,b,ref r)!=1)
 				{
-					return((int) (-11));
+					return -11;
 				}
-				if(fread(ref s.type,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				if(fread(ref s.type,4,1,b,ref r)!=1)
 				{
-					return((int) (-12));
+					return -12;
 				}
-				if(fread(ref s.cat,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				if(fread(ref s.cat,4,1,b,ref r)!=1)
 				{
-					return((int) (-13));
+					return -13;
 				}
 			}
-			if(fread(ref s.before,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.before,4,1,b,ref r)!=1)
 			{
-				return((int) (-14));
+				return -14;
 			}
-			if(fread(ref s.beforearea,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.beforearea,4,1,b,ref r)!=1)
 			{
-				return((int) (-15));
+				return -15;
 			}
-			if(fread(ref s.after,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.after,4,1,b,ref r)!=1)
 			{
-				return((int) (-16));
+				return -16;
 			}
-			if(fread(ref s.after2,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.after2,4,1,b,ref r)!=1)
 			{
-				return((int) (-17));
+				return -17;
 			}
-			if(fread(ref s.after3,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.after3,4,1,b,ref r)!=1)
 			{
-				return((int) (-18));
+				return -18;
 			}
-			if(fread(ref s.valueof,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.valueof,4,1,b,ref r)!=1)
 			{
-				return((int) (-19));
+				return -19;
 			}
-			if(fread(ref s.posvalueof,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.posvalueof,4,1,b,ref r)!=1)
 			{
-				return((int) (-20));
+				return -20;
 			}
-			if(fread(ref s.x,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.x,4,1,b,ref r)!=1)
 			{
-				return((int) (-21));
+				return -21;
 			}
-			if(fread(ref s.y,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			if(fread(ref s.y,4,1,b,ref r)!=1)
 			{
-				return((int) (-22));
+				return -22;
 			}
-			int nj=((int) (0));
-			if(fread(ref nj,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+			int nj=0;
+			if(fread(ref nj,4,1,b,ref r)!=1)
 			{
-				return((int) (-23));
+				return -23;
 			}
-			for(int j=((int) (0));j<nj;j++)
+			for(int j=0;j<nj;j++)
 			{
 				string val="";
-				if(readstring(b,ref r,ref val)<((int) (0)))
+				if(readstring(b,ref r,ref val)<0)
 				{
-					return((int) (-24));
+					return -24;
 				}
 				s.values.Add(val);
-				int valueblock=((int) (0));
-				if(fread(ref valueblock,((int) (4)),((int) (1)),b,ref r)!=((int) (1)))
+				int valueblock=0;
+				if(fread(ref valueblock,4,1,b,ref r)!=1)
 				{
-					return((int) (-25));
+					return -25;
 				}
 				s.valuesblock.Add(valueblock);
 			}
@@ -2838,50 +2837,50 @@ public class iseditor : MonoBehaviour
 
 			iS._iSis.Add(s);
 		}
-		return((int) (0));
+		return 0;
 	}
 
-	public void OnB(string T)
+	public void OnB(string key)
 	{
 		InputField i=uservalinput.GetComponentInChildren<InputField>();
 		i.ActivateInputField();
-		pleaseaddstring=T;
-		pleaseset=((int) (2));
-		clicked=((int) (1));
+		pleaseaddstring=key;
+		pleaseset=2;
+		clicked=1;
 	}
 	public void OnOver()
 	{
-		over=((int) (1));
+		over=1;
 	}
 	public void OnEndOver()
 	{
-		over=((int) (0));
+		over=0;
 	}
 
-	private static int maxline=((int) (4));
+	private static int maxline=4;
 
 	private static int howmanylines(string s)
 	{
-		int l=((int) (1));
+		int l=1;
 		int i;
 		do
 		{
 			i=s.IndexOf('\n');
-			if(i>=((int) (0)))
+			if(i>=0)
 			{
 				l++;
-				s=s.Substring(i+((int) (1)));
+				s=s.Substring(i+1);
 			}
-		} while(i>=((int) (0)));
+		} while(i>=0);
 		return l;
 	}
 
 	private static void supfirstline(ref string s)
 	{
 		int i=s.IndexOf('\n');
-		if(i>=((int) (0)))
+		if(i>=0)
 		{
-			s=s.Substring(i+((int) (1)));
+			s=s.Substring(i+1);
 		}
 	}
 
@@ -2906,11 +2905,11 @@ public class iseditor : MonoBehaviour
 
 	public void ondownpeditor()
 	{
-		onpeditor=((int) (1));
+		onpeditor=1;
 	}
 
 	public void onuppeditor()
 	{
-		onpeditor=((int) (0));
+		onpeditor=0;
 	}
 }

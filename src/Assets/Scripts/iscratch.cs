@@ -177,7 +177,7 @@ public class iscratch : MonoBehaviour
 	public static int drawruncount = 0;
 	public static float globalscale = 1;
 	public static Matrix initialmat;
-	public static int BD;
+	public static int beforedrawcount;
 
 	public static void iS_parseblockname(string name, ref List<iscratch._iSu> iSus)
 	{
@@ -387,11 +387,11 @@ public class iscratch : MonoBehaviour
 
 			// Find fields
 			uint numfield = 0;
-			string f0 = "";
-			string f1 = "";
-			string f2 = "";
-			string f3 = "";
-			string f6 = "";
+			string stype = "";
+			string scat = "";
+			string spcolor = "";
+			string sfcolor = "";
+			string sid = "";
 
 			iSi_blockdef.id = 0;
 			iSi_blockdef.name = "";
@@ -449,17 +449,17 @@ public class iscratch : MonoBehaviour
 					if(numfield==0)
 					{
 						// Type
-						f0 = f0 + def[p].ToString();
+						stype = stype + def[p].ToString();
 					}
 					else if(numfield==1)
 					{
 						// Categorie
-						f1 = f1 + def[p].ToString();
+						scat = scat + def[p].ToString();
 					}
 					else if(numfield == 2)
 					{
 						// Id
-						f6 = f6 + def[p].ToString();
+						sid = sid + def[p].ToString();
 					}
 					else if(numfield == 3)
 					{
@@ -469,12 +469,12 @@ public class iscratch : MonoBehaviour
 					else if(numfield == 4)
 					{
 						// Pencolor
-						f2 = f2 + def[p].ToString();
+						spcolor = spcolor + def[p].ToString();
 					}
 					else if(numfield == 5)
 					{
 						// Fillcolor
-						f3 = f3+def[p].ToString();
+						sfcolor = sfcolor+def[p].ToString();
 					}
 				}
 				p++;
@@ -487,14 +487,14 @@ public class iscratch : MonoBehaviour
 			}
 
 			// Type of block
-			if(f0=="starter")				iSi_blockdef.type = bt.starter;
-			else if(f0=="regular")			iSi_blockdef.type = bt.regular;
-			else if(f0=="value")			iSi_blockdef.type = bt.value;
-			else if(f0=="bvalue")			iSi_blockdef.type = bt.bvalue;
-			else if(f0=="if")				iSi_blockdef.type = bt.If;
-			else if(f0=="ifelse")			iSi_blockdef.type = bt.ifelse;
-			else if(f0=="forever")			iSi_blockdef.type = bt.forever;
-			else if(f0=="loop")				iSi_blockdef.type = bt.loop;
+			if(stype=="starter")				iSi_blockdef.type = bt.starter;
+			else if(stype=="regular")			iSi_blockdef.type = bt.regular;
+			else if(stype=="value")			iSi_blockdef.type = bt.value;
+			else if(stype=="bvalue")			iSi_blockdef.type = bt.bvalue;
+			else if(stype=="if")				iSi_blockdef.type = bt.If;
+			else if(stype=="ifelse")			iSi_blockdef.type = bt.ifelse;
+			else if(stype=="forever")			iSi_blockdef.type = bt.forever;
+			else if(stype=="loop")				iSi_blockdef.type = bt.loop;
 			else
 			{
 				return -3;
@@ -504,7 +504,7 @@ public class iscratch : MonoBehaviour
 
 			// Search palette index from name
 			int id = 0;
-			id = Convert.ToInt32(f1,16);
+			id = Convert.ToInt32(scat,16);
 
 			int l;
 
@@ -524,13 +524,13 @@ public class iscratch : MonoBehaviour
 
 
 			// Pen color
-			iSi_blockdef.pcolor = Convert.ToUInt32(f2,16);
+			iSi_blockdef.pcolor = Convert.ToUInt32(spcolor,16);
 
 			// Fill color
-			iSi_blockdef.fcolor = Convert.ToUInt32(f3,16);
+			iSi_blockdef.fcolor = Convert.ToUInt32(sfcolor,16);
 
 			// Unique Id of block
-			iSi_blockdef.id = Convert.ToUInt32(f6,16);
+			iSi_blockdef.id = Convert.ToUInt32(sid,16);
 
 			iSi_blockdef.lastdebuginfos = "";
 
@@ -575,8 +575,8 @@ public class iscratch : MonoBehaviour
 			// Find fields
 			uint numfield = 0;
 
-			string f1 = "";
-			string f2 = "";
+			string sid = "";
+			string scolor = "";
 
 
 			_iSc categorie = new _iSc();
@@ -613,12 +613,12 @@ public class iscratch : MonoBehaviour
 					else if(numfield==1)
 					{
 						// Id
-						f1 = f1 + def[p].ToString();
+						sid = sid + def[p].ToString();
 					}
 					else if(numfield == 2)
 					{
 						// Fillcolor
-						f2 = f2 + def[p].ToString();
+						scolor = scolor + def[p].ToString();
 					}
 				}
 				p++;
@@ -630,8 +630,8 @@ public class iscratch : MonoBehaviour
 				return -4;
 			}
 
-			categorie.color = Convert.ToUInt32(f2,16);
-			categorie.id = Convert.ToUInt32(f1,16);
+			categorie.color = Convert.ToUInt32(scolor,16);
+			categorie.id = Convert.ToUInt32(sid,16);
 
 			uint i,n;
 
@@ -964,13 +964,13 @@ public class iscratch : MonoBehaviour
 
 	private static void beforedraw(float scale)
 	{
-		BD++;
+		beforedrawcount++;
 		globalscale = scale;
 		#if UNITY_EDITOR
 		// 1:1 OK
 		#else
  		Matrix m = new Matrix();
-		if(BD==1)
+		if(beforedrawcount==1)
 		{
 		 	initialmat = display.ge.Graphics.Transform;
 		 	m.Scale(scale,scale);
@@ -985,7 +985,7 @@ public class iscratch : MonoBehaviour
 	{
 		uint nbombrecy = (uint)((float)cy*(float)cy / (float)maxcy);
 		uint posyombre = (uint)((float)offset/(float)maxcy *(float)cy) ;
- 		display.fill((int)(x+(float)cx-15),(int)(y+(uint)((float)posyombre/scale)),10,(uint)((float)nbombrecy/scale),0x80FFFFFF);
+ 		display.fill((int)(x+(float)cx-15),(int)(y+(uint)((float)posyombre/scale)),10,(uint)((float)nbombrecy/scale),K.SCROLLBARCOLOR);
 	}
 
 	public static void iS_drawhorizontalscrollbar(int handle,int x,int y,uint cx,uint cy,float scale,
@@ -993,7 +993,7 @@ public class iscratch : MonoBehaviour
 	{
 		uint nbombrecx = (uint)((float)cx*(float)cx / (float)maxcx);
 		uint posxombre = (uint)((float)offset/(float)maxcx *(float)cx) ;
- 		display.fill((int)(x+(uint)((float)posxombre/scale)),(int)(y+(float)cy-15),(uint)((float)nbombrecx/scale),10,0x80FFFFFF);
+ 		display.fill((int)(x+(uint)((float)posxombre/scale)),(int)(y+(float)cy-15),(uint)((float)nbombrecx/scale),10,K.SCROLLBARCOLOR);
 	}
 
 	private static int lastcat = 0;
@@ -1118,13 +1118,13 @@ public class iscratch : MonoBehaviour
 					laberror = 1;
 
 				// Detection des blocs variables qui dev&enneont muter
-				if(iSis[i].id>0x10000000)
+				if(iSis[i].id>VAR)
 				{
 					int x_2dot = (int)(cx - cx / 3);
 					display.drawbutton(x+x_2dot*9/10,y+10+curdy,(uint)x_2dot/10,K.CATHEIGHT,"...");
 
 					_iUi ui;
-					ui.id = 0x1000+(int)iSis[i].id-0x10000000;
+					ui.id = 0x1000+(int)iSis[i].id-(int)VAR;
 					ui.type = 1;	// bouton virtuel
 					ui.x = x + x_2dot*9/10;
 					ui.y = y+10+curdy;
@@ -1218,7 +1218,7 @@ public class iscratch : MonoBehaviour
 				 	iSi_blockdef.extradata = 0;
 				 	iSi_blockdef.extrastatus = 0;
 
-					iSi_blockdef.id = (uint)(0x10000000+i+1);
+					iSi_blockdef.id = (uint)(VAR+i+1);
 					iSi_blockdef.lastdebuginfos = "";
 					iSis.Add(iSi_blockdef);
 				}
@@ -1275,7 +1275,7 @@ public class iscratch : MonoBehaviour
 				 	iSi_blockdef.extradata = 0;
 				 	iSi_blockdef.extrastatus = 0;
 
-					iSi_blockdef.id = 0x10000000;
+					iSi_blockdef.id = VAR;
 					iSi_blockdef.type = bt.regular;
 					iSi_blockdef.lastdebuginfos = "";
 					iSis.Add(iSi_blockdef);
@@ -1283,7 +1283,7 @@ public class iscratch : MonoBehaviour
 					n = piS._iSis.Count;
 					for(i=0;i<n;i++)
 					{
-						if(piS._iSis[i].id == 0x10000000)		// Setvariable
+						if(piS._iSis[i].id == VAR)		// Setvariable
 						{
 							_iSi si = piS._iSis[i];
 							si.name = iSi_blockdef.name;

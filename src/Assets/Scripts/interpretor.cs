@@ -312,13 +312,13 @@ public class interpretor : MonoBehaviour
                         }
                             break;
                     case iscratch.TIMER: //sec
-                        double st2=piS._iSis[i].time;
-                        double ct=tc/1000.0;
-                        double tmv=computevalue (ref piS,(uint)i,1);
-                        double c1=ct-st2;
+                        double starttime=piS._iSis[i].time;
+                        double now=tc/1000.0;
+                        double duration=computevalue (ref piS,(uint)i,1);
+                        double elapsed=now-starttime;
                         iscratch._iSi aic=piS._iSis[i];
-                        aic.curtime=c1;
-                        if (c1>tmv) {
+                        aic.curtime=elapsed;
+                        if (elapsed>duration) {
                             aic.curtime=0;
                             if (next!=-1) tobeactivated=next;
                             setstat (ref aic.stat,0);
@@ -363,8 +363,8 @@ public class interpretor : MonoBehaviour
                         }
                         else
                         { // warunek ok
-                            int after4=piS._iSis[i].next;
-                            if (after4!=-1) tobeactivated=after4;
+                            int nextblock=piS._iSis[i].next;
+                            if (nextblock!=-1) tobeactivated=nextblock;
                         }
                         iscratch._iSi aiun=piS._iSis[i];setstat (ref aiun.stat,0);piS._iSis[i]=aiun;
                         break;
@@ -380,8 +380,8 @@ public class interpretor : MonoBehaviour
                         else
                         { // warunek false
                             aic2.extradata=0;
-                            int after4=piS._iSis[i].next;
-                            if (after4!=-1) tobeactivated=after4;
+                            int nextblock=piS._iSis[i].next;
+                            if (nextblock!=-1) tobeactivated=nextblock;
                         }
                         setstat (ref aic2.stat,0);
                         piS._iSis[i]=aic2;
@@ -563,7 +563,7 @@ public class interpretor : MonoBehaviour
         for (int i=0,j=piS._iSis.Count;i<j;i++) {
             int type=piS._iSis[i].type;
 
-            if (type==1) { // events
+            if (type==iscratch.bt.starter) { // events
                 switch (piS._iSis[i].id) {
                     case iscratch.BEHAVIOR:
                     iscratch._iSi aicb=piS._iSis[i];
@@ -580,7 +580,7 @@ public class interpretor : MonoBehaviour
         for (int i=0,j=piS._iSis.Count;i<j;i++) {
             int type=piS._iSis[i].type;
             
-            if (type==7) {// if
+            if (type==iscratch.bt.forever) {
                         iscratch._iSi ais=piS._iSis[i];
                         int after2=ais.after2;
                         if (after2==-1) {
@@ -596,7 +596,7 @@ public class interpretor : MonoBehaviour
                             piS._iSis[i]=ais;
                         }
             }
-            if (type==8) {// while
+            if (type==iscratch.bt.loop) {
                         iscratch._iSi ais=piS._iSis[i];
                         int after2=ais.after2;
                         if (after2==-1) {
@@ -626,10 +626,10 @@ ais.extradata=0;
             
             int type=piS._iSis[i].type;
 
-            if (type<5) continue;
+            if (type<iscratch.bt.If) continue;
 
             switch (type) {
-                case 5: // repeat
+                case iscratch.bt.If:
                 if (piS._iSis[i].after2!=-1) {
                     int tid=piS._iSis[i].after2;
                     int lastid;
@@ -643,7 +643,7 @@ ais.extradata=0;
                     piS._iSis[lastid]= aic;
                 }
                 break;
-                case 6: // if
+                case iscratch.bt.ifelse:
                 if (piS._iSis[i].after2!=-1) {
                     int tid=piS._iSis[i].after2;
                     int lastid;
@@ -678,7 +678,7 @@ ais.extradata=0;
         for (int i=0,j=piS._iSis.Count;i<j;i++) {
             int type=piS._iSis[i].type;
             
-            if (type==7) {// if
+            if (type==iscratch.bt.forever) {
                iscratch._iSi sais=piS._iSis[i];sais.next=piS._iSis[i].after2;piS._iSis[i]=sais;
             }
 

@@ -159,10 +159,7 @@ public class talsarodeviceeditor : MonoBehaviour
                 md.parent = i;
                 GameObject parent = l[0];
 
-                Vector3 ss11 = spawnedObject.transform.lossyScale;
                 spawnedObject.transform.SetParent(parent.transform);
-
-                Vector3 ss21 = spawnedObject.transform.lossyScale;
             }
         }
         md.o = spawnedObject;
@@ -299,7 +296,7 @@ public class talsarodeviceeditor : MonoBehaviour
     public void dodeletefile()
     {
         this.showmsg(this.msgs[MSG_DELETING], 120, "");
-        this.xyz.deletedevice(this.lddoptions6[this.ldd.value]);
+        this.xyz.deletedevice(this.lddids[this.ldd.value]);
     }
 
     private void deletethisobject(GameObject o)
@@ -322,25 +319,25 @@ public class talsarodeviceeditor : MonoBehaviour
         if (dd == ldd)
         {
             lddoptions = new List<string>();
-            lddoptions2 = new List<string>();
-            lddoptions3 = new List<string>();
-            lddoptions4 = new List<string>();
-            lddoptions5 = new List<string>();
-            lddoptions6 = new List<string>();
+            ldddates = new List<string>();
+            lddowners = new List<string>();
+            lddcats = new List<string>();
+            lddicons = new List<string>();
+            lddids = new List<string>();
         }
         else
         {
             sddoptions = new List<string>();
-            sddoptions2 = new List<string>();
-            sddoptions3 = new List<string>();
+            sdddates = new List<string>();
+            sddowners = new List<string>();
         }
 
         dd.ClearOptions();
-        string a = "";
-        string b = "";
-        string c = "";
-        string d = "";
-        string e = "";
+        string devname = "";
+        string date = "";
+        string owner = "";
+        string id = "";
+        string cat = "";
         StringBuilder icon2 = new StringBuilder(100000);
         int i;
         int f = 0;
@@ -352,25 +349,25 @@ public class talsarodeviceeditor : MonoBehaviour
                 f2++;
                 if (dd == ldd)
                 {
-                    lddoptions.Add(a);
-                    lddoptions2.Add(b);
-                    lddoptions3.Add(c);
-                    lddoptions4.Add(e);
-                    lddoptions5.Add(icon2.ToString());
-                    lddoptions6.Add(d);
+                    lddoptions.Add(devname);
+                    ldddates.Add(date);
+                    lddowners.Add(owner);
+                    lddcats.Add(cat);
+                    lddicons.Add(icon2.ToString());
+                    lddids.Add(id);
                 }
                 else
                 {
-                    sddoptions.Add(a);
-                    sddoptions2.Add(b);
-                    sddoptions3.Add(c);
+                    sddoptions.Add(devname);
+                    sdddates.Add(date);
+                    sddowners.Add(owner);
                 }
 
-                a = "";
-                b = "";
-                c = "";
-                d = "";
-                e = "";
+                devname = "";
+                date = "";
+                owner = "";
+                id = "";
+                cat = "";
                 icon2 = new StringBuilder(100000);
                 f = 0;
             }
@@ -383,19 +380,19 @@ public class talsarodeviceeditor : MonoBehaviour
                 switch (f)
                 {
                     case 0:
-                        a += s[i];
+                        devname += s[i];
                         break;
                     case 1:
-                        b += s[i];
+                        date += s[i];
                         break;
                     case 2:
-                        c += s[i];
+                        owner += s[i];
                         break;
                     case 3:
-                        d += s[i];
+                        id += s[i];
                         break;
                     case 4:
-                        e += s[i];
+                        cat += s[i];
                         break;
                     case 5:
                         icon2.Append(s[i]);
@@ -407,14 +404,14 @@ public class talsarodeviceeditor : MonoBehaviour
         if (dd == ldd)
         {
 
-            if (a.Length > 0)
+            if (devname.Length > 0)
             {
-                lddoptions.Add(a);
-                lddoptions2.Add(b);
-                lddoptions3.Add(c);
-                lddoptions4.Add(e);
-                lddoptions5.Add(icon2.ToString());
-                lddoptions6.Add(d);
+                lddoptions.Add(devname);
+                ldddates.Add(date);
+                lddowners.Add(owner);
+                lddcats.Add(cat);
+                lddicons.Add(icon2.ToString());
+                lddids.Add(id);
             }
 
             dd.AddOptions(lddoptions);
@@ -423,11 +420,11 @@ public class talsarodeviceeditor : MonoBehaviour
 
         else
         {
-            if (a.Length > 0)
+            if (devname.Length > 0)
             {
-                sddoptions.Add(a);
-                sddoptions2.Add(b);
-                sddoptions3.Add(c);
+                sddoptions.Add(devname);
+                sdddates.Add(date);
+                sddowners.Add(owner);
             }
 
             dd.AddOptions(sddoptions);
@@ -460,18 +457,18 @@ public class talsarodeviceeditor : MonoBehaviour
             return;
         }
 
-        string ddd = lddoptions[ldd.value];
-        int idx = ddd.IndexOf("\t");
+        string entryname = lddoptions[ldd.value];
+        int idx = entryname.IndexOf("\t");
         if (idx >= 0)
         {
-            ddd = ddd.Substring(0, idx);
+            entryname = entryname.Substring(0, idx);
         }
-        filename.text = ddd;
-        icon = lddoptions5[ldd.value];
+        filename.text = entryname;
+        icon = lddicons[ldd.value];
         loadfilenamechange();
         pleaseopendd = ldd;
 
-        if (lddoptions3[ldd.value] == login.talsarouserid)
+        if (lddowners[ldd.value] == login.talsarouserid)
         {
             if ((login.talsarouserstatus.Substring(0, 1) == "5") || (login.talsarouserstatus.Substring(0, 1) == "6"))
             {
@@ -490,13 +487,13 @@ public class talsarodeviceeditor : MonoBehaviour
 
     private List<string> lddoptions = new List<string>();
     private List<string> sddoptions = new List<string>();
-    private List<string> lddoptions2 = new List<string>();
-    private List<string> sddoptions2 = new List<string>();
-    private List<string> lddoptions3 = new List<string>();
-    private List<string> sddoptions3 = new List<string>();
-    private List<string> lddoptions4 = new List<string>();
-    private List<string> lddoptions5 = new List<string>();
-    private List<string> lddoptions6 = new List<string>();
+    private List<string> ldddates = new List<string>();
+    private List<string> sdddates = new List<string>();
+    private List<string> lddowners = new List<string>();
+    private List<string> sddowners = new List<string>();
+    private List<string> lddcats = new List<string>();
+    private List<string> lddicons = new List<string>();
+    private List<string> lddids = new List<string>();
 
     string lastsavedevicefilename = "";
 
@@ -592,52 +589,52 @@ public class talsarodeviceeditor : MonoBehaviour
             if (!pleaseopendd.IsExpanded)
             {
                 pleaseopendd.Show();
-                UnityEngine.Transform questListRoot = pleaseopendd.gameObject.transform.Find("Dropdown List");
-                if (questListRoot)
+                UnityEngine.Transform listroot = pleaseopendd.gameObject.transform.Find("Dropdown List");
+                if (listroot)
                 {
-                    UnityEngine.Transform tr1 = questListRoot.Find("Viewport");
-                    if (tr1)
+                    UnityEngine.Transform viewport = listroot.Find("Viewport");
+                    if (viewport)
                     {
-                        UnityEngine.Transform tr2 = tr1.Find("Content");
-                        if (tr2)
+                        UnityEngine.Transform content = viewport.Find("Content");
+                        if (content)
                         {
                             int ii;
                             for (ii = 0; ii < pleaseopendd.options.Count; ii++)
                             {
-                                UnityEngine.Transform questObjectBtn = tr2.GetChild(1 + ii);
+                                UnityEngine.Transform item = content.GetChild(1 + ii);
 
-                                if (questObjectBtn)
+                                if (item)
                                 {
-                                    UnityEngine.Transform richTextQuestText = questObjectBtn.Find("filename");
-                                    if (richTextQuestText)
+                                    UnityEngine.Transform filenametr = item.Find("filename");
+                                    if (filenametr)
                                     {
-                                        TMP_Text richTextQuestTMP = richTextQuestText.GetComponent<TMP_Text>();
-                                        if (richTextQuestTMP)
+                                        TMP_Text label = filenametr.GetComponent<TMP_Text>();
+                                        if (label)
                                         {
-                                            if ((pleaseopendd == ldd) && (lddoptions2.Count > ii))
+                                            if ((pleaseopendd == ldd) && (ldddates.Count > ii))
                                             {
-                                                richTextQuestTMP.text = talsaromain.tolanguagespecific(lddoptions[ii]);
+                                                label.text = talsaromain.tolanguagespecific(lddoptions[ii]);
                                             }
-                                            if ((pleaseopendd == sdd) && (sddoptions2.Count > ii))
+                                            if ((pleaseopendd == sdd) && (sdddates.Count > ii))
                                             {
-                                                richTextQuestTMP.text = talsaromain.tolanguagespecific(sddoptions[ii]);
+                                                label.text = talsaromain.tolanguagespecific(sddoptions[ii]);
                                             }
                                         }
                                     }
 
-                                    UnityEngine.Transform richTextQuestText2 = questObjectBtn.Find("date");
-                                    if (richTextQuestText2)
+                                    UnityEngine.Transform datetr = item.Find("date");
+                                    if (datetr)
                                     {
-                                        TMP_Text richTextQuestTMP = richTextQuestText2.GetComponent<TMP_Text>();
-                                        if (richTextQuestTMP)
+                                        TMP_Text label = datetr.GetComponent<TMP_Text>();
+                                        if (label)
                                         {
-                                            if ((pleaseopendd == ldd) && (lddoptions2.Count > ii))
+                                            if ((pleaseopendd == ldd) && (ldddates.Count > ii))
                                             {
-                                                richTextQuestTMP.text = lddoptions2[ii];
+                                                label.text = ldddates[ii];
                                             }
-                                            if ((pleaseopendd == sdd) && (sddoptions2.Count > ii))
+                                            if ((pleaseopendd == sdd) && (sdddates.Count > ii))
                                             {
-                                                richTextQuestTMP.text = sddoptions2[ii];
+                                                label.text = sdddates[ii];
                                             }
                                         }
                                     }
@@ -810,14 +807,14 @@ public class talsarodeviceeditor : MonoBehaviour
 
                     if ((icon != null) && (icon.Length > 0))
                     {
-                        string sss = StringCompressor.DecompressString(icon);
-                        int ll = sss.Length;
+                        string iconhex = StringCompressor.DecompressString(icon);
+                        int ll = iconhex.Length;
                         Color32[] px = new Color32[ll / 6];
                         for (int i = 0; i < ll; i += 6)
                         {
-                            byte r = Convert.ToByte(sss.Substring(i, 2), 16);
-                            byte g = Convert.ToByte(sss.Substring(i + 2, 2), 16);
-                            byte b = Convert.ToByte(sss.Substring(i + 4, 2), 16);
+                            byte r = Convert.ToByte(iconhex.Substring(i, 2), 16);
+                            byte g = Convert.ToByte(iconhex.Substring(i + 2, 2), 16);
+                            byte b = Convert.ToByte(iconhex.Substring(i + 4, 2), 16);
                             px[i / 6] = new Color32(r, g, b, 255);
                         }
                         subbasicbody.vignette = new Texture2D(100, 100);
@@ -1198,23 +1195,23 @@ public class talsarodeviceeditor : MonoBehaviour
             return;
         }
 
-        string ddd = sddoptions[sdd.value];
-        int idx = ddd.IndexOf("\t");
+        string entryname = sddoptions[sdd.value];
+        int idx = entryname.IndexOf("\t");
         if (idx >= 0)
         {
-            ddd = ddd.Substring(0, idx);
+            entryname = entryname.Substring(0, idx);
         }
 
-        filename2.text = ddd;
+        filename2.text = entryname;
         savefilenamechange();
         pleaseopendd = sdd;
     }
 
     public void savefilenamechange()
     {
-        char[] ccc = { '*', '{', '}', '\'', '"', ';' };
+        char[] forbidden = { '*', '{', '}', '\'', '"', ';' };
 
-        if (filename2.text.IndexOfAny(ccc) >= 0)
+        if (filename2.text.IndexOfAny(forbidden) >= 0)
         {
             this.filesaveok.SetActive(false);
             return;
@@ -1272,9 +1269,9 @@ public class talsarodeviceeditor : MonoBehaviour
                 {
                     if (mdevices[i].o == MonoSingleton<RTObjectSelection>.Get.SelectedObjects[0])
                     {
-                        GameObject ooo = (GameObject)GameObject.Instantiate(MonoSingleton<RTObjectSelection>.Get.SelectedObjects[0], MonoSingleton<RTObjectSelection>.Get.SelectedObjects[0].transform.parent);
+                        GameObject copy = (GameObject)GameObject.Instantiate(MonoSingleton<RTObjectSelection>.Get.SelectedObjects[0], MonoSingleton<RTObjectSelection>.Get.SelectedObjects[0].transform.parent);
                         mdevice newd = mdevices[i];
-                        newd.o = ooo;
+                        newd.o = copy;
                         mdevices.Add(newd);
                         refreshtree();
                         break;
