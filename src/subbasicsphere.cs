@@ -5,7 +5,6 @@ using UnityEngine.UI;
 
 using static midevice;
 using static msubsystem;
-using static mdevice;
 
 public class subbasicsphere : MonoBehaviour
 {

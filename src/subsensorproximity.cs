@@ -10,9 +10,6 @@ using UnityEngine.UI;
 
 using static midevice;
 using static msubsystem;
-using static mdevice;
-using static mz80;
-using static miscellaneoussupplies;
 
 public class subsensorproximity : MonoBehaviour, IFunction
 {

@@ -8,11 +8,3 @@ public class midevice: MonoBehaviour {
 	public int deviceid;
 	public string catname;
 }
-
-// Classes imported by "using static" in the sub-part scripts; they hold nothing.
-public static class mdevice {
-}
-public static class mz80 {
-}
-public static class miscellaneoussupplies {
-}
