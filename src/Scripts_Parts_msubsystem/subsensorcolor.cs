@@ -702,9 +702,9 @@ public class subsensorcolor : MonoBehaviour , IFunction
 
     private void OnTriggerStay(Collider other)
     {
-        Vector3 writingtargetworldpos = gameObject.transform.TransformPoint(new Vector3(0.0f, 0.0f, 0.0f));
-        Vector3 otherpoint = other.ClosestPoint(writingtargetworldpos);
-        float dist = Vector3.Distance(writingtargetworldpos, otherpoint);
+        Vector3 sensorpos = gameObject.transform.TransformPoint(new Vector3(0.0f, 0.0f, 0.0f));
+        Vector3 otherpoint = other.ClosestPoint(sensorpos);
+        float dist = Vector3.Distance(sensorpos, otherpoint);
 
         addtolist(ref incontact, other.gameObject, dist);
 
@@ -712,9 +712,9 @@ public class subsensorcolor : MonoBehaviour , IFunction
 
     private void OnTriggerEnter(Collider other)
     {
-        Vector3 writingtargetworldpos = gameObject.transform.TransformPoint(new Vector3(0.0f, 0.0f, 0.0f));
-        Vector3 otherpoint = other.ClosestPoint(writingtargetworldpos);
-        float dist = Vector3.Distance(writingtargetworldpos, otherpoint);
+        Vector3 sensorpos = gameObject.transform.TransformPoint(new Vector3(0.0f, 0.0f, 0.0f));
+        Vector3 otherpoint = other.ClosestPoint(sensorpos);
+        float dist = Vector3.Distance(sensorpos, otherpoint);
 
         addtolist(ref incontact, other.gameObject, dist);
 
