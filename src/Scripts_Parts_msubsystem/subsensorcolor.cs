@@ -31,7 +31,7 @@ public class subsensorcolor : MonoBehaviour , IFunction
     public Text TXTB;
     
     /////////////////////
-    // a.    Initialise
+    // Initialise
     /////////////////////
 
     props.prop[] props =
@@ -78,7 +78,7 @@ public class subsensorcolor : MonoBehaviour , IFunction
     }
 
     /////////////////////////////////
-    // a2.    Interfaces with substub
+    // Interfaces with substub
     /////////////////////////////////
 
 
