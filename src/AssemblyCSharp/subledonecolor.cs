@@ -174,22 +174,22 @@ public class subledonecolor : MonoBehaviour, PythonSharp.Language.IFunction
 	}
 	private void getpwords( ref string []pwords, string devicename)
 	{
-		string fname = devicename+".";
+		string dottedname = devicename+".";
 		misubdevice misd = GetComponent<misubdevice>();
 		if ((misd!=null)&&(misd.subdevicename!=null)&&(misd.subdevicename.Length>0))
 		{
 			string _lg = language.newlang;
 			language.newlang = "en";
-			fname += substub.nametopythonclass( talsaromain.tolanguagespecific2(misd.subdevicename));
+			dottedname += substub.nametopythonclass( talsaromain.tolanguagespecific2(misd.subdevicename));
 			language.newlang = _lg;
-			fname += ".";
+			dottedname += ".";
 		}
-		fname += "turnlight";
+		dottedname += "turnlight";
 		System.Array.Resize<string>(ref pwords, pwords.Length+2);
-		pwords[pwords.Length-2] = fname+"(true)";
+		pwords[pwords.Length-2] = dottedname+"(true)";
 		if (language.newlang=="fr")
-			pwords[pwords.Length-1] += fname+"(<état (true ou false)>)\nParamètre: défini l'état allumé ou éteint";
-		else pwords[pwords.Length-1] = fname+"(<stat (true or false)>)\nArgument: set light on or off";
+			pwords[pwords.Length-1] += dottedname+"(<état (true ou false)>)\nParamètre: défini l'état allumé ou éteint";
+		else pwords[pwords.Length-1] = dottedname+"(<stat (true or false)>)\nArgument: set light on or off";
 	}
 	private void getrkeywords( ref ipython.keyword []rkeywords, string devicename)
 	{
