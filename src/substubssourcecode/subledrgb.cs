@@ -72,19 +72,19 @@ public class subledrgb : MonoBehaviour , IFunction
         if (id == scratchblockid)
         {
             if (next != -1) tobeactivated = next;
-            int v = (int)INTER.computevalue(ref piS, (uint)count, 1);
-            if (v > 100) v = 100;
-            if (v < 0) v = 0;
-            int h = (int)INTER.computevalue(ref piS, (uint)count, 3);
-            if (h > 100) h = 100;
-            if (h < 0) h = 0;
-            int d = (int)INTER.computevalue(ref piS, (uint)count, 5);
-            if (d > 100) d = 100;
-            if (d < 0) d = 0;
+            int red = (int)INTER.computevalue(ref piS, (uint)count, 1);
+            if (red > 100) red = 100;
+            if (red < 0) red = 0;
+            int green = (int)INTER.computevalue(ref piS, (uint)count, 3);
+            if (green > 100) green = 100;
+            if (green < 0) green = 0;
+            int blue = (int)INTER.computevalue(ref piS, (uint)count, 5);
+            if (blue > 100) blue = 100;
+            if (blue < 0) blue = 0;
             iscratch._iSi si = piS._iSis[count];
             INTER.setstat(ref si.stat, 0);
             piS._iSis[count] = si;
-            ledcolor = new Color((float)v / (float)100, (float)h / (float)100, (float)d / (float)100);
+            ledcolor = new Color((float)red / 100, (float)green / 100, (float)blue / 100);
         }
     }
     int scratchblockid;
@@ -202,20 +202,20 @@ public class subledrgb : MonoBehaviour , IFunction
         if (name == fname)
         {
             if (arguments == null || arguments.Count != 3 || (namedArguments != null && namedArguments.Count != 0)) throw new TypeError(fname + " expect 3 argument");
-            var a1 = 0f;
-            var v = float.TryParse(arguments[0].ToString(), out a1);
-            var a2 = 0f;
-            var h = float.TryParse(arguments[1].ToString(), out a2);
-            var a3 = 0f;
-            var d = float.TryParse(arguments[2].ToString(), out a3);
-            if (!v || !h || !d) throw new TypeError(fname + " expect 3 numeric argument");
-            if (a1 > 100) a1 = 100;
-            if (a1 < 0) a1 = 0;
-            if (a2 > 100) a2 = 100;
-            if (a2 < 0) a2 = 0;
-            if (a3 > 100) a3 = 100;
-            if (a3 < 0) a3 = 0;
-            ledcolor = new Color((float)a1 / (float)100, (float)a2 / (float)100, (float)a3 / (float)100);
+            var red = 0f;
+            var redok = float.TryParse(arguments[0].ToString(), out red);
+            var green = 0f;
+            var greenok = float.TryParse(arguments[1].ToString(), out green);
+            var blue = 0f;
+            var blueok = float.TryParse(arguments[2].ToString(), out blue);
+            if (!redok || !greenok || !blueok) throw new TypeError(fname + " expect 3 numeric argument");
+            if (red > 100) red = 100;
+            if (red < 0) red = 0;
+            if (green > 100) green = 100;
+            if (green < 0) green = 0;
+            if (blue > 100) blue = 100;
+            if (blue < 0) blue = 0;
+            ledcolor = new Color(red / 100, green / 100, blue / 100);
         }
 
         return null;
