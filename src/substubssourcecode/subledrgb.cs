@@ -275,23 +275,23 @@ public class subledrgb : MonoBehaviour , IFunction
     {
         if (pleaselinktostub > 0)
         {
-            substub smiofcube = root.GetComponent<substub>();
-            if (smiofcube) if (--pleaselinktostub == 0)
+            substub ss = root.GetComponent<substub>();
+            if (ss) if (--pleaselinktostub == 0)
                 {
-                    smiofcube.sgetscratchblockandcats += getscratchblockandcats;
-                    smiofcube.sexterncycle += externcycle;
-                    smiofcube.sexternsimnoprog += simnoprog;
-                    smiofcube.sexternsim += sim;
-                    smiofcube.sgetstartprog += getstartprog;
-                    smiofcube.saddpfunctions += addpfunctions;
-                    smiofcube.simportloaded += importloaded;
-                    smiofcube.sgetpwords += getpwords;
-                    smiofcube.sgetrkeywords += getrkeywords;
-                    smiofcube.sexterntouis += touis;
-                    smiofcube.sexterntouis2 += touis2;
-                    smiofcube.sexternfromuis += fromuis;
-                    smiofcube.ssetauto += setauto;
-                    smiofcube.ssetmanu += setmanu;
+                    ss.sgetscratchblockandcats += getscratchblockandcats;
+                    ss.sexterncycle += externcycle;
+                    ss.sexternsimnoprog += simnoprog;
+                    ss.sexternsim += sim;
+                    ss.sgetstartprog += getstartprog;
+                    ss.saddpfunctions += addpfunctions;
+                    ss.simportloaded += importloaded;
+                    ss.sgetpwords += getpwords;
+                    ss.sgetrkeywords += getrkeywords;
+                    ss.sexterntouis += touis;
+                    ss.sexterntouis2 += touis2;
+                    ss.sexternfromuis += fromuis;
+                    ss.ssetauto += setauto;
+                    ss.ssetmanu += setmanu;
                 }
         }
     }
