@@ -119,10 +119,10 @@ public class subledrgb : MonoBehaviour , IFunction
         {
             if (mis.subdevicename != null && mis.subdevicename.Length > 0)
             {
-                string tmp = language.newlang; language.newlang = "en";
+                string oldlang = language.newlang; language.newlang = "en";
 
                 startprog += substub.nametopythonclass(talsaromain.tolanguagespecific2(mis.subdevicename));
-                language.newlang = tmp;
+                language.newlang = oldlang;
                 startprog += ".";
             }
         }
@@ -142,10 +142,10 @@ public class subledrgb : MonoBehaviour , IFunction
         {
             if (mis.subdevicename != null && mis.subdevicename.Length > 0)
             {
-                string tmp = language.newlang; language.newlang = "en";
+                string oldlang = language.newlang; language.newlang = "en";
 
                 fname += substub.nametopythonclass(talsaromain.tolanguagespecific2(mis.subdevicename));
-                language.newlang = tmp;
+                language.newlang = oldlang;
                 fname2 = fname;
                 fname += "_";
                 fname2 += ".";
@@ -170,10 +170,10 @@ public class subledrgb : MonoBehaviour , IFunction
         {
             if (mis.subdevicename != null && mis.subdevicename.Length > 0)
             {
-                string tmp = language.newlang; language.newlang = "en";
+                string oldlang = language.newlang; language.newlang = "en";
 
                 saddmethodname += substub.nametopythonclass(talsaromain.tolanguagespecific2(mis.subdevicename));
-                language.newlang = tmp;
+                language.newlang = oldlang;
                 saddmethodname += ".";
 
             }
@@ -256,9 +256,9 @@ public class subledrgb : MonoBehaviour , IFunction
     }
     void touis2()
     {
-        bool b1 = SLR.enabled; SLR.enabled = true; SLG.enabled = true; SLB.enabled = true;
+        bool wasenabled = SLR.enabled; SLR.enabled = true; SLG.enabled = true; SLB.enabled = true;
         SLR.value = (float)ledcolor.r / (float)255 ; SLG.value = (float)ledcolor.g / (float)255; SLB.value = (float)ledcolor.b / (float)255;
-        SLR.enabled = b1; SLG.enabled = b1; SLB.enabled = b1;
+        SLR.enabled = wasenabled; SLG.enabled = wasenabled; SLB.enabled = wasenabled;
 
     }
     void setmanu()
