@@ -467,7 +467,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 		HingeJoint hj = GetComponent<HingeJoint>();
 		if (hj && maxspeed != 0)
 		{
-			scm.value = 1 - (0.5f - (float)(hj.motor.targetVelocity) / (maxspeed * 2));
+			scm.value = 1 - (0.5f - hj.motor.targetVelocity / (maxspeed * 2));
 		}
 		scm.enabled = false;
 	}

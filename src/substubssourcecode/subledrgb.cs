@@ -257,7 +257,7 @@ public class subledrgb : MonoBehaviour , IFunction
     void touis2()
     {
         bool wasenabled = SLR.enabled; SLR.enabled = true; SLG.enabled = true; SLB.enabled = true;
-        SLR.value = (float)ledcolor.r / (float)255 ; SLG.value = (float)ledcolor.g / (float)255; SLB.value = (float)ledcolor.b / (float)255;
+        SLR.value = (float)ledcolor.r / 255 ; SLG.value = (float)ledcolor.g / 255; SLB.value = (float)ledcolor.b / 255;
         SLR.enabled = wasenabled; SLG.enabled = wasenabled; SLB.enabled = wasenabled;
 
     }
