@@ -117,7 +117,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 	public GameObject root;
 	public msystem M;
 	int scratchblockid;
-	int gm = 0;
+	int power = 0;
 	Machine machine;
 	string fname;
 	string fname2;
@@ -161,7 +161,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 
 	private void play()
 	{
-		gm = 0;
+		power = 0;
 		HingeJoint hj = GetComponent<HingeJoint>();
 		if (hj)
 		{
@@ -192,7 +192,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 			m.targetVelocity = maxspeed;
 			hj.motor = m;
 		}
-		gm = 0;
+		power = 0;
 	}
 
 
@@ -242,7 +242,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 				a = 100;
 			if (a < -100)
 				a = -100;
-			gm = a;
+			power = a;
 
 			iscratch._iSi p = piS._iSis[count];
 			INTER.setstat(ref p.stat, 0);
@@ -394,7 +394,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 				a = 100;
 			if (a < -100)
 				a = -100;
-			gm = a;
+			power = a;
 		}
 		return null;
 	}
@@ -428,7 +428,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 
 	void simnoprog()
 	{
-		gm = 0;
+		power = 0;
 	}
 
 	void sim()
@@ -439,7 +439,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 			hj.useMotor = usemotor;
 			JointMotor m = hj.motor;
 			m.force = maxtorque;
-			m.targetVelocity = gm * maxspeed / 100;
+			m.targetVelocity = power * maxspeed / 100;
 			hj.motor = m;
 		}
 	}
