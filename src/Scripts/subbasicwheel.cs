@@ -260,16 +260,16 @@ public class subbasicwheel: MonoBehaviour, IFunction
 			return;
 		}
 
-		misubdevice id = GetComponent<misubdevice>();
+		misubdevice mis = GetComponent<misubdevice>();
 
 		if (blks.Length > 0)
 			blks = blks + "\r\n";
 		blks = blks + "regular#2#" + blkids.ToString("x") + "#";
 		blks = blks + language.gettranslation ("Défini la puissance du moteur");
-		if (id != null && id.subdevicename != null && id.subdevicename.Length > 0 && id.subdevicename != "")
+		if (mis != null && mis.subdevicename != null && mis.subdevicename.Length > 0 && mis.subdevicename != "")
 		{
 			blks = blks + " " + language.gettranslation ("pour") + " ";
-			blks = blks + talsaromain.tolanguagespecific2 (id.subdevicename);
+			blks = blks + talsaromain.tolanguagespecific2 (mis.subdevicename);
 		}
 		blks = blks + " " + language.gettranslation ("à") + " {V:100}%";
 		blks = blks + "#f06080#f0bfff";
@@ -284,12 +284,12 @@ public class subbasicwheel: MonoBehaviour, IFunction
 			return;
 		}
 		startprog = startprog + "# " + devicename + ".";
-		misubdevice id = GetComponent<misubdevice>();
-		if ( id != null && id.subdevicename != null && id.subdevicename.Length > 0)
+		misubdevice mis = GetComponent<misubdevice>();
+		if ( mis != null && mis.subdevicename != null && mis.subdevicename.Length > 0)
 		{
 			string curlang = language.newlang;
 			language.newlang = "en";
-			startprog = startprog + substub.nametopythonclass (talsaromain.tolanguagespecific2 (id.subdevicename));
+			startprog = startprog + substub.nametopythonclass (talsaromain.tolanguagespecific2 (mis.subdevicename));
 			language.newlang = curlang;
 			startprog = startprog + ".";
 		}
@@ -309,12 +309,12 @@ public class subbasicwheel: MonoBehaviour, IFunction
 		fname = "";
 		fname2 = "";
 		machine = _machine;
-		misubdevice id = GetComponent<misubdevice>();
-		if (id != null && id.subdevicename != null && id.subdevicename.Length > 0)
+		misubdevice mis = GetComponent<misubdevice>();
+		if (mis != null && mis.subdevicename != null && mis.subdevicename.Length > 0)
 		{
 			string curlang = language.newlang;
 			language.newlang = "en";
-			fname = fname + substub.nametopythonclass (talsaromain.tolanguagespecific2 (id.subdevicename));
+			fname = fname + substub.nametopythonclass (talsaromain.tolanguagespecific2 (mis.subdevicename));
 			language.newlang = curlang;
 			fname2 = fname;
 			fname = fname + "_";
@@ -342,12 +342,12 @@ public class subbasicwheel: MonoBehaviour, IFunction
 			return;
 		}
 		string dn = devicename + ".";
-		misubdevice id = GetComponent<misubdevice>();
-		if (id != null && id.subdevicename != null && id.subdevicename.Length > 0)
+		misubdevice mis = GetComponent<misubdevice>();
+		if (mis != null && mis.subdevicename != null && mis.subdevicename.Length > 0)
 		{
 			string curlang = language.newlang;
 			language.newlang = "en";
-			dn = dn + substub.nametopythonclass (talsaromain.tolanguagespecific2 (id.subdevicename));
+			dn = dn + substub.nametopythonclass (talsaromain.tolanguagespecific2 (mis.subdevicename));
 			language.newlang = curlang;
 			dn = dn + ".";
 		}
