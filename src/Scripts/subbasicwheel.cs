@@ -165,9 +165,9 @@ public class subbasicwheel: MonoBehaviour, IFunction
 		HingeJoint hj = GetComponent<HingeJoint>();
 		if (hj)
 		{
-			Vector3 aa = new Vector3(hj.anchor.x, hj.anchor.y, hj.anchor.z);
+			Vector3 savedanchor = new Vector3(hj.anchor.x, hj.anchor.y, hj.anchor.z);
 			hj.anchor = new Vector3(hj.anchor.x, hj.anchor.y+10f, hj.anchor.z);
-			hj.anchor = aa;
+			hj.anchor = savedanchor;
 
 			JointMotor m = hj.motor;
 			m.targetVelocity = 0;
