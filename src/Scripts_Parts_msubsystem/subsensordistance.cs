@@ -164,8 +164,7 @@ public class subsensordistance : MonoBehaviour, PythonSharp.Language.IFunction
             {
                 string oldlang = language.newlang;
                 language.newlang = "en";
-                string object_name = substub.nametopythonclass(talsaromain.tolanguagespecific2(mid.subdevicename));
-                msg += object_name;
+                msg += substub.nametopythonclass(talsaromain.tolanguagespecific2(mid.subdevicename));
                 language.newlang = oldlang;                
                 msg += ".";
             }

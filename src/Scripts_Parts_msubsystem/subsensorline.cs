@@ -101,8 +101,7 @@ public class subsensorline : MonoBehaviour, PythonSharp.Language.IFunction
             {
                 string oldlang = language.newlang;
                 language.newlang = "en";
-                string object_name = substub.nametopythonclass(talsaromain.tolanguagespecific2(mid.subdevicename));
-                startprog += object_name;
+                startprog += substub.nametopythonclass(talsaromain.tolanguagespecific2(mid.subdevicename));
                 language.newlang = oldlang;                
                 startprog += "."; 
             }
@@ -123,8 +122,7 @@ public class subsensorline : MonoBehaviour, PythonSharp.Language.IFunction
             {
                 string oldlang = language.newlang;
                 language.newlang = "en";
-                string object_name = substub.nametopythonclass(talsaromain.tolanguagespecific2(mid.subdevicename));
-                fname += object_name;
+                fname += substub.nametopythonclass(talsaromain.tolanguagespecific2(mid.subdevicename));
                 language.newlang = oldlang;                
                 fname2 = fname;
                 fname += "_";
@@ -155,8 +153,7 @@ public class subsensorline : MonoBehaviour, PythonSharp.Language.IFunction
             {
                 string oldlang = language.newlang;
                 language.newlang = "en";
-                string object_name = substub.nametopythonclass(talsaromain.tolanguagespecific2(mid.subdevicename));
-                msg += object_name;
+                msg += substub.nametopythonclass(talsaromain.tolanguagespecific2(mid.subdevicename));
                 language.newlang = oldlang;                
                 msg += ".";
             }
