@@ -49,9 +49,9 @@ public class subgeometrycustom : MonoBehaviour
 		MeshRenderer mr = go.GetComponent<MeshRenderer>();
 		mr.materials = new Material[1];
 		// merge meshes
-		MeshFilter mf2 = go.GetComponent<MeshFilter>();
-		mf2.mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
-		meshutils.merge( o, mr, mf2);
+		MeshFilter mf = go.GetComponent<MeshFilter>();
+		mf.mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
+		meshutils.merge( o, mr, mf);
 		return 0;
 	}
 	public void mergewithchild(GameObject selected)
