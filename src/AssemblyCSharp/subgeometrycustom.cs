@@ -31,8 +31,7 @@ public class subgeometrycustom : MonoBehaviour
 			return;
 		}
 		GameObject selected = (MonoSingleton<RTObjectSelection>.Get.SelectedObjects.Count==1) ? MonoSingleton<RTObjectSelection>.Get.SelectedObjects[0] : null;
-		int error = postprocesimported(selected, o);
-		if (error!=0)
+		if (postprocesimported(selected, o)!=0)
 		{
 			GameObject.Destroy( o);
 			Debug.LogError(language.gettranslation("Impossible de traiter la géométrie"));
