@@ -77,44 +77,44 @@ public class misystems: MonoBehaviour {
 				misystems.userids.Add(param[2]);
 				misystems.catnames.Add(param[4]);
 				string imageenc = param[5];
-				int zz;
+				int libindex;
 				int num=MonoSingleton<RTPrefabLibDb>.Get.NumLibs;
-				for(zz=0;zz<num;zz++) {
-					MonoSingleton<RTPrefabLibDb>.Get._LibIndex = zz;
+				for(libindex=0;libindex<num;libindex++) {
+					MonoSingleton<RTPrefabLibDb>.Get._LibIndex = libindex;
 					if ( param[4] == MonoSingleton<RTPrefabLibDb>.Get.Lib.Name) {
 						break;
 					}
 				}
-				if (zz == num) {
+				if (libindex == num) {
 					MonoSingleton<RTPrefabLibDb>.Get.CreateLib(param[4]);
-					MonoSingleton<RTPrefabLibDb>.Get._LibIndex = zz;
+					MonoSingleton<RTPrefabLibDb>.Get._LibIndex = libindex;
 				}
 				misystems.prefabs[misystems.prefabs.Length-1] = new RTPrefab();
 
-				Texture2D tt=null;
+				Texture2D preview=null;
 				if ( imageenc.Length > 0) {
 					imageenc = StringCompressor.DecompressString(imageenc);
 					int i;
 					int toti = imageenc.Length;
-					Color32[] t = new Color32[toti/6];
+					Color32[] pixels = new Color32[toti/6];
 
 					for (i=0;i<toti; i+=6) {
 						byte red = Convert.ToByte( imageenc.Substring(i,2),16);
 						byte green = Convert.ToByte( imageenc.Substring(i+2,2),16);
 						byte blue = Convert.ToByte( imageenc.Substring(i+4,2),16);
 
-						t[i/6] = new Color32(red, green, blue,255);
+						pixels[i/6] = new Color32(red, green, blue,255);
 					}
-					tt = new Texture2D(100,100);
-					tt.SetPixels32(t);
-					tt.Apply();
+					preview = new Texture2D(100,100);
+					preview.SetPixels32(pixels);
+					preview.Apply();
 				} else {
-					tt = new Texture2D(100,100);
+					preview = new Texture2D(100,100);
 				}
 
-				if ( tt) {
-					misystems.prefabs[misystems.prefabs.Length-1].PreviewTexture = tt;
-					misystems.prefabs[misystems.prefabs.Length-1].PreviewSprite = Sprite.Create(tt,new Rect(0.0f, 0.0f, tt.width, tt.height),new Vector2(0.5f,0.5f));
+				if ( preview) {
+					misystems.prefabs[misystems.prefabs.Length-1].PreviewTexture = preview;
+					misystems.prefabs[misystems.prefabs.Length-1].PreviewSprite = Sprite.Create(preview,new Rect(0.0f, 0.0f, preview.width, preview.height),new Vector2(0.5f,0.5f));
 				}
 				misystems.prefabs[misystems.prefabs.Length-1].UnityPrefab = new GameObject(param[0]);
 				if ( misystems.prefabs[misystems.prefabs.Length-1].UnityPrefab) {
