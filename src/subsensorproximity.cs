@@ -138,23 +138,23 @@ public class subsensorproximity : MonoBehaviour, IFunction
     }
     void getpwords(ref string[] pwords, string devicename)
     {
-        string q;
-        q  = devicename; q += ".";
+        string dottedname;
+        dottedname  = devicename; dottedname += ".";
         misubdevice MID = GetComponent<misubdevice>();
         if (MID != null && MID.subdevicename != null && MID.subdevicename.Length > 0)
         {
             string oldlang = language.newlang; language.newlang = "en";
-            q += substub.nametopythonclass(talsaromain.tolanguagespecific2(MID.subdevicename));
+            dottedname += substub.nametopythonclass(talsaromain.tolanguagespecific2(MID.subdevicename));
             language.newlang = oldlang;
-            q += ".";
+            dottedname += ".";
         }
-        q += "isobjectdetected";
+        dottedname += "isobjectdetected";
         Array.Resize(ref pwords, pwords.Length+2);
-        pwords[pwords.Length - 2] = q + "()";
+        pwords[pwords.Length - 2] = dottedname + "()";
         if (language.newlang == "fr")
-            pwords[pwords.Length - 1] += q + "()"+"\nRetourne l'état du capteur de proximité";
+            pwords[pwords.Length - 1] += dottedname + "()"+"\nRetourne l'état du capteur de proximité";
         else
-            pwords[pwords.Length - 1] = q + "()" + "\nReturn proximity sensor stat";
+            pwords[pwords.Length - 1] = dottedname + "()" + "\nReturn proximity sensor stat";
     }
     void getrkeywords(ref ipython.keyword[] rkeywords, string devicename)
     {
