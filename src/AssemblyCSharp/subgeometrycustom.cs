@@ -31,8 +31,7 @@ public class subgeometrycustom : MonoBehaviour
 			return;
 		}
 		GameObject selected = (MonoSingleton<RTObjectSelection>.Get.SelectedObjects.Count==1) ? MonoSingleton<RTObjectSelection>.Get.SelectedObjects[0] : null;
-		int error = postprocesimported(selected, o);
-		if (error!=0)
+		if (postprocesimported(selected, o)!=0)
 		{
 			GameObject.Destroy( o);
 			Debug.LogError(language.gettranslation("Impossible de traiter la géométrie"));
@@ -49,9 +48,9 @@ public class subgeometrycustom : MonoBehaviour
 		MeshRenderer mr = go.GetComponent<MeshRenderer>();
 		mr.materials = new Material[1];
 		// merge meshes
-		MeshFilter mf2 = go.GetComponent<MeshFilter>();
-		mf2.mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
-		meshutils.merge( o, mr, mf2);
+		MeshFilter mf = go.GetComponent<MeshFilter>();
+		mf.mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
+		meshutils.merge( o, mr, mf);
 		return 0;
 	}
 	public void mergewithchild(GameObject selected)

@@ -117,7 +117,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 	public GameObject root;
 	public msystem M;
 	int scratchblockid;
-	int gm = 0;
+	int power = 0;
 	Machine machine;
 	string fname;
 	string fname2;
@@ -161,13 +161,13 @@ public class subbasicwheel: MonoBehaviour, IFunction
 
 	private void play()
 	{
-		gm = 0;
+		power = 0;
 		HingeJoint hj = GetComponent<HingeJoint>();
 		if (hj)
 		{
-			Vector3 aa = new Vector3(hj.anchor.x, hj.anchor.y, hj.anchor.z);
+			Vector3 savedanchor = new Vector3(hj.anchor.x, hj.anchor.y, hj.anchor.z);
 			hj.anchor = new Vector3(hj.anchor.x, hj.anchor.y+10f, hj.anchor.z);
-			hj.anchor = aa;
+			hj.anchor = savedanchor;
 
 			JointMotor m = hj.motor;
 			m.targetVelocity = 0;
@@ -192,7 +192,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 			m.targetVelocity = maxspeed;
 			hj.motor = m;
 		}
-		gm = 0;
+		power = 0;
 	}
 
 
@@ -242,7 +242,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 				a = 100;
 			if (a < -100)
 				a = -100;
-			gm = a;
+			power = a;
 
 			iscratch._iSi p = piS._iSis[count];
 			INTER.setstat(ref p.stat, 0);
@@ -260,16 +260,16 @@ public class subbasicwheel: MonoBehaviour, IFunction
 			return;
 		}
 
-		misubdevice id = GetComponent<misubdevice>();
+		misubdevice mis = GetComponent<misubdevice>();
 
 		if (blks.Length > 0)
 			blks = blks + "\r\n";
 		blks = blks + "regular#2#" + blkids.ToString("x") + "#";
 		blks = blks + language.gettranslation ("Défini la puissance du moteur");
-		if (id != null && id.subdevicename != null && id.subdevicename.Length > 0 && id.subdevicename != "")
+		if (mis != null && mis.subdevicename != null && mis.subdevicename.Length > 0 && mis.subdevicename != "")
 		{
 			blks = blks + " " + language.gettranslation ("pour") + " ";
-			blks = blks + talsaromain.tolanguagespecific2 (id.subdevicename);
+			blks = blks + talsaromain.tolanguagespecific2 (mis.subdevicename);
 		}
 		blks = blks + " " + language.gettranslation ("à") + " {V:100}%";
 		blks = blks + "#f06080#f0bfff";
@@ -284,12 +284,12 @@ public class subbasicwheel: MonoBehaviour, IFunction
 			return;
 		}
 		startprog = startprog + "# " + devicename + ".";
-		misubdevice id = GetComponent<misubdevice>();
-		if ( id != null && id.subdevicename != null && id.subdevicename.Length > 0)
+		misubdevice mis = GetComponent<misubdevice>();
+		if ( mis != null && mis.subdevicename != null && mis.subdevicename.Length > 0)
 		{
 			string curlang = language.newlang;
 			language.newlang = "en";
-			startprog = startprog + substub.nametopythonclass (talsaromain.tolanguagespecific2 (id.subdevicename));
+			startprog = startprog + substub.nametopythonclass (talsaromain.tolanguagespecific2 (mis.subdevicename));
 			language.newlang = curlang;
 			startprog = startprog + ".";
 		}
@@ -309,12 +309,12 @@ public class subbasicwheel: MonoBehaviour, IFunction
 		fname = "";
 		fname2 = "";
 		machine = _machine;
-		misubdevice id = GetComponent<misubdevice>();
-		if (id != null && id.subdevicename != null && id.subdevicename.Length > 0)
+		misubdevice mis = GetComponent<misubdevice>();
+		if (mis != null && mis.subdevicename != null && mis.subdevicename.Length > 0)
 		{
 			string curlang = language.newlang;
 			language.newlang = "en";
-			fname = fname + substub.nametopythonclass (talsaromain.tolanguagespecific2 (id.subdevicename));
+			fname = fname + substub.nametopythonclass (talsaromain.tolanguagespecific2 (mis.subdevicename));
 			language.newlang = curlang;
 			fname2 = fname;
 			fname = fname + "_";
@@ -342,12 +342,12 @@ public class subbasicwheel: MonoBehaviour, IFunction
 			return;
 		}
 		string dn = devicename + ".";
-		misubdevice id = GetComponent<misubdevice>();
-		if (id != null && id.subdevicename != null && id.subdevicename.Length > 0)
+		misubdevice mis = GetComponent<misubdevice>();
+		if (mis != null && mis.subdevicename != null && mis.subdevicename.Length > 0)
 		{
 			string curlang = language.newlang;
 			language.newlang = "en";
-			dn = dn + substub.nametopythonclass (talsaromain.tolanguagespecific2 (id.subdevicename));
+			dn = dn + substub.nametopythonclass (talsaromain.tolanguagespecific2 (mis.subdevicename));
 			language.newlang = curlang;
 			dn = dn + ".";
 		}
@@ -394,7 +394,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 				a = 100;
 			if (a < -100)
 				a = -100;
-			gm = a;
+			power = a;
 		}
 		return null;
 	}
@@ -428,7 +428,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 
 	void simnoprog()
 	{
-		gm = 0;
+		power = 0;
 	}
 
 	void sim()
@@ -439,7 +439,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 			hj.useMotor = usemotor;
 			JointMotor m = hj.motor;
 			m.force = maxtorque;
-			m.targetVelocity = gm * maxspeed / 100;
+			m.targetVelocity = power * maxspeed / 100;
 			hj.motor = m;
 		}
 	}
@@ -467,7 +467,7 @@ public class subbasicwheel: MonoBehaviour, IFunction
 		HingeJoint hj = GetComponent<HingeJoint>();
 		if (hj && maxspeed != 0)
 		{
-			scm.value = 1 - (0.5f - (float)(hj.motor.targetVelocity) / (maxspeed * 2));
+			scm.value = 1 - (0.5f - hj.motor.targetVelocity / (maxspeed * 2));
 		}
 		scm.enabled = false;
 	}

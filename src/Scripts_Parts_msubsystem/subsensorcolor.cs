@@ -31,7 +31,7 @@ public class subsensorcolor : MonoBehaviour , IFunction
     public Text TXTB;
     
     /////////////////////
-    // a.    Initialise
+    // Initialise
     /////////////////////
 
     props.prop[] props =
@@ -78,7 +78,7 @@ public class subsensorcolor : MonoBehaviour , IFunction
     }
 
     /////////////////////////////////
-    // a2.    Interfaces with substub
+    // Interfaces with substub
     /////////////////////////////////
 
 
@@ -702,9 +702,9 @@ public class subsensorcolor : MonoBehaviour , IFunction
 
     private void OnTriggerStay(Collider other)
     {
-        Vector3 writingtargetworldpos = gameObject.transform.TransformPoint(new Vector3(0.0f, 0.0f, 0.0f));
-        Vector3 otherpoint = other.ClosestPoint(writingtargetworldpos);
-        float dist = Vector3.Distance(writingtargetworldpos, otherpoint);
+        Vector3 sensorpos = gameObject.transform.TransformPoint(new Vector3(0.0f, 0.0f, 0.0f));
+        Vector3 otherpoint = other.ClosestPoint(sensorpos);
+        float dist = Vector3.Distance(sensorpos, otherpoint);
 
         addtolist(ref incontact, other.gameObject, dist);
 
@@ -712,9 +712,9 @@ public class subsensorcolor : MonoBehaviour , IFunction
 
     private void OnTriggerEnter(Collider other)
     {
-        Vector3 writingtargetworldpos = gameObject.transform.TransformPoint(new Vector3(0.0f, 0.0f, 0.0f));
-        Vector3 otherpoint = other.ClosestPoint(writingtargetworldpos);
-        float dist = Vector3.Distance(writingtargetworldpos, otherpoint);
+        Vector3 sensorpos = gameObject.transform.TransformPoint(new Vector3(0.0f, 0.0f, 0.0f));
+        Vector3 otherpoint = other.ClosestPoint(sensorpos);
+        float dist = Vector3.Distance(sensorpos, otherpoint);
 
         addtolist(ref incontact, other.gameObject, dist);
 
