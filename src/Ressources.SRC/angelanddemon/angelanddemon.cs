@@ -159,14 +159,14 @@ public class angelanddemon : MonoBehaviour, IFunction {
 			//argC = 2
 			{
 				if (next != -1) {tobeactivated = next;} ;
-				int l = (int)INTER.computevalue (ref piS, (uint)count, 1u);
-				int r = (int)INTER.computevalue (ref piS, (uint)count, 3u);
-				if (l >100) {l = 100;}
-				if (l < -100) {l = -100;}
-				if (r >100) {r = 100;}
-				if (r < -100) {r = -100;}
-				glm = r;
-				grm = l;
+				int right = (int)INTER.computevalue (ref piS, (uint)count, 1u);
+				int left = (int)INTER.computevalue (ref piS, (uint)count, 3u);
+				if (right >100) {right = 100;}
+				if (right < -100) {right = -100;}
+				if (left >100) {left = 100;}
+				if (left < -100) {left = -100;}
+				glm = left;
+				grm = right;
 
 				var pi =  piS._iSis [(int)count];
 				INTER.setstat (ref pi.stat, 0);
@@ -196,19 +196,19 @@ public class angelanddemon : MonoBehaviour, IFunction {
 			}
 
 			{
-				float l = 0;
-				float.TryParse (arguments[0].ToString(), out l);
-				float r = 0;
-				float.TryParse (arguments[1].ToString(), out r);
-				int il, ir;
-				il = (int)l;
-				ir = (int)r;
-				if (il >100) {il = 100;}
-				if (il < -100) {il = -100;}
-				if (ir >100) {ir = 100;}
-				if (ir < -100) {ir = -100;}
-				glm = ir;
-				grm = il;
+				float rightarg = 0;
+				float.TryParse (arguments[0].ToString(), out rightarg);
+				float leftarg = 0;
+				float.TryParse (arguments[1].ToString(), out leftarg);
+				int right, left;
+				right = (int)rightarg;
+				left = (int)leftarg;
+				if (right >100) {right = 100;}
+				if (right < -100) {right = -100;}
+				if (left >100) {left = 100;}
+				if (left < -100) {left = -100;}
+				glm = left;
+				grm = right;
 				driving.Drive (grm, glm);
 			}
 			break;

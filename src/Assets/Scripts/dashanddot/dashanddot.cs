@@ -138,7 +138,7 @@ public class dashanddot : MonoBehaviour, IFunction
 
 	void is_externcycle(uint id, ref iscratch._iS piS, ref int tobeactivated, int next, int count)
 		{
-		int lm, rm;
+		int right, left;
 		switch (id)
 			{
 			case 0xe000008:
@@ -146,18 +146,18 @@ public class dashanddot : MonoBehaviour, IFunction
 				{
 				tobeactivated = next;
 				}
-			lm = (int)INTER.computevalue (ref piS, (uint)count, 1);
-			rm = (int)INTER.computevalue (ref piS, (uint)count, 3);
-			if (lm > 100)
-				lm = 100;
-			if (lm < -100)
-				lm = -100;
-			if (rm > 100)
-				rm = 100;
-			if (rm < -100)
-				rm = -100;
-			glm = rm;
-			grm = lm;
+			right = (int)INTER.computevalue (ref piS, (uint)count, 1);
+			left = (int)INTER.computevalue (ref piS, (uint)count, 3);
+			if (right > 100)
+				right = 100;
+			if (right < -100)
+				right = -100;
+			if (left > 100)
+				left = 100;
+			if (left < -100)
+				left = -100;
+			glm = left;
+			grm = right;
 			iscratch._iSi sdce = piS._iSis[count];
 			INTER.setstat (ref sdce.stat, 0);
 			piS._iSis[count] = sdce;
@@ -203,23 +203,23 @@ public class dashanddot : MonoBehaviour, IFunction
 			case "dash_mot":
 			if (arguments == null || arguments.Count != 2 || namedArguments != null && namedArguments.Count != 0)
 				throw new TypeError ("dash.mot expect 2 arguments");
-			float lm = 0, rm = 0;
-			float.TryParse (arguments [0].ToString (), out lm);
-			float.TryParse (arguments [1].ToString (), out rm);
+			float rightarg = 0, leftarg = 0;
+			float.TryParse (arguments [0].ToString (), out rightarg);
+			float.TryParse (arguments [1].ToString (), out leftarg);
 
-			int ilm = (int)lm;
-			int irm = (int)rm;
-			if (ilm > 100)
-				ilm = 100;
-			if (ilm < -100)
-				ilm = -100;
-			if (irm > 100)
-				irm = 100;
-			if (irm < -100)
-				irm = -100;
+			int right = (int)rightarg;
+			int left = (int)leftarg;
+			if (right > 100)
+				right = 100;
+			if (right < -100)
+				right = -100;
+			if (left > 100)
+				left = 100;
+			if (left < -100)
+				left = -100;
 			
-			glm = irm;
-			grm = ilm;
+			glm = left;
+			grm = right;
 
 			break;
 

@@ -164,14 +164,14 @@ public class mbot : MonoBehaviour, IFunction {
 			case mbot_mot_id:
 				if(next!=-1)
 					tobeactivated=next;
-				int p=(int)INTER.computevalue(ref piS,(uint)count,1);
-				int b2=(int)INTER.computevalue(ref piS,(uint)count,3);
-				if(p>100) p=100;
-				if(p<-100) p=-100;
-				if(b2>100) b2=100;
-				if(b2<-100) b2=-100;
-				glm=b2;
-				grm=p;
+				int right=(int)INTER.computevalue(ref piS,(uint)count,1);
+				int left=(int)INTER.computevalue(ref piS,(uint)count,3);
+				if(right>100) right=100;
+				if(right<-100) right=-100;
+				if(left>100) left=100;
+				if(left<-100) left=-100;
+				glm=left;
+				grm=right;
 				var li3=piS._iSis[count];
 				INTER.setstat(ref li3.stat,0);
 				piS._iSis[count]=li3;
@@ -234,18 +234,18 @@ public class mbot : MonoBehaviour, IFunction {
 			case "mbot_mot":
 				if(arguments==null || arguments.Count!=2 || (namedArguments!=null && namedArguments.Count!=0))
 					throw new TypeError("mbot.mot expect 2 arguments");
-				float i1=0,i2=0;
-				int p=0,d=0;
-				float.TryParse(arguments[0].ToString(),out i1);
-				float.TryParse(arguments[1].ToString(),out i2);
-				p=(int)i1;
-				d=(int)i2;
-				if(p>100) p=100;
-				if(p<-100) p=-100;
-				if(d>100) d=100;
-				if(d<-100) d=-100;
-				glm=d;
-				grm=p;
+				float rightarg=0,leftarg=0;
+				int right=0,left=0;
+				float.TryParse(arguments[0].ToString(),out rightarg);
+				float.TryParse(arguments[1].ToString(),out leftarg);
+				right=(int)rightarg;
+				left=(int)leftarg;
+				if(right>100) right=100;
+				if(right<-100) right=-100;
+				if(left>100) left=100;
+				if(left<-100) left=-100;
+				glm=left;
+				grm=right;
 				break;
 		}
 		return null;
