@@ -167,8 +167,8 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
             if (md < -100) md = -100;
             if (md > 100) md = 100;
 
-            motor2 = 10 * mg;
-            motor1 = 10 * md;
+            leftmotor = 10 * mg;
+            rightmotor = 10 * md;
         }
 
         if (name == "codey_led_show") {
@@ -354,8 +354,8 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
 
         displaystr = "";
         ledmat.settext("");
-        motor1 = 0;
-        motor2 = 0;
+        rightmotor = 0;
+        leftmotor = 0;
         setauto();
 
         whenrun.SetActive(true);
@@ -436,7 +436,7 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
         }
     }
 
-    int ledr = 0, ledb = 0, ledg = 0, motor1 = 0, motor2 = 0;
+    int ledr = 0, ledb = 0, ledg = 0, rightmotor = 0, leftmotor = 0;
     void is_externcycleonactivation(uint id, ref iscratch._iS piS, ref int tobeactivated, int next, int count) {
         switch (id) {
             case 234881024://display
@@ -475,28 +475,28 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
                 if (v_dir > 100) v_dir = 100;
                 switch (piS._iSis[tobeactivated].pccvalues[0]) {
                     case 0://forward
-                        motor1 = 10 * (int)v_dir;
-                        motor2 = 10 * (int)v_dir;
+                        rightmotor = 10 * (int)v_dir;
+                        leftmotor = 10 * (int)v_dir;
                         break;
                     case 1://backward
-                        motor1 = 10 * (int)-v_dir;
-                        motor2 = 10 * (int)-v_dir;
+                        rightmotor = 10 * (int)-v_dir;
+                        leftmotor = 10 * (int)-v_dir;
                         break;
                     case 2://right
-                        motor1 = 10 * (int)-v_dir;
-                        motor2 = 10 * (int)v_dir;
+                        rightmotor = 10 * (int)-v_dir;
+                        leftmotor = 10 * (int)v_dir;
                         break;
                     case 3://left
-                        motor1 = 10 * (int)v_dir;
-                        motor2 = 10 * (int)-v_dir;
+                        rightmotor = 10 * (int)v_dir;
+                        leftmotor = 10 * (int)-v_dir;
                         break;
                     default:
                         break;
                 }
                 break;
             case 234881028://stop
-                motor1 = 0;
-                motor2 = 0;
+                rightmotor = 0;
+                leftmotor = 0;
                 break;
             case 234881029://drive direct
                 double v_dm1 = INTER.computevalue(ref piS, (uint)tobeactivated, 1);
@@ -505,8 +505,8 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
                 if (v_dm2 > 100) v_dm2 = 100;
                 if (v_dm1 < -100) v_dm1 = -100;
                 if (v_dm1 > 100) v_dm1 = 100;
-                motor2 = 10 * (int)v_dm1;
-                motor1 = 10 * (int)v_dm2;
+                leftmotor = 10 * (int)v_dm1;
+                rightmotor = 10 * (int)v_dm2;
                 break;
             default:
                 break;
@@ -665,12 +665,12 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
                     ledb = 0;
                     displaystr = "";
 
-                    motor1 = 0;
-                    motor2 = 0;
+                    rightmotor = 0;
+                    leftmotor = 0;
                 }
 
-                val.lspeed = motor2;
-                val.rspeed = motor1;
+                val.lspeed = leftmotor;
+                val.rspeed = rightmotor;
                 Color newcolor2 = new Color(ledr / 255.0f, ledg / 255.0f, ledb / 255.0f);
                 led.LineColor = newcolor2;
                 led.GetComponent<Renderer>().material.color = newcolor2;
@@ -681,8 +681,8 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
                 }
 
                 if (M.monitoredios == true) {
-                    sclm.enabled = true; sclm.value = (1-(0.5f - (float)motor2 / 2000)); sclm.enabled = false;
-                    scrm.enabled = true; scrm.value = (1-(0.5f - (float)motor1 / 2000)); scrm.enabled = false;
+                    sclm.enabled = true; sclm.value = (1-(0.5f - (float)leftmotor / 2000)); sclm.enabled = false;
+                    scrm.enabled = true; scrm.value = (1-(0.5f - (float)rightmotor / 2000)); scrm.enabled = false;
 
                     sledr.value = led.LineColor.r;
                     sledg.value = led.LineColor.g;
