@@ -11,12 +11,12 @@ public class Angelanddemonussensor : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if (gref1 != null && gref2 != null) {
-			Vector3 dir = gref1.transform.position;
+			Vector3 origin = gref1.transform.position;
 			RaycastHit hit;
 			Vector3 fwd = (gref2.transform.position - gref1.transform.position).normalized;
 			Debug.DrawLine (gref1.transform.position, gref2.transform.position, Color.red);
 
-			if (Physics.Raycast (dir, fwd, out hit, 40, layermask)) {
+			if (Physics.Raycast (origin, fwd, out hit, 40, layermask)) {
 				distance = (int)(hit.distance * 10.0f);
 			} else {
 				distance = 400;

@@ -7,7 +7,7 @@ public class dashdoteyes : MonoBehaviour
 
 	public int activeeyese;
 	public int lastactiveeyese;
-	int lasteyestime;
+	int nexteyestime;
 
 	void Start()
 		{
@@ -22,9 +22,9 @@ public class dashdoteyes : MonoBehaviour
 
 	void FixedUpdate()
 		{
-		if (System.Environment.TickCount >= lasteyestime)
+		if (System.Environment.TickCount >= nexteyestime)
 			{
-			lasteyestime = System.Environment.TickCount + 20;
+			nexteyestime = System.Environment.TickCount + 20;
 			if (activeeyese != lastactiveeyese)
 				{
 				if (activeeyese < lastactiveeyese)

@@ -16,12 +16,12 @@ public class dashdotsensor : MonoBehaviour
 		{
 		if (gref1 != null && gref2 != null)
 			{
-			Vector3 fwd = gref1.transform.position;
+			Vector3 origin = gref1.transform.position;
 			Vector3 dir = (gref2.transform.position - gref1.transform.position).normalized;
 			RaycastHit hit;
 			Debug.DrawLine (gref1.transform.position, gref2.transform.position, Color.red);
 
-			if (Physics.Raycast (fwd, dir, out hit, 40f,1))
+			if (Physics.Raycast (origin, dir, out hit, 40f,1))
 				{
 				distance = (int)(hit.distance * 10);
 				} else

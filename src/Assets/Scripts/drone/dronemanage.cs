@@ -209,18 +209,18 @@ flyz=vlocal.z;
 
 
 
-Vector3 localVelocity;
-Vector3 low=new Vector3(transform.position.x,transform.position.y,transform.position.z);
-localVelocity = transform.InverseTransformDirection(low);
-altitude=localVelocity.y-0.3f;
+Vector3 localposition;
+Vector3 position=new Vector3(transform.position.x,transform.position.y,transform.position.z);
+localposition = transform.InverseTransformDirection(position);
+altitude=localposition.y-0.3f;
 
-x=localVelocity.x;
+x=localposition.x;
 speedx=(x-lastx)/Time.fixedDeltaTime;
 lastx=x;
 
 speedz=(z-lastz)/Time.fixedDeltaTime;
 lastz=z;
-z=localVelocity.z;
+z=localposition.z;
 
 
 _ax=gameObject.GetComponent<Rigidbody>().angularVelocity.x;
