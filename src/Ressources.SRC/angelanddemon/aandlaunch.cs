@@ -22,13 +22,13 @@ public class aandlaunch : MonoBehaviour {
 		}
 		
 		if (armisreturning) {
-			float angle = 180.0f/timeforreturning;			
+			float anglespeed = 180.0f/timeforreturning;			
 			float deltatime = (float)(System.Environment.TickCount - timereturning)/1000.0f;
 			if (deltatime >timeforreturning) { deltatime = timeforreturning;}
 			
 			Quaternion r=((GameObject)this.gameObject.transform.parent.gameObject).transform.localRotation;		
 			Quaternion rr = new Quaternion();
-			rr.eulerAngles = new Vector3(r.eulerAngles.x,r.eulerAngles.y,90.0f-deltatime*angle);
+			rr.eulerAngles = new Vector3(r.eulerAngles.x,r.eulerAngles.y,90.0f-deltatime*anglespeed);
 			((GameObject)this.gameObject.transform.parent.gameObject).transform.localRotation = rr;
 			if (deltatime >= timeforreturning) {
 				armisreturning = false;
@@ -38,15 +38,15 @@ public class aandlaunch : MonoBehaviour {
 		
 		if (launching) {
 			
-			float angle = 180.0f/timeforlaunching;			
+			float anglespeed = 180.0f/timeforlaunching;			
 			float deltatime = (float)(System.Environment.TickCount - timelaunching)/1000.0f;
 			if (deltatime >timeforlaunching) { deltatime = timeforlaunching;}
 			
 			Quaternion r=((GameObject)this.gameObject.transform.parent.gameObject).transform.localRotation;		
 			Quaternion rr = new Quaternion();
-			float qqq = -90.0f + deltatime*angle;
-			rr.eulerAngles = new Vector3(r.eulerAngles.x,r.eulerAngles.y,qqq);
-			if (qqq >=60.0f) {
+			float armangle = -90.0f + deltatime*anglespeed;
+			rr.eulerAngles = new Vector3(r.eulerAngles.x,r.eulerAngles.y,armangle);
+			if (armangle >=60.0f) {
 				if (projectile.activeSelf) {
 					GameObject go =GameObject.Instantiate (projectile, projectile.transform.position, projectile.transform.rotation) as GameObject;
 					go.GetComponent<Rigidbody> ().isKinematic = false;

@@ -280,11 +280,11 @@ if(playing==0)
 	audios.Play();
 }
 
-float p=((power[0]+power[1]+power[2]+power[3])/4.0f)/equilibreforce;
-if(p>1.2) p=1.2f;
- if(p!=0 && p<0.8) p=0.8f;
+float pitch=((power[0]+power[1]+power[2]+power[3])/4.0f)/equilibreforce;
+if(pitch>1.2) pitch=1.2f;
+ if(pitch!=0 && pitch<0.8) pitch=0.8f;
 
-audios.pitch=p;
+audios.pitch=pitch;
 }
 else
 	{

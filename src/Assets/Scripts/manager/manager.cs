@@ -197,8 +197,8 @@ public class manager : MonoBehaviour, IFunction
         for (int j=0;j<contactmanagers.Length;j++)
         {
             contactmanager cc = contactmanagers[j].gameObject.GetComponent<contactmanager>();
-            msystem M2 = cc.gameObject.GetComponent<msystem>();
-            if (empty2 || isnamematch(M2.displayname , s2))
+            msystem zonesystem = cc.gameObject.GetComponent<msystem>();
+            if (empty2 || isnamematch(zonesystem.displayname , s2))
             {
                 for (int i = 0; i < systems.Length; i++)
                 {
