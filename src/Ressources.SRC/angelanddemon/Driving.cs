@@ -25,12 +25,12 @@ public class Driving : MonoBehaviour {
 	public void Drive(int rvel, int lvel) {
 		if (hjr) {
 			JointMotor motor = hjr.motor;
-			motor.targetVelocity = (float) ((-rvel) * 2);
+			motor.targetVelocity = -rvel * 2;
 			hjr.motor = motor;
 		}
 		if (hjl) {
 			JointMotor motor = hjl.motor;
-			motor.targetVelocity = (float) ((lvel) * 2);
+			motor.targetVelocity = lvel * 2;
 			hjl.motor = motor;
 		}
 	}

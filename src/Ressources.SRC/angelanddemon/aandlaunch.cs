@@ -23,13 +23,13 @@ public class aandlaunch : MonoBehaviour {
 		
 		if (armisreturning) {
 			float anglespeed = 180.0f/timeforreturning;			
-			float deltatime = (float)(System.Environment.TickCount - timereturning)/1000.0f;
+			float deltatime = (System.Environment.TickCount - timereturning)/1000.0f;
 			if (deltatime >timeforreturning) { deltatime = timeforreturning;}
 			
-			Quaternion r=((GameObject)this.gameObject.transform.parent.gameObject).transform.localRotation;		
+			Quaternion r=this.gameObject.transform.parent.gameObject.transform.localRotation;		
 			Quaternion rr = new Quaternion();
 			rr.eulerAngles = new Vector3(r.eulerAngles.x,r.eulerAngles.y,90.0f-deltatime*anglespeed);
-			((GameObject)this.gameObject.transform.parent.gameObject).transform.localRotation = rr;
+			this.gameObject.transform.parent.gameObject.transform.localRotation = rr;
 			if (deltatime >= timeforreturning) {
 				armisreturning = false;
 				projectile.SetActive(true);
@@ -39,10 +39,10 @@ public class aandlaunch : MonoBehaviour {
 		if (launching) {
 			
 			float anglespeed = 180.0f/timeforlaunching;			
-			float deltatime = (float)(System.Environment.TickCount - timelaunching)/1000.0f;
+			float deltatime = (System.Environment.TickCount - timelaunching)/1000.0f;
 			if (deltatime >timeforlaunching) { deltatime = timeforlaunching;}
 			
-			Quaternion r=((GameObject)this.gameObject.transform.parent.gameObject).transform.localRotation;		
+			Quaternion r=this.gameObject.transform.parent.gameObject.transform.localRotation;		
 			Quaternion rr = new Quaternion();
 			float armangle = -90.0f + deltatime*anglespeed;
 			rr.eulerAngles = new Vector3(r.eulerAngles.x,r.eulerAngles.y,armangle);
@@ -54,7 +54,7 @@ public class aandlaunch : MonoBehaviour {
 					projectile.SetActive(false);				
 				}
 			}
-			((GameObject)this.gameObject.transform.parent.gameObject).transform.localRotation = rr;
+			this.gameObject.transform.parent.gameObject.transform.localRotation = rr;
 			if (deltatime >= timeforlaunching) {
 				launching = false;
 				armisreturning = true;

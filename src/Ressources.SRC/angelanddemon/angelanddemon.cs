@@ -150,9 +150,9 @@ public class angelanddemon : MonoBehaviour, IFunction {
 			{
 				launch.launch = true;
 				if (next != -1) {tobeactivated = next;} ;
-				var pi =  piS._iSis [(int)count];
+				var pi =  piS._iSis [count];
 				INTER.setstat (ref pi.stat, 0);
-				piS._iSis [(int)count] = pi;
+				piS._iSis [count] = pi;
 				break;
 			}
 		case 0xE000008:
@@ -168,9 +168,9 @@ public class angelanddemon : MonoBehaviour, IFunction {
 				glm = left;
 				grm = right;
 
-				var pi =  piS._iSis [(int)count];
+				var pi =  piS._iSis [count];
 				INTER.setstat (ref pi.stat, 0);
-				piS._iSis [(int)count] = pi;
+				piS._iSis [count] = pi;
 				break;
 			}			
 		default:
@@ -318,9 +318,9 @@ public class angelanddemon : MonoBehaviour, IFunction {
 				driving.getvelocity(ref tr,ref tl);
 				tlm.text = (tl/2.0f).ToString()+"%" ;
 				trm.text = (tr/2.0f).ToString()+"%" ;
-				edistance.value = (float)se.distance;
+				edistance.value = se.distance;
 				textedistance.text = se.distance.ToString()+" cm" ;
-				nedistance.value = (float)sne.distance;
+				nedistance.value = sne.distance;
 				textnedistance.text = sne.distance.ToString()+" cm" ;
 			}
 			if (manual) { 
@@ -331,10 +331,10 @@ public class angelanddemon : MonoBehaviour, IFunction {
 				driving.Drive (grm, glm);
 				if (M.monitoredios) {
 					sclm.enabled = true;
-					sclm.value =1.0f- (0.5f-((float)glm/200.0f));
+					sclm.value =1.0f- (0.5f-glm/200.0f);
 					sclm.enabled = false;
 					scrm.enabled = true;
-					scrm.value =1.0f- (0.5f-((float)grm/200.0f));
+					scrm.value =1.0f- (0.5f-grm/200.0f);
 					scrm.enabled = false;
 				}
 			}

@@ -483,7 +483,7 @@ public class dashanddot : MonoBehaviour, IFunction
 					sce.value = ge / 7f;
 					sce.enabled = false;
 					sch.enabled = true;
-					sch.value = 1f - (0.5f -  (float)gah / 180f);
+					sch.value = 1f - (0.5f -  gah / 180f);
 					sch.enabled = false;
 					}
 				}

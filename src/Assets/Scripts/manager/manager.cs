@@ -243,15 +243,15 @@ public class manager : MonoBehaviour, IFunction
     {
         if (id == 0x0e000000)
         {
-            v = (double)getstartedobjects(INTER.computestrvalue(ref piS, pos, 1));
+            v = getstartedobjects(INTER.computestrvalue(ref piS, pos, 1));
         }
         else if (id == 0x0e000003)
         {
-            v = (double)getobjectsthathaveacollision(INTER.computestrvalue(ref piS, pos, 1),INTER.computestrvalue(ref piS, pos,3));
+            v = getobjectsthathaveacollision(INTER.computestrvalue(ref piS, pos, 1),INTER.computestrvalue(ref piS, pos,3));
         }
         else if (id == 0x0e00000a)
         {
-            v = (double)getobjectsproperty(INTER.computestrvalue(ref piS, pos, 3),piS._iSis[(int)pos].pccvalues[1]);
+            v = getobjectsproperty(INTER.computestrvalue(ref piS, pos, 3),piS._iSis[(int)pos].pccvalues[1]);
         }
     }
 

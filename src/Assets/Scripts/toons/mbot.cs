@@ -426,7 +426,7 @@ public class mbot : MonoBehaviour, IFunction {
 		}
 		if(run) {
 			if(M.monitoredios) {
-				usdistance.value=(float)us.distance;
+				usdistance.value=us.distance;
 				rlinesensor.SetActive(ls.rstat);
 				llinesensor.SetActive(ls.lstat);
 				rled.color=ledr.material.GetColor("_Color");
