@@ -254,9 +254,9 @@ else if(fly_takeoff!=0 || altitude>0.001)
 			if(cmdz>80) {cmdz=80;}
 			if(cmdz<-80){cmdz=-80;}
 
-			 Vector3 _v=new Vector3(cmdx,0,cmdz);
-			Vector3 v_=this.transform.TransformDirection(_v);
-			gameObject.GetComponent<Rigidbody>().AddForce(v_);
+			 Vector3 localforce=new Vector3(cmdx,0,cmdz);
+			Vector3 force=this.transform.TransformDirection(localforce);
+			gameObject.GetComponent<Rigidbody>().AddForce(force);
 
 			float a=-cmdx/20;
 			if(a>10) a=10;
@@ -316,10 +316,10 @@ if(fall==0)
 }
 public void forb(float v)
 {
-Vector3 v_=new Vector3(0,0,v);
-Vector3 vv_=this.transform.TransformDirection(v_);
-gflyx+=vv_.x;
-gflyz+=vv_.z;
+Vector3 localshift=new Vector3(0,0,v);
+Vector3 shift=this.transform.TransformDirection(localshift);
+gflyx+=shift.x;
+gflyz+=shift.z;
 }
 public void fbchange()
 {
@@ -345,10 +345,10 @@ forb(efb);
 
 public void rorl(float v)
 {
-Vector3 v_=new Vector3(v,0,0);
-Vector3 vv_=this.transform.TransformDirection(v_);
-gflyx+=vv_.x;
-gflyz+=vv_.z;
+Vector3 localshift=new Vector3(v,0,0);
+Vector3 shift=this.transform.TransformDirection(localshift);
+gflyx+=shift.x;
+gflyz+=shift.z;
 xmove=1;
 zmove=1;
 }
