@@ -499,14 +499,14 @@ public class codeyrocky : MonoBehaviour, PythonSharp.Language.IFunction {
                 leftmotor = 0;
                 break;
             case 234881029://drive direct
-                double v_dm1 = INTER.computevalue(ref piS, (uint)tobeactivated, 1);
-                double v_dm2 = INTER.computevalue(ref piS, (uint)tobeactivated, 3);
-                if (v_dm2 < -100) v_dm2 = -100;
-                if (v_dm2 > 100) v_dm2 = 100;
-                if (v_dm1 < -100) v_dm1 = -100;
-                if (v_dm1 > 100) v_dm1 = 100;
-                leftmotor = 10 * (int)v_dm1;
-                rightmotor = 10 * (int)v_dm2;
+                double v_left = INTER.computevalue(ref piS, (uint)tobeactivated, 1);
+                double v_right = INTER.computevalue(ref piS, (uint)tobeactivated, 3);
+                if (v_right < -100) v_right = -100;
+                if (v_right > 100) v_right = 100;
+                if (v_left < -100) v_left = -100;
+                if (v_left > 100) v_left = 100;
+                leftmotor = 10 * (int)v_left;
+                rightmotor = 10 * (int)v_right;
                 break;
             default:
                 break;
