@@ -150,27 +150,27 @@ public class angelanddemon : MonoBehaviour, IFunction {
 			{
 				launch.launch = true;
 				if (next != -1) {tobeactivated = next;} ;
-				var pi =  piS._iSis [(int)count];
+				var pi =  piS._iSis [count];
 				INTER.setstat (ref pi.stat, 0);
-				piS._iSis [(int)count] = pi;
+				piS._iSis [count] = pi;
 				break;
 			}
 		case 0xE000008:
 			//argC = 2
 			{
 				if (next != -1) {tobeactivated = next;} ;
-				int l = (int)INTER.computevalue (ref piS, (uint)count, 1u);
-				int r = (int)INTER.computevalue (ref piS, (uint)count, 3u);
-				if (l >100) {l = 100;}
-				if (l < -100) {l = -100;}
-				if (r >100) {r = 100;}
-				if (r < -100) {r = -100;}
-				glm = r;
-				grm = l;
+				int right = (int)INTER.computevalue (ref piS, (uint)count, 1u);
+				int left = (int)INTER.computevalue (ref piS, (uint)count, 3u);
+				if (right >100) {right = 100;}
+				if (right < -100) {right = -100;}
+				if (left >100) {left = 100;}
+				if (left < -100) {left = -100;}
+				glm = left;
+				grm = right;
 
-				var pi =  piS._iSis [(int)count];
+				var pi =  piS._iSis [count];
 				INTER.setstat (ref pi.stat, 0);
-				piS._iSis [(int)count] = pi;
+				piS._iSis [count] = pi;
 				break;
 			}			
 		default:
@@ -196,19 +196,19 @@ public class angelanddemon : MonoBehaviour, IFunction {
 			}
 
 			{
-				float l = 0;
-				float.TryParse (arguments[0].ToString(), out l);
-				float r = 0;
-				float.TryParse (arguments[1].ToString(), out r);
-				int il, ir;
-				il = (int)l;
-				ir = (int)r;
-				if (il >100) {il = 100;}
-				if (il < -100) {il = -100;}
-				if (ir >100) {ir = 100;}
-				if (ir < -100) {ir = -100;}
-				glm = ir;
-				grm = il;
+				float rightarg = 0;
+				float.TryParse (arguments[0].ToString(), out rightarg);
+				float leftarg = 0;
+				float.TryParse (arguments[1].ToString(), out leftarg);
+				int right, left;
+				right = (int)rightarg;
+				left = (int)leftarg;
+				if (right >100) {right = 100;}
+				if (right < -100) {right = -100;}
+				if (left >100) {left = 100;}
+				if (left < -100) {left = -100;}
+				glm = left;
+				grm = right;
 				driving.Drive (grm, glm);
 			}
 			break;
@@ -318,9 +318,9 @@ public class angelanddemon : MonoBehaviour, IFunction {
 				driving.getvelocity(ref tr,ref tl);
 				tlm.text = (tl/2.0f).ToString()+"%" ;
 				trm.text = (tr/2.0f).ToString()+"%" ;
-				edistance.value = (float)se.distance;
+				edistance.value = se.distance;
 				textedistance.text = se.distance.ToString()+" cm" ;
-				nedistance.value = (float)sne.distance;
+				nedistance.value = sne.distance;
 				textnedistance.text = sne.distance.ToString()+" cm" ;
 			}
 			if (manual) { 
@@ -331,10 +331,10 @@ public class angelanddemon : MonoBehaviour, IFunction {
 				driving.Drive (grm, glm);
 				if (M.monitoredios) {
 					sclm.enabled = true;
-					sclm.value =1.0f- (0.5f-((float)glm/200.0f));
+					sclm.value =1.0f- (0.5f-glm/200.0f);
 					sclm.enabled = false;
 					scrm.enabled = true;
-					scrm.value =1.0f- (0.5f-((float)grm/200.0f));
+					scrm.value =1.0f- (0.5f-grm/200.0f);
 					scrm.enabled = false;
 				}
 			}

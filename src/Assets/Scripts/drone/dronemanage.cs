@@ -209,18 +209,18 @@ flyz=vlocal.z;
 
 
 
-Vector3 localVelocity;
-Vector3 low=new Vector3(transform.position.x,transform.position.y,transform.position.z);
-localVelocity = transform.InverseTransformDirection(low);
-altitude=localVelocity.y-0.3f;
+Vector3 localposition;
+Vector3 position=new Vector3(transform.position.x,transform.position.y,transform.position.z);
+localposition = transform.InverseTransformDirection(position);
+altitude=localposition.y-0.3f;
 
-x=localVelocity.x;
+x=localposition.x;
 speedx=(x-lastx)/Time.fixedDeltaTime;
 lastx=x;
 
 speedz=(z-lastz)/Time.fixedDeltaTime;
 lastz=z;
-z=localVelocity.z;
+z=localposition.z;
 
 
 _ax=gameObject.GetComponent<Rigidbody>().angularVelocity.x;
@@ -254,9 +254,9 @@ else if(fly_takeoff!=0 || altitude>0.001)
 			if(cmdz>80) {cmdz=80;}
 			if(cmdz<-80){cmdz=-80;}
 
-			 Vector3 _v=new Vector3(cmdx,0,cmdz);
-			Vector3 v_=this.transform.TransformDirection(_v);
-			gameObject.GetComponent<Rigidbody>().AddForce(v_);
+			 Vector3 localforce=new Vector3(cmdx,0,cmdz);
+			Vector3 force=this.transform.TransformDirection(localforce);
+			gameObject.GetComponent<Rigidbody>().AddForce(force);
 
 			float a=-cmdx/20;
 			if(a>10) a=10;
@@ -280,11 +280,11 @@ if(playing==0)
 	audios.Play();
 }
 
-float p=((power[0]+power[1]+power[2]+power[3])/4.0f)/equilibreforce;
-if(p>1.2) p=1.2f;
- if(p!=0 && p<0.8) p=0.8f;
+float pitch=((power[0]+power[1]+power[2]+power[3])/4.0f)/equilibreforce;
+if(pitch>1.2) pitch=1.2f;
+ if(pitch!=0 && pitch<0.8) pitch=0.8f;
 
-audios.pitch=p;
+audios.pitch=pitch;
 }
 else
 	{
@@ -316,10 +316,10 @@ if(fall==0)
 }
 public void forb(float v)
 {
-Vector3 v_=new Vector3(0,0,v);
-Vector3 vv_=this.transform.TransformDirection(v_);
-gflyx+=vv_.x;
-gflyz+=vv_.z;
+Vector3 localshift=new Vector3(0,0,v);
+Vector3 shift=this.transform.TransformDirection(localshift);
+gflyx+=shift.x;
+gflyz+=shift.z;
 }
 public void fbchange()
 {
@@ -345,10 +345,10 @@ forb(efb);
 
 public void rorl(float v)
 {
-Vector3 v_=new Vector3(v,0,0);
-Vector3 vv_=this.transform.TransformDirection(v_);
-gflyx+=vv_.x;
-gflyz+=vv_.z;
+Vector3 localshift=new Vector3(v,0,0);
+Vector3 shift=this.transform.TransformDirection(localshift);
+gflyx+=shift.x;
+gflyz+=shift.z;
 xmove=1;
 zmove=1;
 }
