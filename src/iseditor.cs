@@ -156,7 +156,7 @@ public class iseditor : MonoBehaviour
 			updatedeeplevel(after3);
 		}
 		int n=INTER.myiS._iSis[(int) (item)].valuesblock.Count;
-		for(int I=((int) (0));I<n;I++)
+		for(int I=0;I<n;I++)
 		{
 			int v=INTER.myiS._iSis[(int) (item)].valuesblock[(int) (I)];
 			if(v!=-1)
@@ -175,10 +175,10 @@ public class iseditor : MonoBehaviour
 		int n=INTER.myiS._iSis.Count;
 		List<int> rootitems=new List<int>();
 
-		for(int I=((int) (0));I<n;I++)
+		for(int I=0;I<n;I++)
 		{
 			int searchparent;
-			for(searchparent=((int) (0));searchparent<n;searchparent++)
+			for(searchparent=0;searchparent<n;searchparent++)
 			{
 				if(INTER.myiS._iSis[(int) (searchparent)].after==I || INTER.myiS._iSis[(int) (searchparent)].after2==I || INTER.myiS._iSis[(int) (searchparent)].after3==I)
 				{
@@ -188,7 +188,7 @@ public class iseditor : MonoBehaviour
 				{
 					int k=INTER.myiS._iSis[(int) (searchparent)].valuesblock.Count;
 					int n2;
-					for(n2=((int) (0));n2<k;n2++)
+					for(n2=0;n2<k;n2++)
 					{
 						if(INTER.myiS._iSis[(int) (searchparent)].valuesblock[(int) (n2)]==I)
 						{
@@ -207,7 +207,7 @@ public class iseditor : MonoBehaviour
 			}
 		}
 		n=rootitems.Count;
-		for(int i=((int) (0));i<n;i++)
+		for(int i=0;i<n;i++)
 		{
 			iscratch._iSi _iSi=INTER.myiS._iSis[(int) (rootitems[(int) (i)])];
 			_iSi.enclosedlevel= -1;
@@ -222,7 +222,7 @@ public class iseditor : MonoBehaviour
 		tobedeleted.Add(item);
 
 		int n=INTER.myiS._iSis[(int) (item)].valuesblock.Count;
-		for(int I=((int) (0));I<n;I++)
+		for(int I=0;I<n;I++)
 		{
 			int v=INTER.myiS._iSis[(int) (item)].valuesblock[(int) (I)];
 			if(v!=-1)
@@ -251,12 +251,12 @@ public class iseditor : MonoBehaviour
 	{
 		setmode(2);
 		int n=toshowinblockmode.Length;
-		for(int i=((int) (0));i<n;i++)
+		for(int i=0;i<n;i++)
 		{
 			toshowinblockmode[(int) (i)].SetActive(true);
 		}
 		n=toshowinscriptmode.Length;
-		for(int i=((int) (0));i<n;i++)
+		for(int i=0;i<n;i++)
 		{
 			toshowinscriptmode[(int) (i)].SetActive(false);
 		}
@@ -265,12 +265,12 @@ public class iseditor : MonoBehaviour
 	{
 		setmode(0);
 		int n=toshowinblockmode.Length;
-		for(int i=((int) (0));i<n;i++)
+		for(int i=0;i<n;i++)
 		{
 			toshowinblockmode[(int) (i)].SetActive(true);
 		}
 		n=toshowinscriptmode.Length;
-		for(int i=((int) (0));i<n;i++)
+		for(int i=0;i<n;i++)
 		{
 			toshowinscriptmode[(int) (i)].SetActive(true);
 		}
@@ -279,12 +279,12 @@ public class iseditor : MonoBehaviour
 	{
 		setmode(1);
 		int n=toshowinblockmode.Length;
-		for(int i=((int) (0));i<n;i++)
+		for(int i=0;i<n;i++)
 		{
 			toshowinblockmode[(int) (i)].SetActive(false);
 		}
 		n=toshowinscriptmode.Length;
-		for(int i=((int) (0));i<n;i++)
+		for(int i=0;i<n;i++)
 		{
 			toshowinscriptmode[(int) (i)].SetActive(true);
 		}
@@ -309,7 +309,7 @@ public class iseditor : MonoBehaviour
 	public void onmodifyscript()
 	{
 		completion.progchanged+=2;
-		if(progmode==((int) (1)))
+		if(progmode==1)
 		{
 			scriptwarningdisplayed=true;
 			if(blockbutton)
@@ -322,13 +322,13 @@ public class iseditor : MonoBehaviour
 			}
 			purescript=true;
 		}
-		if(disablescriptwarning==((int) (0)) && !scriptwarningdisplayed)
+		if(disablescriptwarning==0 && !scriptwarningdisplayed)
 		{
 			scriptwarningdisplayed=true;
 		}
 		else
 		{
-			if(pythonprog.text.Length==((int) (0)))
+			if(pythonprog.text.Length==0)
 			{
 				purescript=false;
 				scriptwarningdisplayed=false;
@@ -341,7 +341,7 @@ public class iseditor : MonoBehaviour
 					blockandscriptbutton.SetActive(true);
 				}
 			}
-			disablescriptwarning=((int) (0));
+			disablescriptwarning=0;
 		}
 	}
 
@@ -369,7 +369,7 @@ public class iseditor : MonoBehaviour
 
 	static private void setmode(int m)
 	{
-		if(m==((int) (1)))
+		if(m==1)
 		{
 			display.dontdraw=true;
 		}
@@ -382,26 +382,26 @@ public class iseditor : MonoBehaviour
 		{
 			ColorBlock cb;
 			cb=sblockandscript.GetComponent<Button>().colors;
-			cb.selectedColor=cb.normalColor=(m==((int) (0)))? Color.cyan : Color.white;
+			cb.selectedColor=cb.normalColor=(m==0)? Color.cyan : Color.white;
 			sblockandscript.GetComponent<Button>().colors=cb;
 			cb=sscript.GetComponent<Button>().colors;
-			cb.selectedColor=cb.normalColor=(m==((int) (1)))? Color.cyan : Color.white;
+			cb.selectedColor=cb.normalColor=(m==1)? Color.cyan : Color.white;
 			sscript.GetComponent<Button>().colors=cb;
 			cb=sblocks.GetComponent<Button>().colors;
-			cb.selectedColor=cb.normalColor=(m==((int) (2)))? Color.cyan : Color.white;
+			cb.selectedColor=cb.normalColor=(m==2)? Color.cyan : Color.white;
 			sblocks.GetComponent<Button>().colors=cb;
 		}
 	}
 
 	public void init()
 	{
-		palettescale=((float) (0.5));
-		progscale=((float) (0.5));
-		scrollingprogx=((int) (0));
-		scrollingprogy=((int) (0));
-		scrollingpalette=((int) (0));
-		lbuttondown=((int) (0));
-		curcat=((int) (1));
+		palettescale=0.5f;
+		progscale=0.5f;
+		scrollingprogx=0;
+		scrollingprogy=0;
+		scrollingpalette=0;
+		lbuttondown=0;
+		curcat=1;
 
 		sblockandscript=blockandscript;
 		sblocks=blocks;
@@ -409,8 +409,8 @@ public class iseditor : MonoBehaviour
 		sblockbutton=blockbutton;
 		sblockandscriptbutton=blockandscriptbutton;
 		sconsole=console;
-		scriptwarningdisplayed=((bool) (false));
-		purescript=((bool) (false));
+		scriptwarningdisplayed=false;
+		purescript=false;
 		setmode(0);
 		if(helpmoveblock)
 		{
@@ -427,11 +427,11 @@ public class iseditor : MonoBehaviour
 	{
 		List<string> l=new List<string>();
 		string w="";
-		for(int i=((int) (0)),n=str.Length;i<=n;i++)
+		for(int i=0,n=str.Length;i<=n;i++)
 		{
 			if(i==n || str[(int) (i)]==sep)
 			{
-				if(w.Length>((int) (0)))
+				if(w.Length>0)
 				{
 					l.Add(w);
 				}
@@ -450,33 +450,33 @@ public class iseditor : MonoBehaviour
 		while(true)
 		{
 			int n=s.IndexOf("$SHARP$");
-			if(n<((int) (0)))
+			if(n<0)
 			{
 				break;
 			}
-			s=s.Substring(((int) (0)),n)+"#"+s.Substring(n+7);
+			s=s.Substring(0,n)+"#"+s.Substring(n+7);
 		}
 		return s;
 	}
 
 	private void createedit(bool forceinputtext)
 	{
-		if(editing!=((int) (0)) && onpeditor!=((int) (0)))
+		if(editing!=0 && onpeditor!=0)
 		{
 			return;
 		}
 		string value="";
-		if(editable==((int) (1)))
+		if(editable==1)
 		{
 			value=iscratch.iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)];
 			editsavevalue=value;
 		}
 
-		if(editable==((int) (2)))
+		if(editable==2)
 		{
 			int n=iPisP.Count;
 			int i;
-			for(i=((int) (0));i<n;i++)
+			for(i=0;i<n;i++)
 			{
 				if((int) (iPisP[(int) (i)].index)==editableitem)
 				{
@@ -487,7 +487,7 @@ public class iseditor : MonoBehaviour
 			{
 				return;
 			}
-			for(i=((int) (0));i<n;i++)
+			for(i=0;i<n;i++)
 			{
 				if((int) (iPisP[(int) (i)].index)==editableitem)
 				{
@@ -498,7 +498,7 @@ public class iseditor : MonoBehaviour
 			{
 				return;
 			}
-			if(forceinputtext==false && iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].options.Length>((int) (0)))
+			if(forceinputtext==false && iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].options.Length>0)
 			{
 				List<string> options=parse(replacesharp2(iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].options),';');
 
@@ -524,7 +524,7 @@ public class iseditor : MonoBehaviour
 
 				int n2=options.Count;
 				int j;
-				for(j=((int) (0));j<n2;j++)
+				for(j=0;j<n2;j++)
 				{
 					if(options[(int) (j)]==INTER.myiS._iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)])
 					{
@@ -545,7 +545,7 @@ public class iseditor : MonoBehaviour
 				userdropdown.SetActive(true);
 				drop.Show();
 
-				editing=((int) (4));
+				editing=4;
 				return;
 			}
 			else
@@ -562,15 +562,15 @@ public class iseditor : MonoBehaviour
 
 		RectTransform rect=uservalinput.GetComponent<RectTransform>();
 
-		int ex=editablecx-((int) (10));
-		int ey=editablecy-((int) (6));
-		if(ex<((int) (50)))
+		int ex=editablecx-10;
+		int ey=editablecy-6;
+		if(ex<50)
 		{
-			ex=((int) (50));
+			ex=50;
 		}
-		if(ey<((int) (20)))
+		if(ey<20)
 		{
-			ey=((int) (20));
+			ey=20;
 		}
 
 		if(talsaromain.playermode)
@@ -592,14 +592,14 @@ public class iseditor : MonoBehaviour
 		inputfield.textComponent.fontSize=ey*2/3;
 		inputfield.text=value;
 		inputfield.ActivateInputField();
-		editing=((int) (1));
+		editing=1;
 		pleaseupdateedit=editable;
 		pleaseupdateeditcount=3;
 	}
 
 	private void closeedit(int validate)
 	{
-		if(validate==((int) (0)) && editable==((int) (1)))	// a palette value: its saved one back
+		if(validate==0 && editable==1)	// a palette value: its saved one back
 		{
 			if(editableitem<iscratch.iSis.Count && iscratch.iSis[(int) (editableitem)].values.Count>editableitemvaluepos)
 			{
@@ -607,7 +607,7 @@ public class iseditor : MonoBehaviour
 				display.pleaseinvalidate++;
 			}
 		}
-		editable=((int) (0));
+		editable=0;
 	}
 
 	public void optionvaluechange()
@@ -626,13 +626,13 @@ public class iseditor : MonoBehaviour
 		{
 			closeedit(0);
 			userdropdown.SetActive(false);
-			editing=((int) (0));
+			editing=0;
 			
-			editable=((int) (2));
+			editable=2;
 			createedit(true);
 			return;
 		}
-		if(editing==((int) (4)))
+		if(editing==4)
 		{
 			changed++;
 			INTER.myiS._iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)]=text.text;
@@ -641,7 +641,7 @@ public class iseditor : MonoBehaviour
 			userdropdown.SetActive(false);
 		}
 		userdropdown.SetActive(false);
-		editing=((int) (0));
+		editing=0;
 	}
 
 	public void editvaluechange()
@@ -651,41 +651,41 @@ public class iseditor : MonoBehaviour
 		{
 			return;
 		}
-		if(editable==((int) (1)))
+		if(editable==1)
 		{
 			iscratch.iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)]=input.text;
 			display.pleaseinvalidate++;
-			pleaseupdateedit=((int) (1));
+			pleaseupdateedit=1;
 			pleaseupdateeditcount=3;
 		}
-		if(editable==((int) (2)))
+		if(editable==2)
 		{
 			changed++;
 			INTER.myiS._iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)]=input.text;
 			display.pleaseinvalidate++;
-			pleaseupdateedit=((int) (2));
+			pleaseupdateedit=2;
 			pleaseupdateeditcount=3;
 		}
 	}
 
 	public void editvalueenter()
 	{
-		if(over==((int) (1)))
+		if(over==1)
 		{
 			return;
 		}
-		if(Input.touchCount>((int) (0)))
+		if(Input.touchCount>0)
 		{
 			return;
 		}
 		uservalinput.SetActive(false);
-		editing=((int) (0));
-		editable=((int) (0));
+		editing=0;
+		editable=0;
 	}
 
 	private bool issamefamily(int o1, int o2)
 	{
-		if(o1==((int) (-1)) || o2==((int) (-1)))
+		if(o1==-1 || o2==-1)
 		{
 			return false;
 		}
@@ -693,21 +693,21 @@ public class iseditor : MonoBehaviour
 		{
 			return true;
 		}
-		if(INTER.myiS._iSis[(int) (o1)].after!=((int) (-1)))
+		if(INTER.myiS._iSis[(int) (o1)].after!=-1)
 		{
 			if(issamefamily(INTER.myiS._iSis[(int) (o1)].after,o2))
 			{
 				return true;
 			}
 		}
-		if(INTER.myiS._iSis[(int) (o1)].after2!=((int) (-1)))
+		if(INTER.myiS._iSis[(int) (o1)].after2!=-1)
 		{
 			if(issamefamily(INTER.myiS._iSis[(int) (o1)].after2,o2))
 			{
 				return true;
 			}
 		}
-		if(INTER.myiS._iSis[(int) (o1)].after3!=((int) (-1)))
+		if(INTER.myiS._iSis[(int) (o1)].after3!=-1)
 		{
 			if(issamefamily(INTER.myiS._iSis[(int) (o1)].after3,o2))
 			{
@@ -741,23 +741,23 @@ public class iseditor : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		if(editing==((int) (1)))
+		if(editing==1)
 		{
 			if(keys)
 			{
 				keys.SetActive(true);
-				if(keys.transform.position.y<((float) (200)))
+				if(keys.transform.position.y<200f)
 				{
 					keys.transform.position=new Vector3(
 							       keys.transform.position.x,
-							       keys.transform.position.y+((float) (50)),
+							       keys.transform.position.y+50f,
 							       keys.transform.position.z);
 				}
 				else
 				{
 					keys.transform.position=new Vector3(
 							       keys.transform.position.x,
-							       ((float) (201)),
+							       201f,
 							       keys.transform.position.z);
 				}
 			}
@@ -766,18 +766,18 @@ public class iseditor : MonoBehaviour
 		{
 			if(keys)
 			{
-				if(keys.transform.position.y>((float) (-400)))
+				if(keys.transform.position.y>-400f)
 				{
 					keys.transform.position=new Vector3(
 							       keys.transform.position.x,
-							       keys.transform.position.y-((float) (50)),
+							       keys.transform.position.y-50f,
 							       keys.transform.position.z);
 				}
 				else
 				{
 					keys.transform.position=new Vector3(
 							       keys.transform.position.x,
-							       ((float) (-401)),
+							       -401f,
 							       keys.transform.position.z);
 					keys.SetActive(false);
 				}
@@ -788,22 +788,22 @@ public class iseditor : MonoBehaviour
 		{
 			inputfield=uservalinput.GetComponentInChildren<InputField>();
 		}
-		if(pleaseset>((int) (0)) && inputfield)
+		if(pleaseset>0 && inputfield)
 		{
 			inputfield.caretPosition=caretpos;
 			inputfield.selectionAnchorPosition=anchorpos;
 			inputfield.selectionFocusPosition=focuspos;
 			pleaseset--;
-			if(pleaseset==((int) (0)))
+			if(pleaseset==0)
 			{
 				if(pleaseaddstring!="")
 				{
 					if(pleaseaddstring=="Enter")
 					{
 						uservalinput.SetActive(false);
-						editing=((int) (0));
-						editable=((int) (0));
-						over=((int) (0));
+						editing=0;
+						editable=0;
+						over=0;
 
 						closeedit(1);
 					}
@@ -816,9 +816,9 @@ public class iseditor : MonoBehaviour
 			}
 		}
 		else
-		if((over==((int) (0))) || (clicked==((int) (1))))
+		if((over==0) || (clicked==1))
 		{
-			clicked=((int) (0));
+			clicked=0;
 			if(inputfield)
 			{
 				if(caretpos!=inputfield.caretPosition || anchorpos!=inputfield.selectionAnchorPosition || focuspos!=inputfield.selectionFocusPosition)
@@ -839,7 +839,7 @@ public class iseditor : MonoBehaviour
 		iscratch.iS_parseblockname(INTER.myiS._iSis[(int) (blk)].name,ref iSus);
 
 		int n=iSus.Count;
-		for(int i=((int) (0));i<n;i++)
+		for(int i=0;i<n;i++)
 		{
 			int type=iSus[(int) (i)].type;
 			switch(type)
@@ -876,26 +876,26 @@ public class iseditor : MonoBehaviour
 	private string topython(int level, int start)
 	{
 		string cur="";
-		int first=((int) (0));
+		int first=0;
 		int last=INTER.myiS._iSis.Count;
 
-		if(level>((int) (0)))
+		if(level>0)
 		{
 			first=start;
-			last=start+((int) (1));
+			last=start+1;
 		}
 		for(int i=first;i<last;i++)
 		{
-			if(level>((int) (0)) || (INTER.myiS._iSis[(int) (i)].before==-1 && INTER.myiS._iSis[(int) (i)].valueof==-1 && INTER.myiS._iSis[(int) (i)].type==((int) iscratch.BLOCKTYPE.hat)))
+			if(level>0 || (INTER.myiS._iSis[(int) (i)].before==-1 && INTER.myiS._iSis[(int) (i)].valueof==-1 && INTER.myiS._iSis[(int) (i)].type==((int) iscratch.BLOCKTYPE.hat)))
 			{
 				int fromstart=i;
 				do
 				{
-					if(cur.Length>((int) (0)))
+					if(cur.Length>0)
 					{
 						cur+="\n";
 					}
-					for(int l=((int) (0));l<level;l++)
+					for(int l=0;l<level;l++)
 					{
 						cur+="\t";
 					}
@@ -910,7 +910,7 @@ public class iseditor : MonoBehaviour
 					if(INTER.myiS._iSis[(int) (fromstart)].type==((int) iscratch.BLOCKTYPE.statement))
 					{
 						cur+="\n";
-						for(int l=((int) (0));l<level;l++)
+						for(int l=0;l<level;l++)
 						{
 							cur+="\t";
 						}
@@ -938,7 +938,7 @@ public class iseditor : MonoBehaviour
 		else
 		{
 			int i;
-			for(i=((int) (0));i<INTER.myiS._iVis.Count;i++)
+			for(i=0;i<INTER.myiS._iVis.Count;i++)
 			{
 				if(INTER.myiS._iVis[(int) (i)].name==variablename.text)
 				{
@@ -962,8 +962,8 @@ public class iseditor : MonoBehaviour
 		iscratch._iVi vi;
 		vi.name=variablename.text;
 		vi.svalue="";
-		vi.isnum=((int) (1));
-		vi.value=((double) (0));
+		vi.isnum=1;
+		vi.value=0.0;
 		INTER.myiS._iVis.Add(vi);
 	}
 
@@ -982,7 +982,7 @@ public class iseditor : MonoBehaviour
 		else
 		{
 			int i;
-			for(i=((int) (0));i<INTER.myiS._iVis.Count;i++)
+			for(i=0;i<INTER.myiS._iVis.Count;i++)
 			{
 				if(INTER.myiS._iVis[(int) (i)].name==editvariablename.text)
 				{
@@ -1004,7 +1004,7 @@ public class iseditor : MonoBehaviour
 	{
 		int n=iS._iVis.Count;
 		int i;
-		for(i=((int) (0));i<n;i++)
+		for(i=0;i<n;i++)
 		{
 			if(iS._iVis[(int) (i)].name==oldname)
 			{
@@ -1020,7 +1020,7 @@ public class iseditor : MonoBehaviour
 			return;
 		}
 		n=iS._iSis.Count;
-		for(i=((int) (0));i<n;i++)
+		for(i=0;i<n;i++)
 		{
 			uint id=iS._iSis[(int) (i)].id;
 			if((id==iscratch.VAR))	// block "variable" 256x1024x1024
@@ -1041,14 +1041,14 @@ public class iseditor : MonoBehaviour
 				}
 			}
 		}
-		forcepaletteupdate=((int) (1));
+		forcepaletteupdate=1;
 	}
 
 	private void iS_deletevariable(ref iscratch._iS iS, string name)
 	{
 		int n=iS._iVis.Count;
 		int i;
-		for(i=((int) (0));i<n;i++)
+		for(i=0;i<n;i++)
 		{
 			if(iS._iVis[(int) (i)].name==name)
 			{
@@ -1060,7 +1060,7 @@ public class iseditor : MonoBehaviour
 		{
 			return;
 		}
-		for(int k=((int) (0));k<iS._iSis.Count;k++)	// the later variables' blocks follow their variable's index
+		for(int k=0;k<iS._iSis.Count;k++)	// the later variables' blocks follow their variable's index
 		{
 			if(iS._iSis[(int) (k)].id>(uint) (iscratch.VAR+i+1))
 			{
@@ -1073,7 +1073,7 @@ public class iseditor : MonoBehaviour
 		List<uint> todelete=new List<uint>();
 
 		n=iS._iSis.Count;
-		for(i=((int) (0));i<n;i++)
+		for(i=0;i<n;i++)
 		{
 			uint id=iS._iSis[(int) (i)].id;
 			if((id==iscratch.VAR))	// block "variable" 256x1024x1024
@@ -1092,7 +1092,7 @@ public class iseditor : MonoBehaviour
 			}
 		}
 		n=todelete.Count;
-		for(i=n;i>((int) (0));i--)
+		for(i=n;i>0;i--)
 		{
 			iscratch.is_deleteblock(ref iS, (int) todelete[(int) (i-1)]);
 		}
@@ -1102,7 +1102,7 @@ public class iseditor : MonoBehaviour
 	{
 		editavariable.SetActive(false);
 		iS_deletevariable(ref INTER.myiS, oldvariablename.text);
-		forcepaletteupdate=((int) (1));
+		forcepaletteupdate=1;
 		changed++;
 	}
 
@@ -1124,11 +1124,11 @@ public class iseditor : MonoBehaviour
 		{
 			running.SetActive(true);
 			notrunning.SetActive(false);
-			if(talsaromain.selectedObjects.Count==((int) (1)))
+			if(talsaromain.selectedObjects.Count==1)
 			{
 				progrunning.transform.parent.gameObject.SetActive(true);
 				prognotrunning.transform.parent.gameObject.SetActive(true);
-				if(talsaromain.hasruningprogram(talsaromain.selectedObjects[(int) (0)])>((int) (0)))
+				if(talsaromain.hasruningprogram(talsaromain.selectedObjects[(int) (0)])>0)
 				{
 					if(pythonprog)
 					{
@@ -1172,23 +1172,23 @@ public class iseditor : MonoBehaviour
 		{
 			return;
 		}
-		if(changed>((int) (0)))
+		if(changed>0)
 		{
 			if(pythonprog)
 			{
-				disablescriptwarning=((int) (1));
-				pythonprog.text=topython(((int) (0)),-1);
+				disablescriptwarning=1;
+				pythonprog.text=topython(0,-1);
 				lastprog=pythonprog.text;
 			}
-			changed=((int) (0));
+			changed=0;
 		}
 
 		float v=disable? 0f : Input.GetAxis("Mouse ScrollWheel");
-		if(editing==((int) (0)) && onpeditor==((int) (0)))
+		if(editing==0 && onpeditor==0)
 		{
 			// only if editing==0
-			float m=((float) (0));
-			if(v!=((float) (0)))
+			float m=0f;
+			if(v!=0f)
 			{
 				m+=v;
 				display.pleaseinvalidate++;
@@ -1197,22 +1197,22 @@ public class iseditor : MonoBehaviour
 					helpzoom.SetActive(false);
 				}
 			}
-			if(!disable && Input.touchCount==((int) (2)))
+			if(!disable && Input.touchCount==2)
 			{
-				Touch touchZero=Input.GetTouch(((int) (0)));
-				Touch touchOne=Input.GetTouch(((int) (1)));
+				Touch touchZero=Input.GetTouch(0);
+				Touch touchOne=Input.GetTouch(1);
 				Vector2 touchZeroPrevPos=touchZero.position-touchZero.deltaPosition;
 				Vector2 touchOnePrevPos=touchOne.position-touchOne.deltaPosition;
 				float prevMagnitude=(touchZeroPrevPos-touchOnePrevPos).magnitude;
 				float currentMagnitude=(touchZero.position-touchOne.position).magnitude;
 				float deltaMagnitudeDiff=(prevMagnitude-currentMagnitude)/100f;
-				if(deltaMagnitudeDiff>((float) (0.1)))
+				if(deltaMagnitudeDiff>0.1f)
 				{
-					deltaMagnitudeDiff=((float) (0.1));
+					deltaMagnitudeDiff=0.1f;
 				}
-				if(deltaMagnitudeDiff<((float) (-0.1)))
+				if(deltaMagnitudeDiff<-0.1f)
 				{
-					deltaMagnitudeDiff=-((float) (0.1));
+					deltaMagnitudeDiff=-0.1f;
 				}
 				m+=deltaMagnitudeDiff;
                                 display.pleaseinvalidate++;
@@ -1222,30 +1222,30 @@ public class iseditor : MonoBehaviour
 				}
 			}
 
-			palettescale+=m/((float) (10));
-			if(palettescale<((float) (0.1)))
+			palettescale+=m/10f;
+			if(palettescale<0.1f)
 			{
-				palettescale=((float) (0.1));
+				palettescale=0.1f;
 			}
-			if(palettescale>((float) (2)))
+			if(palettescale>2f)
 			{
-				palettescale=((float) (2));
+				palettescale=2f;
 			}
 			progscale=palettescale;
 		}
 
-		if(pleaseupdateeditcount>((int) (0)))
+		if(pleaseupdateeditcount>0)
 		{
 			pleaseupdateeditcount--;
 		}
 		else
 		{
 			// update of the edit box wwhile zooming if a string value is currently edited
-			if(pleaseupdateedit==((int) (1)))
+			if(pleaseupdateedit==1)
 			{
-				pleaseupdateedit=((int) (0));
+				pleaseupdateedit=0;
 				int nip=piPis.Count;
-				for(int i=((int) (0));i<nip;i++)
+				for(int i=0;i<nip;i++)
 				{
 					if((int) (piPis[(int) (i)].index)==editableitem)
 					{
@@ -1253,7 +1253,7 @@ public class iseditor : MonoBehaviour
 						{
 							editablecx=((int) (((float) (piPis[(int) (i)].iSus[(int) (editableitemvaluepos)].editcx))*palettescale));
 							RectTransform rect=uservalinput.GetComponent<RectTransform>();
-							rect.sizeDelta=new Vector2(((float) (editablecx-((int) (10)))),((float) (editablecy-((int) (6)))));
+							rect.sizeDelta=new Vector2(((float) (editablecx-10)),((float) (editablecy-6)));
 							Rectangle r=display.screenrect;
 							rect.transform.position=new Vector3(((float) (editablex+editablecx/2)),((float) (r.Height))-30f*progscale-((float) (editabley))+6f*progscale);
 						}
@@ -1261,11 +1261,11 @@ public class iseditor : MonoBehaviour
 				}
 			}
 			// update of the edit box wwhile zooming if a string value is currently edited
-			if(pleaseupdateedit==((int) (2)))
+			if(pleaseupdateedit==2)
 			{
-				pleaseupdateedit=((int) (0));
+				pleaseupdateedit=0;
 				int nipp=iPisP.Count;
-				for(int i=((int) (0));i<nipp;i++)
+				for(int i=0;i<nipp;i++)
 				{
 					if((int) (iPisP[(int) (i)].index)==editableitem)
 					{
@@ -1273,15 +1273,15 @@ public class iseditor : MonoBehaviour
 						{
 							editablecx=((int) (((float) (iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].editcx))*progscale));
 							RectTransform rect=uservalinput.GetComponent<RectTransform>();
-							int ex=editablecx-((int) (10));
-							int ey=editablecy-((int) (6));
-							if(ex<((int) (50)))
+							int ex=editablecx-10;
+							int ey=editablecy-6;
+							if(ex<50)
 							{
-								ex=((int) (50));
+								ex=50;
 							}
-							if(ey<((int) (20)))
+							if(ey<20)
 							{
-								ey=((int) (20));
+								ey=20;
 							}
 							rect.sizeDelta=new Vector2(((float) (ex)),((float) (ey)));
 							Rectangle r=display.screenrect;
@@ -1292,18 +1292,18 @@ public class iseditor : MonoBehaviour
 			}
 		}
 
-		if(pleaseupdatedropdowncount>((int) (0)))
+		if(pleaseupdatedropdowncount>0)
 		{
 			pleaseupdatedropdowncount--;
 		}
 		else
 		{
 			// update of the drop-down while zooming if a value is currently selected
-			if(pleaseupdatedropdown==((int) (1)))
+			if(pleaseupdatedropdown==1)
 			{
-				pleaseupdatedropdown=((int) (0));
+				pleaseupdatedropdown=0;
 				int nip=piPis.Count;
-				for(int i=((int) (0));i<nip;i++)
+				for(int i=0;i<nip;i++)
 				{
 					if((int) (piPis[(int) (i)].index)==editableitem)
 					{
@@ -1311,7 +1311,7 @@ public class iseditor : MonoBehaviour
 						{
 							editablecx=((int) (((float) (piPis[(int) (i)].iSus[(int) (editableitemvaluepos)].editcx))*palettescale));
 							RectTransform rect=userdropdown.GetComponent<RectTransform>();
-							rect.sizeDelta=new Vector2(((float) (editablecx-((int) (10)))),((float) (editablecy-((int) (6)))));
+							rect.sizeDelta=new Vector2(((float) (editablecx-10)),((float) (editablecy-6)));
 							Rectangle r=display.screenrect;
 							rect.transform.position=new Vector3(((float) (editablex+editablecx/2)),((float) (r.Height))-30f*progscale-((float) (editabley))+6f);
 						}
@@ -1319,11 +1319,11 @@ public class iseditor : MonoBehaviour
 				}
 			}
 			// update of the drop-down while zooming if a value is currently selected
-			if(pleaseupdatedropdown==((int) (2)))
+			if(pleaseupdatedropdown==2)
 			{
-				pleaseupdatedropdown=((int) (0));
+				pleaseupdatedropdown=0;
 				int nipp=iPisP.Count;
-				for(int i=((int) (0));i<nipp;i++)
+				for(int i=0;i<nipp;i++)
 				{
 					if((int) (iPisP[(int) (i)].index)==editableitem)
 					{
@@ -1331,7 +1331,7 @@ public class iseditor : MonoBehaviour
 						{
 							editablecx=((int) (((float) (iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].editcx))*progscale));
 							RectTransform rect=userdropdown.GetComponent<RectTransform>();
-							rect.sizeDelta=new Vector2(((float) (editablecx-((int) (10)))),((float) (editablecy-((int) (6)))));
+							rect.sizeDelta=new Vector2(((float) (editablecx-10)),((float) (editablecy-6)));
 							Rectangle r=display.screenrect;
 							rect.transform.position=new Vector3(((float) (editablex+editablecx/2)),((float) (r.Height))-30f*progscale-((float) (editabley))+6f);
 						}
@@ -1344,18 +1344,18 @@ public class iseditor : MonoBehaviour
 		int y=(int) (display.screenrect.Height-Input.mousePosition.y);
 		if(disable)
 		{
-			x=((int) (0));
-			y=((int) (0));
+			x=0;
+			y=0;
 		}
 
-		if((scrollingpalette!=((int) (0))) && (lbuttondown!=((int) (0))))
+		if((scrollingpalette!=0) && (lbuttondown!=0))
 		{
 			Rectangle r=display.screenrect;
 
 			offsetscrollpalettey=scrolly-y;
-			if(offsetscrollpalettey<((int) (0)))
+			if(offsetscrollpalettey<0)
 			{
-				offsetscrollpalettey=((int) (0));
+				offsetscrollpalettey=0;
 			}
 			if(offsetscrollpalettey+r.Bottom>maxpalettey)
 			{
@@ -1364,28 +1364,28 @@ public class iseditor : MonoBehaviour
 			display.pleaseinvalidate++;
 		}
 		else
-		if(((scrollingprogx!=((int) (0))) || (scrollingprogy!=((int) (0)))) && (lbuttondown!=((int) (0))))
+		if(((scrollingprogx!=0) || (scrollingprogy!=0)) && (lbuttondown!=0))
 		{
 			Rectangle r=display.screenrect;
-			if(scrollingprogy!=((int) (0)))
+			if(scrollingprogy!=0)
 			{
 				offsetscrollprogy=scrollprogy-y;
-				if(offsetscrollprogy<((int) (0)))
+				if(offsetscrollprogy<0)
 				{
-					offsetscrollprogy=((int) (0));
+					offsetscrollprogy=0;
 				}
 				if(offsetscrollprogy+r.Bottom>maxprogy)
 				{
 					offsetscrollprogy=maxprogy-r.Bottom;
 				}
 			}
-			if(scrollingprogx!=((int) (0)))
+			if(scrollingprogx!=0)
 			{
 				int vref=r.Right-display.palw(r.Right);
 				offsetscrollprogx=scrollprogx-x;
-				if(offsetscrollprogx<((int) (0)))
+				if(offsetscrollprogx<0)
 				{
-					offsetscrollprogx=((int) (0));
+					offsetscrollprogx=0;
 				}
 				if(offsetscrollprogx+vref>maxprogx)
 				{
@@ -1401,13 +1401,13 @@ public class iseditor : MonoBehaviour
 			r.Bottom=((int) ((float) (r.Bottom)/palettescale));
 			r.Right=display.palw(r.Right);
 
-			if(((x!=((int) (0))) || (y!=((int) (0)))) && (r.IsPointInRect(new Point(x,y)) || curselectedpaletteitem!=((int) (-1))))
+			if(((x!=0) || (y!=0)) && (r.IsPointInRect(new Point(x,y)) || curselectedpaletteitem!=-1))
 			{
-				overpalette=((int) (1));
+				overpalette=1;
 			}
 			else
 			{
-				overpalette=((int) (0));
+				overpalette=0;
 			}
 
 			if(lastoverpalette!=overpalette)
@@ -1416,36 +1416,36 @@ public class iseditor : MonoBehaviour
 				lastoverpalette=overpalette;
 			}
 
-			if(INTER.myiS.runing==((int) (0)))
+			if(INTER.myiS.runing==0)
 			{
 				possiblelandingvalueprogitem= -1;
 				possiblelandingvalueitem= -1;
 				possiblelandingitem= -1;
 				possiblelandingitemprog= -1;
-				curselectedpalettecat=((int) (-1));
-				curselectedui=((int) (-1));
+				curselectedpalettecat=-1;
+				curselectedui=-1;
 				
-				if(dragingitem!=((int) (-1)))// drag palette item to program
+				if(dragingitem!=-1)// drag palette item to program
 				{
 					if(iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.valueint))
 					{
 						int n=iPisP.Count;
-						for(int i=((int) (0));i<n;i++)
+						for(int i=0;i<n;i++)
 						{
 							uint ni=iPisP[(int) (i)].index;
 							int n2=iPisP[(int) (i)].iSus.Count;
-							for(int k=((int) (0));k<n2;k++)
+							for(int k=0;k<n2;k++)
 							{
 								if(iPisP[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.input) && iPisP[(int) (i)].iSus[(int) (k)].options=="" && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[(int) (k)]==-1)
 								{
 									int lx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x));
 									int ly=((int) (iPisP[(int) (i)].iSus[(int) (k)].y));
-									if(dragx>=lx-((int) (100)) && dragx<=lx+((int) (100)) && dragy>=ly-((int) (100)) && dragy<=ly+((int) (100)))
+									if(dragx>=lx-100 && dragx<=lx+100 && dragy>=ly-100 && dragy<=ly+100)
 									{
 										possiblelandingvalueitem=((int) (ni));
 										possiblelandingvaluepositem=((int) (k));
 										possiblelandingitem=((int) (dragingitem));
-										possiblelandingx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x))-((int) (14));
+										possiblelandingx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x))-14;
 										possiblelandingy=((int) (iPisP[(int) (i)].iSus[(int) (k)].y));
 										i=((int) (n));
 										break;
@@ -1457,22 +1457,22 @@ public class iseditor : MonoBehaviour
 					if(iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.valueblock))
 					{
 						int n=iPisP.Count;
-						for(int i=((int) (0));i<n;i++)
+						for(int i=0;i<n;i++)
 						{
 							uint ni=iPisP[(int) (i)].index;
 							int n2=iPisP[(int) (i)].iSus.Count;
-							for(int k=((int) (0));k<n2;k++)
+							for(int k=0;k<n2;k++)
 							{
 								if(iPisP[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.inputblock) && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[(int) (k)]==-1)
 								{
 									int lx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x));
 									int ly=((int) (iPisP[(int) (i)].iSus[(int) (k)].y));
-									if(dragx>=lx-((int) (100)) && dragx<=lx+((int) (100)) && dragy>=ly-((int) (100)) && dragy<=ly+((int) (100)))
+									if(dragx>=lx-100 && dragx<=lx+100 && dragy>=ly-100 && dragy<=ly+100)
 									{
 										possiblelandingvalueitem=((int) (ni));
 										possiblelandingvaluepositem=((int) (k));
 										possiblelandingitem=((int) (dragingitem));
-										possiblelandingx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x))-((int) (14));
+										possiblelandingx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x))-14;
 										possiblelandingy=((int) (iPisP[(int) (i)].iSus[(int) (k)].y));
 										i=((int) (n));
 										break;
@@ -1485,18 +1485,18 @@ public class iseditor : MonoBehaviour
 					{
 						Rectangle rs=display.screenrect;
 						int n=iPisP.Count;
-						for(int i=((int) (0));i<n;i++)
+						for(int i=0;i<n;i++)
 						{
 							uint ni=iPisP[(int) (i)].index;
 							if(INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.statement) && INTER.myiS._iSis[(int) (ni)].after3==-1)
 							{
 								int lx=((int) (iPisP[(int) (i)].x));
 								int ly=((int) (iPisP[(int) (i)].area3y));
-								if(dragx-display.palw(rs.Right)>=lx-((int) (100)) && dragx-display.palw(rs.Right)<=lx+((int) (100)) && dragy>=ly-((int) (100)) && dragy<=ly+((int) (100)))
+								if(dragx-display.palw(rs.Right)>=lx-100 && dragx-display.palw(rs.Right)<=lx+100 && dragy>=ly-100 && dragy<=ly+100)
 								{
 									possiblelandingbeforeitem=((int) (ni));
 									possiblelandingitem=((int) (dragingitem));
-									possiblelandingitemarea=((int) (3));
+									possiblelandingitemarea=3;
 									possiblelandingx=((int) (iPisP[(int) (i)].x));
 									possiblelandingy=((int) (iPisP[(int) (i)].area3y));
 									break;
@@ -1508,11 +1508,11 @@ public class iseditor : MonoBehaviour
 								{
 									int lx=((int) (iPisP[(int) (i)].x));
 									int ly=((int) (iPisP[(int) (i)].y+iPisP[(int) (i)].cy-17));
-									if(dragx-display.palw(rs.Right)>=lx-((int) (100)) && dragx-display.palw(rs.Right)<=lx+((int) (100)) && dragy>=ly-((int) (100)) && dragy<=ly+((int) (100)))
+									if(dragx-display.palw(rs.Right)>=lx-100 && dragx-display.palw(rs.Right)<=lx+100 && dragy>=ly-100 && dragy<=ly+100)
 									{
 										possiblelandingbeforeitem=((int) (ni));
 										possiblelandingitem=((int) (dragingitem));
-										possiblelandingitemarea=((int) (1));
+										possiblelandingitemarea=1;
 										possiblelandingx=((int) (lx));
 										possiblelandingy=((int) (ly));
 										break;
@@ -1525,11 +1525,11 @@ public class iseditor : MonoBehaviour
 								{
 									int lx=((int) (iPisP[(int) (i)].x));
 									int ly=((int) (iPisP[(int) (i)].area2y));
-									if(dragx-display.palw(rs.Right)>=lx-((int) (100)) && dragx-display.palw(rs.Right)<=lx+((int) (100)) && dragy>=ly-((int) (100)) && dragy<=ly+((int) (100)))
+									if(dragx-display.palw(rs.Right)>=lx-100 && dragx-display.palw(rs.Right)<=lx+100 && dragy>=ly-100 && dragy<=ly+100)
 									{
 										possiblelandingbeforeitem=((int) (ni));
 										possiblelandingitem=((int) (dragingitem));
-										possiblelandingitemarea=((int) (2));
+										possiblelandingitemarea=2;
 										possiblelandingx=((int) (lx));
 										possiblelandingy=((int) (ly));
 										break;
@@ -1548,30 +1548,30 @@ public class iseditor : MonoBehaviour
 					}
 				}
 				else
-				if(movingitem!=((int) (-1)))// drag prog item to prog
+				if(movingitem!=-1)// drag prog item to prog
 				{
 					if(INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.valueint))
 					{
 						Rectangle rs=display.screenrect;
 						int n=iPisP.Count;
-						for(int i=((int) (0));i<n;i++)
+						for(int i=0;i<n;i++)
 						{
 							uint ni=iPisP[(int) (i)].index;
 							if(movingitem!=(long) (ni))
 							{
 								int n2=iPisP[(int) (i)].iSus.Count;
-								for(int k=((int) (0));k<n2;k++)
+								for(int k=0;k<n2;k++)
 								{
 									if(iPisP[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.input) && iPisP[(int) (i)].iSus[(int) (k)].options=="" && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[(int) (k)]==-1)
 									{
 										int lx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x))+((int) ((float) (offsetscrollprogx)/progscale));
 										int ly=((int) (iPisP[(int) (i)].iSus[(int) (k)].y))+((int) ((float) (offsetscrollprogy)/progscale));
-										if(movex+display.palw(rs.Right)>=lx-((int) (100)) && movex+display.palw(rs.Right)<=lx+((int) (100)) && movey>=ly-((int) (100)) && movey<=ly+((int) (100)))
+										if(movex+display.palw(rs.Right)>=lx-100 && movex+display.palw(rs.Right)<=lx+100 && movey>=ly-100 && movey<=ly+100)
 										{
 											possiblelandingvalueprogitem=((int) (ni));
 											possiblelandingvaluepositem=((int) (k));
 											possiblelandingitem=((int) (movingitem));
-											possiblelandingxprog=lx-((int) (14));
+											possiblelandingxprog=lx-14;
 											possiblelandingyprog=ly;
 											i=((int) (n));
 											break;
@@ -1585,24 +1585,24 @@ public class iseditor : MonoBehaviour
 					{
 						Rectangle rs=display.screenrect;
 						int n=iPisP.Count;
-						for(int i=((int) (0));i<n;i++)
+						for(int i=0;i<n;i++)
 						{
 							uint ni=iPisP[(int) (i)].index;
 							if(movingitem!=(long) (ni))
 							{
 								int n2=iPisP[(int) (i)].iSus.Count;
-								for(int k=((int) (0));k<n2;k++)
+								for(int k=0;k<n2;k++)
 								{
 									if(iPisP[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.inputblock) && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[(int) (k)]==-1)
 									{
 										int lx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x))+((int) ((float) (offsetscrollprogx)/progscale));
 										int ly=((int) (iPisP[(int) (i)].iSus[(int) (k)].y))+((int) ((float) (offsetscrollprogy)/progscale));
-										if(movex+display.palw(rs.Right)>=lx-((int) (100)) && movex+display.palw(rs.Right)<=lx+((int) (100)) && movey>=ly-((int) (100)) && movey<=ly+((int) (100)))
+										if(movex+display.palw(rs.Right)>=lx-100 && movex+display.palw(rs.Right)<=lx+100 && movey>=ly-100 && movey<=ly+100)
 										{
 											possiblelandingvalueprogitem=((int) (ni));
 											possiblelandingvaluepositem=((int) (k));
 											possiblelandingitem=((int) (movingitem));
-											possiblelandingxprog=lx-((int) (14));
+											possiblelandingxprog=lx-14;
 											possiblelandingyprog=ly;
 											i=((int) (n));
 											break;
@@ -1615,7 +1615,7 @@ public class iseditor : MonoBehaviour
 					if(INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.action) || INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.comment) || INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.statement) || INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.evt) || INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.loop))
 					{
 						int n=iPisP.Count;
-						for(int i=((int) (0));i<n;i++)
+						for(int i=0;i<n;i++)
 						{
 							uint ni=iPisP[(int) (i)].index;
 							if(!issamefamily(movingitem,(int) (ni)))
@@ -1626,9 +1626,9 @@ public class iseditor : MonoBehaviour
 									{
 										int lx=((int) (iPisP[(int) (i)].x))+((int) ((float) (offsetscrollprogx)/progscale));
 										int ly=((int) (iPisP[(int) (i)].y+iPisP[(int) (i)].cy-17))+((int) ((float) (offsetscrollprogy)/progscale));
-										if(movex>=lx-((int) (100)) && movex<=lx+((int) (100)) && movey>=ly-((int) (100)) && movey<=ly+((int) (100)))
+										if(movex>=lx-100 && movex<=lx+100 && movey>=ly-100 && movey<=ly+100)
 										{
-											possiblelandingitemarea=((int) (1));
+											possiblelandingitemarea=1;
 											possiblelandingbeforeitemprog=((int) (ni));
 											possiblelandingitemprog=((int) (movingitem));
 											possiblelandingxprog=((int) (lx));
@@ -1643,11 +1643,11 @@ public class iseditor : MonoBehaviour
 									{
 										int lx=((int) (iPisP[(int) (i)].x))+((int) ((float) (offsetscrollprogx)/progscale));
 										int ly=((int) (iPisP[(int) (i)].area2y))+((int) ((float) (offsetscrollprogy)/progscale));
-										if(movex>=lx-((int) (100)) && movex<=lx+((int) (100)) && movey>=ly-((int) (100)) && movey<=ly+((int) (100)))
+										if(movex>=lx-100 && movex<=lx+100 && movey>=ly-100 && movey<=ly+100)
 										{
 											possiblelandingbeforeitemprog=((int) (ni));
 											possiblelandingitemprog=((int) (movingitem));
-											possiblelandingitemarea=((int) (2));
+											possiblelandingitemarea=2;
 											possiblelandingx=((int) (lx));
 											possiblelandingy=((int) (ly));
 											break;
@@ -1660,11 +1660,11 @@ public class iseditor : MonoBehaviour
 									{
 										int lx=((int) (iPisP[(int) (i)].x))+((int) ((float) (offsetscrollprogx)/progscale));
 										int ly=((int) (iPisP[(int) (i)].area3y))+((int) ((float) (offsetscrollprogy)/progscale));
-										if(movex>=lx-((int) (100)) && movex<=lx+((int) (100)) && movey>=ly-((int) (100)) && movey<=ly+((int) (100)))
+										if(movex>=lx-100 && movex<=lx+100 && movey>=ly-100 && movey<=ly+100)
 										{
 											possiblelandingbeforeitemprog=((int) (ni));
 											possiblelandingitemprog=((int) (movingitem));
-											possiblelandingitemarea=((int) (3));
+											possiblelandingitemarea=3;
 											possiblelandingx=((int) (lx));
 											possiblelandingy=((int) (ly));
 											break;
@@ -1674,11 +1674,11 @@ public class iseditor : MonoBehaviour
 									{
 										int lx=((int) (iPisP[(int) (i)].x))+((int) ((float) (offsetscrollprogx)/progscale));
 										int ly=((int) (iPisP[(int) (i)].area3y))+((int) ((float) (offsetscrollprogy)/progscale));
-										if(movex>=lx-((int) (100)) && movex<=lx+((int) (100)) && movey>=ly-((int) (100)) && movey<=ly+((int) (100)))
+										if(movex>=lx-100 && movex<=lx+100 && movey>=ly-100 && movey<=ly+100)
 										{
 											possiblelandingbeforeitemprog=((int) (ni));
 											possiblelandingitemprog=((int) (movingitem));
-											possiblelandingitemarea=((int) (3));
+											possiblelandingitemarea=3;
 											possiblelandingx=((int) (lx));
 											possiblelandingy=((int) (ly));
 											break;
@@ -1704,13 +1704,13 @@ public class iseditor : MonoBehaviour
 					float ry=((float) (y));
 					rx/=palettescale;
 					ry/=palettescale;
-					int i=((int) (0));
+					int i=0;
 
 					int n=iscratch._iScs.Count;
 
 					if(rx<display.palw(nk.Right))
 					{
-						for(i=((int) (0));i<n;i++)
+						for(i=0;i<n;i++)
 						{
 							if(rx>=iscratch._iScs[(int) (i)].x-((long) (iscratch._iScs[(int) (i)].cx/2u)) && rx<=iscratch._iScs[(int) (i)].x+((long) (iscratch._iScs[(int) (i)].cx/2u)) && ry>=iscratch._iScs[(int) (i)].y-((long) (iscratch._iScs[(int) (i)].cy)) && ry<=iscratch._iScs[(int) (i)].y+((long) (iscratch._iScs[(int) (i)].cy)))
 							{
@@ -1720,7 +1720,7 @@ public class iseditor : MonoBehaviour
 						}
 
 						n=iUis.Count;
-						for(i=((int) (0));i<n;i++)
+						for(i=0;i<n;i++)
 						{
 							if(rx>=iUis[(int) (i)].x && rx<=iUis[(int) (i)].x+((long) (iUis[(int) (i)].cx)) && ry>=iUis[(int) (i)].y && ry<=iUis[(int) (i)].y+((long) (iUis[(int) (i)].cy)))
 							{
@@ -1732,11 +1732,11 @@ public class iseditor : MonoBehaviour
 					n=piPis.Count;
 
 					int osc=curselectedpaletteitem;
-					curselectedpaletteitem=((int) (-1));
+					curselectedpaletteitem=-1;
 					G++;
-					if(rx<display.palw(nk.Right) || osc!=((int) (-1)))
+					if(rx<display.palw(nk.Right) || osc!=-1)
 					{
-						for(i=((int) (0));i<n;i++)
+						for(i=0;i<n;i++)
 						{
 							if(rx>=piPis[(int) (i)].x && rx<=piPis[(int) (i)].x+piPis[(int) (i)].cx && ry>=piPis[(int) (i)].y && ry<=piPis[(int) (i)].y+piPis[(int) (i)].cy)
 							{
@@ -1747,19 +1747,19 @@ public class iseditor : MonoBehaviour
 						}
 					}
 
-					if(lbuttondown==((int) (0)))
+					if(lbuttondown==0)
 					{
 						if(curselectedpaletteitem!=osc)
 						{
 							display.pleaseinvalidate++;
 						}
-						if(curselectedpaletteitem!=((int) (-1)))
+						if(curselectedpaletteitem!=-1)
 						{
-							editable=((int) (0));
+							editable=0;
 
 							int ni=piPis[(int) (i)].iSus.Count;
 
-							for(int k=((int) (0));k<ni;k++)
+							for(int k=0;k<ni;k++)
 							{
 								int ex=((int) (piPis[(int) (i)].iSus[(int) (k)].editx));
 								int ey=((int) (piPis[(int) (i)].iSus[(int) (k)].edity));
@@ -1774,26 +1774,26 @@ public class iseditor : MonoBehaviour
 									editablecy=((int) (((float) (ecy))*palettescale));
 									editableitem=((int) (piPis[(int) (i)].index));
 									editableitemvaluepos=((int) (k));
-									editable=((int) (1));
+									editable=1;
 								}
 							}
 						}
 						else
 						{
-							if(editing==((int) (0)))
+							if(editing==0)
 							{
 								int prevcurselectedprogitem=curselectedprogitem;
-								curselectedprogitem=((int) (-1));
-								editable=((int) (0));	// nothing under the pointer: no slot to open
+								curselectedprogitem=-1;
+								editable=0;	// nothing under the pointer: no slot to open
 
 								n=iPisP.Count;
 								rx-=display.palw(nk.Right);
 
-								int minniveau=((int) (-2));
-								int minvalueof=((int) (-2));
-								int besti=((int) (-1));
+								int minniveau=-2;
+								int minvalueof=-2;
+								int besti=-1;
 
-								for(i=((int) (0));i<n;i++)
+								for(i=0;i<n;i++)
 								{
 									if(rx>=iPisP[(int) (i)].x && rx<=iPisP[(int) (i)].x+iPisP[(int) (i)].cx && ry>=iPisP[(int) (i)].y && ry<=iPisP[(int) (i)].y+iPisP[(int) (i)].cy)
 									{
@@ -1824,13 +1824,13 @@ public class iseditor : MonoBehaviour
 								{
 									display.pleaseinvalidate++;
 								}
-								if(curselectedprogitem!=((int) (-1)))
+								if(curselectedprogitem!=-1)
 								{
-									editable=((int) (0));
+									editable=0;
 
 									int ni=iPisP[(int) (i)].iSus.Count;
 
-									for(int k=((int) (0));k<ni;k++)
+									for(int k=0;k<ni;k++)
 									{
 										int itemp=((int) (iPisP[(int) (i)].index));
 										int ex=((int) (iPisP[(int) (i)].iSus[(int) (k)].editx));
@@ -1848,7 +1848,7 @@ public class iseditor : MonoBehaviour
 												editablecy=((int) (((float) (ecy))*progscale));
 												editableitem=((int) (itemp));
 												editableitemvaluepos=((int) (k));
-												editable=((int) (2));
+												editable=2;
 											}
 										}
 									}
@@ -1863,42 +1863,42 @@ public class iseditor : MonoBehaviour
 				}
 			}
 		}
-		if((disable==false) && Input.GetMouseButtonDown(((int) (0))))
+		if((disable==false) && Input.GetMouseButtonDown(0))
 		{
-			lbuttondown=((int) (1));
+			lbuttondown=1;
 			bool nonscroll=true;
-			if((curselectedui==((int) (-1)))
-			&& (curselectedpaletteitem==((int) (-1)))
-			&& (curselectedprogitem==((int) (-1)))
-			&& (curselectedpalettecat==((int) (-1)))
-			&& (movingitem==((int) (-1)))
-			&& (dragingitem==((int) (-1)))
-			&& (editing==((int) (0)))
-			&& (onpeditor==((int) (0))))
+			if((curselectedui==-1)
+			&& (curselectedpaletteitem==-1)
+			&& (curselectedprogitem==-1)
+			&& (curselectedpalettecat==-1)
+			&& (movingitem==-1)
+			&& (dragingitem==-1)
+			&& (editing==0)
+			&& (onpeditor==0))
 			{
 				Rectangle r=display.screenrect;
-				if(overpalette!=((int) (0)))
+				if(overpalette!=0)
 				{
-					if(x>=display.palw(r.Right)/((int) (7)))
+					if(x>=display.palw(r.Right)/7)
 					{
 						scrolly=y+offsetscrollpalettey;
-						scrollingpalette=((int) (1));
+						scrollingpalette=1;
 						nonscroll=false;
 					}
 				}
 				else
 				{
-					if(canscrollprogx!=((int) (0)))
+					if(canscrollprogx!=0)
 					{
 						scrollprogx=x+offsetscrollprogx;
-						scrollingprogx=((int) (1));
+						scrollingprogx=1;
 					}
-					if(canscrollprogy!=((int) (0)))
+					if(canscrollprogy!=0)
 					{
 						scrollprogy=y+offsetscrollprogy;
-						scrollingprogy=((int) (1));
+						scrollingprogy=1;
 					}
-					if(canscrollprogx!=((int) (0)) || canscrollprogy!=((int) (0)))
+					if(canscrollprogx!=0 || canscrollprogy!=0)
 					{
 						nonscroll=false;
 					}
@@ -1906,23 +1906,23 @@ public class iseditor : MonoBehaviour
 			}
 			if(nonscroll)
 			{
-				if(INTER.myiS.runing==((int) (0)))
+				if(INTER.myiS.runing==0)
 				{
-					if(editing!=((int) (0)) && over==((int) (0)))
+					if(editing!=0 && over==0)
 					{
-						if(editing!=((int) (4)))
+						if(editing!=4)
 						{
 							closeedit(1);
 						}
 					}
 					else
-					if(editable==((int) (0)))
+					if(editable==0)
 					{
-						if(curselectedpaletteitem!=((int) (-1)))
+						if(curselectedpaletteitem!=-1)
 						{
 							int n=piPis.Count;
 							int i;
-							for(i=((int) (0));i<n;i++)
+							for(i=0;i<n;i++)
 							{
 								if((int) (piPis[(int) (i)].index)==curselectedpaletteitem)
 								{
@@ -1932,7 +1932,7 @@ public class iseditor : MonoBehaviour
 							if(i<n)
 							{
 								dragingitem=curselectedpaletteitem;
-								curselectedpaletteitem=((int) (-1));
+								curselectedpaletteitem=-1;
 								dragxstart=piPis[(int) (i)].x;
 								dragystart=piPis[(int) (i)].y;
 								dragmousex=((int) (((float) (x))/palettescale));
@@ -1942,7 +1942,7 @@ public class iseditor : MonoBehaviour
 							}
 						}
 						else
-						if(curselectedprogitem!=((int) (-1)))
+						if(curselectedprogitem!=-1)
 						{
 							if(helpmoveblock)
 							{
@@ -1969,55 +1969,55 @@ public class iseditor : MonoBehaviour
 				}
 			}
 		}
-		if((disable==false) && Input.GetMouseButtonUp(((int) (0))))
+		if((disable==false) && Input.GetMouseButtonUp(0))
 		{
 			display.pleaseinvalidate++;
-			lbuttondown=((int) (0));
-			if(scrollingpalette!=((int) (0)))
+			lbuttondown=0;
+			if(scrollingpalette!=0)
 			{
-				scrollingpalette=((int) (0));
+				scrollingpalette=0;
 			}
 			else
-			if(scrollingprogx!=((int) (0)) || scrollingprogy!=((int) (0)))
+			if(scrollingprogx!=0 || scrollingprogy!=0)
 			{
-				scrollingprogx=((int) (0));
-				scrollingprogy=((int) (0));
+				scrollingprogx=0;
+				scrollingprogy=0;
 			}
 			else
-			if(INTER.myiS.runing==((int) (0)))
+			if(INTER.myiS.runing==0)
 			{
-				if(editable!=((int) (0)) && editing==((int) (0)) && onpeditor==((int) (0)))
+				if(editable!=0 && editing==0 && onpeditor==0)
 				{
 					createedit(false);
 				}
 				else
 				{
-					if(editing==((int) (4)))
+					if(editing==4)
 					{
 						if(uservalinput.transform.parent.GetComponent<userinput>().overdropdownscrollbar==false)
 						{
 							userdropdown.SetActive(false);
-							editing=((int) (0));
+							editing=0;
 						}
 					}
-					if(curselectedpalettecat!=((int) (-1)))
+					if(curselectedpalettecat!=-1)
 					{
-						offsetscrollpalettey=((int) (0));
-						curcat=curselectedpalettecat+((int) (1));
+						offsetscrollpalettey=0;
+						curcat=curselectedpalettecat+1;
 						display.pleaseinvalidate++;
 					}
 					else
-					if(curselectedui!=((int) (-1)))
+					if(curselectedui!=-1)
 					{
-						if(iUis[(int) (curselectedui)].id==((int) (4096)))	// add variable
+						if(iUis[(int) (curselectedui)].id==4096)	// add variable
 						{
 							variablename.text="";
 							addavariableokbutton.SetActive(false);
 							addavariable.SetActive(true);
 						}
-						if(iUis[(int) (curselectedui)].id>((int) (4096)))	// edit variable
+						if(iUis[(int) (curselectedui)].id>4096)	// edit variable
 						{
-							editvariablename.text=INTER.myiS._iVis[(int) (iUis[(int) (curselectedui)].id-((int) (4096))-1)].name;
+							editvariablename.text=INTER.myiS._iVis[(int) (iUis[(int) (curselectedui)].id-4096-1)].name;
 							oldvariablename.text=editvariablename.text;
 							editavariableokbutton.SetActive(false);
 							editavariable.SetActive(true);
@@ -2025,56 +2025,56 @@ public class iseditor : MonoBehaviour
 					}
 					else
 					{
-						if(dragingitem!=((int) (-1)))// drag palette item to program
+						if(dragingitem!=-1)// drag palette item to program
 						{
-							INTER.myiS.modified=((int) (1));
+							INTER.myiS.modified=1;
 							Rectangle r=display.screenrect;
-							if(dragx>=display.palw(r.Right) && dragy>=((int) (0)))
+							if(dragx>=display.palw(r.Right) && dragy>=0)
 							{
 								addblocktoprog(dragingitem);
-								int ni=INTER.myiS._iSis.Count-((int) (1));
-								if(possiblelandingvalueitem!=((int) (-1)))
+								int ni=INTER.myiS._iSis.Count-1;
+								if(possiblelandingvalueitem!=-1)
 								{
 									iscratch._iSi _iSi=INTER.myiS._iSis[(int) (ni)];
 									_iSi.valueof=possiblelandingvalueitem;
 									_iSi.posvalueof=possiblelandingvaluepositem;
-									_iSi.valueoflevel=INTER.myiS._iSis[(int) (possiblelandingvalueitem)].valueoflevel+((int) (1));
+									_iSi.valueoflevel=INTER.myiS._iSis[(int) (possiblelandingvalueitem)].valueoflevel+1;
 									INTER.myiS._iSis[(int) (ni)]=_iSi;
 									INTER.myiS._iSis[(int) (possiblelandingvalueitem)].valuesblock[(int) (possiblelandingvaluepositem)]=((int) (ni));
 								}
 								else
-								if(possiblelandingitem!=((int) (-1)))
+								if(possiblelandingitem!=-1)
 								{
-									if(possiblelandingitemarea==((int) (1)))
+									if(possiblelandingitemarea==1)
 									{
 										iscratch._iSi _iSi=INTER.myiS._iSis[(int) (ni)];
 										_iSi.before=((int) (possiblelandingbeforeitem));
 										_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitem].enclosedlevel);
-										_iSi.beforearea=((int) (1));
+										_iSi.beforearea=1;
 										INTER.myiS._iSis[(int) (ni)]=_iSi;
 
 										iscratch._iSi _iSi2=INTER.myiS._iSis[(int) (possiblelandingbeforeitem)];
 										_iSi2.after=ni;
 										INTER.myiS._iSis[(int) (possiblelandingbeforeitem)]=_iSi2;
 									}
-									if(possiblelandingitemarea==((int) (2)))
+									if(possiblelandingitemarea==2)
 									{
 										iscratch._iSi _iSi=INTER.myiS._iSis[(int) (ni)];
 										_iSi.before=((int) (possiblelandingbeforeitem));
-										_iSi.beforearea=((int) (2));
-										_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitem].enclosedlevel)+((int) (1));
+										_iSi.beforearea=2;
+										_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitem].enclosedlevel)+1;
 										INTER.myiS._iSis[(int) (ni)]=_iSi;
 
 										iscratch._iSi _iSi2=INTER.myiS._iSis[(int) (possiblelandingbeforeitem)];
 										_iSi2.after2=ni;
 										INTER.myiS._iSis[(int) (possiblelandingbeforeitem)]=_iSi2;
 									}
-									if(possiblelandingitemarea==((int) (3)))
+									if(possiblelandingitemarea==3)
 									{
 										iscratch._iSi _iSi=INTER.myiS._iSis[(int) (ni)];
 										_iSi.before=((int) (possiblelandingbeforeitem));
-										_iSi.beforearea=((int) (3));
-										_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitem].enclosedlevel)+((int) (1));
+										_iSi.beforearea=3;
+										_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitem].enclosedlevel)+1;
 										INTER.myiS._iSis[(int) (ni)]=_iSi;
 
 										iscratch._iSi _iSi2=INTER.myiS._iSis[(int) (possiblelandingbeforeitem)];
@@ -2089,16 +2089,16 @@ public class iseditor : MonoBehaviour
 
 								updatealldeeplevels();
 							}
-							dragingitem=((int) (-1));
+							dragingitem=-1;
 						}
-						if(movingitem!=((int) (-1)))// drag prog item to prog
+						if(movingitem!=-1)// drag prog item to prog
 						{
-							INTER.myiS.modified=((int) (1));
-							if(movex<((int) (0)))
+							INTER.myiS.modified=1;
+							if(movex<0)
 							{
 								recursivedelete(movingitem);
 								int n=tobedeleted.Count;
-								for(int i=((int) (0));i<n;i++)
+								for(int i=0;i<n;i++)
 								{
 									int k=((int) (tobedeleted[(int) (i)]));
 									for(int l=((int) (i+1));l<n;l++)
@@ -2113,18 +2113,18 @@ public class iseditor : MonoBehaviour
 								}
 								tobedeleted.Clear();
 
-								movingitem=((int) (-1));
+								movingitem=-1;
 							}
 							else
 							{
-								if(movex>=((int) (0)) && movey>=((int) (0)))
+								if(movex>=0 && movey>=0)
 								{
 									changed++;
 									int valueofbefore=((int) INTER.myiS._iSis[(int) (movingitem)].valueof);
 									if(valueofbefore!=-1)
 									{
 										int posvalueof=((int) INTER.myiS._iSis[(int) (movingitem)].posvalueof);
-										INTER.myiS._iSis[(int) (valueofbefore)].valuesblock[(int) (posvalueof)]=((int) (-1));
+										INTER.myiS._iSis[(int) (valueofbefore)].valuesblock[(int) (posvalueof)]=-1;
 									}
 									iscratch._iSi _iSim=INTER.myiS._iSis[(int) (movingitem)];
 									_iSim.valueoflevel= -1;
@@ -2134,27 +2134,27 @@ public class iseditor : MonoBehaviour
 									_iSim.valueof= -1;
 									INTER.myiS._iSis[(int) (movingitem)]=_iSim;
 
-									if(possiblelandingvalueprogitem!=((int) (-1)))
+									if(possiblelandingvalueprogitem!=-1)
 									{
 										_iSim.valueof=((int) (possiblelandingvalueprogitem));
 										_iSim.posvalueof=((int) (possiblelandingvaluepositem));
-										_iSim.valueoflevel=INTER.myiS._iSis[(int) (possiblelandingvalueprogitem)].valueoflevel+((int) (1));
+										_iSim.valueoflevel=INTER.myiS._iSis[(int) (possiblelandingvalueprogitem)].valueoflevel+1;
 										INTER.myiS._iSis[(int) (movingitem)]=_iSim;
 										INTER.myiS._iSis[(int) (possiblelandingvalueprogitem)].valuesblock[(int) (possiblelandingvaluepositem)]=((int) (movingitem));
 									}
 									else
-									if(possiblelandingitemprog!=((int) (-1)))
+									if(possiblelandingitemprog!=-1)
 									{
 										if(INTER.myiS._iSis[(int) (movingitem)].before!=-1)
 										{
-											if(INTER.myiS._iSis[(int) (movingitem)].beforearea==((int) (1)))
+											if(INTER.myiS._iSis[(int) (movingitem)].beforearea==1)
 											{
 												iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
 												_iSi.after= -1;
 												INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
 											}
 											else
-											if(INTER.myiS._iSis[(int) (movingitem)].beforearea==((int) (2)))
+											if(INTER.myiS._iSis[(int) (movingitem)].beforearea==2)
 											{
 												iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
 												_iSi.after2= -1;
@@ -2167,12 +2167,12 @@ public class iseditor : MonoBehaviour
 												INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
 											}
 										}
-										if(possiblelandingitemarea==((int) (1)))
+										if(possiblelandingitemarea==1)
 										{
 											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
 											_iSi.before=((int) (possiblelandingbeforeitemprog));
 											_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitemprog].enclosedlevel);
-											_iSi.beforearea=((int) (1));
+											_iSi.beforearea=1;
 											INTER.myiS._iSis[(int) (movingitem)]=_iSi;
 
 											iscratch._iSi _iSi0=INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)];
@@ -2180,12 +2180,12 @@ public class iseditor : MonoBehaviour
 											INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)]=_iSi0;
 										}
 										else
-										if(possiblelandingitemarea==((int) (2)))
+										if(possiblelandingitemarea==2)
 										{
 											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
 											_iSi.before=((int) (possiblelandingbeforeitemprog));
 											_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitemprog].enclosedlevel);
-											_iSi.beforearea=((int) (2));
+											_iSi.beforearea=2;
 											INTER.myiS._iSis[(int) (movingitem)]=_iSi;
 
 											iscratch._iSi _iSi0=INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)];
@@ -2197,7 +2197,7 @@ public class iseditor : MonoBehaviour
 											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
 											_iSi.before=((int) (possiblelandingbeforeitemprog));
 											_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitemprog].enclosedlevel);
-											_iSi.beforearea=((int) (3));
+											_iSi.beforearea=3;
 											INTER.myiS._iSis[(int) (movingitem)]=_iSi;
 
 											iscratch._iSi _iSi0=INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)];
@@ -2208,14 +2208,14 @@ public class iseditor : MonoBehaviour
 									else
 									if(INTER.myiS._iSis[(int) (movingitem)].before!=-1)
 									{
-										if(INTER.myiS._iSis[(int) (movingitem)].beforearea==((int) (1)))
+										if(INTER.myiS._iSis[(int) (movingitem)].beforearea==1)
 										{
 											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
 											_iSi.after= -1;
 											INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
 										}
 										else
-										if(INTER.myiS._iSis[(int) (movingitem)].beforearea==((int) (2)))
+										if(INTER.myiS._iSis[(int) (movingitem)].beforearea==2)
 										{
 											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
 											_iSi.after2= -1;
@@ -2230,7 +2230,7 @@ public class iseditor : MonoBehaviour
 										{
 											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
 											_iSi.before= -1;
-											_iSi.beforearea=((int) (0));
+											_iSi.beforearea=0;
 											_iSi.enclosedlevel= -1;
 											INTER.myiS._iSis[(int) (movingitem)]=_iSi;
 										}
@@ -2246,21 +2246,21 @@ public class iseditor : MonoBehaviour
 									updatealldeeplevels();
 								}
 								iscratch._iSi _iSi4=INTER.myiS._iSis[(int) (movingitem)];
-								_iSi4.dontdraw=((int) (0));
+								_iSi4.dontdraw=0;
 								INTER.myiS._iSis[(int) (movingitem)]=_iSi4;
-								movingitem=((int) (-1));
+								movingitem=-1;
 							}
 						}
 					}
 				}
 			}
 		}
-		if(dragingitem!=((int) (-1)) || movingitem!=((int) (-1)))
+		if(dragingitem!=-1 || movingitem!=-1)
 		{
-			if((Input.GetMouseButton(((int) (0))))==false)
+			if((Input.GetMouseButton(0))==false)
 			{
-				dragingitem=((int) (-1));
-				movingitem=((int) (-1));
+				dragingitem=-1;
+				movingitem=-1;
 			}
 		}
 	}
@@ -2275,7 +2275,7 @@ public class iseditor : MonoBehaviour
 		{
 			completion.hidew();
 		}
-		if(progmode!=((int) (1)) && INTER.myiS.runing!=((int) (1)))
+		if(progmode!=1 && INTER.myiS.runing!=1)
 		{
 			INTER.run();
 		}
@@ -2288,14 +2288,14 @@ public class iseditor : MonoBehaviour
 
 	private static int fwrite(string s, int len1, int len2, ref List<byte> f)
 	{
-		for(int i=((int) (0));i<len1*len2/((int) (2));i++)
+		for(int i=0;i<len1*len2/2;i++)
 		{
 			ushort c=((ushort) (0));
 			c=((ushort) (s[(int) (i)]));
 			byte b;
 			b=((byte) (c&((ushort) (0xff))));
 			f.Add(b);
-			b=((byte) (c>>((int) (8))));
+			b=((byte) (c>>8));
 			f.Add(b);
 		}
 		return len2;
@@ -2304,11 +2304,11 @@ public class iseditor : MonoBehaviour
 	private static int fread(ref string s, int len1, int len2, List<byte> f, ref int pos)
 	{
 		s="";
-		for(int i=((int) (0));i<len1*len2/((int) (2));i++)
+		for(int i=0;i<len1*len2/2;i++)
 		{
 			ushort c=((ushort) (0));
 			c=f[(int) (pos++)];
-			c|=((ushort) (((ushort) (f[(int) (pos++)]))<<((int) (8))));
+			c|=((ushort) (((ushort) (f[(int) (pos++)]))<<8));
 			s+=((char) (c)).ToString();
 		}
 		return len2;
@@ -2317,15 +2317,15 @@ public class iseditor : MonoBehaviour
 	private static int writestring(ref List<byte> f, string s)
 	{
 		uint len2=((uint) (s.Length));
-		int r=fwrite(len2,((int) (4)),((int) (1)),ref f);
-		if(r<((int) (0)))
+		int r=fwrite(len2,4,1,ref f);
+		if(r<0)
 		{
 			return r;
 		}
-		if(len2>((int) (0)))
+		if(len2>0)
 		{
-			r=fwrite(s,s.Length*((int) (2)),((int) (1)),ref f);
-			if(r<((int) (0)))
+			r=fwrite(s,s.Length*2,1,ref f);
+			if(r<0)
 			{
 				return r;
 			}
@@ -2335,16 +2335,16 @@ public class iseditor : MonoBehaviour
 
 	private static int readstring(List<byte> f, ref int pos, ref string s)
 	{
-		uint len2=((uint) (0));
-		int r=fread(ref len2,((int) (4)),((int) (1)),f,ref pos);
-		if(r<((int) (0)))
+		uint len2=0;
+		int r=fread(ref len2,4,1,f,ref pos);
+		if(r<0)
 		{
 			return r;
 		}
-		if(len2>((int) (0)))
+		if(len2>0)
 		{
-			r=fread(ref s,((int) len2)*((int) (2)),((int) (1)),f,ref pos);
-			if(r<((int) (0)))
+			r=fread(ref s,((int) len2)*2,1,f,ref pos);
+			if(r<0)
 			{
 				return r;
 			}
@@ -2354,9 +2354,9 @@ public class iseditor : MonoBehaviour
 
 	private static int fwrite(uint u, int len1, int len2, ref List<byte> f)
 	{
-		byte[] b1=new byte[((int) (4))];
+		byte[] b1=new byte[4];
 		b1=BitConverter.GetBytes(u);
-		for(long i=((int) (0));i<((int) (4));i++)
+		for(long i=0;i<4;i++)
 		{
 			f.Add(b1[(int) (i)]);
 		}
@@ -2365,31 +2365,31 @@ public class iseditor : MonoBehaviour
 
 	private static int fread(ref uint u, int len1, int len2, List<byte> f, ref int pos)
 	{
-		byte[] b1=new byte[((int) (4))];
-		for(long i=((int) (0));i<((int) (4));i++)
+		byte[] b1=new byte[4];
+		for(long i=0;i<4;i++)
 		{
 			b1[(int) (i)]=f[(int) (pos++)];
 		}
-		u=BitConverter.ToUInt32(b1,((int) (0)));
+		u=BitConverter.ToUInt32(b1,0);
 		return len2;
 	}
 
 	private static int fread(ref int u, int len1, int len2, List<byte> f, ref int pos)
 	{
-		byte[] b1=new byte[((int) (4))];
-		for(long i=((int) (0));i<((int) (4));i++)
+		byte[] b1=new byte[4];
+		for(long i=0;i<4;i++)
 		{
 			b1[(int) (i)]=f[(int) (pos++)];
 		}
-		u=((int) (BitConverter.ToInt32(b1,((int) (0)))));
+		u=((int) (BitConverter.ToInt32(b1,0)));
 		return len2;
 	}
 
 	private static int fwrite(int u, int len1, int len2, ref List<byte> f)
 	{
-		byte[] b1=new byte[((int) (4))];
+		byte[] b1=new byte[4];
 		b1=BitConverter.GetBytes(u);
-		for(long i=((int) (0));i<((int) (4));i++)
+		for(long i=0;i<4;i++)
 		{
 			f.Add(b1[(int) (i)]);
 		}
@@ -2539,19 +2539,19 @@ public class iseditor : MonoBehaviour
 	public static void iS_fixoptions(ref iscratch._iS iS, GameObject o)
 	{
 		int n=iS._iSis.Count;
-		for(int i=((int) (0));i<n;i++)
+		for(int i=0;i<n;i++)
 		{
 			List<iscratch._iSu> iSus=new List<iscratch._iSu>();
 			iscratch.iS_parseblockname(iS._iSis[(int) (i)].name,ref iSus);
 			int n2=iSus.Count;
-			for(int k=((int) (0));k<n2;k++)
+			for(int k=0;k<n2;k++)
 			{
-				if(iSus[(int) (k)].options!=null && iSus[(int) (k)].options.Length>((int) (0)) && iS._iSis[(int) (i)].values.Count>k && iS._iSis[(int) (i)].values[(int) (k)]!=null && iS._iSis[(int) (i)].values[(int) (k)].Length>((int) (0)))
+				if(iSus[(int) (k)].options!=null && iSus[(int) (k)].options.Length>0 && iS._iSis[(int) (i)].values.Count>k && iS._iSis[(int) (i)].values[(int) (k)]!=null && iS._iSis[(int) (i)].values[(int) (k)].Length>0)
 				{
 					string[] options=iSus[(int) (k)].options.Split(';');
 					int n3=options.Length;
 					int i2;
-					for(i2=((int) (0));i2<n3;i2++)
+					for(i2=0;i2<n3;i2++)
 					{
 						if(options[(int) (i2)]==iS._iSis[(int) (i)].values[(int) (k)])
 						{
@@ -2564,7 +2564,7 @@ public class iseditor : MonoBehaviour
 						if(o)
 						{
 							int j;
-							for(j=((int) (0));j<iscratch.iSis.Count;j++)
+							for(j=0;j<iscratch.iSis.Count;j++)
 							{
 								if(iscratch.iSis[(int) (j)].id==iS._iSis[(int) (i)].id)
 								{
@@ -2592,11 +2592,11 @@ public class iseditor : MonoBehaviour
 
 								if(iSu1.Count==iSu2.Count && iSu1.Count>k)
 								{
-									if(iSu1[(int) (k)].options!=null && iSu1[(int) (k)].options.Length>((int) (0)))
+									if(iSu1[(int) (k)].options!=null && iSu1[(int) (k)].options.Length>0)
 									{
 										string[] otheroptions=iSu1[(int) (k)].options.Split(';');
 										string[] svoptions=iSu2[(int) (k)].options.Split(';');
-										for(int l=((int) (0));l<otheroptions.Length;l++)
+										for(int l=0;l<otheroptions.Length;l++)
 										{
 											if(otheroptions[(int) (l)]==iS._iSis[(int) (i)].values[(int) (k)])
 											{
