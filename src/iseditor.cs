@@ -131,40 +131,40 @@ public class iseditor : MonoBehaviour
 
 	private void updatedeeplevel(int item)
 	{
-		int after=INTER.myiS._iSis[(int) (item)].after;
+		int after=INTER.myiS._iSis[item].after;
 		if(after!=-1)
 		{
-			iscratch._iSi _iSi=INTER.myiS._iSis[(int) (after)];
-			_iSi.enclosedlevel=INTER.myiS._iSis[(int) (item)].enclosedlevel;
-			INTER.myiS._iSis[(int) (after)]=_iSi;
+			iscratch._iSi _iSi=INTER.myiS._iSis[after];
+			_iSi.enclosedlevel=INTER.myiS._iSis[item].enclosedlevel;
+			INTER.myiS._iSis[after]=_iSi;
 			updatedeeplevel(after);
 		}
-		int after2=INTER.myiS._iSis[(int) (item)].after2;
+		int after2=INTER.myiS._iSis[item].after2;
 		if(after2!=-1)
 		{
-			iscratch._iSi _iSi=INTER.myiS._iSis[(int) (after2)];
-			_iSi.enclosedlevel=INTER.myiS._iSis[(int) (item)].enclosedlevel+1;
-			INTER.myiS._iSis[(int) (after2)]=_iSi;
+			iscratch._iSi _iSi=INTER.myiS._iSis[after2];
+			_iSi.enclosedlevel=INTER.myiS._iSis[item].enclosedlevel+1;
+			INTER.myiS._iSis[after2]=_iSi;
 			updatedeeplevel(after2);
 		}
-		int after3=INTER.myiS._iSis[(int) (item)].after3;
+		int after3=INTER.myiS._iSis[item].after3;
 		if(after3!=-1)
 		{
-			iscratch._iSi _iSi=INTER.myiS._iSis[(int) (after3)];
-			_iSi.enclosedlevel=INTER.myiS._iSis[(int) (item)].enclosedlevel+1;
-			INTER.myiS._iSis[(int) (after3)]=_iSi;
+			iscratch._iSi _iSi=INTER.myiS._iSis[after3];
+			_iSi.enclosedlevel=INTER.myiS._iSis[item].enclosedlevel+1;
+			INTER.myiS._iSis[after3]=_iSi;
 			updatedeeplevel(after3);
 		}
-		int n=INTER.myiS._iSis[(int) (item)].valuesblock.Count;
+		int n=INTER.myiS._iSis[item].valuesblock.Count;
 		for(int I=0;I<n;I++)
 		{
-			int v=INTER.myiS._iSis[(int) (item)].valuesblock[(int) (I)];
+			int v=INTER.myiS._iSis[item].valuesblock[I];
 			if(v!=-1)
 			{
-				iscratch._iSi _iSi=INTER.myiS._iSis[(int) (v)];
-				_iSi.enclosedlevel=INTER.myiS._iSis[(int) (item)].enclosedlevel;
-				_iSi.valueoflevel=INTER.myiS._iSis[(int) (item)].valueoflevel+1;
-				INTER.myiS._iSis[(int) (v)]=_iSi;
+				iscratch._iSi _iSi=INTER.myiS._iSis[v];
+				_iSi.enclosedlevel=INTER.myiS._iSis[item].enclosedlevel;
+				_iSi.valueoflevel=INTER.myiS._iSis[item].valueoflevel+1;
+				INTER.myiS._iSis[v]=_iSi;
 				updatedeeplevel(v);
 			}
 		}
@@ -180,17 +180,17 @@ public class iseditor : MonoBehaviour
 			int searchparent;
 			for(searchparent=0;searchparent<n;searchparent++)
 			{
-				if(INTER.myiS._iSis[(int) (searchparent)].after==I || INTER.myiS._iSis[(int) (searchparent)].after2==I || INTER.myiS._iSis[(int) (searchparent)].after3==I)
+				if(INTER.myiS._iSis[searchparent].after==I || INTER.myiS._iSis[searchparent].after2==I || INTER.myiS._iSis[searchparent].after3==I)
 				{
 					break;
 				}
 				else
 				{
-					int k=INTER.myiS._iSis[(int) (searchparent)].valuesblock.Count;
+					int k=INTER.myiS._iSis[searchparent].valuesblock.Count;
 					int n2;
 					for(n2=0;n2<k;n2++)
 					{
-						if(INTER.myiS._iSis[(int) (searchparent)].valuesblock[(int) (n2)]==I)
+						if(INTER.myiS._iSis[searchparent].valuesblock[n2]==I)
 						{
 							break;
 						}
@@ -209,11 +209,11 @@ public class iseditor : MonoBehaviour
 		n=rootitems.Count;
 		for(int i=0;i<n;i++)
 		{
-			iscratch._iSi _iSi=INTER.myiS._iSis[(int) (rootitems[(int) (i)])];
+			iscratch._iSi _iSi=INTER.myiS._iSis[rootitems[i]];
 			_iSi.enclosedlevel= -1;
 			_iSi.valueoflevel= -1;
-			INTER.myiS._iSis[(int) (rootitems[(int) (i)])]=_iSi;
-			updatedeeplevel(rootitems[(int) (i)]);
+			INTER.myiS._iSis[rootitems[i]]=_iSi;
+			updatedeeplevel(rootitems[i]);
 		}
 	}
 
@@ -221,26 +221,26 @@ public class iseditor : MonoBehaviour
 	{
 		tobedeleted.Add(item);
 
-		int n=INTER.myiS._iSis[(int) (item)].valuesblock.Count;
+		int n=INTER.myiS._iSis[item].valuesblock.Count;
 		for(int I=0;I<n;I++)
 		{
-			int v=INTER.myiS._iSis[(int) (item)].valuesblock[(int) (I)];
+			int v=INTER.myiS._iSis[item].valuesblock[I];
 			if(v!=-1)
 			{
 				recursivedelete(v);
 			}
 		}
-		int after=INTER.myiS._iSis[(int) (item)].after;
+		int after=INTER.myiS._iSis[item].after;
 		if(after!=-1)
 		{
 			recursivedelete(after);
 		}
-		after=INTER.myiS._iSis[(int) (item)].after2;
+		after=INTER.myiS._iSis[item].after2;
 		if(after!=-1)
 		{
 			recursivedelete(after);
 		}
-		after=INTER.myiS._iSis[(int) (item)].after3;
+		after=INTER.myiS._iSis[item].after3;
 		if(after!=-1)
 		{
 			recursivedelete(after);
@@ -253,12 +253,12 @@ public class iseditor : MonoBehaviour
 		int n=toshowinblockmode.Length;
 		for(int i=0;i<n;i++)
 		{
-			toshowinblockmode[(int) (i)].SetActive(true);
+			toshowinblockmode[i].SetActive(true);
 		}
 		n=toshowinscriptmode.Length;
 		for(int i=0;i<n;i++)
 		{
-			toshowinscriptmode[(int) (i)].SetActive(false);
+			toshowinscriptmode[i].SetActive(false);
 		}
 	}
 	public void onblockandscript()
@@ -267,12 +267,12 @@ public class iseditor : MonoBehaviour
 		int n=toshowinblockmode.Length;
 		for(int i=0;i<n;i++)
 		{
-			toshowinblockmode[(int) (i)].SetActive(true);
+			toshowinblockmode[i].SetActive(true);
 		}
 		n=toshowinscriptmode.Length;
 		for(int i=0;i<n;i++)
 		{
-			toshowinscriptmode[(int) (i)].SetActive(true);
+			toshowinscriptmode[i].SetActive(true);
 		}
 	}
 	public void onscript()
@@ -281,12 +281,12 @@ public class iseditor : MonoBehaviour
 		int n=toshowinblockmode.Length;
 		for(int i=0;i<n;i++)
 		{
-			toshowinblockmode[(int) (i)].SetActive(false);
+			toshowinblockmode[i].SetActive(false);
 		}
 		n=toshowinscriptmode.Length;
 		for(int i=0;i<n;i++)
 		{
-			toshowinscriptmode[(int) (i)].SetActive(true);
+			toshowinscriptmode[i].SetActive(true);
 		}
 	}
 
@@ -429,7 +429,7 @@ public class iseditor : MonoBehaviour
 		string w="";
 		for(int i=0,n=str.Length;i<=n;i++)
 		{
-			if(i==n || str[(int) (i)]==sep)
+			if(i==n || str[i]==sep)
 			{
 				if(w.Length>0)
 				{
@@ -439,7 +439,7 @@ public class iseditor : MonoBehaviour
 			}
 			else
 			{
-				w+=str[(int) (i)].ToString();
+				w+=str[i].ToString();
 			}
 		}
 		return l;
@@ -468,7 +468,7 @@ public class iseditor : MonoBehaviour
 		string value="";
 		if(editable==1)
 		{
-			value=iscratch.iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)];
+			value=iscratch.iSis[editableitem].values[editableitemvaluepos];
 			editsavevalue=value;
 		}
 
@@ -478,7 +478,7 @@ public class iseditor : MonoBehaviour
 			int i;
 			for(i=0;i<n;i++)
 			{
-				if((int) (iPisP[(int) (i)].index)==editableitem)
+				if((int) (iPisP[i].index)==editableitem)
 				{
 					break;
 				}
@@ -489,7 +489,7 @@ public class iseditor : MonoBehaviour
 			}
 			for(i=0;i<n;i++)
 			{
-				if((int) (iPisP[(int) (i)].index)==editableitem)
+				if((int) (iPisP[i].index)==editableitem)
 				{
 					break;
 				}
@@ -498,9 +498,9 @@ public class iseditor : MonoBehaviour
 			{
 				return;
 			}
-			if(forceinputtext==false && iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].options.Length>0)
+			if(forceinputtext==false && iPisP[i].iSus[editableitemvaluepos].options.Length>0)
 			{
-				List<string> options=parse(replacesharp2(iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].options),';');
+				List<string> options=parse(replacesharp2(iPisP[i].iSus[editableitemvaluepos].options),';');
 
 				Rectangle rk=display.screenrect;
 
@@ -515,7 +515,7 @@ public class iseditor : MonoBehaviour
 				{
 					rectdrop.transform.position=new Vector3(((editablex+editablecx/2)),((rk.Height-30f*progscale)-editabley+6f));
 				}
-				rectdrop.sizeDelta=new Vector2(200f,((float) (editablecy-6)));
+				rectdrop.sizeDelta=new Vector2(200f, editablecy-6);
 
 				Dropdown drop=userdropdown.GetComponent<Dropdown>();
 				drop.ClearOptions();
@@ -526,9 +526,9 @@ public class iseditor : MonoBehaviour
 				int j;
 				for(j=0;j<n2;j++)
 				{
-					if(options[(int) (j)]==INTER.myiS._iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)])
+					if(options[j]==INTER.myiS._iSis[editableitem].values[editableitemvaluepos])
 					{
-						if(options[(int) (j)]!=((language.newlang=="fr")? "(edition...)" : "(edit...)"))
+						if(options[j]!=((language.newlang=="fr")? "(edition...)" : "(edit...)"))
 						{
 							drop.SetValueWithoutNotify(j);
 							break;
@@ -538,7 +538,7 @@ public class iseditor : MonoBehaviour
 				if(j==n2)
 				{
 					List<string> options2=new List<string>();
-					options2.Add(INTER.myiS._iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)]);
+					options2.Add(INTER.myiS._iSis[editableitem].values[editableitemvaluepos]);
 					drop.AddOptions(options2);
 					drop.SetValueWithoutNotify(j);
 				}
@@ -550,9 +550,9 @@ public class iseditor : MonoBehaviour
 			}
 			else
 			{
-				if(INTER.myiS._iSis[(int) (editableitem)].values.Count>editableitemvaluepos)
+				if(INTER.myiS._iSis[editableitem].values.Count>editableitemvaluepos)
 				{
-					value=INTER.myiS._iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)];
+					value=INTER.myiS._iSis[editableitem].values[editableitemvaluepos];
 					editsavevalue=value;
 				}
 			}
@@ -577,13 +577,13 @@ public class iseditor : MonoBehaviour
 		{
 			Vector3 v3=uservalinput.transform.parent.transform.lossyScale;
 
-			rect.transform.position=new Vector3(((editablex+editablecx/2))*v3.x,((((float) (k.Height))-30f*progscale)-editabley+6f)*v3.y);
-			rect.sizeDelta=new Vector2(((float) (ex)),((float) (ey)));
+			rect.transform.position=new Vector3(((editablex+editablecx/2))*v3.x,((k.Height-30f*progscale)-editabley+6f)*v3.y);
+			rect.sizeDelta=new Vector2(ex, ey);
 		}
 		else
 		{
-			rect.transform.position=new Vector3(((editablex+editablecx/2)),((((float) (k.Height))-30f*progscale)-editabley+6f));
-			rect.sizeDelta=new Vector2(((float) (ex)),((float) (ey)));
+			rect.transform.position=new Vector3(((editablex+editablecx/2)),((k.Height-30f*progscale)-editabley+6f));
+			rect.sizeDelta=new Vector2(ex, ey);
 		}
 
 		uservalinput.SetActive(true);
@@ -601,9 +601,9 @@ public class iseditor : MonoBehaviour
 	{
 		if(validate==0 && editable==1)	// a palette value: its saved one back
 		{
-			if(editableitem<iscratch.iSis.Count && iscratch.iSis[(int) (editableitem)].values.Count>editableitemvaluepos)
+			if(editableitem<iscratch.iSis.Count && iscratch.iSis[editableitem].values.Count>editableitemvaluepos)
 			{
-				iscratch.iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)]=editsavevalue;
+				iscratch.iSis[editableitem].values[editableitemvaluepos]=editsavevalue;
 				display.pleaseinvalidate++;
 			}
 		}
@@ -635,7 +635,7 @@ public class iseditor : MonoBehaviour
 		if(editing==4)
 		{
 			changed++;
-			INTER.myiS._iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)]=text.text;
+			INTER.myiS._iSis[editableitem].values[editableitemvaluepos]=text.text;
 			display.pleaseinvalidate++;
 			closeedit(0);
 			userdropdown.SetActive(false);
@@ -653,7 +653,7 @@ public class iseditor : MonoBehaviour
 		}
 		if(editable==1)
 		{
-			iscratch.iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)]=input.text;
+			iscratch.iSis[editableitem].values[editableitemvaluepos]=input.text;
 			display.pleaseinvalidate++;
 			pleaseupdateedit=1;
 			pleaseupdateeditcount=3;
@@ -661,7 +661,7 @@ public class iseditor : MonoBehaviour
 		if(editable==2)
 		{
 			changed++;
-			INTER.myiS._iSis[(int) (editableitem)].values[(int) (editableitemvaluepos)]=input.text;
+			INTER.myiS._iSis[editableitem].values[editableitemvaluepos]=input.text;
 			display.pleaseinvalidate++;
 			pleaseupdateedit=2;
 			pleaseupdateeditcount=3;
@@ -693,23 +693,23 @@ public class iseditor : MonoBehaviour
 		{
 			return true;
 		}
-		if(INTER.myiS._iSis[(int) (o1)].after!=-1)
+		if(INTER.myiS._iSis[o1].after!=-1)
 		{
-			if(issamefamily(INTER.myiS._iSis[(int) (o1)].after,o2))
+			if(issamefamily(INTER.myiS._iSis[o1].after,o2))
 			{
 				return true;
 			}
 		}
-		if(INTER.myiS._iSis[(int) (o1)].after2!=-1)
+		if(INTER.myiS._iSis[o1].after2!=-1)
 		{
-			if(issamefamily(INTER.myiS._iSis[(int) (o1)].after2,o2))
+			if(issamefamily(INTER.myiS._iSis[o1].after2,o2))
 			{
 				return true;
 			}
 		}
-		if(INTER.myiS._iSis[(int) (o1)].after3!=-1)
+		if(INTER.myiS._iSis[o1].after3!=-1)
 		{
-			if(issamefamily(INTER.myiS._iSis[(int) (o1)].after3,o2))
+			if(issamefamily(INTER.myiS._iSis[o1].after3,o2))
 			{
 				return true;
 			}
@@ -729,7 +729,7 @@ public class iseditor : MonoBehaviour
 		{
 			helpmoveblock.SetActive(true);
 		}
-		iscratch._iSi _iSi=iscratch.iSis[(int) (dragingitem)];
+		iscratch._iSi _iSi=iscratch.iSis[dragingitem];
 		_iSi.valuesblock=display.clonelist(_iSi.valuesblock);
 		_iSi.values=display.clonelist(_iSi.values);
 		_iSi.pcvalues=display.clonelist(_iSi.pcvalues);
@@ -836,23 +836,23 @@ public class iseditor : MonoBehaviour
 		string cur="";
 
 		List<iscratch._iSu> iSus=new List<iscratch._iSu>();
-		iscratch.iS_parseblockname(INTER.myiS._iSis[(int) (blk)].name,ref iSus);
+		iscratch.iS_parseblockname(INTER.myiS._iSis[blk].name,ref iSus);
 
 		int n=iSus.Count;
 		for(int i=0;i<n;i++)
 		{
-			int type=iSus[(int) (i)].type;
+			int type=iSus[i].type;
 			switch(type)
 			{
 			case iscratch.su.String:
-				cur+=iSus[(int) (i)].str;
+				cur+=iSus[i].str;
 				break;
 			case iscratch.su.Value:
 			{
-				int v=INTER.myiS._iSis[(int) (blk)].valuesblock[(int) (i)];
+				int v=INTER.myiS._iSis[blk].valuesblock[i];
 				if(v==-1)
 				{
-					cur+=INTER.myiS._iSis[(int) (blk)].values[(int) (i)];
+					cur+=INTER.myiS._iSis[blk].values[i];
 				}
 				else
 				{
@@ -861,7 +861,7 @@ public class iseditor : MonoBehaviour
 			}	break;
 			case iscratch.su.Bvalue:
 			{
-				int v=INTER.myiS._iSis[(int) (blk)].valuesblock[(int) (i)];
+				int v=INTER.myiS._iSis[blk].valuesblock[i];
 				if(v!=-1)
 				{
 					cur+=blocktotext(v);
@@ -886,7 +886,7 @@ public class iseditor : MonoBehaviour
 		}
 		for(int i=first;i<last;i++)
 		{
-			if(level>0 || (INTER.myiS._iSis[(int) (i)].before==-1 && INTER.myiS._iSis[(int) (i)].valueof==-1 && INTER.myiS._iSis[(int) (i)].type==((int) iscratch.BLOCKTYPE.hat)))
+			if(level>0 || (INTER.myiS._iSis[i].before==-1 && INTER.myiS._iSis[i].valueof==-1 && INTER.myiS._iSis[i].type==((int) iscratch.BLOCKTYPE.hat)))
 			{
 				int fromstart=i;
 				do
@@ -901,13 +901,13 @@ public class iseditor : MonoBehaviour
 					}
 					cur+=blocktotext(fromstart);
 					// if after2 then enclosing block
-					if(INTER.myiS._iSis[(int) (fromstart)].after2!=-1)
+					if(INTER.myiS._iSis[fromstart].after2!=-1)
 					{
 						cur+="\n";
-						cur+=topython(level+1,INTER.myiS._iSis[(int) (fromstart)].after2);
+						cur+=topython(level+1,INTER.myiS._iSis[fromstart].after2);
 					}
 					// if else block
-					if(INTER.myiS._iSis[(int) (fromstart)].type==((int) iscratch.BLOCKTYPE.statement))
+					if(INTER.myiS._iSis[fromstart].type==((int) iscratch.BLOCKTYPE.statement))
 					{
 						cur+="\n";
 						for(int l=0;l<level;l++)
@@ -917,12 +917,12 @@ public class iseditor : MonoBehaviour
 						cur+="else:";
 					}
 					// if after3 then enclosing block for else part
-					if(INTER.myiS._iSis[(int) (fromstart)].after3!=-1)
+					if(INTER.myiS._iSis[fromstart].after3!=-1)
 					{
 						cur+="\n";
-						cur+=topython(level+1,INTER.myiS._iSis[(int) (fromstart)].after3);
+						cur+=topython(level+1,INTER.myiS._iSis[fromstart].after3);
 					}
-					fromstart=INTER.myiS._iSis[(int) (fromstart)].after;
+					fromstart=INTER.myiS._iSis[fromstart].after;
 				} while(fromstart!=-1);
 			}
 		}
@@ -940,7 +940,7 @@ public class iseditor : MonoBehaviour
 			int i;
 			for(i=0;i<INTER.myiS._iVis.Count;i++)
 			{
-				if(INTER.myiS._iVis[(int) (i)].name==variablename.text)
+				if(INTER.myiS._iVis[i].name==variablename.text)
 				{
 					break;
 				}
@@ -984,7 +984,7 @@ public class iseditor : MonoBehaviour
 			int i;
 			for(i=0;i<INTER.myiS._iVis.Count;i++)
 			{
-				if(INTER.myiS._iVis[(int) (i)].name==editvariablename.text)
+				if(INTER.myiS._iVis[i].name==editvariablename.text)
 				{
 					break;
 				}
@@ -1006,12 +1006,12 @@ public class iseditor : MonoBehaviour
 		int i;
 		for(i=0;i<n;i++)
 		{
-			if(iS._iVis[(int) (i)].name==oldname)
+			if(iS._iVis[i].name==oldname)
 			{
 				iscratch._iVi _iVi;
-				_iVi=iS._iVis[(int) (i)];
+				_iVi=iS._iVis[i];
 				_iVi.name=newname;
-				iS._iVis[(int) (i)]=_iVi;
+				iS._iVis[i]=_iVi;
 				break;
 			}
 		}
@@ -1022,22 +1022,22 @@ public class iseditor : MonoBehaviour
 		n=iS._iSis.Count;
 		for(i=0;i<n;i++)
 		{
-			uint id=iS._iSis[(int) (i)].id;
+			uint id=iS._iSis[i].id;
 			if((id==iscratch.VAR))	// block "variable" 256x1024x1024
 			{
-				if(iS._iSis[(int) (i)].values[(int) (1)]==oldname)
+				if(iS._iSis[i].values[1]==oldname)
 				{
-					iS._iSis[(int) (i)].values[(int) (1)]=newname;
+					iS._iSis[i].values[1]=newname;
 				}
 			}
 			if(id>iscratch.VAR)	// block defined by user
 			{
-				if(iS._iSis[(int) (i)].name==oldname)
+				if(iS._iSis[i].name==oldname)
 				{
 					iscratch._iSi _iSi;
-					_iSi=iS._iSis[(int) (i)];
+					_iSi=iS._iSis[i];
 					_iSi.name=newname;
-					iS._iSis[(int) (i)]=_iSi;
+					iS._iSis[i]=_iSi;
 				}
 			}
 		}
@@ -1050,7 +1050,7 @@ public class iseditor : MonoBehaviour
 		int i;
 		for(i=0;i<n;i++)
 		{
-			if(iS._iVis[(int) (i)].name==name)
+			if(iS._iVis[i].name==name)
 			{
 				iS._iVis.RemoveAt(i);
 				break;
@@ -1062,11 +1062,11 @@ public class iseditor : MonoBehaviour
 		}
 		for(int k=0;k<iS._iSis.Count;k++)	// the later variables' blocks follow their variable's index
 		{
-			if(iS._iSis[(int) (k)].id>(uint) (iscratch.VAR+i+1))
+			if(iS._iSis[k].id>(uint) (iscratch.VAR+i+1))
 			{
-				iscratch._iSi _iSi=iS._iSis[(int) (k)];
+				iscratch._iSi _iSi=iS._iSis[k];
 				_iSi.id--;
-				iS._iSis[(int) (k)]=_iSi;
+				iS._iSis[k]=_iSi;
 			}
 		}
 
@@ -1075,17 +1075,17 @@ public class iseditor : MonoBehaviour
 		n=iS._iSis.Count;
 		for(i=0;i<n;i++)
 		{
-			uint id=iS._iSis[(int) (i)].id;
+			uint id=iS._iSis[i].id;
 			if((id==iscratch.VAR))	// block "variable" 256x1024x1024
 			{
-				if(iS._iSis[(int) (i)].values[(int) (1)]==name)
+				if(iS._iSis[i].values[1]==name)
 				{
 					todelete.Add((uint) (i));
 				}
 			}
 			if(id>iscratch.VAR)	// block defined by user
 			{
-				if(iS._iSis[(int) (i)].name==name)
+				if(iS._iSis[i].name==name)
 				{
 					todelete.Add((uint) (i));
 				}
@@ -1094,7 +1094,7 @@ public class iseditor : MonoBehaviour
 		n=todelete.Count;
 		for(i=n;i>0;i--)
 		{
-			iscratch.is_deleteblock(ref iS, (int) todelete[(int) (i-1)]);
+			iscratch.is_deleteblock(ref iS, (int) todelete[i -1]);
 		}
 	}
 
@@ -1128,7 +1128,7 @@ public class iseditor : MonoBehaviour
 			{
 				progrunning.transform.parent.gameObject.SetActive(true);
 				prognotrunning.transform.parent.gameObject.SetActive(true);
-				if(talsaromain.hasruningprogram(talsaromain.selectedObjects[(int) (0)])>0)
+				if(talsaromain.hasruningprogram(talsaromain.selectedObjects[0])>0)
 				{
 					if(pythonprog)
 					{
@@ -1247,15 +1247,15 @@ public class iseditor : MonoBehaviour
 				int nip=piPis.Count;
 				for(int i=0;i<nip;i++)
 				{
-					if((int) (piPis[(int) (i)].index)==editableitem)
+					if((int) (piPis[i].index)==editableitem)
 					{
-						if(piPis[(int) (i)].iSus.Count>editableitemvaluepos)
+						if(piPis[i].iSus.Count>editableitemvaluepos)
 						{
-							editablecx=((int) (((float) (piPis[(int) (i)].iSus[(int) (editableitemvaluepos)].editcx))*palettescale));
+							editablecx=((int) (piPis[i].iSus[editableitemvaluepos].editcx*palettescale));
 							RectTransform rect=uservalinput.GetComponent<RectTransform>();
-							rect.sizeDelta=new Vector2(((float) (editablecx-10)),((float) (editablecy-6)));
+							rect.sizeDelta=new Vector2(editablecx-10, editablecy-6);
 							Rectangle r=display.screenrect;
-							rect.transform.position=new Vector3(((float) (editablex+editablecx/2)),((float) (r.Height))-30f*progscale-((float) (editabley))+6f*progscale);
+							rect.transform.position=new Vector3(editablex+editablecx/2, r.Height-30f*progscale- editabley+6f*progscale);
 						}
 					}
 				}
@@ -1267,11 +1267,11 @@ public class iseditor : MonoBehaviour
 				int nipp=iPisP.Count;
 				for(int i=0;i<nipp;i++)
 				{
-					if((int) (iPisP[(int) (i)].index)==editableitem)
+					if((int) (iPisP[i].index)==editableitem)
 					{
-						if(iPisP[(int) (i)].iSus.Count>editableitemvaluepos)
+						if(iPisP[i].iSus.Count>editableitemvaluepos)
 						{
-							editablecx=((int) (((float) (iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].editcx))*progscale));
+							editablecx=((int) (iPisP[i].iSus[editableitemvaluepos].editcx*progscale));
 							RectTransform rect=uservalinput.GetComponent<RectTransform>();
 							int ex=editablecx-10;
 							int ey=editablecy-6;
@@ -1283,9 +1283,9 @@ public class iseditor : MonoBehaviour
 							{
 								ey=20;
 							}
-							rect.sizeDelta=new Vector2(((float) (ex)),((float) (ey)));
+							rect.sizeDelta=new Vector2(ex, ey);
 							Rectangle r=display.screenrect;
-							rect.transform.position=new Vector3(((float) (editablex+editablecx/2)),((float) (r.Height))-30f*progscale-((float) (editabley))+6f*progscale);
+							rect.transform.position=new Vector3(editablex+editablecx/2, r.Height-30f*progscale- editabley+6f*progscale);
 						}
 					}
 				}
@@ -1305,15 +1305,15 @@ public class iseditor : MonoBehaviour
 				int nip=piPis.Count;
 				for(int i=0;i<nip;i++)
 				{
-					if((int) (piPis[(int) (i)].index)==editableitem)
+					if((int) (piPis[i].index)==editableitem)
 					{
-						if(piPis[(int) (i)].iSus.Count>editableitemvaluepos)
+						if(piPis[i].iSus.Count>editableitemvaluepos)
 						{
-							editablecx=((int) (((float) (piPis[(int) (i)].iSus[(int) (editableitemvaluepos)].editcx))*palettescale));
+							editablecx=((int) (piPis[i].iSus[editableitemvaluepos].editcx*palettescale));
 							RectTransform rect=userdropdown.GetComponent<RectTransform>();
-							rect.sizeDelta=new Vector2(((float) (editablecx-10)),((float) (editablecy-6)));
+							rect.sizeDelta=new Vector2(editablecx-10, editablecy-6);
 							Rectangle r=display.screenrect;
-							rect.transform.position=new Vector3(((float) (editablex+editablecx/2)),((float) (r.Height))-30f*progscale-((float) (editabley))+6f);
+							rect.transform.position=new Vector3(editablex+editablecx/2, r.Height-30f*progscale- editabley+6f);
 						}
 					}
 				}
@@ -1325,15 +1325,15 @@ public class iseditor : MonoBehaviour
 				int nipp=iPisP.Count;
 				for(int i=0;i<nipp;i++)
 				{
-					if((int) (iPisP[(int) (i)].index)==editableitem)
+					if((int) (iPisP[i].index)==editableitem)
 					{
-						if(iPisP[(int) (i)].iSus.Count>editableitemvaluepos)
+						if(iPisP[i].iSus.Count>editableitemvaluepos)
 						{
-							editablecx=((int) (((float) (iPisP[(int) (i)].iSus[(int) (editableitemvaluepos)].editcx))*progscale));
+							editablecx=((int) (iPisP[i].iSus[editableitemvaluepos].editcx*progscale));
 							RectTransform rect=userdropdown.GetComponent<RectTransform>();
-							rect.sizeDelta=new Vector2(((float) (editablecx-10)),((float) (editablecy-6)));
+							rect.sizeDelta=new Vector2(editablecx-10, editablecy-6);
 							Rectangle r=display.screenrect;
-							rect.transform.position=new Vector3(((float) (editablex+editablecx/2)),((float) (r.Height))-30f*progscale-((float) (editabley))+6f);
+							rect.transform.position=new Vector3(editablex+editablecx/2, r.Height-30f*progscale- editabley+6f);
 						}
 					}
 				}
@@ -1397,8 +1397,8 @@ public class iseditor : MonoBehaviour
 		else
 		{
 			Rectangle r=display.screenrect;
-			r.Right=((int) ((float) (r.Right)*palettescale));
-			r.Bottom=((int) ((float) (r.Bottom)/palettescale));
+			r.Right=((int) (r.Right*palettescale));
+			r.Bottom=((int) (r.Bottom/palettescale));
 			r.Right=display.palw(r.Right);
 
 			if(((x!=0) || (y!=0)) && (r.IsPointInRect(new Point(x,y)) || curselectedpaletteitem!=-1))
@@ -1427,78 +1427,78 @@ public class iseditor : MonoBehaviour
 				
 				if(dragingitem!=-1)// drag palette item to program
 				{
-					if(iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.valueint))
+					if(iscratch.iSis[dragingitem].type==((int) iscratch.BLOCKTYPE.valueint))
 					{
 						int n=iPisP.Count;
 						for(int i=0;i<n;i++)
 						{
-							uint ni=iPisP[(int) (i)].index;
-							int n2=iPisP[(int) (i)].iSus.Count;
+							uint ni=iPisP[i].index;
+							int n2=iPisP[i].iSus.Count;
 							for(int k=0;k<n2;k++)
 							{
-								if(iPisP[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.input) && iPisP[(int) (i)].iSus[(int) (k)].options=="" && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[(int) (k)]==-1)
+								if(iPisP[i].iSus[k].type==((int) iscratch.BLOCKISYPE.input) && iPisP[i].iSus[k].options=="" && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[k]==-1)
 								{
-									int lx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x));
-									int ly=((int) (iPisP[(int) (i)].iSus[(int) (k)].y));
+									int lx=((int) (iPisP[i].iSus[k].x));
+									int ly=((int) (iPisP[i].iSus[k].y));
 									if(dragx>=lx-100 && dragx<=lx+100 && dragy>=ly-100 && dragy<=ly+100)
 									{
 										possiblelandingvalueitem=((int) (ni));
-										possiblelandingvaluepositem=((int) (k));
-										possiblelandingitem=((int) (dragingitem));
-										possiblelandingx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x))-14;
-										possiblelandingy=((int) (iPisP[(int) (i)].iSus[(int) (k)].y));
-										i=((int) (n));
+										possiblelandingvaluepositem= k;
+										possiblelandingitem= dragingitem;
+										possiblelandingx=((int) (iPisP[i].iSus[k].x))-14;
+										possiblelandingy=((int) (iPisP[i].iSus[k].y));
+										i=n;
 										break;
 									}
 								}
 							}
 						}
 					}
-					if(iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.valueblock))
+					if(iscratch.iSis[dragingitem].type==((int) iscratch.BLOCKTYPE.valueblock))
 					{
 						int n=iPisP.Count;
 						for(int i=0;i<n;i++)
 						{
-							uint ni=iPisP[(int) (i)].index;
-							int n2=iPisP[(int) (i)].iSus.Count;
+							uint ni=iPisP[i].index;
+							int n2=iPisP[i].iSus.Count;
 							for(int k=0;k<n2;k++)
 							{
-								if(iPisP[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.inputblock) && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[(int) (k)]==-1)
+								if(iPisP[i].iSus[k].type==((int) iscratch.BLOCKISYPE.inputblock) && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[k]==-1)
 								{
-									int lx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x));
-									int ly=((int) (iPisP[(int) (i)].iSus[(int) (k)].y));
+									int lx=((int) (iPisP[i].iSus[k].x));
+									int ly=((int) (iPisP[i].iSus[k].y));
 									if(dragx>=lx-100 && dragx<=lx+100 && dragy>=ly-100 && dragy<=ly+100)
 									{
 										possiblelandingvalueitem=((int) (ni));
-										possiblelandingvaluepositem=((int) (k));
-										possiblelandingitem=((int) (dragingitem));
-										possiblelandingx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x))-14;
-										possiblelandingy=((int) (iPisP[(int) (i)].iSus[(int) (k)].y));
-										i=((int) (n));
+										possiblelandingvaluepositem= k;
+										possiblelandingitem= dragingitem;
+										possiblelandingx=((int) (iPisP[i].iSus[k].x))-14;
+										possiblelandingy=((int) (iPisP[i].iSus[k].y));
+										i=n;
 										break;
 									}
 								}
 							}
 						}
 					}
-					if(iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.action) || iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.comment) || iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.statement) || iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.evt) || iscratch.iSis[(int) (dragingitem)].type==((int) iscratch.BLOCKTYPE.loop))
+					if(iscratch.iSis[dragingitem].type==((int) iscratch.BLOCKTYPE.action) || iscratch.iSis[dragingitem].type==((int) iscratch.BLOCKTYPE.comment) || iscratch.iSis[dragingitem].type==((int) iscratch.BLOCKTYPE.statement) || iscratch.iSis[dragingitem].type==((int) iscratch.BLOCKTYPE.evt) || iscratch.iSis[dragingitem].type==((int) iscratch.BLOCKTYPE.loop))
 					{
 						Rectangle rs=display.screenrect;
 						int n=iPisP.Count;
 						for(int i=0;i<n;i++)
 						{
-							uint ni=iPisP[(int) (i)].index;
+							uint ni=iPisP[i].index;
 							if(INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.statement) && INTER.myiS._iSis[(int) (ni)].after3==-1)
 							{
-								int lx=((int) (iPisP[(int) (i)].x));
-								int ly=((int) (iPisP[(int) (i)].area3y));
+								int lx= iPisP[i].x;
+								int ly= iPisP[i].area3y;
 								if(dragx-display.palw(rs.Right)>=lx-100 && dragx-display.palw(rs.Right)<=lx+100 && dragy>=ly-100 && dragy<=ly+100)
 								{
 									possiblelandingbeforeitem=((int) (ni));
-									possiblelandingitem=((int) (dragingitem));
+									possiblelandingitem= dragingitem;
 									possiblelandingitemarea=3;
-									possiblelandingx=((int) (iPisP[(int) (i)].x));
-									possiblelandingy=((int) (iPisP[(int) (i)].area3y));
+									possiblelandingx= iPisP[i].x;
+									possiblelandingy= iPisP[i].area3y;
 									break;
 								}
 							}
@@ -1506,15 +1506,15 @@ public class iseditor : MonoBehaviour
 							{
 								if(INTER.myiS._iSis[(int) (ni)].after==-1)
 								{
-									int lx=((int) (iPisP[(int) (i)].x));
-									int ly=((int) (iPisP[(int) (i)].y+iPisP[(int) (i)].cy-17));
+									int lx= iPisP[i].x;
+									int ly= iPisP[i].y+iPisP[i].cy-17;
 									if(dragx-display.palw(rs.Right)>=lx-100 && dragx-display.palw(rs.Right)<=lx+100 && dragy>=ly-100 && dragy<=ly+100)
 									{
 										possiblelandingbeforeitem=((int) (ni));
-										possiblelandingitem=((int) (dragingitem));
+										possiblelandingitem= dragingitem;
 										possiblelandingitemarea=1;
-										possiblelandingx=((int) (lx));
-										possiblelandingy=((int) (ly));
+										possiblelandingx= lx;
+										possiblelandingy= ly;
 										break;
 									}
 								}
@@ -1523,23 +1523,23 @@ public class iseditor : MonoBehaviour
 							{
 								if(INTER.myiS._iSis[(int) (ni)].after2==-1)
 								{
-									int lx=((int) (iPisP[(int) (i)].x));
-									int ly=((int) (iPisP[(int) (i)].area2y));
+									int lx= iPisP[i].x;
+									int ly= iPisP[i].area2y;
 									if(dragx-display.palw(rs.Right)>=lx-100 && dragx-display.palw(rs.Right)<=lx+100 && dragy>=ly-100 && dragy<=ly+100)
 									{
 										possiblelandingbeforeitem=((int) (ni));
-										possiblelandingitem=((int) (dragingitem));
+										possiblelandingitem= dragingitem;
 										possiblelandingitemarea=2;
-										possiblelandingx=((int) (lx));
-										possiblelandingy=((int) (ly));
+										possiblelandingx= lx;
+										possiblelandingy= ly;
 										break;
 									}
 								}
 							}
 						}
 					}
-					int cur_x=((int) (((float) (x))/palettescale));
-					int cur_y=((int) (((float) (y))/palettescale));
+					int cur_x=((int) (x/palettescale));
+					int cur_y=((int) (y/palettescale));
 					if(dragx!=dragxstart+cur_x-dragmousex || dragy!=dragystart+cur_y-dragmousey)
 					{
 						dragx=dragxstart+cur_x-dragmousex;
@@ -1550,30 +1550,30 @@ public class iseditor : MonoBehaviour
 				else
 				if(movingitem!=-1)// drag prog item to prog
 				{
-					if(INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.valueint))
+					if(INTER.myiS._iSis[movingitem].type==((int) iscratch.BLOCKTYPE.valueint))
 					{
 						Rectangle rs=display.screenrect;
 						int n=iPisP.Count;
 						for(int i=0;i<n;i++)
 						{
-							uint ni=iPisP[(int) (i)].index;
-							if(movingitem!=(long) (ni))
+							uint ni=iPisP[i].index;
+							if(movingitem!= ni)
 							{
-								int n2=iPisP[(int) (i)].iSus.Count;
+								int n2=iPisP[i].iSus.Count;
 								for(int k=0;k<n2;k++)
 								{
-									if(iPisP[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.input) && iPisP[(int) (i)].iSus[(int) (k)].options=="" && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[(int) (k)]==-1)
+									if(iPisP[i].iSus[k].type==((int) iscratch.BLOCKISYPE.input) && iPisP[i].iSus[k].options=="" && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[k]==-1)
 									{
-										int lx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x))+((int) ((float) (offsetscrollprogx)/progscale));
-										int ly=((int) (iPisP[(int) (i)].iSus[(int) (k)].y))+((int) ((float) (offsetscrollprogy)/progscale));
+										int lx=((int) (iPisP[i].iSus[k].x))+((int) (offsetscrollprogx/progscale));
+										int ly=((int) (iPisP[i].iSus[k].y))+((int) (offsetscrollprogy/progscale));
 										if(movex+display.palw(rs.Right)>=lx-100 && movex+display.palw(rs.Right)<=lx+100 && movey>=ly-100 && movey<=ly+100)
 										{
 											possiblelandingvalueprogitem=((int) (ni));
-											possiblelandingvaluepositem=((int) (k));
-											possiblelandingitem=((int) (movingitem));
+											possiblelandingvaluepositem= k;
+											possiblelandingitem= movingitem;
 											possiblelandingxprog=lx-14;
 											possiblelandingyprog=ly;
-											i=((int) (n));
+											i=n;
 											break;
 										}
 									}
@@ -1581,30 +1581,30 @@ public class iseditor : MonoBehaviour
 							}
 						}
 					}
-					if(INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.valueblock))
+					if(INTER.myiS._iSis[movingitem].type==((int) iscratch.BLOCKTYPE.valueblock))
 					{
 						Rectangle rs=display.screenrect;
 						int n=iPisP.Count;
 						for(int i=0;i<n;i++)
 						{
-							uint ni=iPisP[(int) (i)].index;
-							if(movingitem!=(long) (ni))
+							uint ni=iPisP[i].index;
+							if(movingitem!= ni)
 							{
-								int n2=iPisP[(int) (i)].iSus.Count;
+								int n2=iPisP[i].iSus.Count;
 								for(int k=0;k<n2;k++)
 								{
-									if(iPisP[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.inputblock) && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[(int) (k)]==-1)
+									if(iPisP[i].iSus[k].type==((int) iscratch.BLOCKISYPE.inputblock) && INTER.myiS._iSis[(int) (ni)].valuesblock.Count>k && INTER.myiS._iSis[(int) (ni)].valuesblock[k]==-1)
 									{
-										int lx=((int) (iPisP[(int) (i)].iSus[(int) (k)].x))+((int) ((float) (offsetscrollprogx)/progscale));
-										int ly=((int) (iPisP[(int) (i)].iSus[(int) (k)].y))+((int) ((float) (offsetscrollprogy)/progscale));
+										int lx=((int) (iPisP[i].iSus[k].x))+((int) (offsetscrollprogx/progscale));
+										int ly=((int) (iPisP[i].iSus[k].y))+((int) (offsetscrollprogy/progscale));
 										if(movex+display.palw(rs.Right)>=lx-100 && movex+display.palw(rs.Right)<=lx+100 && movey>=ly-100 && movey<=ly+100)
 										{
 											possiblelandingvalueprogitem=((int) (ni));
-											possiblelandingvaluepositem=((int) (k));
-											possiblelandingitem=((int) (movingitem));
+											possiblelandingvaluepositem= k;
+											possiblelandingitem= movingitem;
 											possiblelandingxprog=lx-14;
 											possiblelandingyprog=ly;
-											i=((int) (n));
+											i=n;
 											break;
 										}
 									}
@@ -1612,27 +1612,27 @@ public class iseditor : MonoBehaviour
 							}
 						}
 					}
-					if(INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.action) || INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.comment) || INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.statement) || INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.evt) || INTER.myiS._iSis[(int) (movingitem)].type==((int) iscratch.BLOCKTYPE.loop))
+					if(INTER.myiS._iSis[movingitem].type==((int) iscratch.BLOCKTYPE.action) || INTER.myiS._iSis[movingitem].type==((int) iscratch.BLOCKTYPE.comment) || INTER.myiS._iSis[movingitem].type==((int) iscratch.BLOCKTYPE.statement) || INTER.myiS._iSis[movingitem].type==((int) iscratch.BLOCKTYPE.evt) || INTER.myiS._iSis[movingitem].type==((int) iscratch.BLOCKTYPE.loop))
 					{
 						int n=iPisP.Count;
 						for(int i=0;i<n;i++)
 						{
-							uint ni=iPisP[(int) (i)].index;
+							uint ni=iPisP[i].index;
 							if(!issamefamily(movingitem,(int) (ni)))
 							{
 								if(INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.action) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.statement) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.evt) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.comment) || INTER.myiS._iSis[(int) (ni)].type==((int) iscratch.BLOCKTYPE.hat))
 								{
 									if(INTER.myiS._iSis[(int) (ni)].after==-1 || INTER.myiS._iSis[(int) (ni)].after==movingitem)
 									{
-										int lx=((int) (iPisP[(int) (i)].x))+((int) ((float) (offsetscrollprogx)/progscale));
-										int ly=((int) (iPisP[(int) (i)].y+iPisP[(int) (i)].cy-17))+((int) ((float) (offsetscrollprogy)/progscale));
+										int lx= iPisP[i].x+((int) (offsetscrollprogx/progscale));
+										int ly= iPisP[i].y+iPisP[i].cy-17+((int) (offsetscrollprogy/progscale));
 										if(movex>=lx-100 && movex<=lx+100 && movey>=ly-100 && movey<=ly+100)
 										{
 											possiblelandingitemarea=1;
 											possiblelandingbeforeitemprog=((int) (ni));
-											possiblelandingitemprog=((int) (movingitem));
-											possiblelandingxprog=((int) (lx));
-											possiblelandingyprog=((int) (ly));
+											possiblelandingitemprog= movingitem;
+											possiblelandingxprog= lx;
+											possiblelandingyprog= ly;
 											break;
 										}
 									}
@@ -1641,15 +1641,15 @@ public class iseditor : MonoBehaviour
 								{
 									if(INTER.myiS._iSis[(int) (ni)].after2==-1 || INTER.myiS._iSis[(int) (ni)].after2==movingitem)
 									{
-										int lx=((int) (iPisP[(int) (i)].x))+((int) ((float) (offsetscrollprogx)/progscale));
-										int ly=((int) (iPisP[(int) (i)].area2y))+((int) ((float) (offsetscrollprogy)/progscale));
+										int lx= iPisP[i].x+((int) (offsetscrollprogx/progscale));
+										int ly= iPisP[i].area2y+((int) (offsetscrollprogy/progscale));
 										if(movex>=lx-100 && movex<=lx+100 && movey>=ly-100 && movey<=ly+100)
 										{
 											possiblelandingbeforeitemprog=((int) (ni));
-											possiblelandingitemprog=((int) (movingitem));
+											possiblelandingitemprog= movingitem;
 											possiblelandingitemarea=2;
-											possiblelandingx=((int) (lx));
-											possiblelandingy=((int) (ly));
+											possiblelandingx= lx;
+											possiblelandingy= ly;
 											break;
 										}
 									}
@@ -1658,29 +1658,29 @@ public class iseditor : MonoBehaviour
 								{
 									if(INTER.myiS._iSis[(int) (ni)].after3==-1 || INTER.myiS._iSis[(int) (ni)].after3==movingitem)
 									{
-										int lx=((int) (iPisP[(int) (i)].x))+((int) ((float) (offsetscrollprogx)/progscale));
-										int ly=((int) (iPisP[(int) (i)].area3y))+((int) ((float) (offsetscrollprogy)/progscale));
+										int lx= iPisP[i].x+((int) (offsetscrollprogx/progscale));
+										int ly= iPisP[i].area3y+((int) (offsetscrollprogy/progscale));
 										if(movex>=lx-100 && movex<=lx+100 && movey>=ly-100 && movey<=ly+100)
 										{
 											possiblelandingbeforeitemprog=((int) (ni));
-											possiblelandingitemprog=((int) (movingitem));
+											possiblelandingitemprog= movingitem;
 											possiblelandingitemarea=3;
-											possiblelandingx=((int) (lx));
-											possiblelandingy=((int) (ly));
+											possiblelandingx= lx;
+											possiblelandingy= ly;
 											break;
 										}
 									}
 									if(INTER.myiS._iSis[(int) (ni)].after3==-1 || INTER.myiS._iSis[(int) (ni)].after3==movingitem)
 									{
-										int lx=((int) (iPisP[(int) (i)].x))+((int) ((float) (offsetscrollprogx)/progscale));
-										int ly=((int) (iPisP[(int) (i)].area3y))+((int) ((float) (offsetscrollprogy)/progscale));
+										int lx= iPisP[i].x+((int) (offsetscrollprogx/progscale));
+										int ly= iPisP[i].area3y+((int) (offsetscrollprogy/progscale));
 										if(movex>=lx-100 && movex<=lx+100 && movey>=ly-100 && movey<=ly+100)
 										{
 											possiblelandingbeforeitemprog=((int) (ni));
-											possiblelandingitemprog=((int) (movingitem));
+											possiblelandingitemprog= movingitem;
 											possiblelandingitemarea=3;
-											possiblelandingx=((int) (lx));
-											possiblelandingy=((int) (ly));
+											possiblelandingx= lx;
+											possiblelandingy= ly;
 											break;
 										}
 									}
@@ -1688,8 +1688,8 @@ public class iseditor : MonoBehaviour
 							}
 						}
 					}
-					int cur_x=((int) (((float) (x))/progscale));
-					int cur_y=((int) (((float) (y))/progscale));
+					int cur_x=((int) (x/progscale));
+					int cur_y=((int) (y/progscale));
 					if(movex!=movexstart+cur_x-movemousex || movey!=moveystart+cur_y-movemousey)
 					{
 						movex=movexstart+cur_x-movemousex;
@@ -1700,8 +1700,8 @@ public class iseditor : MonoBehaviour
 				else
 				{
 					Rectangle nk=display.screenrect;
-					float rx=((float) (x));
-					float ry=((float) (y));
+					float rx= x;
+					float ry= y;
 					rx/=palettescale;
 					ry/=palettescale;
 					int i=0;
@@ -1712,9 +1712,9 @@ public class iseditor : MonoBehaviour
 					{
 						for(i=0;i<n;i++)
 						{
-							if(rx>=iscratch._iScs[(int) (i)].x-((long) (iscratch._iScs[(int) (i)].cx/2u)) && rx<=iscratch._iScs[(int) (i)].x+((long) (iscratch._iScs[(int) (i)].cx/2u)) && ry>=iscratch._iScs[(int) (i)].y-((long) (iscratch._iScs[(int) (i)].cy)) && ry<=iscratch._iScs[(int) (i)].y+((long) (iscratch._iScs[(int) (i)].cy)))
+							if(rx>=iscratch._iScs[i].x- iscratch._iScs[i].cx/2u && rx<=iscratch._iScs[i].x+ iscratch._iScs[i].cx/2u && ry>=iscratch._iScs[i].y- iscratch._iScs[i].cy && ry<=iscratch._iScs[i].y+ iscratch._iScs[i].cy)
 							{
-								curselectedpalettecat=((int) (i));
+								curselectedpalettecat=i;
 								break;
 							}
 						}
@@ -1722,9 +1722,9 @@ public class iseditor : MonoBehaviour
 						n=iUis.Count;
 						for(i=0;i<n;i++)
 						{
-							if(rx>=iUis[(int) (i)].x && rx<=iUis[(int) (i)].x+((long) (iUis[(int) (i)].cx)) && ry>=iUis[(int) (i)].y && ry<=iUis[(int) (i)].y+((long) (iUis[(int) (i)].cy)))
+							if(rx>=iUis[i].x && rx<=iUis[i].x+ iUis[i].cx && ry>=iUis[i].y && ry<=iUis[i].y+ iUis[i].cy)
 							{
-								curselectedui=((int) (i));
+								curselectedui=i;
 								break;
 							}
 						}
@@ -1738,9 +1738,9 @@ public class iseditor : MonoBehaviour
 					{
 						for(i=0;i<n;i++)
 						{
-							if(rx>=piPis[(int) (i)].x && rx<=piPis[(int) (i)].x+piPis[(int) (i)].cx && ry>=piPis[(int) (i)].y && ry<=piPis[(int) (i)].y+piPis[(int) (i)].cy)
+							if(rx>=piPis[i].x && rx<=piPis[i].x+piPis[i].cx && ry>=piPis[i].y && ry<=piPis[i].y+piPis[i].cy)
 							{
-								curselectedpaletteitem=(int) (piPis[(int) (i)].index);
+								curselectedpaletteitem=(int) (piPis[i].index);
 								G++;
 								break;
 							}
@@ -1757,23 +1757,23 @@ public class iseditor : MonoBehaviour
 						{
 							editable=0;
 
-							int ni=piPis[(int) (i)].iSus.Count;
+							int ni=piPis[i].iSus.Count;
 
 							for(int k=0;k<ni;k++)
 							{
-								int ex=((int) (piPis[(int) (i)].iSus[(int) (k)].editx));
-								int ey=((int) (piPis[(int) (i)].iSus[(int) (k)].edity));
-								int ecx=((int) (piPis[(int) (i)].iSus[(int) (k)].editcx));
-								int ecy=((int) (piPis[(int) (i)].iSus[(int) (k)].editcy));
+								int ex= piPis[i].iSus[k].editx;
+								int ey= piPis[i].iSus[k].edity;
+								int ecx=((int) (piPis[i].iSus[k].editcx));
+								int ecy=((int) (piPis[i].iSus[k].editcy));
 
-								if(piPis[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.input) && rx>=ex && rx<=ex+ecx && ry>=ey && ry<=ey+ecy)
+								if(piPis[i].iSus[k].type==((int) iscratch.BLOCKISYPE.input) && rx>=ex && rx<=ex+ecx && ry>=ey && ry<=ey+ecy)
 								{
-									editablex=((int) (((float) (ex))*palettescale));
-									editabley=((int) (((float) (ey))*palettescale));
-									editablecx=((int) (((float) (ecx))*palettescale));
-									editablecy=((int) (((float) (ecy))*palettescale));
-									editableitem=((int) (piPis[(int) (i)].index));
-									editableitemvaluepos=((int) (k));
+									editablex=((int) (ex*palettescale));
+									editabley=((int) (ey*palettescale));
+									editablecx=((int) (ecx*palettescale));
+									editablecy=((int) (ecy*palettescale));
+									editableitem=((int) (piPis[i].index));
+									editableitemvaluepos= k;
 									editable=1;
 								}
 							}
@@ -1795,25 +1795,25 @@ public class iseditor : MonoBehaviour
 
 								for(i=0;i<n;i++)
 								{
-									if(rx>=iPisP[(int) (i)].x && rx<=iPisP[(int) (i)].x+iPisP[(int) (i)].cx && ry>=iPisP[(int) (i)].y && ry<=iPisP[(int) (i)].y+iPisP[(int) (i)].cy)
+									if(rx>=iPisP[i].x && rx<=iPisP[i].x+iPisP[i].cx && ry>=iPisP[i].y && ry<=iPisP[i].y+iPisP[i].cy)
 									{
-										int itemp=((int) (iPisP[(int) (i)].index));
+										int itemp=((int) (iPisP[i].index));
 										if(itemp>=0 && itemp<INTER.myiS._iSis.Count)
 										{
-											if(INTER.myiS._iSis[(int) (itemp)].enclosedlevel>minniveau)
+											if(INTER.myiS._iSis[itemp].enclosedlevel>minniveau)
 											{
-												minniveau=INTER.myiS._iSis[(int) (itemp)].enclosedlevel;
+												minniveau=INTER.myiS._iSis[itemp].enclosedlevel;
 												curselectedprogitem=itemp;
-												besti=((int) (i));
+												besti=i;
 											}
 											else
-											if(INTER.myiS._iSis[(int) (itemp)].enclosedlevel==minniveau)
+											if(INTER.myiS._iSis[itemp].enclosedlevel==minniveau)
 											{
-												if(INTER.myiS._iSis[(int) (itemp)].valueoflevel>minvalueof)
+												if(INTER.myiS._iSis[itemp].valueoflevel>minvalueof)
 												{
-													minvalueof=INTER.myiS._iSis[(int) (itemp)].valueoflevel;
+													minvalueof=INTER.myiS._iSis[itemp].valueoflevel;
 													curselectedprogitem=itemp;
-													besti=((int) (i));
+													besti=i;
 												}
 											}
 										}
@@ -1828,26 +1828,26 @@ public class iseditor : MonoBehaviour
 								{
 									editable=0;
 
-									int ni=iPisP[(int) (i)].iSus.Count;
+									int ni=iPisP[i].iSus.Count;
 
 									for(int k=0;k<ni;k++)
 									{
-										int itemp=((int) (iPisP[(int) (i)].index));
-										int ex=((int) (iPisP[(int) (i)].iSus[(int) (k)].editx));
-										int ey=((int) (iPisP[(int) (i)].iSus[(int) (k)].edity));
-										int ecx=((int) (iPisP[(int) (i)].iSus[(int) (k)].editcx));
-										int ecy=((int) (iPisP[(int) (i)].iSus[(int) (k)].editcy));
+										int itemp=((int) (iPisP[i].index));
+										int ex= iPisP[i].iSus[k].editx;
+										int ey= iPisP[i].iSus[k].edity;
+										int ecx=((int) (iPisP[i].iSus[k].editcx));
+										int ecy=((int) (iPisP[i].iSus[k].editcy));
 
-										if(iPisP[(int) (i)].iSus[(int) (k)].type==((int) iscratch.BLOCKISYPE.input) && INTER.myiS._iSis[(int) (itemp)].valuesblock.Count>k && INTER.myiS._iSis[(int) (itemp)].valuesblock[(int) (k)]==-1)
+										if(iPisP[i].iSus[k].type==((int) iscratch.BLOCKISYPE.input) && INTER.myiS._iSis[itemp].valuesblock.Count>k && INTER.myiS._iSis[itemp].valuesblock[k]==-1)
 										{
 											if(rx+display.palw(nk.Right)>=ex && rx+display.palw(nk.Right)<=ex+ecx && ry>=ey && ry<=ey+ecy)
 											{
-												editablex=((int) (((float) (ex))*progscale));
-												editabley=((int) (((float) (ey))*progscale));
-												editablecx=((int) (((float) (ecx))*progscale));
-												editablecy=((int) (((float) (ecy))*progscale));
-												editableitem=((int) (itemp));
-												editableitemvaluepos=((int) (k));
+												editablex=((int) (ex*progscale));
+												editabley=((int) (ey*progscale));
+												editablecx=((int) (ecx*progscale));
+												editablecy=((int) (ecy*progscale));
+												editableitem= itemp;
+												editableitemvaluepos= k;
 												editable=2;
 											}
 										}
@@ -1924,7 +1924,7 @@ public class iseditor : MonoBehaviour
 							int i;
 							for(i=0;i<n;i++)
 							{
-								if((int) (piPis[(int) (i)].index)==curselectedpaletteitem)
+								if((int) (piPis[i].index)==curselectedpaletteitem)
 								{
 									break;
 								}
@@ -1933,10 +1933,10 @@ public class iseditor : MonoBehaviour
 							{
 								dragingitem=curselectedpaletteitem;
 								curselectedpaletteitem=-1;
-								dragxstart=piPis[(int) (i)].x;
-								dragystart=piPis[(int) (i)].y;
-								dragmousex=((int) (((float) (x))/palettescale));
-								dragmousey=((int) (((float) (y))/palettescale));
+								dragxstart=piPis[i].x;
+								dragystart=piPis[i].y;
+								dragmousex=((int) (x/palettescale));
+								dragmousey=((int) (y/palettescale));
 								dragx=dragxstart;
 								dragy=dragystart;
 							}
@@ -1950,18 +1950,18 @@ public class iseditor : MonoBehaviour
 							}
 							Rectangle r=display.screenrect;
 							movingitem=curselectedprogitem;
-							iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
+							iscratch._iSi _iSi=INTER.myiS._iSis[movingitem];
 							_iSi.dontdraw=1;
-							INTER.myiS._iSis[(int) (movingitem)]=_iSi;
+							INTER.myiS._iSis[movingitem]=_iSi;
 
-							movexstart=INTER.myiS._iSis[(int) (curselectedprogitem)].x;
-							if(INTER.myiS._iSis[(int) (curselectedprogitem)].valueof!=-1)
+							movexstart=INTER.myiS._iSis[curselectedprogitem].x;
+							if(INTER.myiS._iSis[curselectedprogitem].valueof!=-1)
 							{
 								movexstart-=display.palw(r.Right);
 							}
-							moveystart=INTER.myiS._iSis[(int) (curselectedprogitem)].y;
-							movemousex=((int) ((float) (x)/progscale));
-							movemousey=((int) ((float) (y)/progscale));
+							moveystart=INTER.myiS._iSis[curselectedprogitem].y;
+							movemousex=((int) (x/progscale));
+							movemousey=((int) (y/progscale));
 							movex=movexstart;
 							movey=moveystart;
 						}
@@ -2009,15 +2009,15 @@ public class iseditor : MonoBehaviour
 					else
 					if(curselectedui!=-1)
 					{
-						if(iUis[(int) (curselectedui)].id==4096)	// add variable
+						if(iUis[curselectedui].id==4096)	// add variable
 						{
 							variablename.text="";
 							addavariableokbutton.SetActive(false);
 							addavariable.SetActive(true);
 						}
-						if(iUis[(int) (curselectedui)].id>4096)	// edit variable
+						if(iUis[curselectedui].id>4096)	// edit variable
 						{
-							editvariablename.text=INTER.myiS._iVis[(int) (iUis[(int) (curselectedui)].id-4096-1)].name;
+							editvariablename.text=INTER.myiS._iVis[iUis[curselectedui].id-4096-1].name;
 							oldvariablename.text=editvariablename.text;
 							editavariableokbutton.SetActive(false);
 							editavariable.SetActive(true);
@@ -2035,57 +2035,57 @@ public class iseditor : MonoBehaviour
 								int ni=INTER.myiS._iSis.Count-1;
 								if(possiblelandingvalueitem!=-1)
 								{
-									iscratch._iSi _iSi=INTER.myiS._iSis[(int) (ni)];
+									iscratch._iSi _iSi=INTER.myiS._iSis[ni];
 									_iSi.valueof=possiblelandingvalueitem;
 									_iSi.posvalueof=possiblelandingvaluepositem;
-									_iSi.valueoflevel=INTER.myiS._iSis[(int) (possiblelandingvalueitem)].valueoflevel+1;
-									INTER.myiS._iSis[(int) (ni)]=_iSi;
-									INTER.myiS._iSis[(int) (possiblelandingvalueitem)].valuesblock[(int) (possiblelandingvaluepositem)]=((int) (ni));
+									_iSi.valueoflevel=INTER.myiS._iSis[possiblelandingvalueitem].valueoflevel+1;
+									INTER.myiS._iSis[ni]=_iSi;
+									INTER.myiS._iSis[possiblelandingvalueitem].valuesblock[possiblelandingvaluepositem]= ni;
 								}
 								else
 								if(possiblelandingitem!=-1)
 								{
 									if(possiblelandingitemarea==1)
 									{
-										iscratch._iSi _iSi=INTER.myiS._iSis[(int) (ni)];
-										_iSi.before=((int) (possiblelandingbeforeitem));
-										_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitem].enclosedlevel);
+										iscratch._iSi _iSi=INTER.myiS._iSis[ni];
+										_iSi.before= possiblelandingbeforeitem;
+										_iSi.enclosedlevel= INTER.myiS._iSis[possiblelandingbeforeitem].enclosedlevel;
 										_iSi.beforearea=1;
-										INTER.myiS._iSis[(int) (ni)]=_iSi;
+										INTER.myiS._iSis[ni]=_iSi;
 
-										iscratch._iSi _iSi2=INTER.myiS._iSis[(int) (possiblelandingbeforeitem)];
+										iscratch._iSi _iSi2=INTER.myiS._iSis[possiblelandingbeforeitem];
 										_iSi2.after=ni;
-										INTER.myiS._iSis[(int) (possiblelandingbeforeitem)]=_iSi2;
+										INTER.myiS._iSis[possiblelandingbeforeitem]=_iSi2;
 									}
 									if(possiblelandingitemarea==2)
 									{
-										iscratch._iSi _iSi=INTER.myiS._iSis[(int) (ni)];
-										_iSi.before=((int) (possiblelandingbeforeitem));
+										iscratch._iSi _iSi=INTER.myiS._iSis[ni];
+										_iSi.before= possiblelandingbeforeitem;
 										_iSi.beforearea=2;
-										_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitem].enclosedlevel)+1;
-										INTER.myiS._iSis[(int) (ni)]=_iSi;
+										_iSi.enclosedlevel= INTER.myiS._iSis[possiblelandingbeforeitem].enclosedlevel+1;
+										INTER.myiS._iSis[ni]=_iSi;
 
-										iscratch._iSi _iSi2=INTER.myiS._iSis[(int) (possiblelandingbeforeitem)];
+										iscratch._iSi _iSi2=INTER.myiS._iSis[possiblelandingbeforeitem];
 										_iSi2.after2=ni;
-										INTER.myiS._iSis[(int) (possiblelandingbeforeitem)]=_iSi2;
+										INTER.myiS._iSis[possiblelandingbeforeitem]=_iSi2;
 									}
 									if(possiblelandingitemarea==3)
 									{
-										iscratch._iSi _iSi=INTER.myiS._iSis[(int) (ni)];
-										_iSi.before=((int) (possiblelandingbeforeitem));
+										iscratch._iSi _iSi=INTER.myiS._iSis[ni];
+										_iSi.before= possiblelandingbeforeitem;
 										_iSi.beforearea=3;
-										_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitem].enclosedlevel)+1;
-										INTER.myiS._iSis[(int) (ni)]=_iSi;
+										_iSi.enclosedlevel= INTER.myiS._iSis[possiblelandingbeforeitem].enclosedlevel+1;
+										INTER.myiS._iSis[ni]=_iSi;
 
-										iscratch._iSi _iSi2=INTER.myiS._iSis[(int) (possiblelandingbeforeitem)];
+										iscratch._iSi _iSi2=INTER.myiS._iSis[possiblelandingbeforeitem];
 										_iSi2.after3=ni;
-										INTER.myiS._iSis[(int) (possiblelandingbeforeitem)]=_iSi2;
+										INTER.myiS._iSis[possiblelandingbeforeitem]=_iSi2;
 									}
 								}
-								iscratch._iSi _iSi3=INTER.myiS._iSis[(int) (ni)];
-								_iSi3.x=dragx+((int) ((float) (offsetscrollprogx)/progscale))-display.palw(r.Right);
-								_iSi3.y=dragy+((int) ((float) (offsetscrollprogy)/progscale));
-								INTER.myiS._iSis[(int) (ni)]=_iSi3;
+								iscratch._iSi _iSi3=INTER.myiS._iSis[ni];
+								_iSi3.x=dragx+((int) (offsetscrollprogx/progscale))-display.palw(r.Right);
+								_iSi3.y=dragy+((int) (offsetscrollprogy/progscale));
+								INTER.myiS._iSis[ni]=_iSi3;
 
 								updatealldeeplevels();
 							}
@@ -2100,12 +2100,12 @@ public class iseditor : MonoBehaviour
 								int n=tobedeleted.Count;
 								for(int i=0;i<n;i++)
 								{
-									int k=((int) (tobedeleted[(int) (i)]));
-									for(int l=((int) (i+1));l<n;l++)
+									int k= tobedeleted[i];
+									for(int l=i +1;l<n;l++)
 									{
-										if(tobedeleted[(int) (l)]>k)
+										if(tobedeleted[l]>k)
 										{
-											tobedeleted[(int) (l)]--;
+											tobedeleted[l]--;
 										}
 									}
 									iscratch.is_deleteblock(ref INTER.myiS, k);
@@ -2120,134 +2120,134 @@ public class iseditor : MonoBehaviour
 								if(movex>=0 && movey>=0)
 								{
 									changed++;
-									int valueofbefore=((int) INTER.myiS._iSis[(int) (movingitem)].valueof);
+									int valueofbefore= INTER.myiS._iSis[movingitem].valueof;
 									if(valueofbefore!=-1)
 									{
-										int posvalueof=((int) INTER.myiS._iSis[(int) (movingitem)].posvalueof);
-										INTER.myiS._iSis[(int) (valueofbefore)].valuesblock[(int) (posvalueof)]=-1;
+										int posvalueof= INTER.myiS._iSis[movingitem].posvalueof;
+										INTER.myiS._iSis[valueofbefore].valuesblock[posvalueof]=-1;
 									}
-									iscratch._iSi _iSim=INTER.myiS._iSis[(int) (movingitem)];
+									iscratch._iSi _iSim=INTER.myiS._iSis[movingitem];
 									_iSim.valueoflevel= -1;
-									INTER.myiS._iSis[(int) (movingitem)]=_iSim;
+									INTER.myiS._iSis[movingitem]=_iSim;
 									updatealldeeplevels();
 
 									_iSim.valueof= -1;
-									INTER.myiS._iSis[(int) (movingitem)]=_iSim;
+									INTER.myiS._iSis[movingitem]=_iSim;
 
 									if(possiblelandingvalueprogitem!=-1)
 									{
-										_iSim.valueof=((int) (possiblelandingvalueprogitem));
-										_iSim.posvalueof=((int) (possiblelandingvaluepositem));
-										_iSim.valueoflevel=INTER.myiS._iSis[(int) (possiblelandingvalueprogitem)].valueoflevel+1;
-										INTER.myiS._iSis[(int) (movingitem)]=_iSim;
-										INTER.myiS._iSis[(int) (possiblelandingvalueprogitem)].valuesblock[(int) (possiblelandingvaluepositem)]=((int) (movingitem));
+										_iSim.valueof= possiblelandingvalueprogitem;
+										_iSim.posvalueof= possiblelandingvaluepositem;
+										_iSim.valueoflevel=INTER.myiS._iSis[possiblelandingvalueprogitem].valueoflevel+1;
+										INTER.myiS._iSis[movingitem]=_iSim;
+										INTER.myiS._iSis[possiblelandingvalueprogitem].valuesblock[possiblelandingvaluepositem]= movingitem;
 									}
 									else
 									if(possiblelandingitemprog!=-1)
 									{
-										if(INTER.myiS._iSis[(int) (movingitem)].before!=-1)
+										if(INTER.myiS._iSis[movingitem].before!=-1)
 										{
-											if(INTER.myiS._iSis[(int) (movingitem)].beforearea==1)
+											if(INTER.myiS._iSis[movingitem].beforearea==1)
 											{
-												iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
+												iscratch._iSi _iSi=INTER.myiS._iSis[INTER.myiS._iSis[movingitem].before];
 												_iSi.after= -1;
-												INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
+												INTER.myiS._iSis[INTER.myiS._iSis[movingitem].before]=_iSi;
 											}
 											else
-											if(INTER.myiS._iSis[(int) (movingitem)].beforearea==2)
+											if(INTER.myiS._iSis[movingitem].beforearea==2)
 											{
-												iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
+												iscratch._iSi _iSi=INTER.myiS._iSis[INTER.myiS._iSis[movingitem].before];
 												_iSi.after2= -1;
-												INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
+												INTER.myiS._iSis[INTER.myiS._iSis[movingitem].before]=_iSi;
 											}
 											else
 											{
-												iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
+												iscratch._iSi _iSi=INTER.myiS._iSis[INTER.myiS._iSis[movingitem].before];
 												_iSi.after3= -1;
-												INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
+												INTER.myiS._iSis[INTER.myiS._iSis[movingitem].before]=_iSi;
 											}
 										}
 										if(possiblelandingitemarea==1)
 										{
-											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
-											_iSi.before=((int) (possiblelandingbeforeitemprog));
-											_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitemprog].enclosedlevel);
+											iscratch._iSi _iSi=INTER.myiS._iSis[movingitem];
+											_iSi.before= possiblelandingbeforeitemprog;
+											_iSi.enclosedlevel= INTER.myiS._iSis[possiblelandingbeforeitemprog].enclosedlevel;
 											_iSi.beforearea=1;
-											INTER.myiS._iSis[(int) (movingitem)]=_iSi;
+											INTER.myiS._iSis[movingitem]=_iSi;
 
-											iscratch._iSi _iSi0=INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)];
-											_iSi0.after=((int) (movingitem));
-											INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)]=_iSi0;
+											iscratch._iSi _iSi0=INTER.myiS._iSis[possiblelandingbeforeitemprog];
+											_iSi0.after= movingitem;
+											INTER.myiS._iSis[possiblelandingbeforeitemprog]=_iSi0;
 										}
 										else
 										if(possiblelandingitemarea==2)
 										{
-											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
-											_iSi.before=((int) (possiblelandingbeforeitemprog));
-											_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitemprog].enclosedlevel);
+											iscratch._iSi _iSi=INTER.myiS._iSis[movingitem];
+											_iSi.before= possiblelandingbeforeitemprog;
+											_iSi.enclosedlevel= INTER.myiS._iSis[possiblelandingbeforeitemprog].enclosedlevel;
 											_iSi.beforearea=2;
-											INTER.myiS._iSis[(int) (movingitem)]=_iSi;
+											INTER.myiS._iSis[movingitem]=_iSi;
 
-											iscratch._iSi _iSi0=INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)];
-											_iSi0.after2=((int) (movingitem));
-											INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)]=_iSi0;
+											iscratch._iSi _iSi0=INTER.myiS._iSis[possiblelandingbeforeitemprog];
+											_iSi0.after2= movingitem;
+											INTER.myiS._iSis[possiblelandingbeforeitemprog]=_iSi0;
 										}
 										else
 										{
-											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
-											_iSi.before=((int) (possiblelandingbeforeitemprog));
-											_iSi.enclosedlevel=((int) INTER.myiS._iSis[possiblelandingbeforeitemprog].enclosedlevel);
+											iscratch._iSi _iSi=INTER.myiS._iSis[movingitem];
+											_iSi.before= possiblelandingbeforeitemprog;
+											_iSi.enclosedlevel= INTER.myiS._iSis[possiblelandingbeforeitemprog].enclosedlevel;
 											_iSi.beforearea=3;
-											INTER.myiS._iSis[(int) (movingitem)]=_iSi;
+											INTER.myiS._iSis[movingitem]=_iSi;
 
-											iscratch._iSi _iSi0=INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)];
-											_iSi0.after3=((int) (movingitem));
-											INTER.myiS._iSis[(int) (possiblelandingbeforeitemprog)]=_iSi0;
+											iscratch._iSi _iSi0=INTER.myiS._iSis[possiblelandingbeforeitemprog];
+											_iSi0.after3= movingitem;
+											INTER.myiS._iSis[possiblelandingbeforeitemprog]=_iSi0;
 										}
 									}
 									else
-									if(INTER.myiS._iSis[(int) (movingitem)].before!=-1)
+									if(INTER.myiS._iSis[movingitem].before!=-1)
 									{
-										if(INTER.myiS._iSis[(int) (movingitem)].beforearea==1)
+										if(INTER.myiS._iSis[movingitem].beforearea==1)
 										{
-											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
+											iscratch._iSi _iSi=INTER.myiS._iSis[INTER.myiS._iSis[movingitem].before];
 											_iSi.after= -1;
-											INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
+											INTER.myiS._iSis[INTER.myiS._iSis[movingitem].before]=_iSi;
 										}
 										else
-										if(INTER.myiS._iSis[(int) (movingitem)].beforearea==2)
+										if(INTER.myiS._iSis[movingitem].beforearea==2)
 										{
-											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
+											iscratch._iSi _iSi=INTER.myiS._iSis[INTER.myiS._iSis[movingitem].before];
 											_iSi.after2= -1;
-											INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
+											INTER.myiS._iSis[INTER.myiS._iSis[movingitem].before]=_iSi;
 										}
 										else
 										{
-											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)];
+											iscratch._iSi _iSi=INTER.myiS._iSis[INTER.myiS._iSis[movingitem].before];
 											_iSi.after3= -1;
-											INTER.myiS._iSis[(int) (INTER.myiS._iSis[(int) (movingitem)].before)]=_iSi;
+											INTER.myiS._iSis[INTER.myiS._iSis[movingitem].before]=_iSi;
 										}
 										{
-											iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
+											iscratch._iSi _iSi=INTER.myiS._iSis[movingitem];
 											_iSi.before= -1;
 											_iSi.beforearea=0;
 											_iSi.enclosedlevel= -1;
-											INTER.myiS._iSis[(int) (movingitem)]=_iSi;
+											INTER.myiS._iSis[movingitem]=_iSi;
 										}
 									}
 
 									{
-										iscratch._iSi _iSi=INTER.myiS._iSis[(int) (movingitem)];
-										_iSi.x=((int) (movex));
-										_iSi.y=((int) (movey));
-										INTER.myiS._iSis[(int) (movingitem)]=_iSi;
+										iscratch._iSi _iSi=INTER.myiS._iSis[movingitem];
+										_iSi.x= movex;
+										_iSi.y= movey;
+										INTER.myiS._iSis[movingitem]=_iSi;
 									}
 									
 									updatealldeeplevels();
 								}
-								iscratch._iSi _iSi4=INTER.myiS._iSis[(int) (movingitem)];
+								iscratch._iSi _iSi4=INTER.myiS._iSis[movingitem];
 								_iSi4.dontdraw=0;
-								INTER.myiS._iSis[(int) (movingitem)]=_iSi4;
+								INTER.myiS._iSis[movingitem]=_iSi4;
 								movingitem=-1;
 							}
 						}
@@ -2290,10 +2290,10 @@ public class iseditor : MonoBehaviour
 	{
 		for(int i=0;i<len1*len2/2;i++)
 		{
-			ushort c=((ushort) (0));
-			c=((ushort) (s[(int) (i)]));
+			ushort c= 0;
+			c= s[i];
 			byte b;
-			b=((byte) (c&((ushort) (0xff))));
+			b=((byte) (c& 0xff));
 			f.Add(b);
 			b=((byte) (c>>8));
 			f.Add(b);
@@ -2306,9 +2306,9 @@ public class iseditor : MonoBehaviour
 		s="";
 		for(int i=0;i<len1*len2/2;i++)
 		{
-			ushort c=((ushort) (0));
-			c=f[(int) (pos++)];
-			c|=((ushort) (((ushort) (f[(int) (pos++)]))<<8));
+			ushort c= 0;
+			c=f[pos++];
+			c|=((ushort) (f[pos++]<<8));
 			s+=((char) (c)).ToString();
 		}
 		return len2;
@@ -2368,7 +2368,7 @@ public class iseditor : MonoBehaviour
 		byte[] b1=new byte[4];
 		for(long i=0;i<4;i++)
 		{
-			b1[(int) (i)]=f[(int) (pos++)];
+			b1[(int) (i)]=f[pos++];
 		}
 		u=BitConverter.ToUInt32(b1,0);
 		return len2;
@@ -2379,9 +2379,9 @@ public class iseditor : MonoBehaviour
 		byte[] b1=new byte[4];
 		for(long i=0;i<4;i++)
 		{
-			b1[(int) (i)]=f[(int) (pos++)];
+			b1[(int) (i)]=f[pos++];
 		}
-		u=((int) (BitConverter.ToInt32(b1,0)));
+		u= BitConverter.ToInt32(b1,0);
 		return len2;
 	}
 
@@ -2542,18 +2542,18 @@ public class iseditor : MonoBehaviour
 		for(int i=0;i<n;i++)
 		{
 			List<iscratch._iSu> iSus=new List<iscratch._iSu>();
-			iscratch.iS_parseblockname(iS._iSis[(int) (i)].name,ref iSus);
+			iscratch.iS_parseblockname(iS._iSis[i].name,ref iSus);
 			int n2=iSus.Count;
 			for(int k=0;k<n2;k++)
 			{
-				if(iSus[(int) (k)].options!=null && iSus[(int) (k)].options.Length>0 && iS._iSis[(int) (i)].values.Count>k && iS._iSis[(int) (i)].values[(int) (k)]!=null && iS._iSis[(int) (i)].values[(int) (k)].Length>0)
+				if(iSus[k].options!=null && iSus[k].options.Length>0 && iS._iSis[i].values.Count>k && iS._iSis[i].values[k]!=null && iS._iSis[i].values[k].Length>0)
 				{
-					string[] options=iSus[(int) (k)].options.Split(';');
+					string[] options=iSus[k].options.Split(';');
 					int n3=options.Length;
 					int i2;
 					for(i2=0;i2<n3;i2++)
 					{
-						if(options[(int) (i2)]==iS._iSis[(int) (i)].values[(int) (k)])
+						if(options[i2]==iS._iSis[i].values[k])
 						{
 							break;
 						}
@@ -2566,14 +2566,14 @@ public class iseditor : MonoBehaviour
 							int j;
 							for(j=0;j<iscratch.iSis.Count;j++)
 							{
-								if(iscratch.iSis[(int) (j)].id==iS._iSis[(int) (i)].id)
+								if(iscratch.iSis[j].id==iS._iSis[i].id)
 								{
 									break;
 								}
 							}
 							if(j<iscratch.iSis.Count)
 							{
-								string svsname=iscratch.iSis[(int) (j)].name;
+								string svsname=iscratch.iSis[j].name;
 								string svlang=language.newlang;
 								if(language.newlang=="fr")
 								{
@@ -2584,7 +2584,7 @@ public class iseditor : MonoBehaviour
 									language.newlang="fr";
 								}
 								talsaromain.initblockandcats(o);
-								string othername=iscratch.iSis[(int) (j)].name;
+								string othername=iscratch.iSis[j].name;
 								List<iscratch._iSu> iSu1=new List<iscratch._iSu>();
 								iscratch.iS_parseblockname(othername,ref iSu1);
 								List<iscratch._iSu> iSu2=new List<iscratch._iSu>();
@@ -2592,15 +2592,15 @@ public class iseditor : MonoBehaviour
 
 								if(iSu1.Count==iSu2.Count && iSu1.Count>k)
 								{
-									if(iSu1[(int) (k)].options!=null && iSu1[(int) (k)].options.Length>0)
+									if(iSu1[k].options!=null && iSu1[k].options.Length>0)
 									{
-										string[] otheroptions=iSu1[(int) (k)].options.Split(';');
-										string[] svoptions=iSu2[(int) (k)].options.Split(';');
+										string[] otheroptions=iSu1[k].options.Split(';');
+										string[] svoptions=iSu2[k].options.Split(';');
 										for(int l=0;l<otheroptions.Length;l++)
 										{
-											if(otheroptions[(int) (l)]==iS._iSis[(int) (i)].values[(int) (k)])
+											if(otheroptions[l]==iS._iSis[i].values[k])
 											{
-												iS._iSis[(int) (i)].values[(int) (k)]=svoptions[(int) (l)];
+												iS._iSis[i].values[k]=svoptions[l];
 											}
 										}
 									}
